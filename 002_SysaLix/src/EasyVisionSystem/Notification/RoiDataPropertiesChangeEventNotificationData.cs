@@ -1,0 +1,16 @@
+using SysaLix.EVSCore.AlgorithmTools;
+using SysaLix.EVSCore.Notification;
+
+namespace SysaLix.EasyVisionSystem.Notification
+{
+    /// <summary>
+    /// Roi更新通知内容
+    /// </summary>
+    public class RoiDataPropertiesChangeEventNotificationData : INotificationData
+    {
+        /// <summary>
+        /// 更新内容
+        /// </summary>
+        public CanvasToolInfo CanvasToolInfo { get; set; }
+    }
+}
