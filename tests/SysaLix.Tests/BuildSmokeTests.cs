@@ -1,0 +1,10 @@
+using Xunit;
+
+namespace SysaLix.Tests
+{
+    public class BuildSmokeTests
+    {
+        [Fact]
+        public void Placeholder() { Assert.True(true); }
+    }
+}
