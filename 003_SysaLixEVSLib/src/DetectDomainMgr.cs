@@ -154,6 +154,7 @@ namespace SysaLix.EVSLib
         public void RecordDetectionInProcessCount(int count)
         {
             _detectionInProcess.Add(count);
+            sorted = false;
         }
 
         public int DetectionInProcessMin()

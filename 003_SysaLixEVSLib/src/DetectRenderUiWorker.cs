@@ -93,7 +93,7 @@ namespace SysaLix.EVSLib
             _detectRenderUiCommands = new SortedDictionary<int, ConcurrentQueue<DetectRenderUiCommandParam>>();
             _ccdRenderImageCommands = new SortedDictionary<int, ConcurrentQueue<CameraRefreshNotificationData>>();
 
-            var projectSetting = ProjectManager.CurrentProject.LoadSetting<ProjectSetting>();
+            var projectSetting = ProjectManager.CurrentProject.LoadSetting<ProjectSetting>(ProjectSettingType.Default);
             _uiRefreshMode = projectSetting.DetectRefreshMode;
             _uiRefreshInterval = projectSetting.DetectRefreshInterval;
             _isOnlyRenderNgRoi = projectSetting.IsOnlyRenderNgRoi;
@@ -481,7 +481,7 @@ namespace SysaLix.EVSLib
                     if (item == null)
                         continue;
 
-                    item.Clear();
+                    while (item.TryDequeue(out _)) { }
                 }
                 _detectRenderUiCommands.Clear();
             }
@@ -494,7 +494,7 @@ namespace SysaLix.EVSLib
                     if (item == null)
                         continue;
 
-                    item.Clear();
+                    while (item.TryDequeue(out _)) { }
                 }
                 _ccdRenderImageCommands.Clear();
             }

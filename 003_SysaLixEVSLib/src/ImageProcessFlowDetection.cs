@@ -9,7 +9,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using SysaLix.AppUtils;
-using SysaLix.EVSArithm;
 using SysaLix.EVSCore;
 using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Camera;
@@ -21,14 +20,7 @@ using SysaLix.EVSLib.Project;
 using SysaLix.EVSLib.Settings;
 using SysaLix.Log;
 using SysaLix.PluginCore.Plugin;
-using SysaLix.EVSCore.AlgorithmTools.PositionAdjustment;
-using SysaLix.EVSCore.AlgorithmTools.PositionAdjustment.Models;
-using SysaLix.EVSArithm.Model;
-using SysaLix.EVSArithm.Model.Region;
-using SysaLix.EVSLib.PositionAdjustment;
-using SysaLix.EVSLib.AlgorithmTools;
 using System.Security.Cryptography;
-using SysaLix.EVSArithm.Model.Menu;
 using Newtonsoft.Json;
 using System.Linq.Expressions;
 
@@ -194,7 +186,7 @@ namespace SysaLix.EVSLib
         {
             // Basic project settings are loaded once per instance. Later changes to settings are
             // not seen by an existing flow.
-            _currentProjectSetting = ProjectManager.CurrentProject.LoadSetting<ProjectSetting>(ProjectSettingType.Basic, shareOnEvsClient: false);
+            _currentProjectSetting = ProjectManager.CurrentProject.LoadSetting<ProjectSetting>(ProjectSettingType.Basic, false);
         }
 
         /// <summary>
@@ -252,7 +244,7 @@ namespace SysaLix.EVSLib
 
             // The bar code is read from the Lua data node keyed by this flow's sequence. A missing
             // value becomes an empty string, and the sequence is used as the file name instead.
-            string barCode = EVSDataMgr.GetLuaNode("$WorkPieceBarCode", Sequence.ToString()).Value?.ToString() ?? string.Empty;
+            string barCode = EVSDataMgr.GetLuaNode("$WorkPieceBarCode", Sequence.ToString())?.Value?.ToString() ?? string.Empty;
 
             foreach (var image in images)
             {
@@ -429,9 +421,8 @@ namespace SysaLix.EVSLib
             imageSaveParam.FileName = filePath;
             imageSaveParam.SaveFormat = imgFormat;
             Bitmap clonedBitmap = ImageUtility.CloneBitmap(image.BitmapImage);
-            // Any non-NG image, OK result images included, uses the raw resolution setting. Only
-            // NG uses the result resolution.
-            var resultSaveResolution = isNg ? _currentProjectSetting.SaveResultImageResolution : _currentProjectSetting.SaveRawImageResolution;
+            // Raw images use the raw resolution setting; result images, OK and NG, the result one.
+            var resultSaveResolution = isRawImage ? _currentProjectSetting.SaveRawImageResolution : _currentProjectSetting.SaveResultImageResolution;
             imageSaveParam.Image = clonedBitmap;
             imageSaveParam.AutoDispose = true;
             if (resultSaveResolution > 0)
@@ -620,7 +611,7 @@ namespace SysaLix.EVSLib
         /// </summary>
         private bool SetAlgorithmToolsByCode()
         {
-            var processFlow = ProjectManager.CurrentProject.ImageProcessFlows.FirstOrDefault(x => x.Index == CCDIndex);
+            var processFlow = ProjectManager.CurrentProject.ImageProcessFlowMap.Values.FirstOrDefault(x => x.Index == CCDIndex);
             if (processFlow == null)
             {
                 return false;
@@ -1151,7 +1142,7 @@ namespace SysaLix.EVSLib
             //只执行定位矫正算法
             #region 执行定位矫正算法
 
-            var positionCorrectionTools = AlgorithmTools.Where(x => ((PluginInfo)x.ToolInfo).CategoryCode == "PositionAdjustment").ToList();
+            var positionCorrectionTools = algorithmToolInfos.Where(x => ((PluginInfo)x.ToolInfo).CategoryCode == "PositionAdjustment").ToList();
             if (positionCorrectionTools.Any())
             {
                 foreach (var algorithmTool in positionCorrectionTools)
@@ -1172,7 +1163,7 @@ namespace SysaLix.EVSLib
             profiler.Start("CommonAlgorithmTools");
             //只执行常规的算法
             #region 执行常规的算法
-            var commonTools = AlgorithmTools.Where(x => ((PluginInfo)x.ToolInfo).CategoryCode != "PositionAdjustment" && !(x is IMathematicalOperationTool)).ToList();
+            var commonTools = algorithmToolInfos.Where(x => ((PluginInfo)x.ToolInfo).CategoryCode != "PositionAdjustment" && !(x is IMathematicalOperationTool)).ToList();
             if (commonTools.Any())
             {
                 foreach (var algorithmTool in commonTools)
@@ -1193,7 +1184,7 @@ namespace SysaLix.EVSLib
             profiler.Start("MathAlgorithmTools");
             //只执行数学计算算法
             #region 执行数学计算算法
-            var mathTools = AlgorithmTools.Where(x => x is IMathematicalOperationTool).ToList();
+            var mathTools = algorithmToolInfos.Where(x => x is IMathematicalOperationTool).ToList();
             if (mathTools.Any())
             {
                 foreach (var algorithmTool in mathTools)

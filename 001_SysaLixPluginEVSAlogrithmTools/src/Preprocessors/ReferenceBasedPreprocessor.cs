@@ -1,5 +1,4 @@
 using SysaLix.EVSCore.AlgorithmTools;
-using SysaLix.EVSCore.Manager;
 using SysaLix.EVSCore.Preprocessor;
 using SysaLix.PluginCore;
 using System.Drawing;

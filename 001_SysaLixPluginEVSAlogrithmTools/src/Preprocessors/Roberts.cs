@@ -2,7 +2,6 @@ using SysaLix.PluginCore;
 using SysaLix.PluginCore.Json;
 using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Common;
-using SysaLix.EVSCore.Common.Mathematics;
 using SysaLix.EVSCore.Common.Property;
 using SysaLix.EVSCore.Preprocessor;
 using Newtonsoft.Json;

@@ -4,7 +4,6 @@ using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Common;
 using SysaLix.EVSCore.Common.Property;
 using SysaLix.EVSCore.Preprocessor;
-using SysaLix.PictureProcessor;
 using SysaLix.PluginCore.Json;
 
 namespace SysaLix.Plugin.EVSAlogrithmTools.Preprocessors

@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using SysaLix.EVSCore.Camera;
 using SysaLix.EVSCore.Camera.Default;
 using SysaLix.EVSCore.Common;
-using SysaLix.EVSCore.ImageProcess;
 using SysaLix.EVSCore.IOController;
 using SysaLix.EVSCore.Light;
 using SysaLix.EVSCore.Peripheral;
@@ -282,7 +281,7 @@ namespace SysaLix.EVSLib.Cameras
                     }
                 }
 
-                if (waitTimeoutInMs >= 0 && waitingTime >= waitTimeoutInMs)
+                if (waitTimeoutInMs > 0 && waitingTime >= waitTimeoutInMs)
                 {
                     return false;
                 }
@@ -1006,7 +1005,7 @@ namespace SysaLix.EVSLib.Cameras
 
             LoggerHelper.Debug($"CCD{ccdIndex}-{configIndex}, CameraParam Setting Start, " +
             $"Before:ExposureInUs={currentCameraConfig.ExposureInUs},Gain={currentCameraConfig.Gain},Gamma={currentCameraConfig.Gamma[0]},TriggerDelayInUs={camera.Config.TriggerInfo.TriggerDelayInUs},TriggerSource={camera.Config.TriggerInfo.TriggerSource},DigitalShift={currentCameraConfig.DigitalShift}; " +
-            $"CurrentConfig:ExposureInUs={expectCameraConfig.ExposureInUs},Gain={expectCameraConfig.Gain},Gamma={expectCameraConfig.Gamma[0]},TriggerDelayInUs={cameraConfig.TriggerInfo.TriggerDelayInUs},TriggerSource={camera.Config.TriggerInfo.TriggerSource},DigitalShift={expectCameraConfig.DigitalShift};");
+            $"CurrentConfig:ExposureInUs={expectCameraConfig.ExposureInUs},Gain={expectCameraConfig.Gain},Gamma={expectCameraConfig.Gamma[0]},TriggerDelayInUs={cameraConfig.TriggerInfo.TriggerDelayInUs},TriggerSource={cameraConfig.TriggerInfo.TriggerSource},DigitalShift={expectCameraConfig.DigitalShift};");
 
             var sb = new StringBuilder();
             bool setRet=false;

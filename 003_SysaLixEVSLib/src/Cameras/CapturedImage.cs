@@ -25,13 +25,13 @@ namespace SysaLix.EVSLib.Cameras
         {
             // Capture time is taken when the object is built, not when the camera exposed the
             // frame.
-            CaptureTime = DateTime.Now;
+            CapturedTime = DateTime.Now;
         }
 
         public CapturedImage(string cameraId, int ccdIndex, int ccdConfigIndex, Image3D image3D, long sequence = 0) :
             base(cameraId, ccdIndex, ccdConfigIndex, sequence, image3D)
         {
-            CaptureTime = DateTime.Now;
+            CapturedTime = DateTime.Now;
         }
 
         /// <summary>
@@ -46,8 +46,6 @@ namespace SysaLix.EVSLib.Cameras
         /// 是否由 BigImage 分解出的小图
         /// </summary>
         public bool IsSubImage { get; set; }
-
-        public DateTime CaptureTime { get; set; }
 
         /// <summary>
         /// 执行预处理，会修改 DisplayImage

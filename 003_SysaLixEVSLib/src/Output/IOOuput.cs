@@ -65,9 +65,7 @@ namespace SysaLix.EVSLib.Output
 
                 var pt = ioSetting.GetIOPort(myEVSProMathLua);
 
-                // ansProperty is dereferenced here, so a tool without a level-typed output
-                // property throws at this line.
-                LoggerHelper.Debug($"Sequence:{e.Sequence} T{e.AlgorithmTool.Id} {ansProperty.Property.Code}={myEVSProMathLua}，准备IO输出到通道{pt}");
+                LoggerHelper.Debug($"Sequence:{e.Sequence} T{e.AlgorithmTool.Id} {ansProperty?.Property.Code}={myEVSProMathLua}，准备IO输出到通道{pt}");
                 if (IOMonitorMgr.SignalOutput(pt))
                 {
                     LoggerHelper.Debug($"Sequence:{e.Sequence} T{e.AlgorithmTool.Id} IO输出完成");
@@ -121,8 +119,8 @@ namespace SysaLix.EVSLib.Output
                     var myEVSProMathLua = ansProperty.Value.ToString();
                     var pt = setting.GetIOPort(myEVSProMathLua);
                     LoggerHelper.Debug($"{Sequence} T{algorithmTool.Id} 计算工具，输出算法等级:{ansProperty.Property.Code}={myEVSProMathLua},吹气IO:{pt}");
-                    // A port of -1 for a non OK/NG level wraps to 65535 in this ushort cast.
-                    io.TriggerBlow((ushort)pt);
+                    // A level with no port configured (-1 or 0) blows nothing.
+                    if (pt > 0) io.TriggerBlow((ushort)pt);
 
                 }
             }
@@ -132,7 +130,7 @@ namespace SysaLix.EVSLib.Output
                 var _left = algorithmTool.IsNg ? "NG1" : "OK1";
                 var pt = setting.GetIOPort(_left);
                 LoggerHelper.Debug($"{Sequence}  T{algorithmTool.Id} 算法工具，输出算法等级:{_left},吹气IO:{pt}");
-                io.TriggerBlow((ushort)pt);
+                if (pt > 0) io.TriggerBlow((ushort)pt);
 
             }
 

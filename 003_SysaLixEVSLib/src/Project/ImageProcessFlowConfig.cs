@@ -1,5 +1,4 @@
 using SysaLix.EVSCore;
-using SysaLix.EVSCore.Algorithm;
 using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Camera;
 using SysaLix.EVSCore.Common;

@@ -107,7 +107,7 @@ namespace SysaLix.EVSLib.ScriptLua
                 lstItems.Add(" math.atan(V1) : 反正切函数");
                 lstItems.Add(" math.atan2(V1, V2) : 根据V1(x),V2(y)计算角度(弧度)");
                 lstItems.Add(" math.floor(V1) : 不大于x的最大整数");
-                lstItems.Add(" math.ceil(V1) : 不小于x的最大整数");
+                lstItems.Add(" math.ceil(V1) : 不小于x的最小整数");
                 lstItems.Add(" math.log10(V1) : 计算以10为基数的对数");
                 lstItems.Add(" math.log(V1) : 计算一个数字的自然对数");
                 lstItems.Add(" math.deg(V1) : 弧度转角度");

@@ -1,13 +1,6 @@
 using SysaLix.EVSCore.Common;
-using SysaLix.EVSCore.Common.Enums;
-using SysaLix.EVSCore.Common.Interface;
-using SysaLix.EVSCore.Models;
-using SysaLix.EVSCore.ROIObject;
 using SysaLix.EVSCore.ScriptLua;
-using SysaLix.EVSLib.CameraParam;
 using SysaLix.EVSLib.Message;
-using SysaLix.EVSLib.SystemLog;
-using SysaLix.EVSLib.Tools;
 using SysaLix.Log;
 using System;
 using System.Collections.Concurrent;
@@ -190,11 +183,11 @@ namespace SysaLix.EVSLib.ScriptLua
             Marshal.FreeHGlobal(pCfg);
             Marshal.FreeHGlobal(pRTbuff);
 
-            // The id goes back to the pool before its data key is removed; another thread taking
-            // the id in between would find the key still mapped and its own TryAdd would fail.
-            ReleaseIns(nID);
-
+            // The data key is removed before the id goes back to the pool, so the next run that
+            // takes the id can map its own key.
             _evsDataMap.TryRemove(nID, out evsDataId);
+
+            ReleaseIns(nID);
 
             return bRet;
         }

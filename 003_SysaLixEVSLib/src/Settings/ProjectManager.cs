@@ -4,14 +4,12 @@ using System.IO;
 using System.Linq;
 using SysaLix.EVSCore;
 using SysaLix.EVSCore.AlgorithmTools;
-using SysaLix.EVSCore.Datas;
 using SysaLix.EVSCore.Project;
 using SysaLix.EVSCore.ScriptLua;
 using SysaLix.EVSLib.Project;
 using SysaLix.EVSLib.Settings;
 using SysaLix.Log;
 using SysaLix.PluginCore.Json;
-using NLog;
 
 namespace SysaLix.EVSLib.Settings
 {

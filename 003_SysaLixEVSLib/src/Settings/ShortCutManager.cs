@@ -1,5 +1,3 @@
-using SysaLix.AppUtils.Configs;
-using SysaLix.AppUtils.Helper;
 using SysaLix.EVSCore.Common;
 using SysaLix.Log;
 using System;

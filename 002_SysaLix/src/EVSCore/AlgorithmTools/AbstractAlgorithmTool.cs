@@ -1,0 +1,283 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Newtonsoft.Json;
+using SysaLix.EVSCore.Camera;
+using SysaLix.EVSCore.Common;
+using SysaLix.EVSCore.Common.Property;
+using SysaLix.PluginCore.Json;
+
+namespace SysaLix.EVSCore.AlgorithmTools
+{
+    /// <summary>
+    /// Base of the algorithm tools. A new tool takes its code, name and category from its
+    /// [AlgorithmTool] attribute and starts with every input at its default value. Run applies
+    /// the preprocessors to the image, then DoRun does the tool's work.
+    /// </summary>
+    public abstract class AbstractAlgorithmTool : IAlgorithmTool, ICloneable, IDisposable
+    {
+        private bool _lastRunFailed;
+
+        protected AbstractAlgorithmTool()
+        {
+            var attribute = GetType().GetCustomAttribute<AlgorithmToolAttribute>(false);
+            Code = attribute?.Code ?? GetType().Name;
+            Name = attribute?.Name ?? Code;
+            CategoryCode = attribute?.CategoryCode;
+            foreach (InputProperty property in GetInputProperties() ?? new InputProperty[0])
+            {
+                InputProperties[property.Code] = new PropertyValue(property);
+            }
+            foreach (OutputProperty property in GetOutputProperties() ?? new OutputProperty[0])
+            {
+                OutputProperties[property.Code] = new OutputPropertyValue(property);
+            }
+        }
+
+        public string Id { get; set; }
+
+        public string Code { get; set; }
+
+        public string Name { get; set; }
+
+        public string CategoryCode { get; set; }
+
+        [JsonIgnore]
+        public object ToolInfo { get; set; }
+
+        public int CcdIndex { get; set; }
+
+        public int DisplaySequence { get; set; }
+
+        [JsonIgnore]
+        public long Sequence { get; set; }
+
+        [JsonIgnore]
+        public Bitmap Image { get; set; }
+
+        [JsonIgnore]
+        public Image ThumbIcon { get; set; }
+
+        public double LengthPerPixel { get; set; } = 1;
+
+        public virtual bool SupportMaskImage => false;
+
+        public string DetectionReferenceImageCode { get; set; }
+
+        [JsonIgnore]
+        public IReferenceImage DetectionReferenceImage { get; set; }
+
+        [JsonIgnore]
+        public Bitmap DetectionMaskImage { get; set; }
+
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)]
+        public PreprocessorChain Preprocessors { get; set; } = new PreprocessorChain();
+
+        public string SourceImageAlgorithmToolId { get; set; }
+
+        [JsonIgnore]
+        public IAlgorithmTool SourceImageAlgorithmTool { get; set; }
+
+        public string MaskImageAlgorithmToolId { get; set; }
+
+        [JsonIgnore]
+        public IAlgorithmTool MaskImageAlgorithmTool { get; set; }
+
+        public string PositionCorrectionAlgorithmToolId { get; set; }
+
+        [JsonIgnore]
+        public AbstractPositionCorrectionAlgorithmTool PositionCorrectionAlgorithmTool { get; set; }
+
+        public string CoordinateSystemAlgorithmToolId { get; set; }
+
+        [JsonIgnore]
+        public AbstractCoordinateSystemAlgorithmTool CoordinateSystemAlgorithmTool { get; set; }
+
+        public string DatumPlaneAlgorithmToolId { get; set; }
+
+        [JsonIgnore]
+        public AbstractDatumPlaneAlgorithmTool DatumPlaneAlgorithmTool { get; set; }
+
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)]
+        public List<string> Ids4AlgorithmToolsToDependOn { get; set; } = new List<string>();
+
+        [JsonIgnore]
+        public IEnumerable<IAlgorithmTool> AlgorithmToolsToDependOn { get; private set; } = new List<IAlgorithmTool>();
+
+        /// <summary>The tool's settings by input code; Value is what DoRun reads.</summary>
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Reuse)]
+        public Dictionary<string, PropertyValue> InputProperties { get; } = new Dictionary<string, PropertyValue>();
+
+        /// <summary>The tool's results by output code, with their judge limits.</summary>
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Reuse)]
+        public Dictionary<string, OutputPropertyValue> OutputProperties { get; } = new Dictionary<string, OutputPropertyValue>();
+
+        /// <summary>True when the last run failed or a judged output is outside its limits.</summary>
+        [JsonIgnore]
+        public bool IsNg => _lastRunFailed
+                            || OutputProperties.Values.Any(x => x.Property != null && x.Property.IsJudgeCondition && x.IsNg());
+
+        [JsonIgnore]
+        public bool IsFinished { get; private set; }
+
+        [JsonIgnore]
+        public bool IsCancelExecute { get; set; }
+
+        [JsonIgnore]
+        public ManualResetEvent ProcessFinishedEvent { get; } = new ManualResetEvent(false);
+
+        [JsonIgnore]
+        public double TimeElapsed { get; private set; }
+
+        public virtual InputProperty[] GetInputProperties()
+        {
+            return new InputProperty[0];
+        }
+
+        public virtual OutputProperty[] GetOutputProperties()
+        {
+            return new OutputProperty[0];
+        }
+
+        public void Init(IEnumerable<IAlgorithmTool> algorithmTools)
+        {
+            List<IAlgorithmTool> tools = algorithmTools?.ToList() ?? new List<IAlgorithmTool>();
+            IAlgorithmTool Find(string id) => string.IsNullOrEmpty(id) ? null : tools.FirstOrDefault(x => x.Id == id && x != this);
+            SourceImageAlgorithmTool = Find(SourceImageAlgorithmToolId);
+            MaskImageAlgorithmTool = Find(MaskImageAlgorithmToolId);
+            PositionCorrectionAlgorithmTool = Find(PositionCorrectionAlgorithmToolId) as AbstractPositionCorrectionAlgorithmTool;
+            CoordinateSystemAlgorithmTool = Find(CoordinateSystemAlgorithmToolId) as AbstractCoordinateSystemAlgorithmTool;
+            DatumPlaneAlgorithmTool = Find(DatumPlaneAlgorithmToolId) as AbstractDatumPlaneAlgorithmTool;
+        }
+
+        public void SetAlgorithmToolsToDependOn(List<IAlgorithmTool> algorithmTools)
+        {
+            AlgorithmToolsToDependOn = algorithmTools ?? new List<IAlgorithmTool>();
+        }
+
+        public void SetImage(Bitmap image, bool clone = false)
+        {
+            Bitmap old = Image;
+            Image = clone && image != null ? ImageUtility.CloneBitmap(image) : image;
+            if (old != null && old != image && old != Image)
+            {
+                old.Dispose();
+            }
+        }
+
+        public virtual void SetImage(Image3D image, bool clone = false)
+        {
+            Image3D image3D = clone && image != null ? (Image3D)image.Clone() : image;
+            SetImage(image3D?.Raw2DImage ?? image3D?.Z2DImage);
+        }
+
+        /// <summary>
+        /// Runs the tool once: takes the image of the source tool and the mask of the mask tool
+        /// when they are set, applies the preprocessors, then DoRun. Never throws: an exception
+        /// becomes a failed result.
+        /// </summary>
+        public OperationResult Run(bool editMode = false)
+        {
+            var stopwatch = Stopwatch.StartNew();
+            IsFinished = false;
+            OperationResult result;
+            try
+            {
+                foreach (OutputPropertyValue output in OutputProperties.Values)
+                {
+                    output.Value = null;
+                }
+                BeforeRun();
+
+                if (SourceImageAlgorithmTool?.Image != null)
+                {
+                    SetImage(SourceImageAlgorithmTool.Image, true);
+                }
+                if (MaskImageAlgorithmTool?.Image != null)
+                {
+                    DetectionMaskImage = MaskImageAlgorithmTool.Image;
+                }
+
+                result = Preprocess();
+                if (result.Success)
+                {
+                    result = DoRun(editMode) ?? new OperationResult { Success = false, Message = "算法无结果" };
+                }
+            }
+            catch (Exception ex)
+            {
+                result = new OperationResult { Success = false, Message = ex.Message };
+            }
+            finally
+            {
+                stopwatch.Stop();
+                TimeElapsed = stopwatch.Elapsed.TotalMilliseconds;
+                IsFinished = true;
+                ProcessFinishedEvent.Set();
+            }
+
+            _lastRunFailed = !result.Success;
+            return result;
+        }
+
+        /// <summary>Called by Run before the image is preprocessed.</summary>
+        protected virtual void BeforeRun()
+        {
+        }
+
+        /// <summary>The region the preprocessors work in; none by default.</summary>
+        protected virtual DetectionRegion GetPreprocessRegion()
+        {
+            return null;
+        }
+
+        private OperationResult Preprocess()
+        {
+            if (Image == null || Preprocessors == null || !Preprocessors.Processors.Any(x => x != null && x.IsActive))
+            {
+                return new OperationResult { Success = true };
+            }
+            OperationResult<Bitmap> preprocessed = Preprocessors.Run(Image, DetectionReferenceImage?.BitmapImage, GetPreprocessRegion());
+            if (!preprocessed.Success)
+            {
+                return preprocessed;
+            }
+            SetImage(preprocessed.Data);
+            return preprocessed;
+        }
+
+        protected abstract OperationResult DoRun(bool editMode = false);
+
+        public virtual void Reset()
+        {
+            IsFinished = false;
+            IsCancelExecute = false;
+            _lastRunFailed = false;
+            ProcessFinishedEvent.Reset();
+        }
+
+        public virtual void DisposeImage()
+        {
+            Image?.Dispose();
+            Image = null;
+        }
+
+        /// <summary>A copy with the same settings (through JSON), sharing the registration.</summary>
+        public virtual object Clone()
+        {
+            var clone = (AbstractAlgorithmTool)this.SerializingClone<IAlgorithmTool>();
+            clone.ToolInfo = ToolInfo;
+            return clone;
+        }
+
+        public void Dispose()
+        {
+            DisposeImage();
+            ProcessFinishedEvent.Dispose();
+        }
+    }
+}

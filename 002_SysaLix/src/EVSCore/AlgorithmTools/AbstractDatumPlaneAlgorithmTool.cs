@@ -1,0 +1,14 @@
+namespace SysaLix.EVSCore.AlgorithmTools
+{
+    /// <summary>Base of the 3-D tools that fit the datum plane the height tools measure from.</summary>
+    public abstract class AbstractDatumPlaneAlgorithmTool : AbstractAlgorithmCanvasTool
+    {
+        public float ResolutionX { get; set; } = 1;
+
+        public float ResolutionY { get; set; } = 1;
+
+        public float ResolutionZ { get; set; } = 1;
+
+        public int CalculationType { get; set; }
+    }
+}

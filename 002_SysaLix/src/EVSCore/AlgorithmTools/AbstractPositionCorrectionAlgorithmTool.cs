@@ -1,0 +1,11 @@
+namespace SysaLix.EVSCore.AlgorithmTools
+{
+    /// <summary>
+    /// Base of the position-correction tools: each run finds the part and stores in
+    /// PositionCorrectionInfo the matrix that moves the regions of the tools that follow it.
+    /// </summary>
+    public abstract class AbstractPositionCorrectionAlgorithmTool : AbstractAlgorithmCanvasTool
+    {
+        public PositionCorrectionInfo PositionCorrectionInfo { get; set; } = new PositionCorrectionInfo();
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using System.Drawing;
+using Newtonsoft.Json;
+
+namespace SysaLix.EVSCore.AlgorithmTools
+{
+    /// <summary>
+    /// The result of a position-correction tool: its reference point and the 3×3 matrix (row major)
+    /// that maps the reference position onto the part's current position.
+    /// </summary>
+    public class PositionCorrectionInfo
+    {
+        public PointF ReferencePoint { get; set; }
+
+        public float[] TransformMatrix { get; set; }
+
+        /// <summary>The rotation of the matrix in degrees.</summary>
+        [JsonIgnore]
+        public float Angle => TransformMatrix == null || TransformMatrix.Length < 4
+            ? 0f
+            : (float)(Math.Atan2(TransformMatrix[3], TransformMatrix[0]) * 180.0 / Math.PI);
+
+        /// <summary>A point mapped through the matrix; the point itself when there is none.</summary>
+        public PointF Transform(PointF point)
+        {
+            if (TransformMatrix == null || TransformMatrix.Length < 6)
+            {
+                return point;
+            }
+            float[] m = TransformMatrix;
+            return new PointF(m[0] * point.X + m[1] * point.Y + m[2], m[3] * point.X + m[4] * point.Y + m[5]);
+        }
+    }
+}

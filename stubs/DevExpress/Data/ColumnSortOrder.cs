@@ -1,0 +1,10 @@
+// Stands in for DevExpress.Data.ColumnSortOrder (DevExpress WinForms).
+namespace DevExpress.Data
+{
+    public enum ColumnSortOrder
+    {
+        None,
+        Ascending,
+        Descending
+    }
+}

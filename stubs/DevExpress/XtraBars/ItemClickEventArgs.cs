@@ -1,0 +1,18 @@
+// Stands in for DevExpress.XtraBars.ItemClickEventArgs and ItemClickEventHandler (DevExpress
+// WinForms): the bar item that was clicked.
+using System;
+
+namespace DevExpress.XtraBars
+{
+    public delegate void ItemClickEventHandler(object sender, ItemClickEventArgs e);
+
+    public class ItemClickEventArgs : EventArgs
+    {
+        public ItemClickEventArgs(BarItem item)
+        {
+            Item = item;
+        }
+
+        public BarItem Item { get; }
+    }
+}

@@ -1,0 +1,9 @@
+// Stands in for DevExpress.XtraEditors.Mask.MaskType (DevExpress WinForms).
+namespace DevExpress.XtraEditors.Mask
+{
+    public enum MaskType
+    {
+        None,
+        Numeric
+    }
+}

@@ -1,0 +1,19 @@
+// Stands in for DevExpress.XtraEditors.XtraMessageBox (DevExpress WinForms): shown as a WinForms
+// MessageBox.
+using System.Windows.Forms;
+
+namespace DevExpress.XtraEditors
+{
+    public static class XtraMessageBox
+    {
+        public static DialogResult Show(string text)
+        {
+            return MessageBox.Show(text);
+        }
+
+        public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
+        {
+            return MessageBox.Show(text, caption, buttons, icon);
+        }
+    }
+}

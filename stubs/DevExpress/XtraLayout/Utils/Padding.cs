@@ -1,0 +1,23 @@
+// Stands in for DevExpress.XtraLayout.Utils.Padding (DevExpress WinForms): the space around a layout
+// item. Note the constructor order: left, right, top, bottom.
+namespace DevExpress.XtraLayout.Utils
+{
+    public struct Padding
+    {
+        public Padding(int left, int right, int top, int bottom)
+        {
+            Left = left;
+            Right = right;
+            Top = top;
+            Bottom = bottom;
+        }
+
+        public int Left { get; set; }
+
+        public int Right { get; set; }
+
+        public int Top { get; set; }
+
+        public int Bottom { get; set; }
+    }
+}
