@@ -27,7 +27,7 @@ namespace SysaLix.Tests
             barCode.Timeout4DetectionInMs = 1234;
             barCode.Rules = new IRule[] { new LengthRule { MinLength = 8, MaxLength = 12 } };
             var ioOutput = new IOOutputSetting { ExecuteOutput = false };
-            ioOutput.NgSetting.Add(new IOOutputSettingPortItem { Level = 2, Port = 5 });
+            ioOutput.NgSetting.Add(new IOOutputSettingPortItem { Is4Ok = false, Level = 2, Port = 5 });
             var saver = new ProjectSettingManager(dir);
             saver.SaveSetting(ProjectSettingType.BarCode, barCode);
             saver.SaveSetting(ProjectSettingType.IOOutput, ioOutput);

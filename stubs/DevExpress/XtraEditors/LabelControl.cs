@@ -29,14 +29,14 @@ namespace DevExpress.XtraEditors
                 Image = ImageCollection.GetImage(ImageOptions.ImageList, ImageOptions.ImageIndex);
                 ImageAlign = ContentAlignment.MiddleCenter;
             };
-            base.BorderStyle = BorderStyle.None;
+            base.BorderStyle = System.Windows.Forms.BorderStyle.None;
         }
 
         public AppearanceObject Appearance { get; }
 
         public LabelControlImageOptions ImageOptions { get; }
 
-        public new LabelAutoSizeMode AutoSizeMode
+        public LabelAutoSizeMode AutoSizeMode
         {
             get => _autoSizeMode;
             set

@@ -19,7 +19,7 @@ namespace DevExpress.XtraEditors
             ImageOptions.Changed += (s, e) => ApplyImageOptions();
         }
 
-        public new AppearanceObject Appearance { get; }
+        public AppearanceObject Appearance { get; }
 
         public SimpleButtonImageOptions ImageOptions { get; }
 

@@ -52,7 +52,7 @@ namespace DevExpress.XtraEditors
             {
                 textBox.ReadOnly = Properties.ReadOnly;
                 textBox.MaxLength = Properties.MaxLength > 0 ? Properties.MaxLength : 32767;
-                textBox.BorderStyle = Controls.BorderStylesHelper.ToWinForms(Properties.BorderStyle) == BorderStyle.None
+                textBox.BorderStyle = DevExpress.XtraEditors.Controls.BorderStylesHelper.ToWinForms(Properties.BorderStyle) == BorderStyle.None
                     ? BorderStyle.None
                     : BorderStyle.FixedSingle;
                 PushValue();

@@ -1,0 +1,16 @@
+// Stands in for DevExpress.XtraTreeList.Columns.TreeListColumnCollection (DevExpress WinForms).
+using System.Collections.ObjectModel;
+
+namespace DevExpress.XtraTreeList.Columns
+{
+    public class TreeListColumnCollection : Collection<TreeListColumn>
+    {
+        public void AddRange(TreeListColumn[] columns)
+        {
+            foreach (var column in columns)
+            {
+                Add(column);
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+// Stands in for DevExpress.XtraTreeList.DefaultNodeCheckBoxStyle (DevExpress WinForms).
+namespace DevExpress.XtraTreeList
+{
+    public enum DefaultNodeCheckBoxStyle
+    {
+        Default,
+        Check
+    }
+}
