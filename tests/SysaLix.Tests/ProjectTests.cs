@@ -1,15 +1,18 @@
 using System;
 using System.IO;
 using System.Linq;
+using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Project;
 using SysaLix.EVSLib;
 using SysaLix.EVSLib.OutputSetting;
 using SysaLix.EVSLib.Project;
 using SysaLix.EVSLib.Settings;
+using SysaLix.PluginCore.Plugin;
 using Xunit;
 
 namespace SysaLix.Tests
 {
+    [Collection("Plugin")]
     public class ProjectTests
     {
         private static string NewTempDir()
@@ -57,6 +60,16 @@ namespace SysaLix.Tests
             project.SaveSetting(ProjectSettingType.Default, new ProjectSetting { PenWidth = 7 });
             project.Save();
 
+            // A tool made by the plug-in's factory through the flow, its preprocessing input changed.
+            PluginManager.Instance.LoadPlugins();
+            var factory = PluginManager.Instance.GetFactory<IAlgorithmControllerFactory>();
+            var flow = project.GetImageProcessFlow(0);
+            var tool = flow.CreateAlgorithmTool(factory.AlgorithmToolInfos.First(x => x.Code == "PreprocessorTool"));
+            var gamma = factory.GetPreprocessor("GammaCorrection");
+            gamma.InputProperties["Gamma"].Value = 2f;
+            tool.Preprocessors.AddPreprocessors(new[] { gamma });
+            Assert.True(flow.AddOrUpdateAlgorithmTool(tool));
+
             // A fresh scan of the folder, as at the next start.
             ProjectManager.CurrentProject = null;
             ProjectManager.Init(baseDir);
@@ -68,6 +81,10 @@ namespace SysaLix.Tests
             Assert.Equal(new[] { 0, 1 }, loaded.ImageProcessFlowMap.Keys.ToArray());
             Assert.Equal("Bottom", loaded.GetImageProcessFlow(1).Name);
             Assert.Same(loaded, loaded.GetImageProcessFlow(1).Project);
+            var loadedTool = loaded.GetImageProcessFlow(0).GetAlgorithmTool(tool.Id);
+            Assert.Equal("PreprocessorTool", loadedTool.GetType().Name);
+            var loadedGamma = Assert.Single(loadedTool.Preprocessors.Processors);
+            Assert.Equal(2f, Convert.ToSingle(loadedGamma.InputProperties["Gamma"].Value));
             // Every alias of the project setting names one file.
             Assert.Equal(7, loaded.LoadSetting<ProjectSetting>(ProjectSettingType.SystemSetting).PenWidth);
         }

@@ -49,6 +49,9 @@ namespace DevExpress.XtraEditors
 
         public IStyleController StyleController { get; set; }
 
+        /// <summary>The bar manager that would give the editor its context menu; the text box's own menu is used.</summary>
+        public DevExpress.XtraBars.BarManager MenuManager { get; set; }
+
         public string ToolTip
         {
             get => _toolTip;

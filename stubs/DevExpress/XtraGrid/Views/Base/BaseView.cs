@@ -12,6 +12,8 @@ namespace DevExpress.XtraGrid.Views.Base
         {
         }
 
+        public string Name { get; set; }
+
         public GridControl GridControl
         {
             get => _gridControl;
