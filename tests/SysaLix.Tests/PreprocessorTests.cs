@@ -24,7 +24,7 @@ namespace SysaLix.Tests
     {
         private const int Size = 40;
 
-        private static IAlgorithmControllerFactory Factory
+        internal static IAlgorithmControllerFactory Factory
         {
             get
             {
@@ -35,7 +35,7 @@ namespace SysaLix.Tests
 
         #region images
 
-        private static Bitmap Gray(Func<int, int, int> value)
+        internal static Bitmap Gray(Func<int, int, int> value)
         {
             var bmp = new Bitmap(Size, Size, PixelFormat.Format8bppIndexed);
             ColorPalette palette = bmp.Palette;

@@ -12,6 +12,17 @@ namespace DevExpress.XtraEditors
         public ComboBoxEdit()
         {
             var combo = (ComboBox)InnerControl;
+            // Items are drawn here so that their height follows the text (CJK glyphs are taller).
+            combo.DrawMode = DrawMode.OwnerDrawFixed;
+            combo.DrawItem += (s, e) =>
+            {
+                e.DrawBackground();
+                if (e.Index >= 0 && e.Index < combo.Items.Count)
+                {
+                    DrawItem(e, combo.Items[e.Index]);
+                }
+                e.DrawFocusRectangle();
+            };
             combo.SelectedIndexChanged += (s, e) =>
             {
                 if (!Pushing)
@@ -52,7 +63,7 @@ namespace DevExpress.XtraEditors
 
         internal override Control CreateInnerControl()
         {
-            return new ComboBox { FlatStyle = FlatStyle.Flat };
+            return new ComboBox();
         }
 
         internal override bool ShowsButton(EditorButton button)
@@ -79,6 +90,7 @@ namespace DevExpress.XtraEditors
                 ? ComboBoxStyle.DropDownList
                 : ComboBoxStyle.DropDown;
             combo.MaxDropDownItems = Math.Max(1, Math.Min(100, Properties.DropDownRows));
+            combo.ItemHeight = Math.Max(combo.ItemHeight, combo.Font.Height + 8);
             combo.Enabled = !Properties.ReadOnly;
             var changed = combo.Items.Count != Properties.Items.Count;
             for (var i = 0; !changed && i < combo.Items.Count; i++)
@@ -110,6 +122,12 @@ namespace DevExpress.XtraEditors
                 }
                 UpdateInnerControl();
             });
+        }
+
+        internal virtual void DrawItem(DrawItemEventArgs e, object item)
+        {
+            TextRenderer.DrawText(e.Graphics, item?.ToString() ?? string.Empty, e.Font, e.Bounds, e.ForeColor,
+                TextFormatFlags.VerticalCenter | TextFormatFlags.Left | TextFormatFlags.EndEllipsis);
         }
 
         /// <summary>The value an item stands for.</summary>

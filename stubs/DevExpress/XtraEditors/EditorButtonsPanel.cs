@@ -37,20 +37,22 @@ namespace DevExpress.XtraEditors
                     Dock = DockStyle.Left,
                     Width = editorButton.Width > 0 ? editorButton.Width : 22,
                     Enabled = editorButton.Enabled,
-                    FlatStyle = FlatStyle.Flat,
                     Tag = editorButton,
                     TabStop = false,
                     Margin = Padding.Empty,
                     Padding = Padding.Empty
                 };
-                button.FlatAppearance.BorderSize = 0;
                 if (editorButton.Image != null)
                 {
                     button.Image = new Bitmap(editorButton.Image, new Size(16, 16));
                 }
+                else if (editorButton.Kind == ButtonPredefines.Glyph)
+                {
+                    button.Text = editorButton.Caption.Length > 0 ? editorButton.Caption : "…";
+                }
                 else
                 {
-                    button.Text = GetText(editorButton);
+                    button.Image = DrawMark(editorButton.Kind);
                 }
                 if (editorButton.ToolTip.Length > 0)
                 {
@@ -64,19 +66,29 @@ namespace DevExpress.XtraEditors
             ResumeLayout(true);
         }
 
-        private static string GetText(EditorButton button)
+        /// <summary>A small picture of the button kind: a down arrow, a cross or a right arrow.</summary>
+        private static Image DrawMark(ButtonPredefines kind)
         {
-            switch (button.Kind)
+            var bitmap = new Bitmap(12, 12);
+            using (var g = Graphics.FromImage(bitmap))
+            using (var pen = new Pen(SystemColors.ControlText, 2))
             {
-                case ButtonPredefines.Combo:
-                    return "▼";
-                case ButtonPredefines.Delete:
-                    return "✕";
-                case ButtonPredefines.Right:
-                    return "›";
-                default:
-                    return button.Caption.Length > 0 ? button.Caption : "…";
+                g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
+                switch (kind)
+                {
+                    case ButtonPredefines.Combo:
+                        g.FillPolygon(SystemBrushes.ControlText, new[] { new Point(2, 4), new Point(10, 4), new Point(6, 9) });
+                        break;
+                    case ButtonPredefines.Delete:
+                        g.DrawLine(pen, 2, 2, 10, 10);
+                        g.DrawLine(pen, 10, 2, 2, 10);
+                        break;
+                    default:
+                        g.DrawLines(pen, new[] { new Point(4, 2), new Point(8, 6), new Point(4, 10) });
+                        break;
+                }
             }
+            return bitmap;
         }
 
         protected override void Dispose(bool disposing)

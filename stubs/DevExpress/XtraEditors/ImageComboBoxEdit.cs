@@ -12,10 +12,7 @@ namespace DevExpress.XtraEditors
     {
         public ImageComboBoxEdit()
         {
-            var combo = (ComboBox)InnerControl;
-            combo.DrawMode = DrawMode.OwnerDrawFixed;
-            combo.DropDownStyle = ComboBoxStyle.DropDownList;
-            combo.DrawItem += OnDrawItem;
+            ((ComboBox)InnerControl).DropDownStyle = ComboBoxStyle.DropDownList;
         }
 
         public new RepositoryItemImageComboBox Properties => (RepositoryItemImageComboBox)base.Properties;
@@ -32,7 +29,7 @@ namespace DevExpress.XtraEditors
             // Items are picked from the list; typing is not offered.
             combo.DropDownStyle = ComboBoxStyle.DropDownList;
             var imageSize = ImageCollection.GetImageSize(Properties.SmallImages);
-            combo.ItemHeight = System.Math.Max(combo.Font.Height + 2, imageSize.Height + 2);
+            combo.ItemHeight = System.Math.Max(combo.Font.Height + 8, imageSize.Height + 2);
         }
 
         internal override object GetValue(object item)
@@ -40,14 +37,8 @@ namespace DevExpress.XtraEditors
             return item is ImageComboBoxItem imageItem ? imageItem.Value : item;
         }
 
-        private void OnDrawItem(object sender, DrawItemEventArgs e)
+        internal override void DrawItem(DrawItemEventArgs e, object item)
         {
-            e.DrawBackground();
-            if (e.Index < 0 || e.Index >= ((ComboBox)InnerControl).Items.Count)
-            {
-                return;
-            }
-            var item = ((ComboBox)InnerControl).Items[e.Index];
             var x = e.Bounds.X + 2;
             if (item is ImageComboBoxItem imageItem)
             {
@@ -59,10 +50,9 @@ namespace DevExpress.XtraEditors
                     x += size + 4;
                 }
             }
-            TextRenderer.DrawText(e.Graphics, item.ToString(), e.Font,
+            TextRenderer.DrawText(e.Graphics, item?.ToString() ?? string.Empty, e.Font,
                 new Rectangle(x, e.Bounds.Y, e.Bounds.Right - x, e.Bounds.Height), e.ForeColor,
                 TextFormatFlags.VerticalCenter | TextFormatFlags.Left | TextFormatFlags.EndEllipsis);
-            e.DrawFocusRectangle();
         }
     }
 }

@@ -34,7 +34,7 @@ namespace DevExpress.XtraEditors
 
         internal override Control CreateInnerControl()
         {
-            return new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, FlatStyle = FlatStyle.Flat };
+            return new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
         }
 
         internal override bool ShowsButton(EditorButton button)

@@ -88,7 +88,9 @@ namespace DevExpress.XtraLayout
         /// <summary>Places every shown item and hides the others.</summary>
         internal void ArrangeItems()
         {
-            if (_updateCount > 0 || _arranging || _root == null || IsDisposed)
+            // Before the handle exists the work is left to OnHandleCreated, so that a designer
+            // setting many item properties does not lay out after each one.
+            if (_updateCount > 0 || _arranging || _root == null || IsDisposed || !IsHandleCreated)
             {
                 return;
             }
@@ -124,6 +126,12 @@ namespace DevExpress.XtraLayout
             {
                 _toolTip.SetToolTip(control, text ?? string.Empty);
             }
+        }
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            ArrangeItems();
         }
 
         protected override void OnLayout(LayoutEventArgs levent)

@@ -102,7 +102,7 @@ namespace DevExpress.XtraLayout
             if (_control is BaseEdit edit && edit.Properties.AutoHeight)
             {
                 // An auto-height editor keeps its own height, centred in the row.
-                height = Math.Min(content.Height, Math.Max(edit.Font.Height + 8, 20));
+                height = Math.Min(content.Height, Math.Max(edit.InnerControl.PreferredSize.Height + 2, 20));
             }
             _control.Bounds = new Rectangle(content.X + captionWidth, content.Y + (content.Height - height) / 2,
                 Math.Max(0, content.Width - captionWidth), height);

@@ -1,4 +1,3 @@
-using SysaLix.EVSCore.Arithmetic;
 using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Shape;
 using System;

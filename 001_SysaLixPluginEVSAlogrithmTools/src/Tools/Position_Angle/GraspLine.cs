@@ -8,10 +8,10 @@ using SysaLix.EVSCore.Common.Property;
 using SysaLix.EVSCore.GraspRoi;
 using SysaLix.EVSCore.Shape;
 using SysaLix.PluginCore.Json;
-using static SysaLix.EVSCore.Common.Property.PropertyValueType;
 
 namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle
 {
+    using static SysaLix.EVSCore.Common.Property.PropertyValueType;
     /// <summary>
     /// Registers this tool under a fixed identifier and places it in the PositionAngle group of the
     /// tool list.

@@ -9,10 +9,10 @@ using SysaLix.EVSCore.GraspRoi;
 using SysaLix.EVSCore.Shape;
 using SysaLix.Geometry;
 using SysaLix.PluginCore.Json;
-using static SysaLix.EVSCore.Common.Property.PropertyValueType;
 
 namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle
 {
+    using static SysaLix.EVSCore.Common.Property.PropertyValueType;
     /// <summary>
     /// Registers this tool under a fixed identifier and places it in the PositionAngle group of the
     /// tool list.

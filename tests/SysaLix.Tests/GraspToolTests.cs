@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using SysaLix.EVSCore.AlgorithmTools;
+using SysaLix.EVSCore.GraspRoi;
+using Xunit;
+
+namespace SysaLix.Tests
+{
+    /// <summary>
+    /// The grasp tools of the plug-in (抓边, 抓点, 抓圆), created by the factory by their code and
+    /// run on a 40×40 image drawn here, with their region set over the shape.
+    /// </summary>
+    [Collection("Plugin")]
+    public class GraspToolTests
+    {
+        /// <summary>Dark left of x = 22, bright from there: the edge lies at x = 21.5.</summary>
+        private static int VerticalEdge(int x, int y) => x < 22 ? 30 : 220;
+
+        /// <summary>A bright disc of radius 12 around (20, 20) on a dark background.</summary>
+        private static int Disc(int x, int y) => (x - 20) * (x - 20) + (y - 20) * (y - 20) <= 144 ? 220 : 30;
+
+        private static IAlgorithmTool Run(string code, IRoiData roi, Func<int, int, int> image)
+        {
+            IAlgorithmTool tool = PreprocessorTests.Factory.GetAlgorithm(code);
+            ((ICanvasToolRequired)tool).CanvasTools = new List<CanvasToolInfo> { new CanvasToolInfo(roi, Guid.NewGuid().ToString()) };
+            tool.SetImage(PreprocessorTests.Gray(image));
+
+            var result = tool.Run();
+
+            Assert.True(result.Success, result.Message);
+            return tool;
+        }
+
+        private static double Output(IAlgorithmTool tool, string code) => Convert.ToDouble(tool.OutputProperties[code].Value);
+
+        [Fact]
+        public void GraspLineFindsAVerticalEdge()
+        {
+            IAlgorithmTool tool = Run("GraspLine", new GraspLineRoi { Location = new PointF(20, 20), Width = 30, Height = 30 }, VerticalEdge);
+
+            Assert.InRange(Output(tool, "Point_1_X"), 20.5, 22.5);
+            Assert.InRange(Output(tool, "Point_2_X"), 20.5, 22.5);
+            Assert.InRange(Math.Abs(Output(tool, "Angle")), 89, 91);
+            Assert.Equal(20, Convert.ToInt32(tool.OutputProperties["PointNumber"].Value));
+        }
+
+        [Fact]
+        public void GraspPointFindsAPointOnTheEdge()
+        {
+            IAlgorithmTool tool = Run("GraspPoint", new GraspPointRoi { Location = new PointF(20, 20), Width = 30, Height = 10 }, VerticalEdge);
+
+            Assert.InRange(Output(tool, "MiddlePoint_X"), 20.5, 22.5);
+            Assert.InRange(Output(tool, "MiddlePoint_Y"), 15, 25);
+            Assert.InRange(Output(tool, "AveragePoint_X"), 20.5, 22.5);
+            Assert.InRange(Output(tool, "AveragePoint_Y"), 19, 21);
+        }
+
+        [Fact]
+        public void GraspCircleFindsADisc()
+        {
+            IAlgorithmTool tool = Run("GraspCircle", new GraspCircleRoi { Location = new PointF(20, 20), InnerRadius = 5, OuterRadius = 18 }, Disc);
+
+            Assert.InRange(Output(tool, "CenterX"), 19, 21);
+            Assert.InRange(Output(tool, "CenterY"), 19, 21);
+            Assert.InRange(Output(tool, "Radius"), 11.5, 13.5);
+            Assert.Equal(2 * Output(tool, "Radius"), Output(tool, "Diameter"), 3);
+        }
+    }
+}
