@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using SysaLix.EVSCore.AlgorithmTools;
+using SysaLix.EVSCore.Common;
 using SysaLix.EVSCore.Project;
 using SysaLix.EVSLib;
 using SysaLix.EVSLib.OutputSetting;
@@ -60,11 +61,12 @@ namespace SysaLix.Tests
             project.SaveSetting(ProjectSettingType.Default, new ProjectSetting { PenWidth = 7 });
             project.Save();
 
-            // A tool made by the plug-in's factory through the flow, its preprocessing input changed.
+            // A tool made by the plug-in's factory through the flow, an input and its preprocessing changed.
             PluginManager.Instance.LoadPlugins();
             var factory = PluginManager.Instance.GetFactory<IAlgorithmControllerFactory>();
             var flow = project.GetImageProcessFlow(0);
-            var tool = flow.CreateAlgorithmTool(factory.AlgorithmToolInfos.First(x => x.Code == "PreprocessorTool"));
+            var tool = flow.CreateAlgorithmTool(factory.AlgorithmToolInfos.First(x => x.Code == "GraspLine"));
+            tool.InputProperties["ReverseNgResult"].Value = true;
             var gamma = factory.GetPreprocessor("GammaCorrection");
             gamma.InputProperties["Gamma"].Value = 2f;
             tool.Preprocessors.AddPreprocessors(new[] { gamma });
@@ -82,7 +84,8 @@ namespace SysaLix.Tests
             Assert.Equal("Bottom", loaded.GetImageProcessFlow(1).Name);
             Assert.Same(loaded, loaded.GetImageProcessFlow(1).Project);
             var loadedTool = loaded.GetImageProcessFlow(0).GetAlgorithmTool(tool.Id);
-            Assert.Equal("PreprocessorTool", loadedTool.GetType().Name);
+            Assert.Equal("GraspLine", loadedTool.GetType().Name);
+            Assert.True(loadedTool.InputProperties["ReverseNgResult"].Value.ParseBool());
             var loadedGamma = Assert.Single(loadedTool.Preprocessors.Processors);
             Assert.Equal(2f, Convert.ToSingle(loadedGamma.InputProperties["Gamma"].Value));
             // Every alias of the project setting names one file.
