@@ -39,15 +39,12 @@ namespace SysaLix.EVSCore.Common
                 case SetCircleRoi circle:
                     points = Arc(center, circle.Radius + grow, 0, 360, false);
                     break;
-                case SetRingRoi ring:
-                    points = Arc(center, ring.OuterRadius + grow, 0, 360, true)
-                        .Concat(Arc(center, Math.Max(0, ring.InnerRadius - grow), 360, 0, true));
-                    break;
                 case SetSectorRoi sector:
                     points = Sector(center, sector.InnerRadius - grow, sector.OuterRadius + grow, sector.StartAngle + sector.Angle, sector.EndAngle + sector.Angle);
                     break;
-                case GraspCircleRoi sector:
-                    points = Sector(center, sector.InnerRadius - grow, sector.OuterRadius + grow, sector.StartAngle + sector.Angle, sector.EndAngle + sector.Angle);
+                case SetRingRoi ring:
+                    points = Arc(center, ring.OuterRadius + grow, 0, 360, true)
+                        .Concat(Arc(center, Math.Max(0, ring.InnerRadius - grow), 360, 0, true));
                     break;
                 case SetEllipseRoi ellipse:
                     points = Arc(PointF.Empty, 1, 0, 360, false)
@@ -84,12 +81,10 @@ namespace SysaLix.EVSCore.Common
                     return new RenderPoint(center);
                 case SetCircleRoi circle:
                     return new RenderCircle(center, circle.Radius);
-                case SetRingRoi ring:
-                    return new RenderRing { Location = center, InnerRadius = ring.InnerRadius, OuterRadius = ring.OuterRadius, Width = roi.Width, Height = roi.Height };
                 case SetSectorRoi sector:
                     return new RenderSector(center, roi.Width, roi.Height, sector.StartAngle + sector.Angle, sector.EndAngle + sector.Angle, sector.OuterRadius, sector.InnerRadius);
-                case GraspCircleRoi sector:
-                    return new RenderSector(center, roi.Width, roi.Height, sector.StartAngle + sector.Angle, sector.EndAngle + sector.Angle, sector.OuterRadius, sector.InnerRadius);
+                case SetRingRoi ring:
+                    return new RenderRing { Location = center, InnerRadius = ring.InnerRadius, OuterRadius = ring.OuterRadius, Width = roi.Width, Height = roi.Height };
                 case SetEllipseRoi _:
                     return new RenderEllipse { Location = center, Width = roi.Width, Height = roi.Height, Angle = roi.Angle };
                 default:
