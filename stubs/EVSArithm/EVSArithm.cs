@@ -13,7 +13,7 @@ namespace EVSArithmCaller
     /// in <see cref="LastError"/>. Angles are in degrees; in image coordinates (y downwards) angle
     /// a points along (cos a, sin a), so 0 is left→right and 90 top→bottom.
     /// </summary>
-    public class EVSArithm
+    public partial class EVSArithm
     {
         public static EVSArithm Instance { get; } = new EVSArithm();
 
