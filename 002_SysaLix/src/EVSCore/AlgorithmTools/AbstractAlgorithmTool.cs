@@ -66,6 +66,8 @@ namespace SysaLix.EVSCore.AlgorithmTools
 
         public virtual bool SupportMaskImage => false;
 
+        public IColorPickUpInfo ColorPickUpInfo { get; set; }
+
         public string DetectionReferenceImageCode { get; set; }
 
         [JsonIgnore]

@@ -39,6 +39,9 @@ namespace SysaLix.EVSCore.AlgorithmTools
 
         bool SupportMaskImage { get; }
 
+        /// <summary>The colour extraction set in the editor; null for none.</summary>
+        IColorPickUpInfo ColorPickUpInfo { get; set; }
+
         string DetectionReferenceImageCode { get; set; }
 
         IReferenceImage DetectionReferenceImage { get; set; }

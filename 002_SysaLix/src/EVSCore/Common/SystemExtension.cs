@@ -108,6 +108,13 @@ namespace SysaLix.EVSCore.Common
             }
         }
 
+        /// <summary>Hue in degrees (0..360), saturation and value as fractions (0..1).</summary>
+        public static (float Hue, float Saturation, float Value) ToHSV(this Color color)
+        {
+            int max = Math.Max(color.R, Math.Max(color.G, color.B)), min = Math.Min(color.R, Math.Min(color.G, color.B));
+            return (color.GetHue(), max == 0 ? 0 : (max - min) / (float)max, max / 255f);
+        }
+
         private static object Unwrap(object value)
         {
             return value is JValue jValue ? jValue.Value : value;
