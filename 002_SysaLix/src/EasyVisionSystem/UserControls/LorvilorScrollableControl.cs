@@ -10,7 +10,6 @@ using DevExpress.XtraEditors.Controls;
 using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Camera;
 using SysaLix.EVSCore.Common;
-using SysaLix.EVSCore.Utils;
 
 namespace SysaLix.EasyVisionSystem.UserControls
 {
@@ -187,9 +186,8 @@ namespace SysaLix.EasyVisionSystem.UserControls
         {
             try
             {
-                // The load is skipped when no zoom-fit listener is attached, even if
-                // LoadLocalImageHandler has subscribers.
-                if (ZoomFitImageHandler == null)
+                // The load is skipped when nobody listens for the loaded images.
+                if (LoadLocalImageHandler == null)
                 {
                     return;
                 }
@@ -216,7 +214,7 @@ namespace SysaLix.EasyVisionSystem.UserControls
                             return;
                         }
                         bool isHighImage = false;
-                        var image = new BaseImage("", 0, 0, 0L, null);
+                        var image = new BaseImage("", 0, 0, 0L, (Bitmap)null);
                         var fileNameWithoutExt = Path.GetFileNameWithoutExtension(filename);
                         // A name like "12#1-2" splits into sequence 12, CCD index 1 and camera
                         // config index 2. Any other shape leaves these at the values given by the
