@@ -2,6 +2,8 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Text.RegularExpressions;
+using SysaLix.AI.Yolo;
+using SysaLix.EVSCore.Common;
 
 namespace SysaLix.EVSLib
 {
@@ -73,6 +75,39 @@ namespace SysaLix.EVSLib
         public static ImageProcessFlowDetection GetImageProcessFlowDetection(long sequence, int ccdIndex)
         {
             return GetProjectDetection(sequence)?.GetImageProcessFlowDetection(ccdIndex);
+        }
+
+        /// <summary>
+        /// Idle AI detectors; null until LoadAIModel. A detector is taken by one tool at a time.
+        /// </summary>
+        private static ConcurrentBag<YoloDetector> _aiInstances;
+
+        public static bool AIInstanceAvailable => _aiInstances != null;
+
+        /// <summary>Loads the AI detector, again when reload is set.</summary>
+        public static OperationResult LoadAIModel(bool reload)
+        {
+            if (reload || _aiInstances == null)
+            {
+                _aiInstances = new ConcurrentBag<YoloDetector> { new YoloDetector() };
+            }
+            return new OperationResult { Success = true };
+        }
+
+        /// <summary>An idle detector (a new one when all are taken); null before LoadAIModel.</summary>
+        public static YoloDetector GetAIInstance()
+        {
+            var instances = _aiInstances;
+            if (instances == null)
+            {
+                return null;
+            }
+            return instances.TryTake(out YoloDetector detector) ? detector : new YoloDetector();
+        }
+
+        public static void ReturnAIInstance(YoloDetector detector)
+        {
+            _aiInstances?.Add(detector);
         }
     }
 }

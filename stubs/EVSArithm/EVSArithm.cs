@@ -306,15 +306,10 @@ namespace EVSArithmCaller
                 return Fail("圆环范围太小");
             if (scanLineGroup < 3)
                 return Fail("扫描线数量不足，至少需要3条");
-            double sweep = endAngle - startAngle;
-            while (sweep <= 0)
-                sweep += 360;
-            bool full = sweep >= 360;
             var g = Gray8.ReadGray(img);
             var points = new List<PointF>();
-            for (int i = 0; i < scanLineGroup; i++)
+            foreach (double angle in SectorAngles(startAngle, endAngle, scanLineGroup))
             {
-                double angle = (startAngle + sweep * i / (full ? scanLineGroup : scanLineGroup - 1)) * Math.PI / 180;
                 double c = Math.Cos(angle), s = Math.Sin(angle), from = innerToOuter ? r0 : r1, dir = innerToOuter ? 1 : -1;
                 var profile = Caliper.Profile(g, cx + from * c, cy + from * s, dir * c, dir * s, r1 - r0 + 1);
                 float pos = Caliper.FindEdge(profile, scanType, contrast, denoise, stabilize, stabilizeWidth, subPixelDegree);

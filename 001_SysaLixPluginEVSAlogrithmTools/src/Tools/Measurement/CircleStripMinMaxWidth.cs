@@ -1,14 +1,10 @@
-using LORVILORBarCodeCaller;
 using SysaLix.AI.Yolo;
-using SysaLix.EVSArithm;
 using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Common;
 using SysaLix.EVSCore.Common.Property;
 using SysaLix.EVSCore.GraspRoi;
-using SysaLix.EVSCore.PictureProcessor.Model;
 using SysaLix.EVSCore.Shape;
 using SysaLix.Geometry;
-using SysaLix.PictureProcessor;
 using SysaLix.PluginCore.Json;
 using Newtonsoft.Json;
 using System.Collections.Generic;

@@ -1,16 +1,12 @@
 using EVSArithmCaller;
 using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Common.Property;
-using SysaLix.EVSCore.ParameterConfig;
-using SysaLix.EVSCore.ParameterConfig.Settings;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using SysaLix.PictureProcessor.Extensions;
 using SysaLix.Geometry;
 using SysaLix.EVSCore.Common;
-using SysaLix.PictureProcessor;
 using SysaLix.EVSCore.Camera;
 using SysaLix.EVSCore.GraspRoi;
 using SysaLix.PluginCore.Json;
@@ -151,11 +147,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
                 var roi = rois[i];
                 float px = roi.Left + roi.Width / 2;
                 float py = roi.Top + roi.Height / 2;
-                // This call passes pixel centres and raw heights, whereas the plane was fitted in
-                // mm. These residuals are therefore not in the same units as the plane's
-                // coordinates.
-                var h1 = Image3DHelper.GetHeight(DatumPlane, px, py);
-                var disTemp = (float)(heightArr[i] - h1);
+                var h1 = Image3DHelper.GetHeight(DatumPlane, px * ResolutionX, py * ResolutionY);
+                var disTemp = (float)(heightArr[i] * ResolutionZ - h1);
 
                 distanceValues.Add(disTemp);
             }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using SysaLix.EVSArithm;
 using SysaLix.EVSCore;
 using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Camera;
@@ -207,12 +206,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
                 var rect = list[i];
                 var px = rect.Left + rect.Width / 2f;
                 var py = rect.Top + rect.Height / 2f;
-                // Centre computed again in float pixels; GetHeight is expected to apply the stored
-                // resolutions so planeZ is in the same units as means[i].
-                var planeZ = Image3DHelper.GetHeight(DatumPlane, px, py); //考虑像素的mm与白灰度换算的缩放情况
+                // Centre computed again in float pixels; scaled to mm like the points of the fit.
+                var planeZ = Image3DHelper.GetHeight(DatumPlane, px * ResolutionX, py * ResolutionY); //考虑像素的mm与白灰度换算的缩放情况
                 // Signed residual: positive means above the plane. Max and Min throw if no
                 // rectangle was collected.
-                var zx = (float) (means[i] - planeZ);
+                var zx = (float) (means[i] * ResolutionZ - planeZ);
                 maxHeights.Add(zx);
             }
 

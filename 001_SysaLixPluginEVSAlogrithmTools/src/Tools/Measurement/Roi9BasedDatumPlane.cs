@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using SysaLix.EVSArithm;
 using SysaLix.EVSCore;
 using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Camera;
@@ -205,12 +204,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
                 var rect = list[i];
                 var px = rect.Left + rect.Width / 2f;
                 var py = rect.Top + rect.Height / 2f;
-                // Centre in float pixels. GetHeight is expected to undo the mm scaling so the
-                // result compares with the raw means[i].
-                var planeZ = Image3DHelper.GetHeight(DatumPlane, px, py); //考虑像素的mm与白灰度换算的缩放情况
+                // Centre in float pixels, scaled to mm like the points of the fit.
+                var planeZ = Image3DHelper.GetHeight(DatumPlane, px * ResolutionX, py * ResolutionY); //考虑像素的mm与白灰度换算的缩放情况
                 // Residual is signed, positive above the plane. An empty list makes Max and Min
                 // throw.
-                var zx = (float) (means[i] - planeZ);
+                var zx = (float) (means[i] * ResolutionZ - planeZ);
                 maxHeights.Add(zx);
             }
 

@@ -42,5 +42,13 @@ namespace SysaLix.EVSCore.Camera
         {
             return image?.CloneBitmap();
         }
+
+        /// <summary>
+        /// Height z of the plane at (x, y), in the plane's units (mm); 0 for a vertical plane.
+        /// </summary>
+        public static float GetHeight(DatumPlane plane, float x, float y)
+        {
+            return plane.C == 0 ? 0 : -(plane.A * x + plane.B * y + plane.D) / plane.C;
+        }
     }
 }
