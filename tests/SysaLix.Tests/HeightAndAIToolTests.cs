@@ -106,6 +106,17 @@ namespace SysaLix.Tests
         }
 
         [Fact]
+        public void HeightToolsFailWithoutADatumPlaneOrA3DImage()
+        {
+            IAlgorithmTool noPlane = Tool("HeightOnDatumPlane", TiltedPlaneWithBlock, Rect(new PointF(32.5f, 8.5f)));
+            IAlgorithmTool only2D = Tool("Roi3BasedDatumPlane", null, PlaneRegions.Take(3).Select(x => Rect(x)).ToArray());
+            only2D.SetImage(PreprocessorTests.Gray(TiltedPlaneWithBlock));
+
+            Assert.Equal("缺少基准平面", noPlane.Run().Message);
+            Assert.Equal("缺少3D数据", only2D.Run().Message);
+        }
+
+        [Fact]
         public void Distance4R2PlaneMeasuresAStepByItsCornerOrItsCliffPoint()
         {
             IAlgorithmTool plane = DatumPlane("Roi3BasedDatumPlane", 3, Step);
