@@ -1,6 +1,4 @@
-using DevExpress.Data.Extensions;
 using DevExpress.LookAndFeel;
-using DevExpress.Utils.Extensions;
 using DevExpress.XtraEditors;
 using DevExpress.XtraLayout;
 using SysaLix.EVSCore;

@@ -28,7 +28,7 @@ using SysaLix.EVSCore.Notification;
 using SysaLix.EVSCore.Project;
 using SysaLix.EVSLib;
 using SysaLix.EVSLib.Common;
-using SysaLix.EVSLib.Common.SystemEnums;
+using static SysaLix.EVSLib.Common.SystemEnums;
 using SysaLix.EVSLib.Project;
 using SysaLix.EVSLib.Settings;
 

@@ -1,14 +1,12 @@
-using DevExpress.Data.Filtering;
 using DevExpress.XtraBars;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraGrid;
-using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 using DevExpress.XtraLayout;
 using DevExpress.XtraTreeList.Nodes;
 using SysaLix.EVSCore.AlgorithmTools;
-using SysaLix.EVSLib.Common.SystemEnums;
+using static SysaLix.EVSLib.Common.SystemEnums;
 using SysaLix.EVSLib.Settings;
 using System;
 using System.Drawing;
