@@ -193,7 +193,7 @@ namespace SysaLix.EasyVisionSystem
                         itemConfigGroup = layoutInputConditionGroup.AddGroup(inputItemInfo.Key);
                         // The subgroup's Tag takes the ROI canvas tool of the group's first input,
                         // so all inputs of one group are expected to share that ROI.
-                        if (toolIdDic.TryGetValue(inputItemInfo.FirstOrDefault().RoiToolIndex, out string canvasToolId))
+                        if (toolIdDic.TryGetValue((int)inputItemInfo.FirstOrDefault().RoiToolIndex, out string canvasToolId))
                         {
                             itemConfigGroup.Tag = canvasToolId;
                         }
@@ -209,7 +209,7 @@ namespace SysaLix.EasyVisionSystem
                         CreateToolConditionEditorControl(itemConfigGroup, inputItem.Code, inputItem.Name, inputItem.Description,
                                                               inputItem.ValueType, inputItemvalue,
                                                               inputItem.MinValue, inputItem.MaxValue, InputItemEditor_EditValueChanged,
-                                                              readOnly: false, inputItem.EnumItems);
+                                                              canClear: false, inputItem.EnumItems);
                     }
                     // A separator follows every group, including the unnamed one. Its Tag and name
                     // carry the group key, and a blank key gives the bare name "simpleSeparator".
@@ -245,7 +245,7 @@ namespace SysaLix.EasyVisionSystem
                                                              inputItem.ValueType, inputItemvalue,
                                                              inputItem.MinValue, inputItem.MaxValue,
                                                              InputItemEditor_EditValueChanged,
-                                                             readOnly: false, inputItem.EnumItems);
+                                                             canClear: false, inputItem.EnumItems);
                         }
                     }
                 }

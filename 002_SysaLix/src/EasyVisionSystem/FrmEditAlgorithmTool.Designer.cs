@@ -174,12 +174,12 @@ namespace SysaLix.EasyVisionSystem
             this.galleryExcuteBars.Gallery.AllowFilter = false;
             this.galleryExcuteBars.Gallery.ColumnCount = 3;
             this.galleryExcuteBars.Gallery.ImageSize = new System.Drawing.Size(24, 24);
-            this.galleryExcuteBars.Gallery.ItemCheckMode = DevExpress.XtraBars.Ribbon.Gallery.ItemCheckMode.Multiple;
+            this.galleryExcuteBars.Gallery.ItemCheckMode = DevExpress.XtraBars.Ribbon.Gallery.ItemCheckMode.None;
             this.galleryExcuteBars.Gallery.ShowItemText = true;
             var galleryItemGroup1 = new DevExpress.XtraBars.Ribbon.GalleryItemGroup();
-            galleryItemGroup1.Items.Add(new DevExpress.XtraBars.Ribbon.GalleryItem { Caption = "修改ROI", Tag = 1 });
-            galleryItemGroup1.Items.Add(new DevExpress.XtraBars.Ribbon.GalleryItem { Caption = "拾取点颜色", Tag = 2 });
-            galleryItemGroup1.Items.Add(new DevExpress.XtraBars.Ribbon.GalleryItem { Caption = "图像预处理", Tag = 3 });
+            galleryItemGroup1.Items.Add(new DevExpress.XtraBars.Ribbon.GalleryItem(null, "修改ROI", "") { Tag = 1 });
+            galleryItemGroup1.Items.Add(new DevExpress.XtraBars.Ribbon.GalleryItem(null, "拾取点颜色", "") { Tag = 2 });
+            galleryItemGroup1.Items.Add(new DevExpress.XtraBars.Ribbon.GalleryItem(null, "图像预处理", "") { Tag = 3 });
             this.galleryExcuteBars.Gallery.Groups.Add(galleryItemGroup1);
             this.galleryControlClient1.GalleryControl = this.galleryExcuteBars;
             this.pnlCameraContainer.Dock = System.Windows.Forms.DockStyle.Fill;

@@ -350,65 +350,6 @@ namespace SysaLix.EasyVisionSystem
             if (AlgorithmTool is AbstractAlgorithmCanvasTool canvasTool)
                 canvasTool.ResetOutputRoiData();
 
-            #region 清空按钮 绑定事件
-            // Clearing the source image only nulls it through the tool and repaints. Unlike the
-            // mask, it is not disposed here.
-            this.btnClearSourceImage.Click += (_, __) =>
-                {
-                    this.AlgorithmTool.SetSourceImage(null);
-                    this._ccdCanvasTool.RefreshCanvasImage();
-                };
-            this.btnClearMaskImage.Click += (_, __) =>
-                {
-                    // The mask is disposed before the reference is dropped. Reversing the two
-                    // lines would leak the image.
-                    this.AlgorithmTool.MaskImage?.Dispose();
-                    this.AlgorithmTool.SetMaskImage(null);
-                    this._ccdCanvasTool.RefreshCanvasImage();
-                };
-            this.btnClearRegisterImg.Click += (_, __) =>
-                {
-                    // 将容器置空
-                    if (string.IsNullOrEmpty(registerImageListBox.SelectedValue?.ToString()))
-                        return;
-
-                    // A tool instance is created from the selected code, its background is
-                    // cleared, and the picker is re-rendered from that instance.
-                    var tool = AlgorithmControllerFactory.CreateAlgorithmTool(registerImageListBox.SelectedValue.ToString());
-                    tool.SetBackgroundImage(null);
-                    RenderCcdBaseImageControls(tool);
-                };
-            this.btnClearPositionImg.Click += (_, __) =>
-            {
-                // 将容器置空
-                if (string.IsNullOrEmpty(cmbPositionImages.SelectedValue?.ToString()))
-                    return;
-
-                var tool = AlgorithmControllerFactory.CreateAlgorithmTool(cmbPositionImages.SelectedValue.ToString());
-                tool.SetBackgroundImage(null);
-                RenderPositionCorrectImageControls(tool);
-            };
-            this.btnClearCoordinateSystemImg.Click += (_, __) =>
-            {
-                // 将容器置空
-                if (string.IsNullOrEmpty(cmbCoordinateSystemImages.SelectedValue?.ToString()))
-                    return;
-
-                var tool = AlgorithmControllerFactory.CreateAlgorithmTool(cmbCoordinateSystemImages.SelectedValue.ToString());
-                tool.SetBackgroundImage(null);
-                RenderCoordinateSystemImageControls(tool);
-            };
-            this.btnClearDatumPlaneImg.Click += (_, __) =>
-            {
-                // 将容器置空
-                if (string.IsNullOrEmpty(cmbDatumPlaneImages.SelectedValue?.ToString()))
-                    return;
-
-                var tool = AlgorithmControllerFactory.CreateAlgorithmTool(cmbDatumPlaneImages.SelectedValue.ToString());
-                tool.SetBackgroundImage(null);
-                RenderDatumPlaneImageControls(tool);
-            };
-            #endregion
 
             #region 基准图片弹窗菜单
             // Every image picker uses a 280×350 popup with 80×60 thumbnails. Changing one size

@@ -18,7 +18,10 @@ namespace SysaLix.EVSLib.Common
     {
       未处理图像,
       预处理图像,
-      已处理图像
+      已处理图像,
+      BaseImageOnly = 未处理图像,
+      Ng = 未处理图像,
+      Executed = 已处理图像
     }
 
     /// <summary>

@@ -31,6 +31,7 @@ namespace SysaLix.EVSLib.Message
     public enum MessageMode
     {
         Default = 1,
+        WindowControl = Default,
         MessageBox = 1 << 1,
         Toast = 1 << 1 | 1,
         ListView = 1 << 2,

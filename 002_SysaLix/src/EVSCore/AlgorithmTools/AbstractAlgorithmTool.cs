@@ -60,6 +60,9 @@ namespace SysaLix.EVSCore.AlgorithmTools
         public Bitmap Image { get; set; }
 
         [JsonIgnore]
+        public Bitmap PreprocessedImage { get; set; }
+
+        [JsonIgnore]
         public Image ThumbIcon { get; set; }
 
         public double LengthPerPixel { get; set; } = 1;
@@ -135,6 +138,9 @@ namespace SysaLix.EVSCore.AlgorithmTools
         [JsonIgnore]
         public double TimeElapsed { get; private set; }
 
+        [JsonIgnore]
+        public double TimeElapsedBeforeRun { get; private set; }
+
         public virtual InputProperty[] GetInputProperties()
         {
             return new InputProperty[0];
@@ -205,6 +211,7 @@ namespace SysaLix.EVSCore.AlgorithmTools
                 }
 
                 result = Preprocess();
+                TimeElapsedBeforeRun = stopwatch.Elapsed.TotalMilliseconds;
                 if (result.Success)
                 {
                     result = DoRun(editMode) ?? new OperationResult { Success = false, Message = "算法无结果" };

@@ -33,6 +33,9 @@ namespace SysaLix.EVSCore.AlgorithmTools
 
         Bitmap Image { get; set; }
 
+        /// <summary>The image after the preprocessors, as the editor previews it.</summary>
+        Bitmap PreprocessedImage { get; set; }
+
         Image ThumbIcon { get; set; }
 
         double LengthPerPixel { get; set; }
@@ -90,6 +93,9 @@ namespace SysaLix.EVSCore.AlgorithmTools
 
         /// <summary>Milliseconds the last run took.</summary>
         double TimeElapsed { get; }
+
+        /// <summary>Milliseconds of the last run spent before DoRun (sources and preprocessing).</summary>
+        double TimeElapsedBeforeRun { get; }
 
         InputProperty[] GetInputProperties();
 

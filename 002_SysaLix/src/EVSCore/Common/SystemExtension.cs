@@ -115,6 +115,14 @@ namespace SysaLix.EVSCore.Common
             return (color.GetHue(), max == 0 ? 0 : (max - min) / (float)max, max / 255f);
         }
 
+        /// <summary>The item at index, false when the index is outside the list.</summary>
+        public static bool TryGetValue<T>(this IList<T> list, int index, out T value)
+        {
+            bool found = list != null && index >= 0 && index < list.Count;
+            value = found ? list[index] : default(T);
+            return found;
+        }
+
         private static object Unwrap(object value)
         {
             return value is JValue jValue ? jValue.Value : value;
