@@ -4,7 +4,7 @@ using SysaLix.EVSCore.Camera;
 namespace SysaLix.EVSCore.AlgorithmTools
 {
     /// <summary>Base of the 3-D measuring tools, which measure relative to a datum-plane tool.</summary>
-    public abstract class Abstract3DAlgorithmTool : AbstractAlgorithmCanvasTool
+    public abstract class Abstract3DAlgorithmTool : AbstractAlgorithmCanvasTool, I3DAlgorithmTool
     {
         /// <summary>The 3D image the tool measures; its 2D image is the tool's Image.</summary>
         [JsonIgnore]
