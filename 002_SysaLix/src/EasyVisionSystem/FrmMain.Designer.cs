@@ -19,6 +19,8 @@ namespace SysaLix.EasyVisionSystem
             this.pnlTopButtons = new DevExpress.XtraEditors.PanelControl();
             this.btnAddTool = new DevExpress.XtraEditors.SimpleButton();
             this.btnDeleteTool = new DevExpress.XtraEditors.SimpleButton();
+            this.btnDetect = new DevExpress.XtraEditors.SimpleButton();
+            this.lblResult = new DevExpress.XtraEditors.LabelControl();
             this.pnlTopButtons.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -30,6 +32,8 @@ namespace SysaLix.EasyVisionSystem
             // 
             // pnlTopButtons
             // 
+            this.pnlTopButtons.Controls.Add(this.lblResult);
+            this.pnlTopButtons.Controls.Add(this.btnDetect);
             this.pnlTopButtons.Controls.Add(this.btnDeleteTool);
             this.pnlTopButtons.Controls.Add(this.btnAddTool);
             this.pnlTopButtons.Dock = System.Windows.Forms.DockStyle.Top;
@@ -50,6 +54,19 @@ namespace SysaLix.EasyVisionSystem
             this.btnDeleteTool.Size = new System.Drawing.Size(100, 28);
             this.btnDeleteTool.Text = "删除工具";
             // 
+            // btnDetect
+            // 
+            this.btnDetect.Location = new System.Drawing.Point(224, 6);
+            this.btnDetect.Name = "btnDetect";
+            this.btnDetect.Size = new System.Drawing.Size(100, 28);
+            this.btnDetect.Text = "开始检测";
+            // 
+            // lblResult
+            // 
+            this.lblResult.AutoSize = true;
+            this.lblResult.Location = new System.Drawing.Point(332, 12);
+            this.lblResult.Name = "lblResult";
+            // 
             // FrmMain
             // 
             this.ClientSize = new System.Drawing.Size(800, 600);
@@ -65,5 +82,7 @@ namespace SysaLix.EasyVisionSystem
         private DevExpress.XtraEditors.PanelControl pnlTopButtons;
         private DevExpress.XtraEditors.SimpleButton btnAddTool;
         private DevExpress.XtraEditors.SimpleButton btnDeleteTool;
+        private DevExpress.XtraEditors.SimpleButton btnDetect;
+        private DevExpress.XtraEditors.LabelControl lblResult;
     }
 }

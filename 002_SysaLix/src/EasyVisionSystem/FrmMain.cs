@@ -1,9 +1,15 @@
 using DevExpress.XtraBars.Ribbon;
 using DevExpress.XtraEditors;
+using SysaLix.EasyVisionSystem.AppCode;
 using SysaLix.EVSCore.AlgorithmTools;
+using SysaLix.EVSCore.Notification;
+using SysaLix.EVSCore.Project;
+using SysaLix.EVSLib;
+using SysaLix.EVSLib.Notification;
 using SysaLix.EVSLib.Project;
 using SysaLix.EVSLib.Settings;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -15,11 +21,29 @@ namespace SysaLix.EasyVisionSystem
     /// </summary>
     public partial class FrmMain : RibbonForm
     {
+        /// <summary>
+        /// The last result of each CCD (true = NG) and the counts, as the render commands carry them.
+        /// </summary>
+        private readonly SortedDictionary<int, bool> _ccdResults = new SortedDictionary<int, bool>();
+        private Statistics _statistics = new Statistics();
+        private bool _camerasInitialized;
+
         public FrmMain()
         {
             InitializeComponent();
             btnAddTool.Click += BtnAddTool_Click;
             btnDeleteTool.Click += BtnDeleteTool_Click;
+            btnDetect.Click += BtnDetect_Click;
+            KeyPreview = true;
+            KeyUp += FrmMain_KeyUp;
+            var subscriptions = new List<EventSubscribeResponse>();
+            EventNotificationCenter.Subcribe<ImageProcessFlowResultRefreshNotificationData>(x => { _ccdResults[x.CcdIndex] = x.IsNg; RenderResult(); }, ref subscriptions, true);
+            EventNotificationCenter.Subcribe<DetectRenderStatisticsNotificationData>(x => { _statistics = x.StatisticsInfo; RenderResult(); }, ref subscriptions, true);
+            FormClosed += (sender, e) =>
+            {
+                EventNotificationCenter.UnSubscribe(subscriptions.ToArray());
+                if (MainDetectMgr.IsStarted) MainDetectMgr.Stop();
+            };
         }
 
         protected override void OnLoad(EventArgs e)
@@ -58,8 +82,64 @@ namespace SysaLix.EasyVisionSystem
             ?? (treeFlows.SelectedNode?.Parent?.Tag as ImageProcessFlowConfig)
             ?? ProjectManager.CurrentProject?.ImageProcessFlowMap.Values.FirstOrDefault();
 
+        /// <summary>
+        /// Starts detection (the cameras are set up before the first start) or stops it; editing
+        /// is refused while it runs.
+        /// </summary>
+        private void BtnDetect_Click(object sender, EventArgs e)
+        {
+            if (MainDetectMgr.IsStarted)
+            {
+                MainDetectMgr.Stop();
+            }
+            else
+            {
+                if (!_camerasInitialized)
+                {
+                    UiInteractionMgr.InitCameras();
+                    _camerasInitialized = true;
+                }
+                _ccdResults.Clear();
+                if (!MainDetectMgr.Start())
+                {
+                    XtraMessageBox.Show("启动检测失败", Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
+            }
+            AppSetting.Instance.RunMode = MainDetectMgr.IsStarted;
+            btnDetect.Text = MainDetectMgr.IsStarted ? "停止检测" : "开始检测";
+            btnAddTool.Enabled = btnDeleteTool.Enabled = UiInteractionMgr.IsEditMode;
+            // The detect key goes to the tree, not to a button it would press.
+            treeFlows.Focus();
+            RenderResult();
+        }
+
+        /// <summary>
+        /// While detecting, the project's detect key triggers one capture of every CCD.
+        /// </summary>
+        private void FrmMain_KeyUp(object sender, KeyEventArgs e)
+        {
+            var keys = ProjectManager.CurrentProject.LoadSetting<ProjectSetting>(ProjectSettingType.Default).Keys4AutoDetect;
+            if (!MainDetectMgr.IsStarted
+                || !(e.KeyCode == Keys.Space && keys.HasFlag(Keys4AutoDetect.Space) || e.KeyCode == Keys.Enter && keys.HasFlag(Keys4AutoDetect.Enter)))
+            {
+                return;
+            }
+            foreach (var ccdIndex in ProjectManager.CurrentProject.ImageProcessFlowMap.Keys)
+            {
+                MainDetectMgr.Trigger(ccdIndex);
+            }
+            e.Handled = true;
+        }
+
+        private void RenderResult()
+        {
+            lblResult.Text = string.Join("  ", _ccdResults.Select(x => $"CCD{x.Key + 1}: {(x.Value ? "NG" : "OK")}"))
+                + $"  总数: {_statistics.Total}  NG: {_statistics.NgCount}";
+        }
+
         private void BtnAddTool_Click(object sender, EventArgs e)
         {
+            if (!UiInteractionMgr.IsEditMode) return;
             var flow = SelectedFlow;
             if (flow == null) return;
             using (var frm = new FrmSelectAlgorithmTool())
@@ -81,7 +161,7 @@ namespace SysaLix.EasyVisionSystem
 
         private void BtnDeleteTool_Click(object sender, EventArgs e)
         {
-            if (!(treeFlows.SelectedNode?.Tag is IAlgorithmTool tool)) return;
+            if (!UiInteractionMgr.IsEditMode || !(treeFlows.SelectedNode?.Tag is IAlgorithmTool tool)) return;
             if (XtraMessageBox.Show($"删除工具 {tool.Name}?", Text, MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != DialogResult.OK) return;
             ProjectManager.CurrentProject.GetImageProcessFlow(tool.CcdIndex)?.RemoveAlgorithmTool(tool.Id);
             RenderProject();

@@ -165,7 +165,7 @@ namespace SysaLix.EVSLib.Message
             Error(title, mode, localtion, error);
         }
 
-        public void Error(string title, MessageMode mode, Point location = default, Exception error = null)
+        public void Error(string title, MessageMode mode = MessageMode.Default, Point location = default, Exception error = null)
         {
             MessageEventArgs message = new MessageEventArgs()
             {

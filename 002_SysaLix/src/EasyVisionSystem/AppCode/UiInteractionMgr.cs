@@ -2,7 +2,6 @@ using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Camera;
 using SysaLix.EVSCore.Camera.Default;
 using SysaLix.EVSCore.Common;
-using SysaLix.EVSCore.SerialPort;
 using SysaLix.EVSLib;
 using SysaLix.EVSLib.Message;
 using SysaLix.EVSLib.Project;
