@@ -132,6 +132,8 @@ namespace SysaLix.EVSLib
             {
                 _statistics = new Statistics();
             }
+            // A new run counts on from now, not from the sequences of the run before.
+            _sequenceOrigin = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
             DetectionRuntimeUtility.Instance.Clear();
             DetectRenderUiWorker.Instance.Start();
             if (!IOMonitorMgr.Start())
@@ -163,18 +165,18 @@ namespace SysaLix.EVSLib
         }
 
         /// <summary>
-        /// Stops in the reverse order: cameras, detection threads, IO monitor, render worker,
+        /// Stops in the reverse order: detection threads, cameras, IO monitor, render worker,
         /// serial and network outputs, scanner; the parts in process are dropped.
         /// </summary>
         public static void Stop()
         {
-            CameraCaptureImageMgr.Stop();
             _detectTokenSource?.Cancel();
             foreach (var thread in _detectThreads)
             {
                 thread.Join(1000);
             }
             _detectThreads.Clear();
+            CameraCaptureImageMgr.Stop();
             IOMonitorMgr.IoSignalTrigger -= OnIoSignalTrigger;
             IOMonitorMgr.Stop();
             DetectRenderUiWorker.Instance.Stop();

@@ -283,10 +283,12 @@ namespace SysaLix.EasyVisionSystem.AppCode
                 // above.
                 errSb.Append("初始化相机出错:" + ex.Message + " " + Environment.NewLine);
             }
-
-            if (errSb.Length > 0)
+            finally
             {
-                MessageCenter.Instance.Error(errSb.ToString());
+                if (errSb.Length > 0)
+                {
+                    MessageCenter.Instance.Error(errSb.ToString());
+                }
             }
         }
         #endregion
