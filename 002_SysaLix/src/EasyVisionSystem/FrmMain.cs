@@ -39,7 +39,7 @@ namespace SysaLix.EasyVisionSystem
             var subscriptions = new List<EventSubscribeResponse>();
             EventNotificationCenter.Subcribe<ImageProcessFlowResultRefreshNotificationData>(x => { _ccdResults[x.CcdIndex] = x.IsNg; RenderResult(); }, ref subscriptions, true);
             EventNotificationCenter.Subcribe<DetectRenderStatisticsNotificationData>(x => { _statistics = x.StatisticsInfo; RenderResult(); }, ref subscriptions, true);
-            FormClosed += (sender, e) =>
+            Disposed += (sender, e) =>
             {
                 EventNotificationCenter.UnSubscribe(subscriptions.ToArray());
                 if (MainDetectMgr.IsStarted) MainDetectMgr.Stop();
@@ -83,8 +83,8 @@ namespace SysaLix.EasyVisionSystem
             ?? ProjectManager.CurrentProject?.ImageProcessFlowMap.Values.FirstOrDefault();
 
         /// <summary>
-        /// Starts detection (the cameras are set up before the first start) or stops it; editing
-        /// is refused while it runs.
+        /// Starts detection (the cameras are set up before the first start) or stops it; the tool
+        /// commands are off while it runs, as editing is refused then.
         /// </summary>
         private void BtnDetect_Click(object sender, EventArgs e)
         {
@@ -139,7 +139,6 @@ namespace SysaLix.EasyVisionSystem
 
         private void BtnAddTool_Click(object sender, EventArgs e)
         {
-            if (!UiInteractionMgr.IsEditMode) return;
             var flow = SelectedFlow;
             if (flow == null) return;
             using (var frm = new FrmSelectAlgorithmTool())
@@ -161,7 +160,7 @@ namespace SysaLix.EasyVisionSystem
 
         private void BtnDeleteTool_Click(object sender, EventArgs e)
         {
-            if (!UiInteractionMgr.IsEditMode || !(treeFlows.SelectedNode?.Tag is IAlgorithmTool tool)) return;
+            if (!(treeFlows.SelectedNode?.Tag is IAlgorithmTool tool)) return;
             if (XtraMessageBox.Show($"删除工具 {tool.Name}?", Text, MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != DialogResult.OK) return;
             ProjectManager.CurrentProject.GetImageProcessFlow(tool.CcdIndex)?.RemoveAlgorithmTool(tool.Id);
             RenderProject();
