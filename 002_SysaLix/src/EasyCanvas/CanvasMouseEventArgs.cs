@@ -1,0 +1,22 @@
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace SysaLix.EasyCanvas
+{
+    /// <summary>A mouse event on the canvas; Location is in view coordinates (IViewPort maps it to the image).</summary>
+    public class CanvasMouseEventArgs
+    {
+        public CanvasMouseEventArgs(MouseEventArgs e)
+        {
+            Button = e.Button;
+            Location = e.Location;
+            Delta = e.Delta;
+        }
+
+        public MouseButtons Button { get; }
+
+        public PointF Location { get; }
+
+        public int Delta { get; }
+    }
+}

@@ -1,0 +1,9 @@
+// Stands in for SharpDX.DirectWrite.ParagraphAlignment (SharpDX): vertical placement in the layout box.
+namespace SharpDX.DirectWrite
+{
+    public enum ParagraphAlignment
+    {
+        Near = 0,
+        Center = 2,
+    }
+}

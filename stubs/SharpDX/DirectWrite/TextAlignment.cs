@@ -1,0 +1,9 @@
+// Stands in for SharpDX.DirectWrite.TextAlignment (SharpDX): horizontal placement in the layout box.
+namespace SharpDX.DirectWrite
+{
+    public enum TextAlignment
+    {
+        Leading = 0,
+        Center = 2,
+    }
+}
