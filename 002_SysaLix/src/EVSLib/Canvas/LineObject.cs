@@ -34,7 +34,7 @@ namespace SysaLix.EVSLib.Canvas
         private PointF _lastPoint1;
         private PointF _lastPoint2;
 
-        protected override Geometry CreateGeometry(Factory factory, IViewPort viewPort)
+        protected override SharpDX.Direct2D1.Geometry CreateGeometry(Factory factory, IViewPort viewPort)
         {
             return factory.CreatePathGeometry().OpenAction(sink =>
             {

@@ -56,7 +56,7 @@ namespace SysaLix.EVSLib.Canvas
             }
 
             // Reached only when no level is at or above current.
-            return 1f;
+            return Max;
         }
     }
 }

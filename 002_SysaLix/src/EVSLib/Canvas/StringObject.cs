@@ -159,7 +159,7 @@ namespace SysaLix.EVSLib.Canvas
 
         protected override void Dispose(bool disposing)
         {
-            base.Dispose(false);
+            base.Dispose(disposing);
             _layout?.Dispose();
             _format?.Dispose();
             _factory?.Dispose();

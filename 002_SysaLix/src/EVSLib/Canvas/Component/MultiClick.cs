@@ -68,10 +68,8 @@ public class MultiClick
         {
             _clickPoints.Add(PreviewPoint);
             LastPoint = PreviewPoint;
-            // The Step setter already calls OnStepChanged, so the callback runs twice for each
-            // click; OnStepChanged must not be null.
+            // The Step setter calls OnStepChanged, which must not be null.
             Step++;
-            OnStepChanged(this);
         }
         if (CanFinish())
         {

@@ -40,7 +40,7 @@ public class AngleMarker : RoiObject
     public Func<Line> Line1Func { get; set; }
     public Func<Line> Line2Func { get; set; }
 
-    protected override Geometry CreateGeometry(Factory factory, IViewPort viewPort)
+    protected override SharpDX.Direct2D1.Geometry CreateGeometry(Factory factory, IViewPort viewPort)
     {
         return null;
     }

@@ -51,7 +51,7 @@ public class DistanceMarker : IPaint, IDisposable
         }
 
         // aa is the rotation in degrees used only by the X direction.
-        var startPoint = StartPointFunc(); var aa = 45f;
+        var startPoint = StartPointFunc(); var aa = 0f;
         var endPoint = EndPointFunc();
 
         switch (Direction)
@@ -59,7 +59,7 @@ public class DistanceMarker : IPaint, IDisposable
             case DirectionType.X:
                 
                 // X mode takes the horizontal span at the start point's Y, shifts it by
-                // MarkerOffset, then rotates it 45 degrees about its midpoint.
+                // MarkerOffset, then rotates it by aa about its midpoint.
                 var start = GdiDrawingHelper.OffsetPoint(startPoint, MarkerOffset);
                 var end = GdiDrawingHelper.OffsetPoint(new PointF(endPoint.X, startPoint.Y), MarkerOffset);
                 var center =  GeometryHelper.GetCenter(start, end);

@@ -30,7 +30,7 @@ public class RadiusMarker : RoiObject
     public Func<PointF> CenterFunc { get; set; }
     public Func<float> RadiusFunc { get; set; }
 
-    protected override Geometry CreateGeometry(Factory factory, IViewPort viewPort)
+    protected override SharpDX.Direct2D1.Geometry CreateGeometry(Factory factory, IViewPort viewPort)
     {
         return null;
     }

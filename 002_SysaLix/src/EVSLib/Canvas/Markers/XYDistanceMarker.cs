@@ -127,8 +127,7 @@ public class XYDistanceMarker : RoiObject
 
     protected override void Dispose(bool disposing)
     {
-        // The base class is always called with false, whatever value arrives here.
-        base.Dispose(false);
+        base.Dispose(disposing);
         LineShapeX1?.Dispose();
         LineShapeY1?.Dispose();
         LineShapeX2?.Dispose();
