@@ -298,6 +298,15 @@ namespace SysaLix.EasyCanvas
                 _lastRealPoint = real;
                 Invalidate();
             }
+            else
+            {
+                var hover = FindObject(e.Location);
+                foreach (var roiObject in _layers.SelectMany(x => x.Objects).Where(x => x.IsMouseHover != (x == hover)))
+                {
+                    roiObject.IsMouseHover = roiObject == hover;
+                    Invalidate();
+                }
+            }
         }
 
         protected override void OnMouseUp(MouseEventArgs e)

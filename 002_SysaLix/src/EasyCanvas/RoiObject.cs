@@ -11,7 +11,9 @@ namespace SysaLix.EasyCanvas
 {
     /// <summary>
     /// An object on the canvas. Its geometry is made in its own frame: image units × scale around
-    /// Location, turned by Rotation; Paint and IsInRange place that frame on the canvas.
+    /// Location, turned by Rotation; Paint and IsInRange place that frame on the canvas. Paint
+    /// draws PaintNormal and, over it while the object is selected, dragged or under the mouse,
+    /// PaintSelected.
     /// </summary>
     public abstract class RoiObject : IDisposable
     {
@@ -76,13 +78,10 @@ namespace SysaLix.EasyCanvas
 
             Geometry?.Dispose();
             Geometry = CreateGeometry(e.Factory, e.ViewPort);
+            PaintNormal(e);
             if (Selected || Captured || IsMouseHover)
             {
                 PaintSelected(e);
-            }
-            else
-            {
-                PaintNormal(e);
             }
             e.RenderTarget.Transform = saved;
         }
