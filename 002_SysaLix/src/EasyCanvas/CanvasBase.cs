@@ -10,7 +10,7 @@ using SysaLix.EasyCanvas.Elements;
 namespace SysaLix.EasyCanvas
 {
     /// <summary>
-    /// The image canvas: shows Image zoomed (Scale) and panned, paints the objects of its layers
+    /// The image canvas: shows Image zoomed (ViewPort.Scale) and panned, paints the objects of its layers
     /// with the handles of the selected one, and runs the current tool. Without a tool that takes
     /// the event, a click selects the object under the mouse, a drag moves it or its handle, and
     /// the wheel zooms about the mouse.
@@ -52,16 +52,8 @@ namespace SysaLix.EasyCanvas
             }
         }
 
-        public float Scale
-        {
-            get => _viewPort.Scale;
-            set => ZoomAt(value, new PointF(Width / 2f, Height / 2f));
-        }
-
         /// <summary>The layer that created objects go to.</summary>
         public string CurrentLayerName { get; set; } = "default";
-
-        public IReadOnlyList<CanvasLayer> Layers => _layers;
 
         public RoiObject SelectedObject { get; private set; }
 
@@ -337,7 +329,7 @@ namespace SysaLix.EasyCanvas
                 return;
             }
 
-            ZoomAt(e.Delta > 0 ? Scale * WheelZoom : Scale / WheelZoom, e.Location);
+            ZoomAt(e.Delta > 0 ? _viewPort.Scale * WheelZoom : _viewPort.Scale / WheelZoom, e.Location);
         }
 
         protected override void OnKeyDown(KeyEventArgs e)

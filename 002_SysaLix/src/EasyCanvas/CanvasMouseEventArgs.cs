@@ -8,15 +8,9 @@ namespace SysaLix.EasyCanvas
     {
         public CanvasMouseEventArgs(MouseEventArgs e)
         {
-            Button = e.Button;
             Location = e.Location;
-            Delta = e.Delta;
         }
 
-        public MouseButtons Button { get; }
-
         public PointF Location { get; }
-
-        public int Delta { get; }
     }
 }

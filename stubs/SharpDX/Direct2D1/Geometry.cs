@@ -15,10 +15,7 @@ namespace SharpDX.Direct2D1
 
         public Geometry(Factory factory)
         {
-            Factory = factory;
         }
-
-        public Factory Factory { get; }
 
         public bool FillContainsPoint(RawVector2 point)
         {

@@ -3,7 +3,6 @@ namespace SharpDX.DirectWrite
 {
     public enum FactoryType
     {
-        Shared = 0,
         Isolated = 1,
     }
 }

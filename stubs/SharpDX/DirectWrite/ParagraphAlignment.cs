@@ -3,7 +3,6 @@ namespace SharpDX.DirectWrite
 {
     public enum ParagraphAlignment
     {
-        Near = 0,
         Center = 2,
     }
 }

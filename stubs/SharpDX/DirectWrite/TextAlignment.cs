@@ -3,7 +3,6 @@ namespace SharpDX.DirectWrite
 {
     public enum TextAlignment
     {
-        Leading = 0,
         Center = 2,
     }
 }

@@ -21,9 +21,9 @@ namespace SharpDX.DirectWrite
 
         public string Text { get; }
 
-        public float MaxWidth { get; set; }
+        public float MaxWidth { get; }
 
-        public float MaxHeight { get; set; }
+        public float MaxHeight { get; }
 
         public WordWrapping WordWrapping { get; set; }
 

@@ -3,7 +3,6 @@ namespace SharpDX.DirectWrite
 {
     public enum WordWrapping
     {
-        Wrap = 0,
         NoWrap = 1,
     }
 }
