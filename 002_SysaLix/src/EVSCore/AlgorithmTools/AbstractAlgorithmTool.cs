@@ -60,11 +60,16 @@ namespace SysaLix.EVSCore.AlgorithmTools
         public Bitmap Image { get; set; }
 
         [JsonIgnore]
+        public Bitmap PreprocessedImage { get; set; }
+
+        [JsonIgnore]
         public Image ThumbIcon { get; set; }
 
         public double LengthPerPixel { get; set; } = 1;
 
         public virtual bool SupportMaskImage => false;
+
+        public IColorPickUpInfo ColorPickUpInfo { get; set; }
 
         public string DetectionReferenceImageCode { get; set; }
 
@@ -132,6 +137,9 @@ namespace SysaLix.EVSCore.AlgorithmTools
 
         [JsonIgnore]
         public double TimeElapsed { get; private set; }
+
+        [JsonIgnore]
+        public double TimeElapsedBeforeRun { get; private set; }
 
         public virtual InputProperty[] GetInputProperties()
         {
@@ -203,6 +211,7 @@ namespace SysaLix.EVSCore.AlgorithmTools
                 }
 
                 result = Preprocess();
+                TimeElapsedBeforeRun = stopwatch.Elapsed.TotalMilliseconds;
                 if (result.Success)
                 {
                     result = DoRun(editMode) ?? new OperationResult { Success = false, Message = "算法无结果" };

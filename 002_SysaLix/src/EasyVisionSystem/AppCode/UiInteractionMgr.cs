@@ -2,7 +2,6 @@ using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Camera;
 using SysaLix.EVSCore.Camera.Default;
 using SysaLix.EVSCore.Common;
-using SysaLix.EVSCore.SerialPort;
 using SysaLix.EVSLib;
 using SysaLix.EVSLib.Message;
 using SysaLix.EVSLib.Project;
@@ -284,10 +283,12 @@ namespace SysaLix.EasyVisionSystem.AppCode
                 // above.
                 errSb.Append("初始化相机出错:" + ex.Message + " " + Environment.NewLine);
             }
-
-            if (errSb.Length > 0)
+            finally
             {
-                MessageCenter.Instance.Error(errSb.ToString());
+                if (errSb.Length > 0)
+                {
+                    MessageCenter.Instance.Error(errSb.ToString());
+                }
             }
         }
         #endregion
