@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
 using SysaLix.EVSCore.Common;
-using SysaLix.EVSCore.Pipeline;
 using System.Linq;
 using EVSArithmCaller;
 using SysaLix.EVSCore;
@@ -9,7 +8,6 @@ using SysaLix.EVSCore.GraspRoi;
 using SysaLix.EVSCore.AlgorithmTools;
 using System;
 using SysaLix.EVSCore.Common.Property;
-using SysaLix.EVSCore.Pipeline.Parser;
 using SysaLix.EVSCore.Shape;
 using SysaLix.PluginCore.Json;
 

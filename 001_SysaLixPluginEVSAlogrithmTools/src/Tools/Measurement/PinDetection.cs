@@ -1,6 +1,5 @@
 using EVSArithmCaller;
 using SysaLix.EVSCore.AlgorithmTools;
-using SysaLix.EVSCore.Common.Log;
 using SysaLix.EVSCore.Common;
 using SysaLix.EVSCore.Common.Property;
 using SysaLix.EVSCore.GraspRoi;

@@ -3,7 +3,6 @@ using SysaLix.EVSCore.Common;
 using SysaLix.EVSCore.Common.Property;
 using SysaLix.EVSCore.Shape;
 using SysaLix.PluginCore.Json;
-using SysaLix.PluginCore.Loggers;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
