@@ -68,7 +68,7 @@ namespace SysaLix.Tests
             return colour;
         }
 
-        private static byte[,] Read(Bitmap bmp)
+        internal static byte[,] Read(Bitmap bmp)
         {
             Assert.Equal(PixelFormat.Format8bppIndexed, bmp.PixelFormat);
             BitmapData data = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.ReadOnly, bmp.PixelFormat);
