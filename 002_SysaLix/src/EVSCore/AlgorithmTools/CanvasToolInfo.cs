@@ -69,6 +69,9 @@ namespace SysaLix.EVSCore.AlgorithmTools
 
         public bool IsShapeVariable { get; set; } = true;
 
+        /// <summary>The tracing settings of a connected-area region; null for other shapes.</summary>
+        public ConnectedAreaParams ConnectedAreaParams { get; set; }
+
         /// <summary>The settings that belong to this region (e.g. whether it is enabled).</summary>
         public InputProperty[] InputProperties { get; set; }
     }

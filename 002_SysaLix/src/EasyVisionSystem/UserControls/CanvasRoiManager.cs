@@ -1,5 +1,4 @@
 using DevExpress.Utils.Drawing;
-using DevExpress.XtraBars.Alerter;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraLayout;
