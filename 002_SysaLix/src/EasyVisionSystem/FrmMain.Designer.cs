@@ -18,6 +18,7 @@ namespace SysaLix.EasyVisionSystem
             this.treeFlows = new System.Windows.Forms.TreeView();
             this.pnlTopButtons = new DevExpress.XtraEditors.PanelControl();
             this.btnAddTool = new DevExpress.XtraEditors.SimpleButton();
+            this.btnEditTool = new DevExpress.XtraEditors.SimpleButton();
             this.btnDeleteTool = new DevExpress.XtraEditors.SimpleButton();
             this.btnDetect = new DevExpress.XtraEditors.SimpleButton();
             this.lblResult = new DevExpress.XtraEditors.LabelControl();
@@ -35,6 +36,7 @@ namespace SysaLix.EasyVisionSystem
             this.pnlTopButtons.Controls.Add(this.lblResult);
             this.pnlTopButtons.Controls.Add(this.btnDetect);
             this.pnlTopButtons.Controls.Add(this.btnDeleteTool);
+            this.pnlTopButtons.Controls.Add(this.btnEditTool);
             this.pnlTopButtons.Controls.Add(this.btnAddTool);
             this.pnlTopButtons.Dock = System.Windows.Forms.DockStyle.Top;
             this.pnlTopButtons.Height = 40;
@@ -47,16 +49,23 @@ namespace SysaLix.EasyVisionSystem
             this.btnAddTool.Size = new System.Drawing.Size(100, 28);
             this.btnAddTool.Text = "添加工具";
             // 
+            // btnEditTool
+            // 
+            this.btnEditTool.Location = new System.Drawing.Point(116, 6);
+            this.btnEditTool.Name = "btnEditTool";
+            this.btnEditTool.Size = new System.Drawing.Size(100, 28);
+            this.btnEditTool.Text = "编辑工具";
+            // 
             // btnDeleteTool
             // 
-            this.btnDeleteTool.Location = new System.Drawing.Point(116, 6);
+            this.btnDeleteTool.Location = new System.Drawing.Point(224, 6);
             this.btnDeleteTool.Name = "btnDeleteTool";
             this.btnDeleteTool.Size = new System.Drawing.Size(100, 28);
             this.btnDeleteTool.Text = "删除工具";
             // 
             // btnDetect
             // 
-            this.btnDetect.Location = new System.Drawing.Point(224, 6);
+            this.btnDetect.Location = new System.Drawing.Point(332, 6);
             this.btnDetect.Name = "btnDetect";
             this.btnDetect.Size = new System.Drawing.Size(100, 28);
             this.btnDetect.Text = "开始检测";
@@ -64,7 +73,7 @@ namespace SysaLix.EasyVisionSystem
             // lblResult
             // 
             this.lblResult.AutoSize = true;
-            this.lblResult.Location = new System.Drawing.Point(332, 12);
+            this.lblResult.Location = new System.Drawing.Point(440, 12);
             this.lblResult.Name = "lblResult";
             // 
             // FrmMain
@@ -81,6 +90,7 @@ namespace SysaLix.EasyVisionSystem
         private System.Windows.Forms.TreeView treeFlows;
         private DevExpress.XtraEditors.PanelControl pnlTopButtons;
         private DevExpress.XtraEditors.SimpleButton btnAddTool;
+        private DevExpress.XtraEditors.SimpleButton btnEditTool;
         private DevExpress.XtraEditors.SimpleButton btnDeleteTool;
         private DevExpress.XtraEditors.SimpleButton btnDetect;
         private DevExpress.XtraEditors.LabelControl lblResult;

@@ -32,6 +32,8 @@ namespace SysaLix.EasyVisionSystem
         {
             InitializeComponent();
             btnAddTool.Click += BtnAddTool_Click;
+            btnEditTool.Click += (sender, e) => EditTool(treeFlows.SelectedNode?.Tag as IAlgorithmTool);
+            treeFlows.NodeMouseDoubleClick += (sender, e) => EditTool(e.Node.Tag as IAlgorithmTool);
             btnDeleteTool.Click += BtnDeleteTool_Click;
             btnDetect.Click += BtnDetect_Click;
             KeyPreview = true;
@@ -107,7 +109,7 @@ namespace SysaLix.EasyVisionSystem
             }
             AppSetting.Instance.RunMode = MainDetectMgr.IsStarted;
             btnDetect.Text = MainDetectMgr.IsStarted ? "停止检测" : "开始检测";
-            btnAddTool.Enabled = btnDeleteTool.Enabled = UiInteractionMgr.IsEditMode;
+            btnAddTool.Enabled = btnEditTool.Enabled = btnDeleteTool.Enabled = UiInteractionMgr.IsEditMode;
             // The detect key goes to the tree, not to a button it would press.
             treeFlows.Focus();
             RenderResult();
@@ -144,8 +146,22 @@ namespace SysaLix.EasyVisionSystem
             using (var frm = new FrmSelectAlgorithmTool())
             {
                 if (frm.ShowDialog(this) != DialogResult.OK) return;
-                AddTool(flow, frm.AddAlgorithmToolInfo);
+                EditTool(AddTool(flow, frm.AddAlgorithmToolInfo));
             }
+        }
+
+        /// <summary>
+        /// Opens the tool in the editor; OK stores it in its flow. Editing is refused while detecting.
+        /// </summary>
+        private void EditTool(IAlgorithmTool tool)
+        {
+            if (tool == null || !UiInteractionMgr.IsEditMode) return;
+            using (var frm = new FrmEditAlgorithmTool(tool))
+            {
+                if (frm.ShowDialog(this) != DialogResult.OK) return;
+            }
+            ProjectManager.CurrentProject.GetImageProcessFlow(tool.CcdIndex)?.AddOrUpdateAlgorithmTool(tool);
+            RenderProject();
         }
 
         private IAlgorithmTool AddTool(ImageProcessFlowConfig flow, AlgorithmToolInfo toolInfo)

@@ -32,7 +32,17 @@ namespace DevExpress.XtraEditors
         public override string Text
         {
             get => _showingNullText ? string.Empty : InnerControl.Text;
-            set => EditValue = value;
+            set
+            {
+                // A new value raises TextChanged even when it shows the same text (no value → "").
+                var shown = InnerControl.Text;
+                var changed = !Equals(EditValue, value);
+                EditValue = value;
+                if (changed && InnerControl.Text == shown)
+                {
+                    OnTextChanged(EventArgs.Empty);
+                }
+            }
         }
 
         internal override RepositoryItem CreateRepositoryItem()

@@ -120,7 +120,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle
             return OutputList;
         }
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo> { new CanvasToolInfo(new GraspLineRoi(), Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspLine } };
 
         #endregion
 

@@ -26,7 +26,7 @@ namespace SysaLix.EVSCore.Preprocessor
             }
         }
 
-        public string Id { get; set; }
+        public string Id { get; set; } = System.Guid.NewGuid().ToString();
 
         public string Code { get; set; }
 

@@ -8,6 +8,7 @@ using DevExpress.XtraEditors;
 using SharpDX.Direct2D1;
 using SysaLix.EasyCanvas;
 using SysaLix.EasyCanvas.CreationTools;
+using SysaLix.EasyCanvas.Objects;
 using SysaLix.EasyVisionSystem.AppCode;
 using SysaLix.EasyVisionSystem.Notification;
 using SysaLix.EVSCore.AlgorithmTools;
@@ -257,7 +258,8 @@ namespace SysaLix.EasyVisionSystem.UserControls
         {
             _canvas.RemoveObject(e.Value);
             var canvasToolInfo = _drawingToolInfo;
-            var box = e.Value.GetBounds();
+            var created = (RectObject)e.Value;
+            var box = new RectangleF(created.Location.X - created.Width / 2, created.Location.Y - created.Height / 2, created.Width, created.Height);
             e.Value.Dispose();
             EndDraw();
             if (canvasToolInfo?.RoiData == null)
