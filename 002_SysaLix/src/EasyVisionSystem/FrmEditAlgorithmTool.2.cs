@@ -328,7 +328,7 @@ namespace SysaLix.EasyVisionSystem
                 else
                 {
                     AbstractCoordinateSystemAlgorithmTool tool = AlgorithmTool.CoordinateSystemAlgorithmTool;
-                    string selectStr = "T" + tool.Id + " " + tool.Name;
+                    string selectStr = "T" + tool?.Id + " " + tool?.Name;
                     // IndexOf compares the display text. If the tool's name no longer matches an
                     // item, the result is -1 and nothing is selected.
                     coordinateSystemImageListBox.SelectedIndex = coordinateSystemImageListBox.Items.IndexOf(selectStr);
@@ -362,7 +362,7 @@ namespace SysaLix.EasyVisionSystem
                 else
                 {
                     AbstractDatumPlaneAlgorithmTool tool = AlgorithmTool.DatumPlaneAlgorithmTool;
-                    string selectStr = "T" + tool.Id + " " + tool.Name;
+                    string selectStr = "T" + tool?.Id + " " + tool?.Name;
                     datumPlaneImageListBox.SelectedIndex = datumPlaneImageListBox.Items.IndexOf(selectStr);
                 }
             }
@@ -461,7 +461,7 @@ namespace SysaLix.EasyVisionSystem
                 else
                 {
                     AbstractPositionCorrectionAlgorithmTool tool = AlgorithmTool.PositionCorrectionAlgorithmTool;
-                    string selectStr = "T" + tool.Id + " " + tool.Name;
+                    string selectStr = "T" + tool?.Id + " " + tool?.Name;
                     // If the display text differs from every item, SelectedIndex becomes -1 and no
                     // position tool is shown as selected.
                     positionImageListBox.SelectedIndex = positionImageListBox.Items.IndexOf(selectStr);

@@ -46,7 +46,6 @@ namespace SysaLix.EasyVisionSystem
             // 处理列表
             baseImagesList.Images.Clear();
             registerImageListBox.Items.Clear();
-            positionImageListBox.Items.Clear();
             foreach (var referenceImage in ProjectManager.CurrentProject.GetImageProcessFlow(CCDIndex).ReferenceImages.Values)
             {
                 Image imageThumbnailNail = null;

@@ -112,9 +112,9 @@ namespace SysaLix.EasyVisionSystem
                 // round is raised.
                 if (spinEdit.EditValue == null) return;
 
-                // The right-hand button acts as a clear button: a null value is what the input and
+                // The delete button clears the value: a null value is what the input and
                 // output handlers store as "no value".
-                if (e.Button.Kind == DevExpress.XtraEditors.Controls.ButtonPredefines.Right)
+                if (e.Button.Kind == DevExpress.XtraEditors.Controls.ButtonPredefines.Delete)
                 {
                     spinEdit.EditValue = null;
                 }

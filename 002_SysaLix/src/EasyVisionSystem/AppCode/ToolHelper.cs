@@ -34,6 +34,7 @@ namespace SysaLix.EasyVisionSystem.AppCode
                 case CanvasToolType.Ellipse: return new EllipseObject();
                 case CanvasToolType.Point: return new PointObject();
                 case CanvasToolType.Polygon: return new PolygonObject();
+                case CanvasToolType.ConnectedArea: return new PolygonObject();
                 case CanvasToolType.Sector: return new SectorObject();
                 case CanvasToolType.Ring: return new RingObject();
                 case CanvasToolType.Text: return new StringObject();

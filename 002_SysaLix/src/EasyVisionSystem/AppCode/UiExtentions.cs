@@ -157,14 +157,14 @@ namespace SysaLix.EasyVisionSystem.AppCode
                                                     // example, 90 becomes π/2.
                                                     double startAngle = roiSetSector.StartAngle / 180 * Math.PI;
                                                     double endAngle = roiSetSector.EndAngle / 180 * Math.PI;
-                                                    float line1StartPointX = roiSetSector.CenterX + (float)(roiSetSector.InnerRadius * Math.Cos(startAngle));
-                                                    float line1StartPointY = roiSetSector.CenterY + (float)(roiSetSector.InnerRadius * Math.Sin(startAngle));
-                                                    float line1EndPointX = roiSetSector.CenterX + (float)(roiSetSector.OuterRadius * Math.Cos(startAngle));
-                                                    float line1EndPointY = roiSetSector.CenterY + (float)(roiSetSector.OuterRadius * Math.Sin(startAngle));
-                                                    float line2StartPointX = roiSetSector.CenterX + (float)(roiSetSector.InnerRadius * Math.Cos(endAngle));
-                                                    float line2StartPointY = roiSetSector.CenterY + (float)(roiSetSector.InnerRadius * Math.Sin(endAngle));
-                                                    float line2EndPointX = roiSetSector.CenterX + (float)(roiSetSector.OuterRadius * Math.Cos(endAngle));
-                                                    float line2EndPointY = roiSetSector.CenterY + (float)(roiSetSector.OuterRadius * Math.Sin(endAngle));
+                                                    float line1StartPointX = (float)(roiSetSector.InnerRadius * Math.Cos(startAngle));
+                                                    float line1StartPointY = (float)(roiSetSector.InnerRadius * Math.Sin(startAngle));
+                                                    float line1EndPointX = (float)(roiSetSector.OuterRadius * Math.Cos(startAngle));
+                                                    float line1EndPointY = (float)(roiSetSector.OuterRadius * Math.Sin(startAngle));
+                                                    float line2StartPointX = (float)(roiSetSector.InnerRadius * Math.Cos(endAngle));
+                                                    float line2StartPointY = (float)(roiSetSector.InnerRadius * Math.Sin(endAngle));
+                                                    float line2EndPointX = (float)(roiSetSector.OuterRadius * Math.Cos(endAngle));
+                                                    float line2EndPointY = (float)(roiSetSector.OuterRadius * Math.Sin(endAngle));
                                                     g.TranslateTransform(roiSetSector.CenterX, roiSetSector.CenterY);
                                                     g.RotateTransform(roiSetSector.Angle);
                                                     // GDI+ takes the sweep as End minus Start, in
