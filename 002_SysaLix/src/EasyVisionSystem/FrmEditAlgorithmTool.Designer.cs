@@ -163,6 +163,8 @@ namespace SysaLix.EasyVisionSystem
             this.splitContainerControl1.Panel1.Controls.Add(this.plResult);
             this.splitContainerControl1.Panel1.Controls.Add(this.galleryExcuteBars);
             this.splitContainerControl1.Panel2.Controls.Add(this.groupMainContainer);
+            this.splitContainerControl1.Size = new System.Drawing.Size(1264, 768);
+            this.splitContainerControl1.FixedPanel = System.Windows.Forms.FixedPanel.Panel2;
             this.splitContainerControl1.SplitterDistance = 840;
             //
             // galleryExcuteBars: 修改ROI (Tag 1), 拾取点颜色 (Tag 2), 图像预处理 (Tag 3)
@@ -284,6 +286,13 @@ namespace SysaLix.EasyVisionSystem
             this.layoutGroupTop.GroupBordersVisible = false;
             this.layoutGroupTop.Items.AddRange(new DevExpress.XtraLayout.BaseLayoutItem[] { this.txtToolID, this.lytItmReferenceImages, this.layoutControlItem4, this.layoutControlPositionImages, this.lytItmCoordinateSystemImages, this.lytItmDatumPlaneImages, this.lytItmMaskImages });
             this.layoutGroupTop.Name = "layoutGroupTop";
+            this.txtToolID.Location = new System.Drawing.Point(0, 0);
+            this.lytItmReferenceImages.Location = new System.Drawing.Point(0, 30);
+            this.layoutControlItem4.Location = new System.Drawing.Point(0, 60);
+            this.layoutControlPositionImages.Location = new System.Drawing.Point(0, 90);
+            this.lytItmCoordinateSystemImages.Location = new System.Drawing.Point(0, 120);
+            this.lytItmDatumPlaneImages.Location = new System.Drawing.Point(0, 150);
+            this.lytItmMaskImages.Location = new System.Drawing.Point(0, 180);
             this.txtToolName.Name = "txtToolName";
             this.txtToolID.Control = this.txtToolName;
             this.txtToolID.Name = "txtToolID";

@@ -156,11 +156,13 @@ namespace SysaLix.EasyVisionSystem
         private void EditTool(IAlgorithmTool tool)
         {
             if (tool == null || !UiInteractionMgr.IsEditMode) return;
-            using (var frm = new FrmEditAlgorithmTool(tool))
+            var flow = ProjectManager.CurrentProject.GetImageProcessFlow(tool.CcdIndex);
+            using (var register = new FrmReferenceImageRegister(flow))
+            using (var frm = new FrmEditAlgorithmTool(tool, register))
             {
                 if (frm.ShowDialog(this) != DialogResult.OK) return;
             }
-            ProjectManager.CurrentProject.GetImageProcessFlow(tool.CcdIndex)?.AddOrUpdateAlgorithmTool(tool);
+            flow.AddOrUpdateAlgorithmTool(tool);
             RenderProject();
         }
 

@@ -160,6 +160,8 @@ namespace SysaLix.EVSCore.AlgorithmTools
             PositionCorrectionAlgorithmTool = Find(PositionCorrectionAlgorithmToolId) as AbstractPositionCorrectionAlgorithmTool;
             CoordinateSystemAlgorithmTool = Find(CoordinateSystemAlgorithmToolId) as AbstractCoordinateSystemAlgorithmTool;
             DatumPlaneAlgorithmTool = Find(DatumPlaneAlgorithmToolId) as AbstractDatumPlaneAlgorithmTool;
+            // A tool read back from its flow gets its registration again.
+            ToolInfo = ToolInfo ?? SysaLix.PluginCore.Plugin.PluginManager.Instance.GetFactory<IAlgorithmControllerFactory>()?.AlgorithmToolInfos.FirstOrDefault(x => x.Code == Code);
         }
 
         public void SetAlgorithmToolsToDependOn(List<IAlgorithmTool> algorithmTools)
