@@ -198,9 +198,9 @@ namespace SysaLix.EasyVisionSystem.UserControls
                 if (this.openFileDialog.ShowDialog() == DialogResult.OK)
                 {
                     // Remembered for the next load so the dialog reopens in the folder last used;
-                    // it is static, so every instance shares it. Taking the text before the last
-                    // backslash of "C:\img\a.png" gives "C:\img".
-                    Dir4LoadingImage = this.openFileDialog.FileNames[0].Substring(0, this.openFileDialog.FileNames[0].LastIndexOf("\\"));
+                    // it is static, so every instance shares it. The folder of "C:\img\a.png" is
+                    // "C:\img".
+                    Dir4LoadingImage = Path.GetDirectoryName(this.openFileDialog.FileNames[0]);
                     LoadLocalImageEventArgs eventArgs = new LoadLocalImageEventArgs();
                     var filenames = openFileDialog.FileNames;
                     var images = new List<IImage>();

@@ -67,7 +67,7 @@ namespace SysaLix.EasyVisionSystem.UserControls
 
             EventNotificationCenter.Subcribe<RoiToolDrawBeginEventNotificationData>(OnRoiToolDrawBegin, ref _eventSubcribes, true);
             EventNotificationCenter.Subcribe<RoiToolDrawCancelEventNotificationData>(OnRoiToolDrawCancel, ref _eventSubcribes, true);
-            EventNotificationCenter.Subcribe<RoiDataPropertiesChangeEventNotificationData>(e => RefreshRoiObjects(), ref _eventSubcribes, true);
+            EventNotificationCenter.Subcribe<RoiDataPropertiesChangeEventNotificationData>(OnRoiDataPropertiesChange, ref _eventSubcribes, true);
             EventNotificationCenter.Subcribe<ColorPickEventNotificationData>(OnColorPick, ref _eventSubcribes, true);
             EventNotificationCenter.Subcribe<PreprocessorPreviewNotification>(OnPreprocessorPreview, ref _eventSubcribes, true);
         }
@@ -204,6 +204,13 @@ namespace SysaLix.EasyVisionSystem.UserControls
         private CanvasToolInfo FindCanvasToolInfo(object id)
         {
             return (_algorithmTool as ICanvasToolRequired)?.CanvasTools.FirstOrDefault(x => Equals(x.Id, id));
+        }
+
+        /// <summary>The changed ROI is drawn again and selected, so that the menu can redraw it.</summary>
+        private void OnRoiDataPropertiesChange(RoiDataPropertiesChangeEventNotificationData eventData)
+        {
+            RefreshRoiObjects();
+            _canvas.Select(AllObjects().FirstOrDefault(x => Equals(x.Tag, eventData.CanvasToolInfo?.Id) && !x.Disable));
         }
 
         private void OnLoadLocalImage(object sender, LoadLocalImageEventArgs e)
