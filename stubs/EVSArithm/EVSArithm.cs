@@ -24,19 +24,19 @@ namespace EVSArithmCaller
         {
         }
 
-        private static bool Fail(string message)
+        internal static bool Fail(string message)
         {
             LastError = message;
             return false;
         }
 
-        private static bool Ok()
+        internal static bool Ok()
         {
             LastError = string.Empty;
             return true;
         }
 
-        private static bool CanRead(Bitmap img)
+        internal static bool CanRead(Bitmap img)
         {
             return img != null && Gray8.BytesPerPixel(img) != 0 || Fail("图像为空或格式不支持");
         }

@@ -13,6 +13,7 @@ using System.Linq;
 
 namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Count
 {
+    using PositionCorrection = EVSArithmCaller.PositionCorrection;
     /// <summary>
     /// 模板匹配补正算法
     /// </summary>

@@ -15,7 +15,7 @@ using PositionCorrectionArithm = EVSArithmCaller.PositionCorrection;
 namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.PositionCorrection
 {
     /// <inheritdoc cref="IPositionCorrectionAlgorithmTool"/>
-    [JsonSerializeFlag("5da1dea9-f270-4364-b93f-33ebe292e8ce")]
+    [JsonSerializeFlag("0b362020-cd1a-4d70-a2c7-39fec57d93f3")]
     [AlgorithmTool("PositionAdjustment", "PositionCorrectionByAllAngleTemplateMatch", "全角度模板补正",
         "搜索与预先注册的模板信息最为相似的部分，并输出其位置、倾斜度。将该工具作为位置偏移补正源，并根据检测到的图形位置和倾斜度的变动，对补正对象工具进行位置偏移补正")]
     public class PositionCorrectionByAllAngleTemplateMatch : AbstractPositionCorrectionAlgorithmTool,

@@ -1,13 +1,9 @@
 using SysaLix.EVSCore.Common;
 using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Common.Property;
-using SysaLix.EVSCore.DependencyInjection;
 using SysaLix.EVSCore.GraspRoi;
-using SysaLix.EVSCore.Json;
 using SysaLix.EVSCore.Shape;
-using SysaLix.EVSCore.Station;
 using SysaLix.Log;
-using SysaLix.PictureProcessor;
 using SysaLix.PluginCore.Json;
 using Newtonsoft.Json;
 using System;

@@ -1,5 +1,3 @@
-using LBTBarCodeCaller;
-using SysaLix.EVSArithm;
 using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Common;
 using SysaLix.EVSCore.Common.Property;

@@ -207,7 +207,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Presence_Discrimination
             var image = DetectionReferenceImage.BitmapImage;
             try
             {
-                var roi = CanvasTools[0].RoiData;
+                var roi = CanvasTools[1].RoiData;
                 if (ColorPickUpInfo != null)
                 {
                     // Colour pickup rewrites the bitmap through ref, so it works on a clone to
@@ -224,9 +224,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Presence_Discrimination
                 TemplateBitmap?.Dispose();
                 TemplateBitmap = null;
                 Bitmap templateBit = null;
-                // The template is cut from the reference image with the Detection rectangle,
-                // CanvasTools[0], not the ModelRange rectangle, CanvasTools[1]; a failed cut
-                // leaves TemplateBitmap null and still returns success.
+                // The template is cut from the reference image with the ModelRange rectangle,
+                // CanvasTools[1]; a failed cut leaves TemplateBitmap null and still returns success.
                 if (EVSArithm.Instance.getSub(DetectionReferenceImage.BitmapImage, (int)roi.CenterX, (int)roi.CenterY, (int)roi.Width, (int)roi.Height, roi.Angle, ref templateBit))
                 {
                     TemplateBitmap = templateBit;
