@@ -36,7 +36,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.PositionCorrection
                     {
                         // Value 0 is read as true (white) by DoRun and LoadTemplate; any other
                         // value means black.
-                        Code = nameof(DetectType),
+                        Code = "DetectType",
                         Name = "颜色",
                         ValueType = PropertyValueType.EnumValue,
                         Description = "在二值化的图像中，选择检测[白]、[黑]中某一色的面积。",
@@ -49,7 +49,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.PositionCorrection
                     } ,
                     new InputProperty
                     {
-                        Code = nameof(Contrast),
+                        Code = "Contrast",
                         Name = "浓淡差",
                         Description = "检测目标与周围的最小浓淡差",
                         ValueType = PropertyValueType.IntValue,
@@ -59,7 +59,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.PositionCorrection
                     },
                     new InputProperty
                     {
-                        Code = nameof(Inversion),
+                        Code = "Inversion",
                         Name = "反相",
                         ValueType = PropertyValueType.BooleanValue,
                         Description = "反相",
@@ -148,8 +148,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.PositionCorrection
 
                 var roiPoints = measureRegion.GetRoiPoints(true);
                 var excludedRegions = CanvasTools.GetNgRoiPoints();
-                var detectType = InputProperties[nameof(DetectType)].Value.ParseInt() == 0;
-                var contrast = InputProperties[nameof(Contrast)].Value.ParseInt();
+                var detectType = InputProperties["DetectType"].Value.ParseInt() == 0;
+                var contrast = InputProperties["Contrast"].Value.ParseInt();
                 PointF pos = new PointF();
                 // The current centroid in pos is used only for drawing; the correction below works
                 // from the image and the stored reference point.
@@ -167,7 +167,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.PositionCorrection
                 // below then throws into the catch.
                 var positionCorrect = EVSArithmCaller.PositionCorrection.getInstance(TemplateAlgorithmType) 
                                             as PositionCorrectBaryCenter;
-                var inversion = InputProperties[nameof(Inversion)].Value.ParseBool();
+                var inversion = InputProperties["Inversion"].Value.ParseBool();
                 float[] matrix = new float[0];
                 // The measure rectangle is rounded to whole pixels before the correction is
                 // computed.
@@ -260,8 +260,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.PositionCorrection
                 {
                     var roiPoints = measureRegion.GetRoiPoints(true);
                     var excludedRegions = CanvasTools.GetNgRoiPoints();
-                    var detectType = InputProperties[nameof(DetectType)].Value.ParseInt() == 0;
-                    var contrast = InputProperties[nameof(Contrast)].Value.ParseInt();
+                    var detectType = InputProperties["DetectType"].Value.ParseInt() == 0;
+                    var contrast = InputProperties["Contrast"].Value.ParseInt();
                     if (!EVSArithm.Instance.getBarycenter(
                             preprocessImage, contrast, detectType, ref reference,
                             roiPoints, excludedRegions))

@@ -166,7 +166,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Presence_Discrimination
             // the outputs are still set, but nothing is drawn.
             if (result.Reliability > 0)
             {
-                var rp = new Shape.RenderPoint
+                var rp = new EVSCore.Shape.RenderPoint
                 {
                     Location = new PointF(OutputProperties["Center_X"].Value.ParseFloat(), OutputProperties["Center_Y"].Value.ParseFloat()),
                     Radius = 5
@@ -185,7 +185,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Presence_Discrimination
                     // that feature sits on the rotated object; translating first would rotate
                     // around the image origin instead.
                     Geometry.VectorUtility.RotateVector(ref pointX, ref pointY, result.Angle);
-                    var outputRect = new Shape.RenderPoint
+                    var outputRect = new EVSCore.Shape.RenderPoint
                     {
                         Location = new PointF(pointX + rp.CenterX, pointY + rp.CenterY),
                         Radius = 3
@@ -251,7 +251,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Presence_Discrimination
             {
                 var region = new DetectionRegion
                 {
-                    Region = new GraspRoi.SetRectRoi
+                    Region = new EVSCore.GraspRoi.SetRectRoi
                     {
                         Location = new PointF(data.Width / 2f, data.Height / 2f), //以自己的中心点为基准点
                         Width = data.Width,

@@ -252,6 +252,44 @@ namespace SysaLix.EVSCore.AlgorithmTools
             return preprocessed;
         }
 
+        /// <summary>
+        /// Applies the colour extraction of ColorPickUpInfo to a colour image, replacing it by an
+        /// 8-bit gray one: 1 (colour binarisation) white where no channel differs from the picked
+        /// colour by more than Sensitivity·255, else black; 2 (colour density) 255 less the largest
+        /// channel difference; 3 (gray) the gray image. Gray images and type 0 stay as they are.
+        /// </summary>
+        protected OperationResult ProcessColorPickUp(ref Bitmap image, string message)
+        {
+            IColorPickUpInfo info = ColorPickUpInfo;
+            if (info == null || info.ProcessType == 0 || image == null || image.Is8Bitmap())
+            {
+                return new OperationResult { Success = true };
+            }
+            Color pick = info.PickUpPointRGB;
+            var gray = new Bitmap(image.Width, image.Height, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
+            gray.SetGray8Palette();
+            using (var colour = new Bitmap(image))
+            {
+                for (int y = 0; y < image.Height; y++)
+                {
+                    var row = new byte[image.Width];
+                    for (int x = 0; x < image.Width; x++)
+                    {
+                        Color c = colour.GetPixel(x, y);
+                        int diff = Math.Max(Math.Abs(c.R - pick.R), Math.Max(Math.Abs(c.G - pick.G), Math.Abs(c.B - pick.B)));
+                        row[x] = (byte)(info.ProcessType == 1 ? (diff <= info.Sensitivity * 255 ? 255 : 0)
+                            : info.ProcessType == 2 ? 255 - diff : (299 * c.R + 587 * c.G + 114 * c.B + 500) / 1000);
+                    }
+                    var data = gray.LockBits(new Rectangle(0, y, image.Width, 1), System.Drawing.Imaging.ImageLockMode.WriteOnly, gray.PixelFormat);
+                    System.Runtime.InteropServices.Marshal.Copy(row, 0, data.Scan0, row.Length);
+                    gray.UnlockBits(data);
+                }
+            }
+            image.Dispose();
+            image = gray;
+            return new OperationResult { Success = true };
+        }
+
         protected abstract OperationResult DoRun(bool editMode = false);
 
         public virtual void Reset()

@@ -1,3 +1,5 @@
+using Newtonsoft.Json;
+
 namespace SysaLix.EVSCore.AlgorithmTools
 {
     /// <summary>
@@ -7,5 +9,14 @@ namespace SysaLix.EVSCore.AlgorithmTools
     public abstract class AbstractPositionCorrectionAlgorithmTool : AbstractAlgorithmCanvasTool
     {
         public PositionCorrectionInfo PositionCorrectionInfo { get; set; } = new PositionCorrectionInfo();
+
+        [JsonIgnore]
+        public float[] TransformMatrix => PositionCorrectionInfo.TransformMatrix;
+
+        [JsonIgnore]
+        public float ReferencePointX => PositionCorrectionInfo.ReferencePoint.X;
+
+        [JsonIgnore]
+        public float ReferencePointY => PositionCorrectionInfo.ReferencePoint.Y;
     }
 }
