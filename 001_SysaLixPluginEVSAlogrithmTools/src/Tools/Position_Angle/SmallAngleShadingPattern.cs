@@ -146,11 +146,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle
 
             //设置输出内容
             OutputProperties["Reliability"].Value = result.Reliability;
-            // Offset is the match centre relative to the image centre: OffX plus the template ROI
-            // centre minus half the image width. For OffX 3, CenterX 400 and width 640, the offset
+            // Offset is the match centre relative to the image centre: OffX plus the search ROI's
+            // left edge minus half the image width. For OffX 3, left 400 and width 640, the offset
             // is 3 + 400 - 320 = 83.
-            OutputProperties["Offset_X"].Value = (int)(result.OffX + CanvasTools[0].RoiData.CenterX - Image.Width / 2);
-            OutputProperties["Offset_Y"].Value = (int)(result.OffY + CanvasTools[0].RoiData.CenterY - Image.Height / 2);
+            OutputProperties["Offset_X"].Value = (int)(result.OffX + CanvasTools[1].RoiData.TopLeft.X - Image.Width / 2);
+            OutputProperties["Offset_Y"].Value = (int)(result.OffY + CanvasTools[1].RoiData.TopLeft.Y - Image.Height / 2);
             OutputProperties["Angle"].Value = result.Angle;
 
             //设置渲染元素
