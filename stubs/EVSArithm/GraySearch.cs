@@ -9,8 +9,9 @@ namespace EVSArithmCaller
 {
     /// <summary>
     /// Finds a template in an image by normalised cross-correlation, turned by at most maxAngle
-    /// degrees: a full search on both reduced by 2^level, then a refinement at full size around
-    /// each hit.
+    /// degrees: a full search on both reduced by 2^level (more while the reduced template's
+    /// smaller side is 32 or more, less while it is under 8), then a refinement at full size
+    /// around each hit.
     /// </summary>
     internal static class GraySearch
     {
@@ -31,8 +32,13 @@ namespace EVSArithmCaller
             public double Energy;
             public int Reach;
 
-            public Pattern(Gray8 t, double angle, int step, bool ellipse)
+            /// <summary>Offsets between pixels, the image sampled bilinearly (exact), or null.</summary>
+            public float[] Fx, Fy;
+
+            public Pattern(Gray8 t, double angle, int step, bool ellipse, bool exact = false)
             {
+                var fx = new List<float>();
+                var fy = new List<float>();
                 double rad = angle * Math.PI / 180, c = Math.Cos(rad), s = Math.Sin(rad);
                 var dx = new List<int>();
                 var dy = new List<int>();
@@ -44,11 +50,14 @@ namespace EVSArithmCaller
                         double du = u - t.Width / 2, dv = v - t.Height / 2;
                         if (ellipse && (du + 0.5) * (du + 0.5) / (a * a) + (dv + 0.5) * (dv + 0.5) / (b * b) > 1)
                             continue;
-                        int x = (int)Math.Round(du * c - dv * s), y = (int)Math.Round(du * s + dv * c);
+                        double ex = du * c - dv * s, ey = du * s + dv * c;
+                        int x = (int)Math.Round(ex), y = (int)Math.Round(ey);
                         dx.Add(x);
                         dy.Add(y);
+                        fx.Add((float)ex);
+                        fy.Add((float)ey);
                         value.Add(t[u, v]);
-                        Reach = Math.Max(Reach, Math.Max(Math.Abs(x), Math.Abs(y)));
+                        Reach = Math.Max(Reach, Math.Max(Math.Abs(x), Math.Abs(y)) + (exact ? 1 : 0));
                     }
                 double mean = 0;
                 foreach (double x in value)
@@ -59,6 +68,11 @@ namespace EVSArithmCaller
                     Energy += x * x;
                 Dx = dx.ToArray();
                 Dy = dy.ToArray();
+                if (exact)
+                {
+                    Fx = fx.ToArray();
+                    Fy = fy.ToArray();
+                }
             }
 
             /// <summary>The correlation with the image at centre (x,y); every offset must be inside.</summary>
@@ -69,7 +83,7 @@ namespace EVSArithmCaller
                 byte[] data = img.Data;
                 for (int k = 0; k < n; k++)
                 {
-                    int i = data[(y + Dy[k]) * w + x + Dx[k]];
+                    double i = Fx != null ? img.Sample(x + Fx[k], y + Fy[k]) : data[(y + Dy[k]) * w + x + Dx[k]];
                     si += i;
                     sii += i * i;
                     sit += i * Value[k];
@@ -92,8 +106,10 @@ namespace EVSArithmCaller
         /// </summary>
         public static List<Hit> Find(Gray8 img, Gray8 tmpl, int level, double maxAngle, double minScore, int maxCount, bool ellipse)
         {
-            int f = 1 << Math.Max(0, Math.Min(level, 5));
-            while (f > 1 && Math.Min(tmpl.Width, tmpl.Height) / f < 8)
+            int side = Math.Min(tmpl.Width, tmpl.Height), f = 1 << Math.Max(0, Math.Min(level, 5));
+            while (side / (2 * f) >= 16)
+                f *= 2;
+            while (f > 1 && side / f < 8)
                 f /= 2;
             Gray8 smallImg = Reduce(img, f), smallTmpl = Reduce(tmpl, f);
             double coarseStep = maxAngle <= 0 ? 1 : Math.Min(maxAngle, StepFor(smallTmpl));
@@ -136,18 +152,34 @@ namespace EVSArithmCaller
                                 peak = best[yy * smallImg.Width + xx] <= score;
                         }
                     if (peak)
-                        candidates.Add(new Hit { X = x * f + (f - 1) / 2.0, Y = y * f + (f - 1) / 2.0, Angle = bestAngle[y * smallImg.Width + x], Score = score });
+                        candidates.Add(new Hit { X = x, Y = y, Angle = bestAngle[y * smallImg.Width + x], Score = score });
                 }
             candidates.Sort((a, b) => b.Score.CompareTo(a.Score));
-            double apart = Math.Min(tmpl.Width, tmpl.Height) / 2.0;
-            candidates = Distinct(candidates, apart, (int)Math.Min(int.MaxValue, Math.Max(16L, maxCount * 4L)));
+            double apart = side / 2.0;
+            candidates = Distinct(candidates, apart / f, (int)Math.Min(int.MaxValue, Math.Max(4L, maxCount * 4L)));
 
-            int step = (int)Math.Max(1, Math.Ceiling(Math.Sqrt(tmpl.Width * tmpl.Height / 4000.0)));
-            double fineStep = maxAngle <= 0 ? 0 : Math.Min(coarseStep, StepFor(tmpl));
+            // Each hit is followed down the pyramid, halving the reduction at each step.
+            var levels = new Dictionary<int, Gray8[]> { [f] = new[] { smallImg, smallTmpl } };
+            for (int g = f / 2; g >= 1; g /= 2)
+                levels[g] = new[] { Reduce(img, g), Reduce(tmpl, g) };
             var hits = new List<Hit>();
             foreach (Hit c in candidates)
             {
-                Hit h = Refine(img, tmpl, c, f, coarseStep, fineStep, maxAngle, step, ellipse);
+                Hit h = c;
+                double span = coarseStep;
+                for (int g = f / 2; g >= 1; g /= 2)
+                {
+                    double step = maxAngle <= 0 ? 0 : Math.Min(span, StepFor(levels[g][1]));
+                    h = Around(levels[g][0], levels[g][1], 2 * h.X + 0.5, 2 * h.Y + 0.5, 2, h.Angle, span, step, maxAngle, ellipse);
+                    span = step;
+                }
+                h = Around(img, tmpl, h.X, h.Y, 1, h.Angle, span, span / 4, maxAngle, ellipse, true);
+                if (double.IsNegativeInfinity(h.Score))
+                    continue;
+                var top = new Pattern(tmpl, h.Angle, Sampling(tmpl), ellipse, true);
+                int bx = (int)h.X, by = (int)h.Y;
+                h.X += Vertex(top, img, bx, by, 1, 0);
+                h.Y += Vertex(top, img, bx, by, 0, 1);
                 if (h.Score >= minScore)
                     hits.Add(h);
             }
@@ -155,41 +187,35 @@ namespace EVSArithmCaller
             return Distinct(hits, apart, maxCount);
         }
 
-        /// <summary>
-        /// Searches the template around a coarse hit at full size: places within f + 1 pixels and
-        /// angles within a coarse step (by fine steps), then places within one pixel and angles
-        /// within a fine step (by quarter steps); the place is finished by a parabola through the
-        /// neighbouring scores.
-        /// </summary>
-        private static Hit Refine(Gray8 img, Gray8 tmpl, Hit c, int f, double coarseStep, double fineStep, double maxAngle, int step, bool ellipse)
+        /// <summary>Every n-th template pixel in each direction, so that about 4000 are compared.</summary>
+        private static int Sampling(Gray8 t)
         {
-            var result = new Hit { X = Math.Round(c.X), Y = Math.Round(c.Y), Angle = c.Angle, Score = double.NegativeInfinity };
-            var passes = new[] { (Radius: f + 1, Span: coarseStep, Step: fineStep), (Radius: 1, Span: fineStep, Step: fineStep / 4) };
-            foreach (var pass in passes)
+            return (int)Math.Max(1, Math.Ceiling(Math.Sqrt(t.Width * t.Height / 4000.0)));
+        }
+
+        /// <summary>
+        /// The best place of tmpl in img within radius pixels of (x,y), turned within span of
+        /// angle by steps of step (and within maxAngle); Score is −∞ when the template fits
+        /// nowhere. exact samples the image between pixels.
+        /// </summary>
+        private static Hit Around(Gray8 img, Gray8 tmpl, double x, double y, int radius, double angle, double span, double step, double maxAngle, bool ellipse,
+            bool exact = false)
+        {
+            var result = new Hit { X = x, Y = y, Angle = angle, Score = double.NegativeInfinity };
+            int x0 = (int)Math.Round(x), y0 = (int)Math.Round(y), n = maxAngle <= 0 || step <= 0 ? 0 : (int)Math.Ceiling(span / step), sampling = Sampling(tmpl);
+            for (int a = -n; a <= n; a++)
             {
-                int x0 = (int)result.X, y0 = (int)result.Y, n = maxAngle <= 0 ? 0 : (int)Math.Ceiling(pass.Span / pass.Step);
-                double centre = result.Angle;
-                for (int a = -n; a <= n; a++)
-                {
-                    double angle = Math.Max(-maxAngle, Math.Min(maxAngle, centre + a * pass.Step));
-                    var p = new Pattern(tmpl, angle, step, ellipse);
-                    for (int y = y0 - pass.Radius; y <= y0 + pass.Radius; y++)
-                        for (int x = x0 - pass.Radius; x <= x0 + pass.Radius; x++)
+                double turn = Math.Max(-maxAngle, Math.Min(maxAngle, angle + a * step));
+                var p = new Pattern(tmpl, turn, sampling, ellipse, exact);
+                for (int yy = y0 - radius; yy <= y0 + radius; yy++)
+                    for (int xx = x0 - radius; xx <= x0 + radius; xx++)
+                        if (p.Fits(img, xx, yy))
                         {
-                            if (!p.Fits(img, x, y))
-                                continue;
-                            double score = p.Score(img, x, y);
+                            double score = p.Score(img, xx, yy);
                             if (score > result.Score)
-                                result = new Hit { X = x, Y = y, Angle = angle, Score = score };
+                                result = new Hit { X = xx, Y = yy, Angle = turn, Score = score };
                         }
-                }
-                if (double.IsNegativeInfinity(result.Score))
-                    return result;
             }
-            var best = new Pattern(tmpl, result.Angle, step, ellipse);
-            int bx = (int)result.X, by = (int)result.Y;
-            result.X += Vertex(best, img, bx, by, 1, 0);
-            result.Y += Vertex(best, img, bx, by, 0, 1);
             return result;
         }
 

@@ -176,6 +176,11 @@ namespace SysaLix.Tests
             {
                 corrector.InputProperties["LoadTemplate"].Value = true;
             }
+            if (corrector.InputProperties.ContainsKey("AccelerateRatio"))
+            {
+                // Searched on the image halved: the shift found is doubled back.
+                corrector.InputProperties["AccelerateRatio"].Value = 1;
+            }
             var region = new PointF(60, 45);
             IAlgorithmTool dependent = Tool("GraspLine", null, (Bitmap)current.Clone(), new GraspLineRoi { Location = region, Width = 20, Height = 10 });
             dependent.Id = "102";
