@@ -30,8 +30,9 @@ namespace EVSArithmCaller
         /// All-angle match of the template registered as templateId (EVSArithmCallerUtility /
         /// PositionCorrectMatch.loadTemplate) with its centre inside search, turned by at most
         /// angleRange either way: the best pose whose share of agreeing edge features reaches
-        /// minProfileMatchRatio, Reliability its gray correlation. Reliability is 0 when no pose
-        /// reaches the ratio; null on error. maxResults is not used (one result).
+        /// minProfileMatchRatio, Reliability its gray correlation (at least 0.001, so that it counts
+        /// as found). Reliability is 0 when no pose reaches the ratio; null on error. maxResults is
+        /// not used (one result).
         /// </summary>
         public MatchInfo matchGray8(int templateId, Bitmap img, float angleRange, float minProfileMatchRatio, int maxResults, Rectangle search)
         {
