@@ -606,27 +606,33 @@ namespace PictureProcessCaller
                 return Fail("未选择检测方向");
             if (!light && !dark)
                 return Fail("未选择检测类型");
+            return Process(image, false, g => Details(g, maxDetailWidth, x, y, light, dark));
+        }
+
+        /// <summary>
+        /// The detail map of findDetail: bright details v − opening plus dark details closing − v,
+        /// 1-D windows of maxDetailWidth + 1 along X and/or Y, so details no wider than that remain.
+        /// </summary>
+        internal static Gray8 Details(Gray8 g, int maxDetailWidth, bool x, bool y, bool light, bool dark)
+        {
             int before = (maxDetailWidth + 1) / 2, after = maxDetailWidth - before;
             // Min/max windows give the same result whether they shrink or repeat the border value,
             // so paddingOnBoard does not change the outcome here.
-            Func<Gray8, bool, bool, Gray8> morph = (g, horizontal, opening) => GrayFilters.MinMax1D(
-                GrayFilters.MinMax1D(g, before, after, horizontal, !opening), after, before, horizontal, opening);
-            Func<Gray8, bool, Gray8> background = (g, opening) =>
+            Func<Gray8, bool, bool, Gray8> morph = (p, horizontal, opening) => GrayFilters.MinMax1D(
+                GrayFilters.MinMax1D(p, before, after, horizontal, !opening), after, before, horizontal, opening);
+            Func<bool, Gray8> background = opening =>
             {
                 if (x && y)
                     return GrayFilters.Combine(morph(g, true, opening), morph(g, false, opening),
                         (a, b) => opening ? Math.Min(a, b) : Math.Max(a, b));
                 return morph(g, x, opening);
             };
-            return Process(image, false, g =>
-            {
-                var result = new Gray8(g.Width, g.Height);
-                if (light)
-                    result = GrayFilters.Combine(result, GrayFilters.Combine(g, background(g, true), (v, b) => v - b), (r, d) => r + d);
-                if (dark)
-                    result = GrayFilters.Combine(result, GrayFilters.Combine(background(g, false), g, (b, v) => b - v), (r, d) => r + d);
-                return result;
-            });
+            var result = new Gray8(g.Width, g.Height);
+            if (light)
+                result = GrayFilters.Combine(result, GrayFilters.Combine(g, background(true), (v, b) => v - b), (r, d) => r + d);
+            if (dark)
+                result = GrayFilters.Combine(result, GrayFilters.Combine(background(false), g, (b, v) => b - v), (r, d) => r + d);
+            return result;
         }
 
         /// <summary>
