@@ -22,7 +22,8 @@ namespace EVSArithmCaller
         /// <summary>
         /// Detail detection: dst receives, per pixel, how much brighter (bright) and/or darker (dark)
         /// it is than its background, for details whose thickness along X (scanX) and/or Y (scanY)
-        /// lies in [minThickness, maxThickness]; pixels below contrast or where mask is 0 are 0.
+        /// lies in [minThickness, maxThickness] (and within a third of the image); pixels below
+        /// contrast or where mask is 0 are 0.
         /// The image is reduced by accDegree + 1 for the search. dst is reused when it is an 8-bit
         /// bitmap of the size of src, otherwise replaced.
         /// </summary>
@@ -37,8 +38,11 @@ namespace EVSArithmCaller
                 return Fail("未选择检测类型");
             if (maxThickness < 1 || minThickness > maxThickness)
                 return Fail("瑕疵粗细范围无效");
-            int f = Math.Max(0, accDegree) + 1, max = Math.Max(1, maxThickness / f), min = minThickness / f;
+            int f = Math.Max(0, accDegree) + 1, min = minThickness / f;
             var g = Shrink(src, f);
+            // The background window reaches at most a third of the scanned size, so larger details
+            // fade into the background rather than the whole line becoming one.
+            int max = Math.Max(1, Math.Min(maxThickness / f, Math.Min(scanX ? g.Width : int.MaxValue, scanY ? g.Height : int.MaxValue) / 3));
             var map = PictureProcessArithm.Details(g, max, scanX, scanY, bright, dark);
             if (min > 1)
                 map = GrayFilters.Combine(map, PictureProcessArithm.Details(g, min - 1, scanX, scanY, bright, dark), (a, b) => a - b);
@@ -132,8 +136,9 @@ namespace EVSArithmCaller
         /// Scratches: line-shaped details no thicker than maxThickness that differ from the
         /// background by at least contrast (scratchType -1 dark, 1 bright, 0 both), inside roi,
         /// outside ng and where mask is not 0. A probe of probeLength pixels is turned about each
-        /// such pixel (in steps of 5° × (accDegree + 1)); where the share of detail pixels on it
-        /// reaches possibility, they belong to a scratch. The image is reduced by imgAccDegree.
+        /// such pixel (in finer steps for a longer probe, coarser ones for a higher accDegree); where
+        /// the share of detail pixels on it reaches possibility, they belong to a scratch. The image
+        /// is reduced by imgAccDegree.
         /// Scratches of at least minSize pixels are returned, at most maxNum.
         /// </summary>
         public bool findScratch(Bitmap img, int probeLength, float possibility, int maxThickness, int contrast, int scratchType,
@@ -157,14 +162,17 @@ namespace EVSArithmCaller
                     int ix = Math.Min(img.Width - 1, x * f + f / 2), iy = Math.Min(img.Height - 1, y * f + f / 2);
                     candidate[y * w + x] = detail[x, y] >= Math.Max(1, contrast) && inside[iy * img.Width + ix] && (m == null || m[ix, iy] != 0);
                 }
-            int half = Math.Max(1, probeLength / f / 2), step = 5 * (Math.Max(0, accDegree) + 1);
+            // At accDegree 1 the probe's end moves about a pixel from one angle to the next.
+            int half = Math.Max(1, probeLength / f / 2);
+            double step = Math.Atan(1.0 / half) * 180 / Math.PI * (Math.Max(0, accDegree) + 1) / 2;
             var marked = new Gray8(w, h);
             for (int p = 0; p < candidate.Length; p++)
             {
                 if (!candidate[p] || marked.Data[p] != 0)
                     continue;
-                int px = p % w, py = p / w, bestAngle = -1, bestCount = 0;
-                for (int a = 0; a < 180; a += step)
+                int px = p % w, py = p / w, bestCount = 0;
+                double bestAngle = 0;
+                for (double a = 0; a < 180; a += step)
                 {
                     double c = Math.Cos(a * Math.PI / 180), s = Math.Sin(a * Math.PI / 180);
                     int count = 0;
