@@ -26,9 +26,11 @@ namespace EVSArithmCaller
         /// (1 dark→bright, -1 bright→dark, 0 either). Within a run of such steps the strongest one is
         /// taken. With stabilize, the new level must hold for stabilizeWidth samples after the edge,
         /// otherwise the edge is taken as interference and the search goes on. subPixelDegree &gt; 0
-        /// refines the position by a parabola through the step strengths.
+        /// refines the position by a parabola through the step strengths. The search starts at sample
+        /// from.
         /// </summary>
-        public static float FindEdge(float[] p, int scanType, int contrast, int denoise, bool stabilize, int stabilizeWidth, int subPixelDegree)
+        public static float FindEdge(float[] p, int scanType, int contrast, int denoise, bool stabilize, int stabilizeWidth, int subPixelDegree,
+            int from = 0)
         {
             int n = p.Length, w = Math.Max(1, denoise);
             if (n < 2)
@@ -43,7 +45,7 @@ namespace EVSArithmCaller
             double threshold = Math.Max(1, contrast);
             Func<int, int> polarity = k =>
                 (scanType >= 0 && step[k] >= threshold) ? 1 : (scanType <= 0 && step[k] <= -threshold) ? -1 : 0;
-            for (int k = 0; k < n - 1; k++)
+            for (int k = Math.Max(0, from); k < n - 1; k++)
             {
                 int sign = polarity(k);
                 if (sign == 0)

@@ -317,6 +317,8 @@ namespace SysaLix.EVSLib.Settings
         public int IntervalInSeconds4CleaningDetectionFinishedProjects { get; set; } = 5;
 
         public bool TextValue4NgValueInFileOutput { get; set; } = true;
+
+        public int DecimalPlaceNumber { get; set; } = 3;
         
         [JsonIgnore]
         public string Password { get; set; } = string.Empty;

@@ -1,5 +1,4 @@
 using SysaLix.EVSCore.Common;
-using SysaLix.EVSCore.Pipeline;
 using SysaLix.PluginCore.Json;
 using System.Collections.Generic;
 using System.Drawing;
@@ -10,7 +9,6 @@ using SysaLix.EVSCore.GraspRoi;
 using System;
 using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Common.Property;
-using SysaLix.EVSCore.Pipeline.Parser;
 using SysaLix.EVSCore.Shape;
 
 namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement

@@ -26,7 +26,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
         /// index used in DoRun must match these slots.
         /// </summary>
         static readonly InputProperty[] InputList = GetSmartRoiProperties<GraspCircleRoi>(0, 1)
-            .Union(GetSmartRoiProperties<GraspCircleRoi>(1, 2), array => array)
+            .Union(GetSmartRoiProperties<GraspCircleRoi>(1, 2))
             .Union(new[]
             {
                 new InputProperty

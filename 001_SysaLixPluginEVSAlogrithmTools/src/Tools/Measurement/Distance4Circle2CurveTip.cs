@@ -26,7 +26,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
         /// GraspLine is called with index 1 to match.
         /// </summary>
         static readonly InputProperty[] InputList = GetSmartRoiProperties<GraspCircleRoi>(0, 1)
-            .Union(GetSmartRoiProperties<GraspLineRoi>(1, 2), array => array)
+            .Union(GetSmartRoiProperties<GraspLineRoi>(1, 2))
             .Union(new[] {
                 new InputProperty
                 {

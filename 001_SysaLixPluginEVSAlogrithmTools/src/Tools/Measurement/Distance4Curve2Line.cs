@@ -1,13 +1,9 @@
 using SysaLix.EVSCore.AlgorithmTools;
-using SysaLix.EVSCore.Binary;
-using SysaLix.EVSCore.Command.Custom;
 using SysaLix.EVSCore.Common;
 using SysaLix.EVSCore.Common.Property;
 using SysaLix.EVSCore.GraspRoi;
 using SysaLix.EVSCore.Shape;
-using SysaLix.EVSCore.Shape2;
 using SysaLix.Geometry;
-using SysaLix.PictureProcessor.Public;
 using SysaLix.PluginCore.Json;
 using System;
 using System.Collections.Generic;

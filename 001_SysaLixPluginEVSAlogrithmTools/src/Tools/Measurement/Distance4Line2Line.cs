@@ -2,7 +2,6 @@ using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Common;
 using SysaLix.EVSCore.Common.Property;
 using SysaLix.EVSCore.GraspRoi;
-using SysaLix.EVSCore.Models;
 using SysaLix.EVSCore.Shape;
 using SysaLix.Geometry;
 using SysaLix.PluginCore.Json;

@@ -1,12 +1,8 @@
 using SysaLix.EVSCore.AlgorithmTools;
-using SysaLix.EVSCore.Automation.Topology;
 using SysaLix.EVSCore.Common;
-using SysaLix.EVSCore.Common.Graph;
 using SysaLix.EVSCore.Common.Property;
-using SysaLix.EVSCore.Common.ROI;
 using SysaLix.EVSCore.GraspRoi;
 using SysaLix.EVSCore.Shape;
-using SysaLix.EVSCore.Vision.BlobAnalyzer;
 using SysaLix.EVSLib.Settings;
 using SysaLix.Geometry;
 using SysaLix.PluginCore.Json;

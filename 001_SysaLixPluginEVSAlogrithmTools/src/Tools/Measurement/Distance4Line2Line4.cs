@@ -1,4 +1,3 @@
-using SysaLix.EVSArithm;
 using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Common;
 using SysaLix.EVSCore.Common.Property;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using SysaLix.EVSCore.AlgorithmTools;
-using SysaLix.LeEngine.Data;
 using SysaLix.Geometry;
 
 using SysaLix.EVSCore.Common;
@@ -15,18 +14,8 @@ using SysaLix.PluginCore.Json;
 using System.Windows.Forms;
 using SysaLix.Log;
 
-using SysaLix.EVSCore.Arithmetic.Binarizer;
 using SysaLix.EVSCore;
-using SysaLix.EVSDto;
-using SysaLix.EVSCore.Arithmetic.Connectivity;
 
-using SysaLix.EVSCore.AlgorithmTools.AblumenTools;
-using SysaLix.EVSCore.Arithmetic.Measurement;
-using static SysaLix.PictureProcessor.PictureProcessContext;
-using SysaLix.EVSCore.RoiAlgorithm;
-using SysaLix.BarCode;
-using SysaLix.Geometry.Origins;
-using SysaLix.LeEngine;
 
 namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
 {

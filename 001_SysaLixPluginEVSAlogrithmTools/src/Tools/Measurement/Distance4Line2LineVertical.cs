@@ -1,9 +1,7 @@
 using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Common;
 using SysaLix.EVSCore.Common.Property;
-using SysaLix.EVSCore.AlgorithmTools.Helper;
 using SysaLix.EVSCore.Shape;
-using SysaLix.Geometry.Shape.LineIn2D;
 using SysaLix.PluginCore.Json;
 using System;
 using System.Collections.Generic;

@@ -5,13 +5,10 @@ using System.Drawing;
 using SysaLix.PluginCore.Json;
 using SysaLix.Geometry;
 using SysaLix.EVSCore.Common;
-using SysaLix.EVSCore.Arithms;
 using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Common.Property;
 using SysaLix.EVSCore.GraspRoi;
-using SysaLix.PictureProcessor.Caliper;
 using SysaLix.EVSCore.Shape;
-using SysaLix.PictureProcessor.Prob;
 
 namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
 {

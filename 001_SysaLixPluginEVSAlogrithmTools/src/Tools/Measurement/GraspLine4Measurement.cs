@@ -1,15 +1,9 @@
-using SysaLix.EVSCore.Cache.ImageOperationCache;
 using SysaLix.EVSCore.GraspRoi;
 using SysaLix.EVSCore.Common;
 using SysaLix.EVSCore.Common.Property;
-using SysaLix.EVSCore.PhysicalMeasurement;
-using SysaLix.EVSCore.PhysicalMeasurement.Camera;
-using SysaLix.EVSCore.PointGetting;
 using SysaLix.EVSCore.Shape;
 using SysaLix.Geometry;
-using SysaLix.PictureProcessor;
 using SysaLix.PluginCore.Json;
-using LORVILORBarCodeCaller;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -89,7 +83,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
                 {
                     GetSmartRoiProperties<GraspLineRoi>(0)
                 },
-            }.SelectMany(array => array).ToArray();
+            }.SelectMany(array => array.SelectMany(properties => properties)).ToArray();
         }
 
         public override InputProperty[] GetInputProperties()

@@ -116,6 +116,13 @@ namespace SysaLix.EVSCore.AlgorithmTools
         [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Reuse)]
         public Dictionary<string, OutputPropertyValue> OutputProperties { get; } = new Dictionary<string, OutputPropertyValue>();
 
+        /// <summary>The same dictionaries under the names some tools use.</summary>
+        protected Dictionary<string, PropertyValue> Inputs => InputProperties;
+
+        protected Dictionary<string, OutputPropertyValue> Outputs => OutputProperties;
+
+        protected Dictionary<string, OutputPropertyValue> _outputProperties => OutputProperties;
+
         /// <summary>True when the last run failed or a judged output is outside its limits.</summary>
         [JsonIgnore]
         public bool IsNg => _lastRunFailed
