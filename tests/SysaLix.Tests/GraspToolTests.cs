@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.GraspRoi;
 using Xunit;
@@ -20,19 +21,27 @@ namespace SysaLix.Tests
         /// <summary>A bright disc of radius 12 around (20, 20) on a dark background.</summary>
         private static int Disc(int x, int y) => (x - 20) * (x - 20) + (y - 20) * (y - 20) <= 144 ? 220 : 30;
 
-        private static IAlgorithmTool Run(string code, IRoiData roi, Func<int, int, int> image)
+        /// <summary>The tool of that code from the factory, with its regions (in order) and image set.</summary>
+        internal static IAlgorithmTool Create(string code, Bitmap image, params IRoiData[] rois)
         {
             IAlgorithmTool tool = PreprocessorTests.Factory.GetAlgorithm(code);
-            ((ICanvasToolRequired)tool).CanvasTools = new List<CanvasToolInfo> { new CanvasToolInfo(roi, Guid.NewGuid().ToString()) };
-            tool.SetImage(PreprocessorTests.Gray(image));
+            ((ICanvasToolRequired)tool).CanvasTools = rois.Select(roi => new CanvasToolInfo(roi, Guid.NewGuid().ToString())).ToList();
+            tool.SetImage(image);
+            return tool;
+        }
 
+        /// <summary>Runs the tool, which must succeed.</summary>
+        internal static IAlgorithmTool Run(IAlgorithmTool tool)
+        {
             var result = tool.Run();
 
             Assert.True(result.Success, result.Message);
             return tool;
         }
 
-        private static double Output(IAlgorithmTool tool, string code) => Convert.ToDouble(tool.OutputProperties[code].Value);
+        private static IAlgorithmTool Run(string code, IRoiData roi, Func<int, int, int> image) => Run(Create(code, PreprocessorTests.Gray(image), roi));
+
+        internal static double Output(IAlgorithmTool tool, string code) => Convert.ToDouble(tool.OutputProperties[code].Value);
 
         [Fact]
         public void GraspLineFindsAVerticalEdge()
