@@ -82,170 +82,218 @@ namespace SysaLix.Tests
 
         #region lines and angles
 
-        [Fact]
-        public void LineAngleToolsMeasureTwoLinesAt30Degrees()
-        {
-            Bitmap wedge = Scene(Wedge());
-            GraspLineRoi flat = Line(60, 100, 90), slope = Line(150, 71, 90);
+        private static Bitmap Wedged => Scene(Wedge());
 
-            Assert.InRange(Run("Angle4Lines", "AngleBetweenEdges", wedge, flat, slope), 29, 31);
-            Assert.InRange(Run("CenterLine4LinesByEdges", "AngleBetweenEdges", wedge, flat, slope), 29, 31);
-            Assert.InRange(Run("CenterLine4LinesByCrosses", "AngleBetweenEdges", wedge,
-                Point(40, 100, 90), Point(80, 100, 90), Point(130, 83, 90), Point(170, 60, 90)), 29, 31);
-            Assert.InRange(Run("LineByCross2Cross", "Angle", wedge, Point(130, 83, 90), Point(170, 60, 90)), 29, 31);
-            Assert.InRange(Run("GraspLine4Measurement", "Angle", wedge, Line(150, 71, 270)), 29, 31);
-        }
+        /// <summary>The flat edge and the edge at 30° of the wedge.</summary>
+        private static GraspLineRoi Flat => Line(60, 100, 90);
+
+        private static GraspLineRoi Slope => Line(150, 71, 90);
 
         [Fact]
-        public void LineAngleToolSaysWhenItFindsNoLine()
-        {
-            Ng("抓边1失败：检测到的边缘点不足，无法拟合直线", "Angle4Lines", Scene(), Line(60, 100, 90), Line(150, 71, 90));
-        }
+        public void Angle4LinesMeasures30Degrees() => Assert.InRange(Run("Angle4Lines", "AngleBetweenEdges", Wedged, Flat, Slope), 29, 31);
+
+        [Fact]
+        public void CenterLine4LinesByEdgesMeasures30Degrees() =>
+            Assert.InRange(Run("CenterLine4LinesByEdges", "AngleBetweenEdges", Wedged, Flat, Slope), 29, 31);
+
+        [Fact]
+        public void CenterLine4LinesByCrossesMeasures30Degrees() => Assert.InRange(Run("CenterLine4LinesByCrosses", "AngleBetweenEdges", Wedged,
+            Point(40, 100, 90), Point(80, 100, 90), Point(130, 83, 90), Point(170, 60, 90)), 29, 31);
+
+        [Fact]
+        public void LineByCross2CrossMeasures30Degrees() =>
+            Assert.InRange(Run("LineByCross2Cross", "Angle", Wedged, Point(130, 83, 90), Point(170, 60, 90)), 29, 31);
+
+        [Fact]
+        public void GraspLine4MeasurementMeasures30Degrees() => Assert.InRange(Run("GraspLine4Measurement", "Angle", Wedged, Line(150, 71, 270)), 29, 31);
+
+        [Fact]
+        public void LineAngleToolSaysWhenItFindsNoLine() => Ng("抓边1失败：检测到的边缘点不足，无法拟合直线", "Angle4Lines", Scene(), Flat, Slope);
 
         #endregion
 
         #region intersections and centres
 
         [Fact]
-        public void IntersectionAndCentreToolsFindThePointsOfASquare()
-        {
-            Bitmap square = Square;
-
-            Assert.InRange(Run("Intersection4Lines", "Intersection_X", square, Left, Top), 59, 60);
-            Assert.InRange(Run("CenterPoint4Quadrangle", "Intersection_X", square, Left, Top, Right, Bottom), 99, 100);
-            Assert.InRange(Run("CenterPoint4Cross2Cross", "Intersection_X", square, Point(60, 100), Point(140, 100)), 99, 100);
-            Assert.InRange(Run("Pedal4Cross2Line", "Pedal_X", square, Point(100, 60, 90), Right), 139, 140);
-            Assert.InRange(Run("CenterPoint4Triangle", "Intersection_X", Scene((x, y) => x >= 60 && y >= 60 && x + y < 240),
-                Left, Top, Line(120, 120)), 99, 101);
-        }
+        public void Intersection4LinesFindsACorner() => Assert.InRange(Run("Intersection4Lines", "Intersection_X", Square, Left, Top), 59, 60);
 
         [Fact]
-        public void IntersectionToolSaysWhenItFindsNoLine()
-        {
-            Ng("抓边1失败：检测到的边缘点不足，无法拟合直线", "Intersection4Lines", Scene(), Left, Top);
-        }
+        public void CenterPoint4QuadrangleFindsTheCentre() =>
+            Assert.InRange(Run("CenterPoint4Quadrangle", "Intersection_X", Square, Left, Top, Right, Bottom), 99, 100);
+
+        [Fact]
+        public void CenterPoint4Cross2CrossFindsTheMiddle() =>
+            Assert.InRange(Run("CenterPoint4Cross2Cross", "Intersection_X", Square, Point(60, 100), Point(140, 100)), 99, 100);
+
+        [Fact]
+        public void Pedal4Cross2LineFindsTheFoot() => Assert.InRange(Run("Pedal4Cross2Line", "Pedal_X", Square, Point(100, 60, 90), Right), 139, 140);
+
+        [Fact]
+        public void CenterPoint4TriangleFindsTheCentre() => Assert.InRange(Run("CenterPoint4Triangle", "Intersection_X",
+            Scene((x, y) => x >= 60 && y >= 60 && x + y < 240), Left, Top, Line(120, 120)), 99, 101);
+
+        [Fact]
+        public void IntersectionToolSaysWhenItFindsNoLine() => Ng("抓边1失败：检测到的边缘点不足，无法拟合直线", "Intersection4Lines", Scene(), Left, Top);
 
         #endregion
 
         #region distances
 
         [Fact]
-        public void DistanceToolsMeasureTheSidesOfASquare()
-        {
-            Bitmap square = Square;
-
-            Assert.InRange(Run("Distance4Cross2Cross", "Distance", square, Point(60, 100), Point(140, 100)), 79, 81);
-            Assert.InRange(Run("Distance4Cross2Line", "Distance", square, Point(60, 100), Right), 79, 81);
-            Assert.InRange(Run("Distance4CrossCenter2Line", "Distance", square, Point(60, 80), Point(60, 120), Right), 79, 81);
-            Assert.InRange(Run("Distance4Cross2Line2", "Distance", square, Left, Top, Bottom), 79, 81);
-            Assert.InRange(Run("Distance4Line2Line", "Distance", square, Left, Right), 79, 81);
-            Assert.InRange(Run("Distance4Line2LineCenter", "Distance", square, Left, Right), 79, 81);
-            Assert.InRange(Run("Distance4Line2LineHorizon", "Distance", square, Left, Right), 79, 81);
-            Assert.InRange(Run("Distance4Line2LineVertical", "Distance", square, Top, Bottom), 79, 81);
-        }
+        public void Distance4Cross2CrossMeasures80() => Assert.InRange(Run("Distance4Cross2Cross", "Distance", Square, Point(60, 100), Point(140, 100)), 79, 81);
 
         [Fact]
-        public void PairedLineToolsMeasureEveryPair()
-        {
-            Bitmap square = Square;
-
-            Assert.InRange(Run("Distance4Line2Line2", "Distance2", square, Left, Right, Top, Bottom), 79, 81);
-            Assert.InRange(Run("Distance4Line2Line4", "Distance4", square, Enumerable.Repeat(new[] { Left, Right }, 4).SelectMany(pair => pair).ToArray()), 79, 81);
-            Assert.InRange(Run("Distance4Line2Line8", "Distance8", square, Enumerable.Repeat(new[] { Top, Bottom }, 8).SelectMany(pair => pair).ToArray()), 79, 81);
-        }
+        public void Distance4Cross2LineMeasures80() => Assert.InRange(Run("Distance4Cross2Line", "Distance", Square, Point(60, 100), Right), 79, 81);
 
         [Fact]
-        public void QuadrangleCentreToolsMeasureFromTheCentreOfASquare()
-        {
-            Assert.InRange(Run("Distance4QuadrangleCenter2Line", "Distance", Scene(Box(60, 60, 140, 140), Box(180, 0, 200, 200)),
-                Left, Top, Right, Bottom, Line(180, 100)), 79, 81);
-            Assert.InRange(Run("Distance4QuadrangleCenter2Circle", "Distance", Scene(Box(60, 60, 140, 140), Disc(170, 170, 20)),
-                Left, Top, Right, Bottom, Circle(170, 170, 20)), 98, 100);
-            Assert.InRange(Run("Distance4QuadrangleCenters", "Distance", Scene(Box(20, 60, 80, 140), Box(120, 60, 180, 140)),
-                Line(20, 100), Line(50, 60, 90), Line(80, 100), Line(50, 140, 90),
-                Line(120, 100), Line(150, 60, 90), Line(180, 100), Line(150, 140, 90)), 99, 101);
-        }
+        public void Distance4CrossCenter2LineMeasures80() =>
+            Assert.InRange(Run("Distance4CrossCenter2Line", "Distance", Square, Point(60, 80), Point(60, 120), Right), 79, 81);
 
         [Fact]
-        public void CircleDistanceToolsMeasureFromTheCentres()
-        {
-            Bitmap discs = Scene(Disc(60, 60, 25), Disc(60, 140, 25), Box(150, 0, 200, 200));
-
-            Assert.InRange(Run("Distance4Circle2Circle", "Distance", discs, Circle(60, 60, 25), Circle(60, 140, 25)), 79, 81);
-            Assert.InRange(Run("Distance4Circle2Line", "Distance", discs, Circle(60, 60, 25), Line(150, 100)), 89, 90);
-            Assert.InRange(Run("Distance4CircleCenters2Line", "Distance", discs, Circle(60, 60, 25), Circle(60, 140, 25), Line(150, 100)), 89, 90);
-            Assert.InRange(Run("Distance4Cross2Circle", "Distance", discs, Point(150, 60), Circle(60, 60, 25)), 89, 90);
-            Assert.InRange(Run("CalcDistanceA", "DistanceA", discs, Line(150, 100), Circle(60, 60, 25), Circle(60, 140, 25)), 79, 81);
-        }
+        public void Distance4Cross2Line2Measures80() => Assert.InRange(Run("Distance4Cross2Line2", "Distance", Square, Left, Top, Bottom), 79, 81);
 
         [Fact]
-        public void CurveToolsMeasureToTheTips()
-        {
-            Bitmap bulges = Scene(Bulge(80, 60, 20), Bulge(80, 140, 30), Disc(160, 60, 20), Box(140, 0, 200, 30));
-            var upper = new GraspLineRoi { Location = new PointF(90, 60), Width = 40, Height = 60 };
-            var lower = new GraspLineRoi { Location = new PointF(95, 140), Width = 50, Height = 60 };
-
-            Assert.InRange(Run("Distance4Circle2CurveTip", "Distance", bulges, Circle(160, 60, 20), upper), 60, 62.5);
-            Assert.InRange(Run("Distance4CurveTips", "DistanceH", bulges, upper, lower), 9, 11);
-            Assert.InRange(Run("Distance4Curve2Line", "MinDistance", bulges, upper, Line(140, 15)), 39.5, 42);
-        }
+        public void Distance4Line2LineMeasures80() => Assert.InRange(Run("Distance4Line2Line", "Distance", Square, Left, Right), 79, 81);
 
         [Fact]
-        public void DistanceToolSaysWhenItFindsNoLine()
-        {
-            Ng("抓边1失败：检测到的边缘点不足，无法拟合直线", "Distance4Line2Line", Scene(), Left, Right);
-        }
+        public void Distance4Line2LineCenterMeasures80() => Assert.InRange(Run("Distance4Line2LineCenter", "Distance", Square, Left, Right), 79, 81);
+
+        [Fact]
+        public void Distance4Line2LineHorizonMeasures80() => Assert.InRange(Run("Distance4Line2LineHorizon", "Distance", Square, Left, Right), 79, 81);
+
+        [Fact]
+        public void Distance4Line2LineVerticalMeasures80() => Assert.InRange(Run("Distance4Line2LineVertical", "Distance", Square, Top, Bottom), 79, 81);
+
+        /// <summary>The regions of n pairs of lines, each pair the given two.</summary>
+        private static IRoiData[] Pairs(int n, IRoiData first, IRoiData second) => Enumerable.Repeat(new[] { first, second }, n).SelectMany(pair => pair).ToArray();
+
+        [Fact]
+        public void Distance4Line2Line2MeasuresEachPair() => Assert.InRange(Run("Distance4Line2Line2", "Distance2", Square, Pairs(2, Left, Right)), 79, 81);
+
+        [Fact]
+        public void Distance4Line2Line4MeasuresEachPair() => Assert.InRange(Run("Distance4Line2Line4", "Distance4", Square, Pairs(4, Left, Right)), 79, 81);
+
+        [Fact]
+        public void Distance4Line2Line8MeasuresEachPair() => Assert.InRange(Run("Distance4Line2Line8", "Distance8", Square, Pairs(8, Top, Bottom)), 79, 81);
+
+        [Fact]
+        public void Distance4QuadrangleCenter2LineMeasures80() => Assert.InRange(Run("Distance4QuadrangleCenter2Line", "Distance",
+            Scene(Box(60, 60, 140, 140), Box(180, 0, 200, 200)), Left, Top, Right, Bottom, Line(180, 100)), 79, 81);
+
+        [Fact]
+        public void Distance4QuadrangleCenter2CircleMeasures99() => Assert.InRange(Run("Distance4QuadrangleCenter2Circle", "Distance",
+            Scene(Box(60, 60, 140, 140), Disc(170, 170, 20)), Left, Top, Right, Bottom, Circle(170, 170, 20)), 98, 100);
+
+        [Fact]
+        public void Distance4QuadrangleCentersMeasures100() => Assert.InRange(Run("Distance4QuadrangleCenters", "Distance",
+            Scene(Box(20, 60, 80, 140), Box(120, 60, 180, 140)), Line(20, 100), Line(50, 60, 90), Line(80, 100), Line(50, 140, 90),
+            Line(120, 100), Line(150, 60, 90), Line(180, 100), Line(150, 140, 90)), 99, 101);
+
+        /// <summary>Discs of radius 25 around (60, 60) and (60, 140); bright right of x = 149.5.</summary>
+        private static Bitmap Discs => Scene(Disc(60, 60, 25), Disc(60, 140, 25), Box(150, 0, 200, 200));
+
+        [Fact]
+        public void Distance4Circle2CircleMeasures80() =>
+            Assert.InRange(Run("Distance4Circle2Circle", "Distance", Discs, Circle(60, 60, 25), Circle(60, 140, 25)), 79, 81);
+
+        [Fact]
+        public void Distance4Circle2LineMeasures89() => Assert.InRange(Run("Distance4Circle2Line", "Distance", Discs, Circle(60, 60, 25), Line(150, 100)), 89, 90);
+
+        [Fact]
+        public void Distance4CircleCenters2LineMeasures89() =>
+            Assert.InRange(Run("Distance4CircleCenters2Line", "Distance", Discs, Circle(60, 60, 25), Circle(60, 140, 25), Line(150, 100)), 89, 90);
+
+        [Fact]
+        public void Distance4Cross2CircleMeasures89() => Assert.InRange(Run("Distance4Cross2Circle", "Distance", Discs, Point(150, 60), Circle(60, 60, 25)), 89, 90);
+
+        [Fact]
+        public void CalcDistanceAMeasuresBetweenTheFeet() =>
+            Assert.InRange(Run("CalcDistanceA", "DistanceA", Discs, Line(150, 100), Circle(60, 60, 25), Circle(60, 140, 25)), 79, 81);
+
+        /// <summary>
+        /// Bulges with tips at (99.5, 60) and (109.5, 140), a disc around (160, 60) and an edge at
+        /// x = 139.5 above y = 30.
+        /// </summary>
+        private static Bitmap Bulges => Scene(Bulge(80, 60, 20), Bulge(80, 140, 30), Disc(160, 60, 20), Box(140, 0, 200, 30));
+
+        private static GraspLineRoi UpperCurve => new GraspLineRoi { Location = new PointF(90, 60), Width = 40, Height = 60 };
+
+        [Fact]
+        public void Distance4Circle2CurveTipMeasuresToTheTip() =>
+            Assert.InRange(Run("Distance4Circle2CurveTip", "Distance", Bulges, Circle(160, 60, 20), UpperCurve), 60, 62.5);
+
+        [Fact]
+        public void Distance4CurveTipsMeasuresBetweenTheTips() => Assert.InRange(Run("Distance4CurveTips", "DistanceH", Bulges,
+            UpperCurve, new GraspLineRoi { Location = new PointF(95, 140), Width = 50, Height = 60 }), 9, 11);
+
+        [Fact]
+        public void Distance4Curve2LineMeasuresFromTheTip() => Assert.InRange(Run("Distance4Curve2Line", "MinDistance", Bulges, UpperCurve, Line(140, 15)), 39.5, 42);
+
+        [Fact]
+        public void DistanceToolSaysWhenItFindsNoLine() => Ng("抓边1失败：检测到的边缘点不足，无法拟合直线", "Distance4Line2Line", Scene(), Left, Right);
 
         #endregion
 
         #region circles
 
-        [Fact]
-        public void CircleToolsMeasureARingOfRadii30And50()
-        {
-            Bitmap ring = Scene((x, y) => Disc(100, 100, 50)(x, y) && !Disc(100, 100, 30)(x, y));
-            GraspCircleRoi inner = Circle(100, 100, 30), outer = Circle(100, 100, 50);
-
-            Assert.InRange(Run("GraspCircle4Measurement", "Radius", ring, outer), 49.5, 51);
-            Assert.InRange(Run("GraspCircleBy3Crosses", "Radius", ring, Point(50, 100), Point(100, 50, 90), Point(150, 100)), 49.5, 51);
-            Assert.InRange(Run("CircularConcentricity", "Distance", ring, inner, outer), 0, 0.5);
-            Assert.InRange(Run("Distance4ConcentricCircles", "Distance", ring, inner, outer), 19, 21);
-            Assert.InRange(Run("RingRadius", "OuterRadius", ring, inner, outer), 49.5, 51);
-        }
+        /// <summary>A ring between the radii 30 and 50 around (100, 100).</summary>
+        private static Bitmap Ring => Scene((x, y) => Disc(100, 100, 50)(x, y) && !Disc(100, 100, 30)(x, y));
 
         [Fact]
-        public void CircleToolSaysWhenItFindsNoCircle()
-        {
+        public void GraspCircle4MeasurementMeasuresRadius50() => Assert.InRange(Run("GraspCircle4Measurement", "Radius", Ring, Circle(100, 100, 50)), 49.5, 51);
+
+        [Fact]
+        public void GraspCircleBy3CrossesMeasuresRadius50() =>
+            Assert.InRange(Run("GraspCircleBy3Crosses", "Radius", Ring, Point(50, 100), Point(100, 50, 90), Point(150, 100)), 49.5, 51);
+
+        [Fact]
+        public void CircularConcentricityOfARingIsNought() =>
+            Assert.InRange(Run("CircularConcentricity", "Distance", Ring, Circle(100, 100, 30), Circle(100, 100, 50)), 0, 0.5);
+
+        [Fact]
+        public void Distance4ConcentricCirclesMeasures20() =>
+            Assert.InRange(Run("Distance4ConcentricCircles", "Distance", Ring, Circle(100, 100, 30), Circle(100, 100, 50)), 19, 21);
+
+        [Fact]
+        public void RingRadiusMeasuresRadius50() => Assert.InRange(Run("RingRadius", "OuterRadius", Ring, Circle(100, 100, 30), Circle(100, 100, 50)), 49.5, 51);
+
+        [Fact]
+        public void CircleToolSaysWhenItFindsNoCircle() =>
             Ng("抓圆1失败：检测到的边缘点不足，无法拟合圆", "GraspCircle4Measurement", Scene(), Circle(100, 100, 50));
-        }
 
         #endregion
 
         #region widths
 
         [Fact]
-        public void WidthToolsMeasureTheWidthBetweenTwoEdges()
-        {
-            Assert.InRange(Run("EdgeWidth", "Width", Scene(Box(0, 80, 200, 120)), Rect(100, 100, 120, 60)), 39.5, 40.5);
-            Assert.InRange(Run("EdgeWidthWithAngle", "Width", Scene((x, y) => Math.Abs((x - 100) * Math.Cos(Math.PI / 6) + (y - 100) * Math.Sin(Math.PI / 6)) < 20),
-                Rect(100, 100, 80, 30, 30)), 39, 41);
-            Assert.InRange(Run("EdgeWidth4Circle", "Width", Scene((x, y) => Disc(100, 100, 60)(x, y) && !Disc(100, 100, 40)(x, y)), Sector(30, 70)), 19, 21);
-        }
+        public void EdgeWidthMeasures40() => Assert.InRange(Run("EdgeWidth", "Width", Scene(Box(0, 80, 200, 120)), Rect(100, 100, 120, 60)), 39.5, 40.5);
 
         [Fact]
-        public void PitchToolsMeasureTheGapsAndPitchesOfBars()
-        {
-            Bitmap bars = Scene(Box(0, 40, 200, 60), Box(0, 100, 200, 130), Box(0, 160, 200, 180));
-            SetRectRoi across = Rect(100, 110, 40, 180);
-
-            Assert.InRange(Run("EdgeInterval", "MaxWidth", bars, across), 29.5, 30.5);
-            Assert.InRange(Run("EdgePitch", "MinWidth", bars, across), 54.5, 55.5);
-            Assert.InRange(Run("EdgeInterval4Circle", "MaxWidth", Scene(Spokes()), Sector(30, 70)), 20 * Math.PI / 180 * 50 - 1, 20 * Math.PI / 180 * 50 + 1);
-            Assert.InRange(Run("EdgePitch4Circle", "AvgAngle", Scene(Spokes()), Sector(30, 70)), 89, 91);
-        }
+        public void EdgeWidthWithAngleMeasures40AcrossABandAt30Degrees() => Assert.InRange(Run("EdgeWidthWithAngle", "Width",
+            Scene((x, y) => Math.Abs((x - 100) * Math.Cos(Math.PI / 6) + (y - 100) * Math.Sin(Math.PI / 6)) < 20), Rect(100, 100, 80, 30, 30)), 39, 41);
 
         [Fact]
-        public void PeakWidthGoesFromTheOutermostToTheInnermostPeaks()
+        public void EdgeWidth4CircleMeasures20() => Assert.InRange(Run("EdgeWidth4Circle", "Width",
+            Scene((x, y) => Disc(100, 100, 60)(x, y) && !Disc(100, 100, 40)(x, y)), Sector(30, 70)), 19, 21);
+
+        /// <summary>Bars 20, 30 and 20 high whose centres are 55 and 60 apart.</summary>
+        private static Bitmap Bars => Scene(Box(0, 40, 200, 60), Box(0, 100, 200, 130), Box(0, 160, 200, 180));
+
+        [Fact]
+        public void EdgeIntervalMeasuresTheBars() => Assert.InRange(Run("EdgeInterval", "MaxWidth", Bars, Rect(100, 110, 40, 180)), 29.5, 30.5);
+
+        [Fact]
+        public void EdgePitchMeasuresBetweenTheBars() => Assert.InRange(Run("EdgePitch", "MinWidth", Bars, Rect(100, 110, 40, 180)), 54.5, 55.5);
+
+        [Fact]
+        public void EdgeInterval4CircleMeasuresTheSpokes() => Assert.InRange(Run("EdgeInterval4Circle", "MaxWidth", Scene(Spokes()), Sector(30, 70)),
+            20 * Math.PI / 180 * 50 - 1, 20 * Math.PI / 180 * 50 + 1);
+
+        [Fact]
+        public void EdgePitch4CircleMeasuresBetweenTheSpokes() => Assert.InRange(Run("EdgePitch4Circle", "AvgAngle", Scene(Spokes()), Sector(30, 70)), 89, 91);
+
+        [Fact]
+        public void EdgePeekGoesFromTheOutermostToTheInnermostPeaks()
         {
             IAlgorithmTool tool = GraspToolTests.Run(Create("EdgePeek", Scene(Box(40, 60, 160, 140), Box(90, 50, 110, 60)), Rect(100, 100, 140, 140)));
 
@@ -254,10 +302,7 @@ namespace SysaLix.Tests
         }
 
         [Fact]
-        public void WidthToolSaysWhenItFindsNoEdge()
-        {
-            Ng("未找到边缘点", "EdgeWidth", Scene(), Rect(100, 100, 120, 60));
-        }
+        public void WidthToolSaysWhenItFindsNoEdge() => Ng("未找到边缘点", "EdgeWidth", Scene(), Rect(100, 100, 120, 60));
 
         #endregion
     }
