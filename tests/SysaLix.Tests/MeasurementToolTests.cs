@@ -150,6 +150,16 @@ namespace SysaLix.Tests
             Assert.InRange(Run("Distance4CrossCenter2Line", "Distance", Square, Point(60, 80), Point(60, 120), Right), 79, 81);
 
         [Fact]
+        public void Distance4CrossCenter2LineWithTheSmartGraspSetsItsOwnThreshold()
+        {
+            IAlgorithmTool tool = Create("Distance4CrossCenter2Line", Square, Point(60, 80), Point(60, 120), Right);
+            tool.InputProperties["SmartGraspLine_2"].Value = true;
+            tool.InputProperties["ContrastThreshold_2"].Value = 255;
+
+            Assert.InRange(Output(GraspToolTests.Run(tool), "Distance"), 79, 81);
+        }
+
+        [Fact]
         public void Distance4Cross2Line2Measures80() => Assert.InRange(Run("Distance4Cross2Line2", "Distance", Square, Left, Top, Bottom), 79, 81);
 
         [Fact]
