@@ -24,16 +24,6 @@ namespace EVSArithmCaller
             public float angle;
         }
 
-        /// <summary>A dent of a convex path: deepest point, matching point on the path, depth, area and width.</summary>
-        public class ConcaveInfo
-        {
-            public PointF PosInConcave;
-            public PointF PosInPath;
-            public float ConcaveVal;
-            public float AreaSize;
-            public float Width;
-        }
-
         /// <summary>A flaw in the band beside a border (index i along the border, depth d = 1, 2, … away from it).</summary>
         private sealed class BandFlaw
         {
@@ -46,7 +36,7 @@ namespace EVSArithmCaller
 
         /// <summary>
         /// Burrs (毛刺) on a border: a closed path (last point = first, as traced) or a grasped line
-        /// (its scan points, smoothed first so that points taken on a burr do not follow it). Along
+        /// (its scan points), smoothed first so that points taken on a burr do not follow it. Along
         /// the border, each pixel of the band up to maxHeight + 2 away on the inner and/or outer side
         /// is compared with the median of its neighbours along the border; bright and/or dark
         /// deviations of at least contrast form flaws. Kept are those of extent along the border in
@@ -63,8 +53,8 @@ namespace EVSArithmCaller
                 return false;
             if (border == null || border.Length < 2)
                 return Fail("边界点不足");
-            bool closed = border.Length > 2 && Distance(border[0], border[border.Length - 1]) < 1;
-            var pts = Resample(closed ? border : Smooth(border), closed);
+            bool closed = border.Length > 3 && Distance(border[0], border[border.Length - 1]) < 1;
+            var pts = Resample(closed ? WithoutSpikes(border) : Smooth(border), closed);
             flaws = Burrs(img, mask, pts, closed, minThickness, minSize, maxThickness, minHeight, maxHeight, contrast, adhesion,
                 bright, dark, inner, outer);
             return Ok();
@@ -310,6 +300,29 @@ namespace EVSArithmCaller
                 double s = along[i].X, r = window[window.Count / 2];
                 result[i] = new PointF((float)(a.X + s * ux - r * uy), (float)(a.Y + s * uy + r * ux));
             }
+            return result;
+        }
+
+        /// <summary>
+        /// A closed path (last point = first) whose points lying more than 1.5 px off the line
+        /// through their second neighbours on both sides are moved onto that line, so that single
+        /// points traced on a burr fall back onto the border.
+        /// </summary>
+        private static PointF[] WithoutSpikes(PointF[] closedPath)
+        {
+            int n = closedPath.Length - 1;
+            var result = (PointF[])closedPath.Clone();
+            for (int i = 0; i < n; i++)
+            {
+                PointF a = closedPath[(i + n - 2) % n], b = closedPath[(i + 2) % n], p = closedPath[i];
+                double len = Distance(a, b);
+                if (len < 1e-6)
+                    continue;
+                double ux = (b.X - a.X) / len, uy = (b.Y - a.Y) / len, t = (p.X - a.X) * ux + (p.Y - a.Y) * uy;
+                if (Math.Abs((p.Y - a.Y) * ux - (p.X - a.X) * uy) > 1.5)
+                    result[i] = new PointF((float)(a.X + t * ux), (float)(a.Y + t * uy));
+            }
+            result[n] = result[0];
             return result;
         }
 

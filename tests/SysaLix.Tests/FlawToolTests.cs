@@ -69,14 +69,14 @@ namespace SysaLix.Tests
             Func<int, int, int> pattern = (x, y) => x % 10 < 5 && y % 10 < 5 ? 120 : 40;
             Func<int, int, int> broken = (x, y) => x >= 50 && x < 55 && y >= 20 && y < 25 ? 40 : pattern(x, y);
             var inputs = new Dictionary<string, object> { ["MinSize"] = 10, ["AccelerateDegree"] = 0 };
-            IAlgorithmTool tool = Tool("DetectFlawWithRepeatPattern", inputs, Rect(60, 30, 110, 50), Rect(60, 30, 110, 50));
+            IAlgorithmTool tool = Tool("DetectFlawWithRepeatPattern", inputs, Rect(50, 50, 90, 90), Rect(50, 50, 90, 90));
 
-            PointF[] found = Run(tool, PreprocessorTests.Gray(broken, 120, 60));
+            PointF[] found = Run(tool, PreprocessorTests.Gray(broken, 100));
 
             Assert.Equal(1, Convert.ToInt32(tool.OutputProperties["Count"].Value));
             Near(new PointF(52, 22), found.Single());
 
-            Run(tool, PreprocessorTests.Gray(pattern, 120, 60));
+            Run(tool, PreprocessorTests.Gray(pattern, 100));
             Assert.Null(tool.OutputProperties["Count"].Value);
         }
 
