@@ -51,6 +51,18 @@ namespace PictureProcessCaller
             return points;
         }
 
+        /// <summary>Area enclosed by the closed polyline through the points (shoelace formula).</summary>
+        public static double Area(IList<PointF> points)
+        {
+            double twice = 0;
+            for (int i = 0; i < points.Count; i++)
+            {
+                PointF a = points[i], b = points[(i + 1) % points.Count];
+                twice += a.X * b.Y - b.X * a.Y;
+            }
+            return Math.Abs(twice / 2);
+        }
+
         /// <summary>Length of the closed polyline through the points.</summary>
         public static double Length(IList<PointF> points)
         {

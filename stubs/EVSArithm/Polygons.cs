@@ -176,18 +176,12 @@ namespace EVSArithmCaller
             var outline = new List<PointF> { project(path[run[0]]) };
             outline.AddRange(run.Select(i => path[i]));
             outline.Add(project(path[run[run.Count - 1]]));
-            double area = 0;
-            for (int i = 0; i < outline.Count; i++)
-            {
-                PointF p = outline[i], q = outline[(i + 1) % outline.Count];
-                area += p.X * q.Y - q.X * p.Y;
-            }
             dents.Add(new ConcaveInfo
             {
                 PosInConcave = path[deepest],
                 PosInPath = project(path[deepest]),
                 ConcaveVal = depth,
-                AreaSize = (float)Math.Abs(area / 2),
+                AreaSize = (float)Contour.Area(outline),
                 Width = (float)Distance(outline[0], outline[outline.Count - 1]),
             });
         }
