@@ -60,11 +60,16 @@ namespace SysaLix.EVSCore.AlgorithmTools
         public Bitmap Image { get; set; }
 
         [JsonIgnore]
+        public Bitmap PreprocessedImage { get; set; }
+
+        [JsonIgnore]
         public Image ThumbIcon { get; set; }
 
         public double LengthPerPixel { get; set; } = 1;
 
         public virtual bool SupportMaskImage => false;
+
+        public IColorPickUpInfo ColorPickUpInfo { get; set; }
 
         public string DetectionReferenceImageCode { get; set; }
 
@@ -116,6 +121,13 @@ namespace SysaLix.EVSCore.AlgorithmTools
         [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Reuse)]
         public Dictionary<string, OutputPropertyValue> OutputProperties { get; } = new Dictionary<string, OutputPropertyValue>();
 
+        /// <summary>The same dictionaries under the names some tools use.</summary>
+        protected Dictionary<string, PropertyValue> Inputs => InputProperties;
+
+        protected Dictionary<string, OutputPropertyValue> Outputs => OutputProperties;
+
+        protected Dictionary<string, OutputPropertyValue> _outputProperties => OutputProperties;
+
         /// <summary>True when the last run failed or a judged output is outside its limits.</summary>
         [JsonIgnore]
         public bool IsNg => _lastRunFailed
@@ -132,6 +144,9 @@ namespace SysaLix.EVSCore.AlgorithmTools
 
         [JsonIgnore]
         public double TimeElapsed { get; private set; }
+
+        [JsonIgnore]
+        public double TimeElapsedBeforeRun { get; private set; }
 
         public virtual InputProperty[] GetInputProperties()
         {
@@ -203,6 +218,7 @@ namespace SysaLix.EVSCore.AlgorithmTools
                 }
 
                 result = Preprocess();
+                TimeElapsedBeforeRun = stopwatch.Elapsed.TotalMilliseconds;
                 if (result.Success)
                 {
                     result = DoRun(editMode) ?? new OperationResult { Success = false, Message = "算法无结果" };
