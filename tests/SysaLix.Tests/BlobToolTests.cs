@@ -140,6 +140,15 @@ namespace SysaLix.Tests
         }
 
         [Fact]
+        public void CountByEdgeCountsTheRisingEdgesOfThreeStripes()
+        {
+            IAlgorithmTool tool = Run("CountByEdge", Shapes(Box(6, 0, 4, 40), Box(16, 0, 4, 40), Box(26, 0, 4, 40)),
+                new Dictionary<string, object> { ["ScanType"] = 1, ["ScanDirection"] = 3, ["DenoiseWidth"] = 2 }, Region(Rect(20, 20, 36, 20)));
+
+            Assert.Equal(3, Output(tool, "Count"));
+        }
+
+        [Fact]
         public void CountByClusterWithoutAnImageGivesItsNgMessage()
         {
             Assert.Equal("图像为空或格式不支持", NgMessage("CountByCluster", null, null, Region(Whole)));
