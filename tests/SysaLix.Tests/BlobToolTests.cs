@@ -6,12 +6,14 @@ using System.Linq;
 using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.GraspRoi;
 using Xunit;
+using static SysaLix.Tests.GraspToolTests;
+using static SysaLix.Tests.MeasurementToolTests;
 
 namespace SysaLix.Tests
 {
     /// <summary>
     /// The cluster, count, presence, area and shape tools of the plug-in, created by the factory by
-    /// their code and run on 40×40 images drawn here, grouped by category; each category also
+    /// their code and run on images drawn here, grouped by category; each category also
     /// gives its NG message for a harmless mistake.
     /// </summary>
     [Collection("Plugin")]
@@ -20,14 +22,7 @@ namespace SysaLix.Tests
         private const int Bright = 220;
         private const int Dark = 30;
 
-        private static Func<int, int, bool> Disc(int cx, int cy, int r) => (x, y) => (x - cx) * (x - cx) + (y - cy) * (y - cy) <= r * r;
-
-        private static Func<int, int, bool> Box(int left, int top, int width, int height) => (x, y) => x >= left && x < left + width && y >= top && y < top + height;
-
-        /// <summary>Bright where any shape lies, dark elsewhere.</summary>
-        private static Bitmap Shapes(params Func<int, int, bool>[] shapes) => PreprocessorTests.Gray((x, y) => shapes.Any(s => s(x, y)) ? Bright : Dark);
-
-        /// <summary>Dark where any shape lies, bright elsewhere.</summary>
+        /// <summary>40×40, dark where any shape lies, bright elsewhere (the other way round from Scene).</summary>
         private static Bitmap Holes(params Func<int, int, bool>[] shapes) => PreprocessorTests.Gray((x, y) => shapes.Any(s => s(x, y)) ? Dark : Bright);
 
         /// <summary>A 24-bit black image with the rectangle painted in colour.</summary>
@@ -45,50 +40,25 @@ namespace SysaLix.Tests
             return bmp;
         }
 
-        private static SetRectRoi Rect(float cx, float cy, float width, float height) => new SetRectRoi { Location = new PointF(cx, cy), Width = width, Height = height };
-
         private static SetRectRoi Whole => Rect(20, 20, 36, 36);
 
-        private static CanvasToolInfo Region(IRoiData roi, CanvasToolMode mode = CanvasToolMode.Roi) => new CanvasToolInfo(roi, Guid.NewGuid().ToString()) { RoiMode = mode };
-
-        private static IAlgorithmTool Tool(string code, Bitmap image, Dictionary<string, object> inputs, params CanvasToolInfo[] regions)
+        /// <summary>The tool with its regions, image and these inputs, run; it must succeed.</summary>
+        private static IAlgorithmTool Run(string code, Bitmap image, Dictionary<string, object> inputs, params IRoiData[] rois)
         {
-            IAlgorithmTool tool = PreprocessorTests.Factory.GetAlgorithm(code);
-            ((ICanvasToolRequired)tool).CanvasTools = regions.ToList();
+            IAlgorithmTool tool = Create(code, image, rois);
             foreach (var input in inputs ?? new Dictionary<string, object>())
             {
                 tool.InputProperties[input.Key].Value = input.Value;
             }
-            tool.SetImage(image);
-            return tool;
+            return GraspToolTests.Run(tool);
         }
-
-        private static IAlgorithmTool Run(string code, Bitmap image, Dictionary<string, object> inputs, params CanvasToolInfo[] regions)
-        {
-            IAlgorithmTool tool = Tool(code, image, inputs, regions);
-
-            var result = tool.Run(true);
-
-            Assert.True(result.Success, result.Message);
-            return tool;
-        }
-
-        private static string NgMessage(string code, Bitmap image, Dictionary<string, object> inputs, params CanvasToolInfo[] regions)
-        {
-            var result = Tool(code, image, inputs, regions).Run();
-
-            Assert.False(result.Success);
-            return result.Message;
-        }
-
-        private static double Output(IAlgorithmTool tool, string code) => Convert.ToDouble(tool.OutputProperties[code].Value);
 
         #region Position and angle
 
         [Fact]
         public void ClusterGivesTheCentreOfABrightDisc()
         {
-            IAlgorithmTool tool = Run("Cluster", Shapes(Disc(22, 17, 6)), null, Region(Whole));
+            IAlgorithmTool tool = Run("Cluster", Scene(Disc(22, 17, 6)), null, Whole);
 
             Assert.Equal(22, Output(tool, "Center_X"), 1);
             Assert.Equal(17, Output(tool, "Center_Y"), 1);
@@ -97,7 +67,7 @@ namespace SysaLix.Tests
         [Fact]
         public void DarkOrBrightClusterGivesTheCentreOfADarkDiscAgainstTheMeanGray()
         {
-            IAlgorithmTool tool = Run("DarkOrBrightCluster", Holes(Disc(15, 24, 5)), null, Region(Whole));
+            IAlgorithmTool tool = Run("DarkOrBrightCluster", Holes(Disc(15, 24, 5)), null, Whole);
 
             Assert.InRange(Output(tool, "Center_X"), 14, 15);
             Assert.InRange(Output(tool, "Center_Y"), 23, 24);
@@ -106,8 +76,8 @@ namespace SysaLix.Tests
         [Fact]
         public void Distance4ClustersMeasuresBetweenTheDiscCentres()
         {
-            IAlgorithmTool tool = Run("Distance4Clusters", Shapes(Disc(10, 10, 4), Disc(28, 30, 4)), null,
-                Region(Rect(10, 10, 16, 16)), Region(Rect(28, 30, 16, 16)));
+            IAlgorithmTool tool = Run("Distance4Clusters", Scene(Disc(10, 10, 4), Disc(28, 30, 4)), null,
+                Rect(10, 10, 16, 16), Rect(28, 30, 16, 16));
 
             Assert.Equal(Math.Sqrt(18 * 18 + 20 * 20), Output(tool, "Distance"), 1);
         }
@@ -115,7 +85,7 @@ namespace SysaLix.Tests
         [Fact]
         public void DarkOrBrightClusterOnAFlatImageGivesItsNgMessage()
         {
-            Assert.Equal("没有检测到比背景亮或暗的区域", NgMessage("DarkOrBrightCluster", Shapes(), null, Region(Whole)));
+            Ng("没有检测到比背景亮或暗的区域", "DarkOrBrightCluster", Scene(), Whole);
         }
 
         #endregion
@@ -125,7 +95,7 @@ namespace SysaLix.Tests
         [Fact]
         public void CountByClusterCountsThreeBrightDiscs()
         {
-            IAlgorithmTool tool = Run("CountByCluster", Shapes(Disc(8, 8, 4), Disc(30, 10, 4), Disc(20, 30, 4)), null, Region(Whole));
+            IAlgorithmTool tool = Run("CountByCluster", Scene(Disc(8, 8, 4), Disc(30, 10, 4), Disc(20, 30, 4)), null, Whole);
 
             Assert.Equal(3, Output(tool, "Count"));
         }
@@ -134,7 +104,7 @@ namespace SysaLix.Tests
         public void CountByDarkOrBrightClusterCountsThreeDarkDiscs()
         {
             IAlgorithmTool tool = Run("CountByDarkOrBrightCluster", Holes(Disc(8, 8, 4), Disc(30, 10, 4), Disc(20, 30, 4)),
-                new Dictionary<string, object> { ["DetectType"] = 1 }, Region(Whole));
+                new Dictionary<string, object> { ["DetectType"] = 1 }, Whole);
 
             Assert.Equal(3, Output(tool, "Count"));
         }
@@ -142,8 +112,8 @@ namespace SysaLix.Tests
         [Fact]
         public void CountByEdgeCountsTheRisingEdgesOfThreeStripes()
         {
-            IAlgorithmTool tool = Run("CountByEdge", Shapes(Box(6, 0, 4, 40), Box(16, 0, 4, 40), Box(26, 0, 4, 40)),
-                new Dictionary<string, object> { ["ScanType"] = 1, ["ScanDirection"] = 3, ["DenoiseWidth"] = 2 }, Region(Rect(20, 20, 36, 20)));
+            IAlgorithmTool tool = Run("CountByEdge", Scene(Box(6, 0, 10, 40), Box(16, 0, 20, 40), Box(26, 0, 30, 40)),
+                new Dictionary<string, object> { ["ScanType"] = 1, ["ScanDirection"] = 3, ["DenoiseWidth"] = 2 }, Rect(20, 20, 36, 20));
 
             Assert.Equal(3, Output(tool, "Count"));
         }
@@ -151,7 +121,7 @@ namespace SysaLix.Tests
         [Fact]
         public void CountByClusterWithoutAnImageGivesItsNgMessage()
         {
-            Assert.Equal("图像为空或格式不支持", NgMessage("CountByCluster", null, null, Region(Whole)));
+            Ng("图像为空或格式不支持", "CountByCluster", null, Whole);
         }
 
         #endregion
@@ -161,7 +131,7 @@ namespace SysaLix.Tests
         [Fact]
         public void ShadingSimpleComparesTheWorkpieceWithTheBackground()
         {
-            IAlgorithmTool tool = Run("ShadingSimple", Shapes(Box(10, 10, 20, 20)), null, Region(Rect(20, 20, 10, 10)), Region(Rect(5, 35, 6, 6)));
+            IAlgorithmTool tool = Run("ShadingSimple", Scene(Box(10, 10, 30, 30)), null, Rect(20, 20, 10, 10), Rect(5, 35, 6, 6));
 
             Assert.Equal(Bright, Output(tool, "WorkpieceGray"));
             Assert.Equal(Dark, Output(tool, "BackgroundGray"));
@@ -173,7 +143,7 @@ namespace SysaLix.Tests
         {
             Bitmap image = PreprocessorTests.Gray((x, y) => y >= 30 ? 50 : x < 20 ? 100 : 200);
 
-            IAlgorithmTool tool = Run("EnhancedShadingSimple", image, null, Region(Rect(20, 15, 20, 20)), Region(Rect(20, 35, 20, 6)));
+            IAlgorithmTool tool = Run("EnhancedShadingSimple", image, null, Rect(20, 15, 20, 20), Rect(20, 35, 20, 6));
 
             Assert.Equal(150, Output(tool, "WorkpieceAverageGray"));
             Assert.Equal(100, Output(tool, "WorkpieceForegroundGray"));
@@ -185,7 +155,7 @@ namespace SysaLix.Tests
         public void ColorSpecificAreaGivesTheAreaPaintedInTheColour()
         {
             IAlgorithmTool tool = Run("ColorSpecificArea", Painted(Color.Red, new Rectangle(12, 15, 10, 8)),
-                new Dictionary<string, object> { ["Threshold"] = 50 }, Region(Whole));
+                new Dictionary<string, object> { ["Threshold"] = 50 }, Whole);
 
             Assert.Equal(80, Output(tool, "Area"));
         }
@@ -193,7 +163,7 @@ namespace SysaLix.Tests
         [Fact]
         public void BlackWhiteSpecificAreaGivesTheAreaOfADarkSquareAfterTheAutomaticThreshold()
         {
-            IAlgorithmTool tool = Run("BlackWhiteSpecificArea", Holes(Box(12, 14, 6, 5)), new Dictionary<string, object> { ["DetectType"] = 1 }, Region(Whole));
+            IAlgorithmTool tool = Run("BlackWhiteSpecificArea", Holes(Box(12, 14, 18, 19)), new Dictionary<string, object> { ["DetectType"] = 1 }, Whole);
 
             Assert.Equal(30, Output(tool, "Area"));
             Assert.Equal(1, Output(tool, "Count"));
@@ -202,10 +172,10 @@ namespace SysaLix.Tests
         [Fact]
         public void BlackAndWhiteAreaRoundnessOfASquareIsBelowADiscs()
         {
-            Func<Bitmap, double> roundness = image => Output(Run("BlackAndWhiteAreaRoundness", image, null, Region(Whole)), "BiggestAreaRoundness");
+            Func<Bitmap, double> roundness = image => Output(Run("BlackAndWhiteAreaRoundness", image, null, Whole), "BiggestAreaRoundness");
 
-            double disc = roundness(Shapes(Disc(20, 20, 8)));
-            double square = roundness(Shapes(Box(12, 12, 14, 14)));
+            double disc = roundness(Scene(Disc(20, 20, 8)));
+            double square = roundness(Scene(Box(12, 12, 26, 26)));
 
             Assert.InRange(disc, 0.85, 1);
             Assert.True(square < disc - 0.05, $"square {square}, disc {disc}");
@@ -215,7 +185,7 @@ namespace SysaLix.Tests
         public void ColorComponentSimpleGivesTheColourOfThePaintedPatch()
         {
             IAlgorithmTool tool = Run("ColorComponentSimple", Painted(Color.FromArgb(200, 100, 50), new Rectangle(10, 10, 12, 12)),
-                new Dictionary<string, object> { ["Threshold"] = 30 }, Region(Whole));
+                new Dictionary<string, object> { ["Threshold"] = 30 }, Whole);
 
             Assert.Equal(new[] { 200.0, 100, 50 }, new[] { Output(tool, "R"), Output(tool, "G"), Output(tool, "B") });
         }
@@ -223,8 +193,7 @@ namespace SysaLix.Tests
         [Fact]
         public void ShadingSimpleWithAnEmptyBackgroundRegionGivesItsNgMessage()
         {
-            Assert.Equal("获取背景区域平均灰度值失败：区域内没有像素",
-                NgMessage("ShadingSimple", Shapes(), null, Region(Rect(20, 20, 10, 10)), Region(Rect(5, 5, 0, 0))));
+            Ng("获取背景区域平均灰度值失败：区域内没有像素", "ShadingSimple", Scene(), Rect(20, 20, 10, 10), Rect(5, 5, 0, 0));
         }
 
         #endregion
@@ -234,8 +203,8 @@ namespace SysaLix.Tests
         [Fact]
         public void BlackAndWhiteAreaGivesADarkAreasPixelCount()
         {
-            IAlgorithmTool tool = Run("BlackAndWhiteArea", Holes(Box(9, 20, 7, 6)),
-                new Dictionary<string, object> { ["DetectType"] = 1, ["MinSize"] = 1 }, Region(Whole));
+            IAlgorithmTool tool = Run("BlackAndWhiteArea", Holes(Box(9, 20, 16, 26)),
+                new Dictionary<string, object> { ["DetectType"] = 1, ["MinSize"] = 1 }, Whole);
 
             Assert.Equal(42, Output(tool, "Size"));
             Assert.Equal("9,20,7,6,42", tool.OutputProperties["Areas"].Value);
@@ -244,7 +213,7 @@ namespace SysaLix.Tests
         [Fact]
         public void DetectAreaWithBoardGivesTheAreaInsideTheBorder()
         {
-            IAlgorithmTool tool = Run("DetectAreaWithBoard", Shapes(Box(10, 12, 20, 16)), null, Region(Whole));
+            IAlgorithmTool tool = Run("DetectAreaWithBoard", Scene(Box(10, 12, 30, 28)), null, Whole);
 
             Assert.Equal(320, Output(tool, "AreaSize"));
             Assert.Equal(20, Output(tool, "AreaWidth"));
@@ -256,7 +225,7 @@ namespace SysaLix.Tests
         {
             Func<int, int, bool> outer = Disc(20, 20, 14), inner = Disc(20, 20, 8);
 
-            IAlgorithmTool tool = Run("LoopWidth", Shapes((x, y) => outer(x, y) && !inner(x, y)), null, Region(Whole));
+            IAlgorithmTool tool = Run("LoopWidth", Scene((x, y) => outer(x, y) && !inner(x, y)), null, Whole);
 
             Assert.InRange(Output(tool, "SmallestWidth"), 5, 7);
             Assert.InRange(Output(tool, "BiggestWidth"), 5, 7);
@@ -265,12 +234,17 @@ namespace SysaLix.Tests
         [Fact]
         public void ConcaveOnConvexPathFindsTheDentWhereItWasDrawn()
         {
-            Func<int, int, bool> square = Box(6, 6, 28, 28), notch = Box(17, 6, 6, 7);
+            Func<int, int, bool> square = Box(6, 6, 34, 34), notch = Box(17, 6, 23, 13);
             var path = new SetPolygonRoi { Points = new[] { new PointF(14, 14), new PointF(25, 14), new PointF(25, 25), new PointF(14, 25) } };
 
-            IAlgorithmTool tool = Run("ConcaveOnConvexPath", Shapes((x, y) => square(x, y) && !notch(x, y)),
-                new Dictionary<string, object> { ["ExpandOrShrinkLength"] = 16 }, Region(path), Region(Rect(38, 38, 2, 2), CanvasToolMode.Mask));
+            IAlgorithmTool tool = Create("ConcaveOnConvexPath", Scene((x, y) => square(x, y) && !notch(x, y)), path, Rect(38, 38, 2, 2));
+            tool.InputProperties["ExpandOrShrinkLength"].Value = 16;
+            ((ICanvasToolRequired)tool).CanvasTools[1].RoiMode = CanvasToolMode.Mask;
 
+            // In edit mode, as the editor runs it: only then does the tool make its comparison outline.
+            var result = tool.Run(true);
+
+            Assert.True(result.Success, result.Message);
             Assert.Equal(1, Output(tool, "Count"));
             Assert.InRange(Output(tool, "FlawMaxHeight"), 6, 8);
             float[] dent = tool.OutputProperties["FlawInfo"].Value.ToString().Split(',').Select(float.Parse).ToArray();
@@ -281,7 +255,7 @@ namespace SysaLix.Tests
         [Fact]
         public void LoopWidthWithoutALoopGivesItsNgMessage()
         {
-            Assert.Equal("没有检测到区域", NgMessage("LoopWidth", Shapes(), null, Region(Whole)));
+            Ng("没有检测到区域", "LoopWidth", Scene(), Whole);
         }
 
         #endregion
@@ -291,7 +265,7 @@ namespace SysaLix.Tests
         [Fact]
         public void CreatingMaskIsWhiteInsideItsRegionAndBlackOutside()
         {
-            IAlgorithmTool tool = Run("CreatingMask", Shapes(Disc(5, 5, 3)), null, Region(Rect(20, 20, 10, 10)));
+            IAlgorithmTool tool = Run("CreatingMask", Scene(Disc(5, 5, 3)), null, Rect(20, 20, 10, 10));
 
             byte[,] mask = PreprocessorTests.Read(tool.Image);
             Assert.Equal(new byte[] { 255, 255, 0, 0 }, new[] { mask[16, 16], mask[24, 24], mask[5, 5], mask[32, 20] });
@@ -300,7 +274,7 @@ namespace SysaLix.Tests
         [Fact]
         public void PinDetectionGivesThePinsAndTheirSpacing()
         {
-            IAlgorithmTool tool = Run("PinDetection", Shapes(Box(4, 15, 3, 6), Box(12, 15, 3, 6), Box(22, 16, 3, 6), Box(30, 15, 3, 6)), null, Region(Whole));
+            IAlgorithmTool tool = Run("PinDetection", Scene(Box(4, 15, 7, 21), Box(12, 15, 15, 21), Box(22, 16, 25, 22), Box(30, 15, 33, 21)), null, Whole);
 
             Assert.Equal(4, Output(tool, "Count"));
             Assert.Equal("8.0000,10.0000,8.0000", tool.OutputProperties["Widths"].Value);
@@ -310,8 +284,8 @@ namespace SysaLix.Tests
         [Fact]
         public void SectorSpreadUnrollsADiscsEdgeIntoARow()
         {
-            IAlgorithmTool tool = Run("SectorSpread", Shapes(Disc(20, 20, 12)), null,
-                Region(new GraspCircleRoi { Location = new PointF(20, 20), InnerRadius = 4, OuterRadius = 18 }));
+            IAlgorithmTool tool = Run("SectorSpread", Scene(Disc(20, 20, 12)), null,
+                new GraspCircleRoi { Location = new PointF(20, 20), InnerRadius = 4, OuterRadius = 18 });
 
             byte[,] strip = PreprocessorTests.Read(tool.Image);
             Assert.Equal(new[] { 113, 15 }, new[] { strip.GetLength(0), strip.GetLength(1) });
@@ -321,7 +295,7 @@ namespace SysaLix.Tests
         [Fact]
         public void CircularDegreeOfADiscIsSmall()
         {
-            IAlgorithmTool tool = Run("CircularDegree", Shapes(Disc(20, 21, 10)), null, Region(Whole));
+            IAlgorithmTool tool = Run("CircularDegree", Scene(Disc(20, 21, 10)), null, Whole);
 
             Assert.Equal(20, Output(tool, "CenterX"), 0);
             Assert.Equal(21, Output(tool, "CenterY"), 0);
@@ -332,7 +306,7 @@ namespace SysaLix.Tests
         [Fact]
         public void CircularDegreeWithoutACircleGivesItsNgMessage()
         {
-            Assert.Equal("没有检测到圆", NgMessage("CircularDegree", Shapes(), null, Region(Whole)));
+            Ng("没有检测到圆", "CircularDegree", Scene(), Whole);
         }
 
         #endregion
