@@ -266,11 +266,6 @@ namespace EVSArithmCaller
             return flaws;
         }
 
-        private static double Distance(PointF a, PointF b)
-        {
-            return Math.Sqrt((a.X - b.X) * (a.X - b.X) + (a.Y - b.Y) * (a.Y - b.Y));
-        }
-
         /// <summary>
         /// Scan points of a line or gentle curve, ordered along their chord and with their offsets
         /// from it replaced by the running median over half of the points, so that the few points
@@ -319,7 +314,7 @@ namespace EVSArithmCaller
                 if (len < 1e-6)
                     continue;
                 double ux = (b.X - a.X) / len, uy = (b.Y - a.Y) / len, t = (p.X - a.X) * ux + (p.Y - a.Y) * uy;
-                if (Math.Abs((p.Y - a.Y) * ux - (p.X - a.X) * uy) > 1.5)
+                if (DistanceToLine(p, a, b) > 1.5)
                     result[i] = new PointF((float)(a.X + t * ux), (float)(a.Y + t * uy));
             }
             result[n] = result[0];
