@@ -1,7 +1,17 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using DevExpress.XtraTreeList;
+using DevExpress.XtraTreeList.Nodes;
+using SysaLix.EasyVisionSystem;
 using SysaLix.EVSCore.AlgorithmTools;
+using SysaLix.EVSCore.Notification;
+using SysaLix.EVSCore.Notification.Data;
+using SysaLix.EVSCore.Project;
+using SysaLix.EVSLib.Output;
+using SysaLix.EVSLib.OutputSetting;
 using SysaLix.EVSLib.Project;
 using SysaLix.EVSLib.Settings;
 using Xunit;
@@ -66,6 +76,78 @@ namespace SysaLix.Tests
 
             Assert.False(result.Success);
             Assert.Contains("unexpected symbol", result.Message);
+        }
+
+        private static T Field<T>(object form, string name)
+        {
+            return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        }
+
+        /// <summary>What a mouse click on the node's check box does: the grid's rows are the nodes
+        /// of the first two levels as the form shows them.</summary>
+        private static void ClickCheckBox(TreeList tree, TreeListNode node)
+        {
+            var rows = tree.Nodes.Cast<TreeListNode>().SelectMany(x => new[] { x }.Concat(x.Expanded ? x.Nodes.Cast<TreeListNode>() : new TreeListNode[0])).ToList();
+            var grid = tree.Controls.OfType<DataGridView>().Single();
+            typeof(DataGridView).GetMethod("OnCellContentClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(grid, new object[] { new DataGridViewCellEventArgs(0, rows.IndexOf(node)) });
+        }
+
+        [Fact]
+        public void FileOutputSettingListsTheToolsVariablesAndSavesTheCheckedOnesWithTheirTitles()
+        {
+            using (var form = new FrmFileOutputSetting())
+            {
+                form.Show();
+                Application.DoEvents();
+
+                var tree = Field<TreeList>(form, "treeList");
+                FileOutputSettingItemDto Row(TreeListNode node) => (FileOutputSettingItemDto)tree.GetDataRecordByNode(node);
+                var toolNodes = tree.Nodes.Cast<TreeListNode>().ToDictionary(x => Row(x).Id);
+                Assert.Equal(new[] { _line1, _line2, _math }.Select(x => "T" + x.Id), toolNodes.Keys);
+                var line1 = toolNodes["T" + _line1.Id];
+                Assert.Equal($"T{_line1.Id} {_line1.Name}", Row(line1).Title);
+                Assert.Equal(_line1.GetOutputProperties().Select(x => $"T{_line1.Id}.{x.Code}").Concat(new[] { $"T{_line1.Id}.NG" }),
+                    line1.Nodes.Cast<TreeListNode>().Select(x => Row(x).Id));
+
+                var angle = line1.Nodes.Cast<TreeListNode>().Single(x => Row(x).Id == $"T{_line1.Id}.Angle");
+                ClickCheckBox(tree, angle);
+                Row(angle).Title = "角度1";
+                // The whole calculation tool: its answers and its NG node (titled by the tool, as NG is
+                // written as text by default), never the tool node itself.
+                ClickCheckBox(tree, toolNodes["T" + _math.Id]);
+                Field<Button>(form, "btnOK").PerformClick();
+            }
+
+            var setting = ProjectManager.CurrentProject.LoadSetting<FileOutputSetting>(ProjectSettingType.FileOutputSetting, true);
+            Assert.Equal(new[] { $"T{_line1.Id}.Angle:角度1", $"T{_math.Id}.ANS0:ANS0", $"T{_math.Id}.ANS1:ANS1", $"T{_math.Id}.ANS2:ANS2", $"T{_math.Id}.NG:T{_math.Id}" },
+                setting.SettingItems.OrderBy(x => x.Sequence).Select(x => $"{x.PropertyName}:{x.Title}"));
+        }
+
+        [Fact]
+        public void DetectionEventMakesFileOutputWriteTheCheckedVariables()
+        {
+            ProjectManager.CurrentProject.SaveSetting(ProjectSettingType.FileOutputSetting, new FileOutputSetting
+            {
+                DecimalPlaceNumber = 2,
+                SettingItems =
+                {
+                    new FileOutputSettingItem { ExecuteOutput = true, PropertyName = "Sequence", Title = "Sequence", Sequence = 1 },
+                    new FileOutputSettingItem { ExecuteOutput = true, PropertyName = $"T{_math.Id}.ANS2", Title = "和", Sequence = 3 },
+                    new FileOutputSettingItem { ExecuteOutput = true, PropertyName = $"T{_line1.Id}.Angle", Title = "角度1", Sequence = 2 },
+                    new FileOutputSettingItem { ExecuteOutput = false, PropertyName = $"T{_line2.Id}.Angle", Title = "角度2", Sequence = 4 },
+                },
+            });
+            _math.Script = $"OutputFloat(\"T{_math.Id}.ANS2\", InputVariable(\"T{_line1.Id}.Angle\") + InputVariable(\"T{_line2.Id}.Angle\"))";
+            Assert.True(_math.Run().Success);
+            string file = Path.Combine(Path.GetTempPath(), "SysaLixTests", Guid.NewGuid().ToString("N") + ".csv");
+
+            OutputManager.Init();
+            OutputManager.SetFileOutputPath(file);
+            EventNotificationCenter.Publish(new ObjectDetectionEventNotificationData { EventType = ObjectDetectionEventNotificationType.ObjectDetected, Sequence = 7 });
+            OutputManager.Dispose();
+
+            Assert.Equal(new[] { "Sequence,角度1,和", "7,30.50,42.75" }, File.ReadAllLines(file));
         }
     }
 }

@@ -19,6 +19,7 @@ namespace SysaLix.EasyVisionSystem
             this.pnlTopButtons = new DevExpress.XtraEditors.PanelControl();
             this.btnAddTool = new DevExpress.XtraEditors.SimpleButton();
             this.btnDeleteTool = new DevExpress.XtraEditors.SimpleButton();
+            this.btnFileOutput = new DevExpress.XtraEditors.SimpleButton();
             this.pnlTopButtons.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -30,6 +31,7 @@ namespace SysaLix.EasyVisionSystem
             // 
             // pnlTopButtons
             // 
+            this.pnlTopButtons.Controls.Add(this.btnFileOutput);
             this.pnlTopButtons.Controls.Add(this.btnDeleteTool);
             this.pnlTopButtons.Controls.Add(this.btnAddTool);
             this.pnlTopButtons.Dock = System.Windows.Forms.DockStyle.Top;
@@ -50,6 +52,13 @@ namespace SysaLix.EasyVisionSystem
             this.btnDeleteTool.Size = new System.Drawing.Size(100, 28);
             this.btnDeleteTool.Text = "删除工具";
             // 
+            // btnFileOutput
+            // 
+            this.btnFileOutput.Location = new System.Drawing.Point(224, 6);
+            this.btnFileOutput.Name = "btnFileOutput";
+            this.btnFileOutput.Size = new System.Drawing.Size(100, 28);
+            this.btnFileOutput.Text = "文件输出";
+            // 
             // FrmMain
             // 
             this.ClientSize = new System.Drawing.Size(800, 600);
@@ -65,5 +74,6 @@ namespace SysaLix.EasyVisionSystem
         private DevExpress.XtraEditors.PanelControl pnlTopButtons;
         private DevExpress.XtraEditors.SimpleButton btnAddTool;
         private DevExpress.XtraEditors.SimpleButton btnDeleteTool;
+        private DevExpress.XtraEditors.SimpleButton btnFileOutput;
     }
 }

@@ -20,6 +20,7 @@ namespace SysaLix.EasyVisionSystem
             InitializeComponent();
             btnAddTool.Click += BtnAddTool_Click;
             btnDeleteTool.Click += BtnDeleteTool_Click;
+            btnFileOutput.Click += BtnFileOutput_Click;
         }
 
         protected override void OnLoad(EventArgs e)
@@ -85,6 +86,18 @@ namespace SysaLix.EasyVisionSystem
             if (XtraMessageBox.Show($"删除工具 {tool.Name}?", Text, MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != DialogResult.OK) return;
             ProjectManager.CurrentProject.GetImageProcessFlow(tool.CcdIndex)?.RemoveAlgorithmTool(tool.Id);
             RenderProject();
+        }
+
+        /// <summary>
+        /// The file-output setting of the current project; its OK saves it.
+        /// </summary>
+        private void BtnFileOutput_Click(object sender, EventArgs e)
+        {
+            if (ProjectManager.CurrentProject == null) return;
+            using (var frm = new FrmFileOutputSetting())
+            {
+                frm.ShowDialog(this);
+            }
         }
     }
 }
