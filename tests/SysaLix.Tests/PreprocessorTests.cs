@@ -35,20 +35,20 @@ namespace SysaLix.Tests
 
         #region images
 
-        internal static Bitmap Gray(Func<int, int, int> value)
+        internal static Bitmap Gray(Func<int, int, int> value, int width = Size, int height = Size)
         {
-            var bmp = new Bitmap(Size, Size, PixelFormat.Format8bppIndexed);
+            var bmp = new Bitmap(width, height, PixelFormat.Format8bppIndexed);
             ColorPalette palette = bmp.Palette;
             for (int i = 0; i < 256; i++)
             {
                 palette.Entries[i] = Color.FromArgb(i, i, i);
             }
             bmp.Palette = palette;
-            BitmapData data = bmp.LockBits(new Rectangle(0, 0, Size, Size), ImageLockMode.WriteOnly, bmp.PixelFormat);
-            var bytes = new byte[data.Stride * Size];
-            for (int y = 0; y < Size; y++)
+            BitmapData data = bmp.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, bmp.PixelFormat);
+            var bytes = new byte[data.Stride * height];
+            for (int y = 0; y < height; y++)
             {
-                for (int x = 0; x < Size; x++)
+                for (int x = 0; x < width; x++)
                 {
                     bytes[y * data.Stride + x] = (byte)Math.Max(0, Math.Min(255, value(x, y)));
                 }

@@ -1,7 +1,6 @@
 using BarCodeCaller;
 using EVSArithmCaller;
 using SysaLix.EVSCore.AlgorithmTools;
-using SysaLix.EVSCore.Common.Log;
 using SysaLix.EVSCore.Common;
 using SysaLix.EVSCore.Common.Property;
 using SysaLix.EVSCore.GraspRoi;
@@ -12,11 +11,8 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Linq;
 using System.Text;
-using SysaLix.EVSCore.Local.AreaSettings;
-using SysaLix.com.google.zxing;
 using SysaLix.EVSLib;
 using SysaLix.EVSCore.Shape;
-using SysaLix.com.google.zxing.common;
 using System.Xml;
 
 namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Identification
