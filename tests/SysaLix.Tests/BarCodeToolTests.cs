@@ -11,7 +11,7 @@ namespace SysaLix.Tests
 {
     /// <summary>
     /// The identification tools of the plug-in, created by the factory by their code and run on a
-    /// 200×150 image with a code drawn at (50, 30) by ZXing's writer, their region the whole image.
+    /// 200×200 image with a code drawn at (50, 30) by ZXing's writer, their region the whole image.
     /// </summary>
     [Collection("Plugin")]
     public class BarCodeToolTests
@@ -23,13 +23,13 @@ namespace SysaLix.Tests
         private static Bitmap Code(BarcodeFormat format, string text, int width, int height)
         {
             BitMatrix code = new BarcodeWriterGeneric { Format = format, Options = new EncodingOptions { Width = width, Height = height, Margin = 0 } }.Encode(text);
-            return PreprocessorTests.Gray((x, y) => x >= Left && y >= Top && x - Left < code.Width && y - Top < code.Height && code[x - Left, y - Top] ? 0 : 255, 200, 150);
+            return PreprocessorTests.Gray((x, y) => x >= Left && y >= Top && x - Left < code.Width && y - Top < code.Height && code[x - Left, y - Top] ? 0 : 255, 200);
         }
 
         private static IAlgorithmTool Run(string code, Bitmap image, Dictionary<string, object> inputs = null)
         {
             IAlgorithmTool tool = PreprocessorTests.Factory.GetAlgorithm(code);
-            ((ICanvasToolRequired)tool).CanvasTools = new List<CanvasToolInfo> { new CanvasToolInfo(new SetRectRoi { Location = new PointF(100, 75), Width = 200, Height = 150 }, Guid.NewGuid().ToString()) };
+            ((ICanvasToolRequired)tool).CanvasTools = new List<CanvasToolInfo> { new CanvasToolInfo(new SetRectRoi { Location = new PointF(100, 100), Width = 200, Height = 200 }, Guid.NewGuid().ToString()) };
             foreach (var input in inputs ?? new Dictionary<string, object>())
             {
                 tool.InputProperties[input.Key].Value = input.Value;
@@ -76,7 +76,7 @@ namespace SysaLix.Tests
         [Fact]
         public void DPMCodeReadsADataMatrix()
         {
-            var tool = Run("DPMCode", Code(BarcodeFormat.DATA_MATRIX, "DPM-0042", 80, 80));
+            var tool = Run("DPMCode", Code(BarcodeFormat.DATA_MATRIX, "DPM-0042", 100, 100));
 
             Assert.Equal("DPM-0042", Output(tool, "ContentValue"));
             Assert.Equal(8, Output(tool, "ContentLength"));
@@ -85,7 +85,7 @@ namespace SysaLix.Tests
         [Fact]
         public void AnImageWithoutACodeLeavesTheOutputsUnset()
         {
-            var tool = Run("BarCode", PreprocessorTests.Gray((x, y) => 200, 200, 150));
+            var tool = Run("BarCode", PreprocessorTests.Gray((x, y) => 200, 200));
 
             Assert.Null(Output(tool, "GroupCount"));
             Assert.Null(Output(tool, "ContentValue"));

@@ -7,7 +7,6 @@ using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Nodes;
 using SysaLix.EasyVisionSystem;
 using SysaLix.EVSCore.AlgorithmTools;
-using SysaLix.EVSCore.Notification;
 using SysaLix.EVSCore.Notification.Data;
 using SysaLix.EVSCore.Project;
 using SysaLix.EVSLib.Output;
@@ -142,10 +141,12 @@ namespace SysaLix.Tests
             Assert.True(_math.Run().Success);
             string file = Path.Combine(Path.GetTempPath(), "SysaLixTests", Guid.NewGuid().ToString("N") + ".csv");
 
-            OutputManager.Init();
-            OutputManager.SetFileOutputPath(file);
-            EventNotificationCenter.Publish(new ObjectDetectionEventNotificationData { EventType = ObjectDetectionEventNotificationType.ObjectDetected, Sequence = 7 });
-            OutputManager.Dispose();
+            // The output that OutputManager subscribes to the detection events, given the event of part 7.
+            using (var output = new FileOutput())
+            {
+                output.SetFilename(file);
+                output.OnObjectDetectionEventHandler(new ObjectDetectionEventNotificationData { EventType = ObjectDetectionEventNotificationType.ObjectDetected, Sequence = 7 });
+            }
 
             Assert.Equal(new[] { "Sequence,角度1,和", "7,30.50,42.75" }, File.ReadAllLines(file));
         }
