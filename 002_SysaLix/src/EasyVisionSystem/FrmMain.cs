@@ -33,6 +33,7 @@ namespace SysaLix.EasyVisionSystem
             InitializeComponent();
             btnAddTool.Click += BtnAddTool_Click;
             btnDeleteTool.Click += BtnDeleteTool_Click;
+            btnFileOutput.Click += BtnFileOutput_Click;
             btnDetect.Click += BtnDetect_Click;
             KeyPreview = true;
             KeyUp += FrmMain_KeyUp;
@@ -107,7 +108,7 @@ namespace SysaLix.EasyVisionSystem
             }
             AppSetting.Instance.RunMode = MainDetectMgr.IsStarted;
             btnDetect.Text = MainDetectMgr.IsStarted ? "停止检测" : "开始检测";
-            btnAddTool.Enabled = btnDeleteTool.Enabled = UiInteractionMgr.IsEditMode;
+            btnAddTool.Enabled = btnDeleteTool.Enabled = btnFileOutput.Enabled = UiInteractionMgr.IsEditMode;
             // The detect key goes to the tree, not to a button it would press.
             treeFlows.Focus();
             RenderResult();
@@ -164,6 +165,18 @@ namespace SysaLix.EasyVisionSystem
             if (XtraMessageBox.Show($"删除工具 {tool.Name}?", Text, MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != DialogResult.OK) return;
             ProjectManager.CurrentProject.GetImageProcessFlow(tool.CcdIndex)?.RemoveAlgorithmTool(tool.Id);
             RenderProject();
+        }
+
+        /// <summary>
+        /// The file-output setting of the current project; its OK saves it.
+        /// </summary>
+        private void BtnFileOutput_Click(object sender, EventArgs e)
+        {
+            if (ProjectManager.CurrentProject == null) return;
+            using (var frm = new FrmFileOutputSetting())
+            {
+                frm.ShowDialog(this);
+            }
         }
     }
 }
