@@ -19,6 +19,7 @@ namespace SysaLix.EasyVisionSystem
             this.pnlTopButtons = new DevExpress.XtraEditors.PanelControl();
             this.btnAddTool = new DevExpress.XtraEditors.SimpleButton();
             this.btnDeleteTool = new DevExpress.XtraEditors.SimpleButton();
+            this.btnFileOutput = new DevExpress.XtraEditors.SimpleButton();
             this.btnDetect = new DevExpress.XtraEditors.SimpleButton();
             this.lblResult = new DevExpress.XtraEditors.LabelControl();
             this.pnlTopButtons.SuspendLayout();
@@ -32,6 +33,7 @@ namespace SysaLix.EasyVisionSystem
             // 
             // pnlTopButtons
             // 
+            this.pnlTopButtons.Controls.Add(this.btnFileOutput);
             this.pnlTopButtons.Controls.Add(this.lblResult);
             this.pnlTopButtons.Controls.Add(this.btnDetect);
             this.pnlTopButtons.Controls.Add(this.btnDeleteTool);
@@ -54,6 +56,13 @@ namespace SysaLix.EasyVisionSystem
             this.btnDeleteTool.Size = new System.Drawing.Size(100, 28);
             this.btnDeleteTool.Text = "删除工具";
             // 
+            // btnFileOutput
+            // 
+            this.btnFileOutput.Location = new System.Drawing.Point(332, 6);
+            this.btnFileOutput.Name = "btnFileOutput";
+            this.btnFileOutput.Size = new System.Drawing.Size(100, 28);
+            this.btnFileOutput.Text = "文件输出";
+            // 
             // btnDetect
             // 
             this.btnDetect.Location = new System.Drawing.Point(224, 6);
@@ -64,7 +73,7 @@ namespace SysaLix.EasyVisionSystem
             // lblResult
             // 
             this.lblResult.AutoSize = true;
-            this.lblResult.Location = new System.Drawing.Point(332, 12);
+            this.lblResult.Location = new System.Drawing.Point(440, 12);
             this.lblResult.Name = "lblResult";
             // 
             // FrmMain
@@ -82,6 +91,7 @@ namespace SysaLix.EasyVisionSystem
         private DevExpress.XtraEditors.PanelControl pnlTopButtons;
         private DevExpress.XtraEditors.SimpleButton btnAddTool;
         private DevExpress.XtraEditors.SimpleButton btnDeleteTool;
+        private DevExpress.XtraEditors.SimpleButton btnFileOutput;
         private DevExpress.XtraEditors.SimpleButton btnDetect;
         private DevExpress.XtraEditors.LabelControl lblResult;
     }
