@@ -130,6 +130,20 @@ namespace SysaLix.Tests
         }
 
         [Fact]
+        public void FlawOnLineFindsABurrOnTheGraspedLine()
+        {
+            // Dark left of x = 22, bright right of it; the burr juts 4 px into the dark side.
+            Func<int, int, int> edge = (x, y) => x < 22 ? 30 : 220;
+            var regions = new[] { ((IRoiData)new GraspLineRoi { Location = new PointF(20, 20), Width = 30, Height = 30 }, CanvasToolMode.Roi), ((IRoiData)Rect(20, 20, 40, 40), CanvasToolMode.SearchRoi) };
+            var none = new Dictionary<string, object>();
+            IAlgorithmTool tool = RunWithModes("FlawOnLine", PreprocessorTests.Gray((x, y) => Box(18, 18, 22, 22)(x, y) ? 220 : edge(x, y)), none, regions);
+
+            Assert.Equal(1, Convert.ToInt32(Count(tool)));
+            Near(new PointF(20, 19.5f), Found(tool).Single());
+            Assert.Null(Count(RunWithModes("FlawOnLine", PreprocessorTests.Gray(edge), none, regions)));
+        }
+
+        [Fact]
         public void FlawOnPathFindsABurrOnTheTracedBorder()
         {
             // A bright disc of radius 12 at (20, 20), its border traced from a circle of radius 8;
