@@ -30,7 +30,8 @@ namespace EVSArithmCaller
             public int[] Dx, Dy;
             public double[] Value;
             public double Energy;
-            public int Reach;
+            /// <summary>The extent of the offsets (one more where the image is sampled between pixels).</summary>
+            public int Left, Top, Right, Bottom;
 
             /// <summary>Offsets between pixels, the image sampled bilinearly (exact), or null.</summary>
             public float[] Fx, Fy;
@@ -57,7 +58,10 @@ namespace EVSArithmCaller
                         fx.Add((float)ex);
                         fy.Add((float)ey);
                         value.Add(t[u, v]);
-                        Reach = Math.Max(Reach, Math.Max(Math.Abs(x), Math.Abs(y)) + (exact ? 1 : 0));
+                        Left = Math.Min(Left, exact ? (int)Math.Floor(ex) : x);
+                        Top = Math.Min(Top, exact ? (int)Math.Floor(ey) : y);
+                        Right = Math.Max(Right, exact ? (int)Math.Floor(ex) + 1 : x);
+                        Bottom = Math.Max(Bottom, exact ? (int)Math.Floor(ey) + 1 : y);
                     }
                 double mean = 0;
                 foreach (double x in value)
@@ -94,7 +98,7 @@ namespace EVSArithmCaller
 
             public bool Fits(Gray8 img, int x, int y)
             {
-                return x - Reach >= 0 && y - Reach >= 0 && x + Reach < img.Width && y + Reach < img.Height;
+                return x + Left >= 0 && y + Top >= 0 && x + Right < img.Width && y + Bottom < img.Height;
             }
         }
 
@@ -123,8 +127,8 @@ namespace EVSArithmCaller
             for (int a = -angles; a <= angles; a++)
             {
                 var p = new Pattern(smallTmpl, a * coarseStep, 1, ellipse);
-                for (int y = p.Reach; y < smallImg.Height - p.Reach; y++)
-                    for (int x = p.Reach; x < smallImg.Width - p.Reach; x++)
+                for (int y = -p.Top; y < smallImg.Height - p.Bottom; y++)
+                    for (int x = -p.Left; x < smallImg.Width - p.Right; x++)
                     {
                         double score = p.Score(smallImg, x, y);
                         if (score > best[y * smallImg.Width + x])

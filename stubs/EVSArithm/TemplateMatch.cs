@@ -125,8 +125,7 @@ namespace EVSArithmCaller
             if (!CanRead(img) || !CanRead(tmpl))
                 return false;
             Gray8 part = GraySearch.Crop(Gray8.ReadGray(img), rect, out Point offset), t = Gray8.ReadGray(tmpl);
-            double reach = Math.Sqrt(t.Width * t.Width + t.Height * t.Height) / 2;
-            if (part.Width < Math.Min(t.Width, 2 * reach) || part.Height < Math.Min(t.Height, 2 * reach))
+            if (part.Width < t.Width || part.Height < t.Height)
                 return Fail("搜索区域比模板小");
             hits = GraySearch.Find(part, t, level, maxAngle, minScore, maxCount, ellipse);
             for (int i = 0; i < hits.Count; i++)

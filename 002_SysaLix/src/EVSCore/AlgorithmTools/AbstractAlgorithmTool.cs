@@ -271,6 +271,7 @@ namespace SysaLix.EVSCore.AlgorithmTools
         /// 8-bit gray one: 1 (colour binarisation) white where no channel differs from the picked
         /// colour by more than Sensitivity·255, else black; 2 (colour density) 255 less the largest
         /// channel difference; 3 (gray) the gray image. Gray images and type 0 stay as they are.
+        /// message is not used.
         /// </summary>
         protected OperationResult ProcessColorPickUp(ref Bitmap image, string message)
         {
