@@ -240,6 +240,11 @@ namespace SysaLix.Tests
             var loaded = ProjectManager.CurrentProject.GetImageProcessFlow(0);
 
             Assert.Equal(codes, ids.Select(id => loaded.GetAlgorithmTool(id).GetType().Name).ToArray());
+            // Loading put the tools' variables into the shared Lua tree; other tests' tools take these ids.
+            foreach (string id in ids)
+            {
+                SysaLix.EVSCore.ScriptLua.EVSDataMgr.RemoveLuaNode("T" + id);
+            }
         }
     }
 }
