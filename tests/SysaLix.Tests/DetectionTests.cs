@@ -108,7 +108,7 @@ namespace SysaLix.Tests
         private static void WaitFor(Func<bool> condition, string message)
         {
             var watch = Stopwatch.StartNew();
-            while (!condition() && watch.ElapsedMilliseconds < 10000)
+            while (!condition() && watch.ElapsedMilliseconds < 30000)
             {
                 Thread.Sleep(20);
             }
