@@ -20,6 +20,7 @@ namespace SysaLix.EasyVisionSystem
             this.btnAddTool = new DevExpress.XtraEditors.SimpleButton();
             this.btnEditTool = new DevExpress.XtraEditors.SimpleButton();
             this.btnDeleteTool = new DevExpress.XtraEditors.SimpleButton();
+            this.btnFileOutput = new DevExpress.XtraEditors.SimpleButton();
             this.btnDetect = new DevExpress.XtraEditors.SimpleButton();
             this.lblResult = new DevExpress.XtraEditors.LabelControl();
             this.pnlTopButtons.SuspendLayout();
@@ -33,6 +34,7 @@ namespace SysaLix.EasyVisionSystem
             // 
             // pnlTopButtons
             // 
+            this.pnlTopButtons.Controls.Add(this.btnFileOutput);
             this.pnlTopButtons.Controls.Add(this.lblResult);
             this.pnlTopButtons.Controls.Add(this.btnDetect);
             this.pnlTopButtons.Controls.Add(this.btnDeleteTool);
@@ -63,9 +65,16 @@ namespace SysaLix.EasyVisionSystem
             this.btnDeleteTool.Size = new System.Drawing.Size(100, 28);
             this.btnDeleteTool.Text = "删除工具";
             // 
+            // btnFileOutput
+            // 
+            this.btnFileOutput.Location = new System.Drawing.Point(332, 6);
+            this.btnFileOutput.Name = "btnFileOutput";
+            this.btnFileOutput.Size = new System.Drawing.Size(100, 28);
+            this.btnFileOutput.Text = "文件输出";
+            // 
             // btnDetect
             // 
-            this.btnDetect.Location = new System.Drawing.Point(332, 6);
+            this.btnDetect.Location = new System.Drawing.Point(440, 6);
             this.btnDetect.Name = "btnDetect";
             this.btnDetect.Size = new System.Drawing.Size(100, 28);
             this.btnDetect.Text = "开始检测";
@@ -73,7 +82,7 @@ namespace SysaLix.EasyVisionSystem
             // lblResult
             // 
             this.lblResult.AutoSize = true;
-            this.lblResult.Location = new System.Drawing.Point(440, 12);
+            this.lblResult.Location = new System.Drawing.Point(548, 12);
             this.lblResult.Name = "lblResult";
             // 
             // FrmMain
@@ -92,6 +101,7 @@ namespace SysaLix.EasyVisionSystem
         private DevExpress.XtraEditors.SimpleButton btnAddTool;
         private DevExpress.XtraEditors.SimpleButton btnEditTool;
         private DevExpress.XtraEditors.SimpleButton btnDeleteTool;
+        private DevExpress.XtraEditors.SimpleButton btnFileOutput;
         private DevExpress.XtraEditors.SimpleButton btnDetect;
         private DevExpress.XtraEditors.LabelControl lblResult;
     }

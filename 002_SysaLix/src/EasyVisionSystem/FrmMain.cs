@@ -35,6 +35,7 @@ namespace SysaLix.EasyVisionSystem
             btnEditTool.Click += (sender, e) => EditTool(treeFlows.SelectedNode?.Tag as IAlgorithmTool);
             treeFlows.NodeMouseDoubleClick += (sender, e) => EditTool(e.Node.Tag as IAlgorithmTool);
             btnDeleteTool.Click += BtnDeleteTool_Click;
+            btnFileOutput.Click += BtnFileOutput_Click;
             btnDetect.Click += BtnDetect_Click;
             KeyPreview = true;
             KeyUp += FrmMain_KeyUp;
@@ -109,7 +110,7 @@ namespace SysaLix.EasyVisionSystem
             }
             AppSetting.Instance.RunMode = MainDetectMgr.IsStarted;
             btnDetect.Text = MainDetectMgr.IsStarted ? "停止检测" : "开始检测";
-            btnAddTool.Enabled = btnEditTool.Enabled = btnDeleteTool.Enabled = UiInteractionMgr.IsEditMode;
+            btnAddTool.Enabled = btnEditTool.Enabled = btnDeleteTool.Enabled = btnFileOutput.Enabled = UiInteractionMgr.IsEditMode;
             // The detect key goes to the tree, not to a button it would press.
             treeFlows.Focus();
             RenderResult();
@@ -182,6 +183,18 @@ namespace SysaLix.EasyVisionSystem
             if (XtraMessageBox.Show($"删除工具 {tool.Name}?", Text, MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != DialogResult.OK) return;
             ProjectManager.CurrentProject.GetImageProcessFlow(tool.CcdIndex)?.RemoveAlgorithmTool(tool.Id);
             RenderProject();
+        }
+
+        /// <summary>
+        /// The file-output setting of the current project; its OK saves it.
+        /// </summary>
+        private void BtnFileOutput_Click(object sender, EventArgs e)
+        {
+            if (ProjectManager.CurrentProject == null) return;
+            using (var frm = new FrmFileOutputSetting())
+            {
+                frm.ShowDialog(this);
+            }
         }
     }
 }

@@ -7,7 +7,6 @@ using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Common;
 using SysaLix.EVSCore.Common.Property;
 using SysaLix.EVSCore.GraspRoi;
-using SysaLix.EVSCore.Roi;
 using SysaLix.EVSCore.Shape;
 using SysaLix.Log;
 using SysaLix.PluginCore.Json;
@@ -268,7 +267,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                 // The entered width is scaled by 2.5 and truncated before it goes to the detector,
                 // so the default 20 becomes 50 and 3 becomes 7.
                 var scanWidth = (int) (InputProperties["ScanWidth"].Value.ParseInt(0) * 2.5);
-                var outside = InputProperties["FlawPositionType"].Value.ParseInt(0) == 0;
+                var outside = InputProperties["FlawPositionType"].Value.ParseInt(0) == 1;
                 var absoluteRadius = InputProperties["RadiusType"].Value.ParseInt(0) == 1;
                 var radiusOffset = InputProperties["RadiusValue"].Value.ParseFloat(0);
                 // The delimiter separates flaw positions in the FlawPosition output and defaults
