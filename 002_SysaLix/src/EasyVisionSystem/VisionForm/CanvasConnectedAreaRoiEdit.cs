@@ -15,40 +15,28 @@ namespace SysaLix.EasyVisionSystem.VisionForm
     /// error, offset). Each change traces the region again from its seed point, as a finished
     /// drawing is traced (RoiToolDrawFinished). Cancel restores the settings and the polygon.
     /// </summary>
-    public class CanvasConnectedAreaRoiEdit : XtraUserControl
+    public class CanvasConnectedAreaRoiEdit : CanvasRoiEditModal
     {
         private readonly NumericUpDown spinGrayTolerance = new NumericUpDown { Maximum = 255 };
         private readonly NumericUpDown spinPointsInterval = new NumericUpDown { Minimum = 1, Maximum = 100 };
         private readonly NumericUpDown spinMergeError = new NumericUpDown { Maximum = 100, DecimalPlaces = 1 };
         private readonly NumericUpDown spinOffset = new NumericUpDown { Minimum = -100, Maximum = 100, DecimalPlaces = 1 };
-        private readonly SimpleButton btnOK = new SimpleButton { Text = "确定", Dock = DockStyle.Right };
-        private readonly SimpleButton btnCancel = new SimpleButton { Text = "取消", Dock = DockStyle.Right };
         private ConnectedAreaParams _clonedParams;
         private PointF[] _clonedPoints;
         private bool _isFilling;
 
-        public IAlgorithmTool AlgorithmTool { get; set; }
-
-        public CanvasToolInfo RoiDataInfo { get; set; }
-
-        public CanvasConnectedAreaRoiEdit(IAlgorithmTool algorithmTool)
+        public CanvasConnectedAreaRoiEdit(IAlgorithmTool algorithmTool) : this(algorithmTool, new TableLayoutPanel { ColumnCount = 2 })
         {
-            AlgorithmTool = algorithmTool;
-            var table = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2 };
+        }
+
+        private CanvasConnectedAreaRoiEdit(IAlgorithmTool algorithmTool, TableLayoutPanel table) : base(algorithmTool, "连通区域", table)
+        {
             foreach (var (caption, spin) in new[] { ("灰度容差", spinGrayTolerance), ("点间隔", spinPointsInterval), ("合并误差", spinMergeError), ("偏移", spinOffset) })
             {
                 table.Controls.Add(new LabelControl { Text = caption });
                 table.Controls.Add(spin);
                 spin.ValueChanged += Spin_ValueChanged;
             }
-            var pnlBottomButtons = new Panel { Dock = DockStyle.Bottom, Height = 32 };
-            pnlBottomButtons.Controls.Add(btnOK);
-            pnlBottomButtons.Controls.Add(btnCancel);
-            Controls.Add(table);
-            Controls.Add(new LabelControl { Text = "连通区域", Dock = DockStyle.Top });
-            Controls.Add(pnlBottomButtons);
-            btnOK.Click += BtnOK_Click;
-            btnCancel.Click += BtnCancel_Click;
         }
 
         /// <summary>The image is traced by the ROI manager, which holds it; only the region is kept here.</summary>
@@ -80,34 +68,10 @@ namespace SysaLix.EasyVisionSystem.VisionForm
             EventNotificationCenter.Publish(new RoiDataPropertiesChangeEventNotificationData { CanvasToolInfo = RoiDataInfo });
         }
 
-        public void BtnOK_Click(object sender, EventArgs e)
+        protected override void Restore()
         {
-            HideModal();
-        }
-
-        public void BtnCancel_Click(object sender, EventArgs e)
-        {
-            HideModal();
-            if (RoiDataInfo?.RoiData is SetPolygonRoi polygonRoi && _clonedParams != null)
-            {
-                RoiDataInfo.ConnectedAreaParams = _clonedParams;
-                polygonRoi.Points = _clonedPoints;
-                EventNotificationCenter.Publish(new RoiDataPropertiesChangeEventNotificationData { CanvasToolInfo = RoiDataInfo });
-            }
-        }
-
-        public void ShowModal()
-        {
-            BringToFront();
-            Visible = true;
-            Dock = DockStyle.Fill;
-        }
-
-        public void HideModal()
-        {
-            SendToBack();
-            Visible = false;
-            Dock = DockStyle.None;
+            RoiDataInfo.ConnectedAreaParams = _clonedParams;
+            ((SetPolygonRoi)RoiDataInfo.RoiData).Points = _clonedPoints;
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using DevExpress.XtraEditors;
 using SysaLix.EasyVisionSystem.Notification;
 using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.GraspRoi;
@@ -14,34 +13,22 @@ namespace SysaLix.EasyVisionSystem.VisionForm
     /// Editor of a polygon ROI: one grid row per vertex (X, Y); each edit is written into the
     /// polygon and published so the canvas redraws it. Cancel restores the vertices it opened with.
     /// </summary>
-    public class CanvasPolyRoiEdit : XtraUserControl
+    public class CanvasPolyRoiEdit : CanvasRoiEditModal
     {
-        private readonly DataGridView gridPoints = new DataGridView();
-        private readonly SimpleButton btnOK = new SimpleButton { Text = "确定", Dock = DockStyle.Right };
-        private readonly SimpleButton btnCancel = new SimpleButton { Text = "取消", Dock = DockStyle.Right };
+        private readonly DataGridView gridPoints;
         private PointF[] _clonedPoints;
         private bool _isFilling;
 
-        public IAlgorithmTool AlgorithmTool { get; set; }
-
-        public CanvasToolInfo RoiDataInfo { get; set; }
-
-        public CanvasPolyRoiEdit(IAlgorithmTool algorithmTool)
+        public CanvasPolyRoiEdit(IAlgorithmTool algorithmTool) : this(algorithmTool, new DataGridView { AllowUserToAddRows = false })
         {
-            AlgorithmTool = algorithmTool;
-            gridPoints.Dock = DockStyle.Fill;
-            gridPoints.AllowUserToAddRows = false;
+        }
+
+        private CanvasPolyRoiEdit(IAlgorithmTool algorithmTool, DataGridView grid) : base(algorithmTool, "多边形顶点", grid)
+        {
+            gridPoints = grid;
             gridPoints.Columns.Add("X", "X");
             gridPoints.Columns.Add("Y", "Y");
             gridPoints.CellValueChanged += GridPoints_CellValueChanged;
-            var pnlBottomButtons = new Panel { Dock = DockStyle.Bottom, Height = 32 };
-            pnlBottomButtons.Controls.Add(btnOK);
-            pnlBottomButtons.Controls.Add(btnCancel);
-            Controls.Add(gridPoints);
-            Controls.Add(new LabelControl { Text = "多边形顶点", Dock = DockStyle.Top });
-            Controls.Add(pnlBottomButtons);
-            btnOK.Click += BtnOK_Click;
-            btnCancel.Click += BtnCancel_Click;
         }
 
         public void InitGridData(CanvasToolInfo canvasToolInfo)
@@ -70,33 +57,9 @@ namespace SysaLix.EasyVisionSystem.VisionForm
             EventNotificationCenter.Publish(new RoiDataPropertiesChangeEventNotificationData { CanvasToolInfo = RoiDataInfo });
         }
 
-        public void BtnOK_Click(object sender, EventArgs e)
+        protected override void Restore()
         {
-            HideModal();
-        }
-
-        public void BtnCancel_Click(object sender, EventArgs e)
-        {
-            HideModal();
-            if (RoiDataInfo?.RoiData is SetPolygonRoi polygonRoi && _clonedPoints != null)
-            {
-                polygonRoi.Points = _clonedPoints;
-                EventNotificationCenter.Publish(new RoiDataPropertiesChangeEventNotificationData { CanvasToolInfo = RoiDataInfo });
-            }
-        }
-
-        public void ShowModal()
-        {
-            BringToFront();
-            Visible = true;
-            Dock = DockStyle.Fill;
-        }
-
-        public void HideModal()
-        {
-            SendToBack();
-            Visible = false;
-            Dock = DockStyle.None;
+            ((SetPolygonRoi)RoiDataInfo.RoiData).Points = _clonedPoints;
         }
     }
 }
