@@ -63,6 +63,11 @@ namespace SysaLix.EVSCore.AlgorithmTools
             }
             var tool = (IAlgorithmTool)Activator.CreateInstance(info.ToolType);
             tool.ToolInfo = info;
+            // A new tool whose class gives no regions starts with the default detection rectangle.
+            if (tool is ICanvasToolRequired canvasTool && canvasTool.CanvasTools == null)
+            {
+                canvasTool.CanvasTools = AbstractAlgorithmCanvasTool.GetRoiToolInfos();
+            }
             return tool;
         }
 
