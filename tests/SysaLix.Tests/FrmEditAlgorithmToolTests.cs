@@ -25,14 +25,14 @@ namespace SysaLix.Tests
     public class FrmEditAlgorithmToolTests
     {
         /// <summary>A GraspLine tool in the first flow; its reference image is dark left of x = 22.</summary>
-        private static IAlgorithmTool NewGraspLineTool(bool withReferenceImage)
+        private static IAlgorithmTool NewGraspLineTool(bool withReferenceImage, string code = "GraspLine")
         {
             var factory = PreprocessorTests.Factory;
             ProjectManager.CurrentProject = null;
             ProjectManager.Init(Path.Combine(Path.GetTempPath(), "SysaLixTests", Guid.NewGuid().ToString("N")));
             ProjectManager.Load(null);
             var flow = ProjectManager.CurrentProject.GetImageProcessFlow(0);
-            var tool = flow.CreateAlgorithmTool(factory.AlgorithmToolInfos.First(x => x.Code == "GraspLine"));
+            var tool = flow.CreateAlgorithmTool(factory.AlgorithmToolInfos.First(x => x.Code == code));
             tool.CcdIndex = flow.Index;
             if (withReferenceImage)
             {
@@ -69,6 +69,16 @@ namespace SysaLix.Tests
             form.Show();
             Application.DoEvents();
             return form;
+        }
+
+        [Fact]
+        public void ANewToolWhoseClassGivesNoRegionsOpensWithTheDetectionRectangle()
+        {
+            var tool = NewGraspLineTool(false, "EdgePosition");
+            using (Show(tool))
+            {
+                Assert.IsType<SetRectRoi>(((ICanvasToolRequired)tool).CanvasTools.Single().RoiData);
+            }
         }
 
         [Fact]
