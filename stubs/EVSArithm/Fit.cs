@@ -1,5 +1,5 @@
 // Stand-in for the native image libraries behind PictureProcessCaller and EVSArithmCaller:
-// the least-squares fits (plane, line, circle) shared by their C# replacements.
+// the least-squares fits (plane, line, circle) and the convex hull shared by their C# replacements.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -95,6 +95,34 @@ namespace PictureProcessCaller
             for (int i = 0; i < n && i < squares.Count; i++)
                 sum += squares[i];
             return squares.Count == 0 ? 0 : (float)(sum / n);
+        }
+
+        /// <summary>
+        /// Indices of the convex hull's points (monotone chain), counter-clockwise in y-up terms,
+        /// no point repeated.
+        /// </summary>
+        public static List<int> ConvexHull(IList<PointF> pts)
+        {
+            var order = new List<int>();
+            for (int i = 0; i < pts.Count; i++)
+                order.Add(i);
+            order.Sort((p, q) => pts[p].X != pts[q].X ? pts[p].X.CompareTo(pts[q].X) : pts[p].Y != pts[q].Y ? pts[p].Y.CompareTo(pts[q].Y) : p.CompareTo(q));
+            Func<int, int, int, double> cross = (o, p, q) =>
+                (pts[p].X - pts[o].X) * (double)(pts[q].Y - pts[o].Y) - (pts[p].Y - pts[o].Y) * (double)(pts[q].X - pts[o].X);
+            var hull = new List<int>();
+            for (int pass = 0; pass < 2; pass++)
+            {
+                int start = hull.Count;
+                foreach (int i in order)
+                {
+                    while (hull.Count >= start + 2 && cross(hull[hull.Count - 2], hull[hull.Count - 1], i) <= 0)
+                        hull.RemoveAt(hull.Count - 1);
+                    hull.Add(i);
+                }
+                hull.RemoveAt(hull.Count - 1);
+                order.Reverse();
+            }
+            return hull;
         }
     }
 }

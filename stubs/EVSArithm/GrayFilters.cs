@@ -195,12 +195,21 @@ namespace PictureProcessCaller
             var hist = new long[256];
             foreach (byte v in g.Data)
                 hist[v]++;
-            long total = g.Data.Length, sumAll = 0;
+            return Otsu(hist, 127);
+        }
+
+        /// <summary>Otsu threshold of a 256-bin histogram; none when no level splits it in two.</summary>
+        public static int Otsu(long[] hist, int none)
+        {
+            long total = 0, sumAll = 0;
             for (int i = 0; i < 256; i++)
+            {
+                total += hist[i];
                 sumAll += i * hist[i];
+            }
             long wB = 0, sumB = 0;
             double best = -1;
-            int threshold = 127;
+            int threshold = none;
             for (int t = 0; t < 256; t++)
             {
                 wB += hist[t];

@@ -133,7 +133,9 @@ namespace EVSArithmCaller
             int n = path?.Length ?? 0;
             if (n < 3)
                 return dents.ToArray();
-            var hull = HullVertices(path);
+            var hull = new bool[n];
+            foreach (int i in Fit.ConvexHull(path))
+                hull[i] = true;
             int first = Array.IndexOf(hull, true), a = first;
             do
             {
@@ -184,28 +186,6 @@ namespace EVSArithmCaller
                 AreaSize = (float)Contour.Area(outline),
                 Width = (float)Distance(outline[0], outline[outline.Count - 1]),
             });
-        }
-
-        /// <summary>true for the vertices of the convex hull of the points (monotone chain).</summary>
-        private static bool[] HullVertices(PointF[] pts)
-        {
-            var order = Enumerable.Range(0, pts.Length).OrderBy(i => pts[i].X).ThenBy(i => pts[i].Y).ToList();
-            Func<int, int, int, double> cross = (o, p, q) =>
-                (pts[p].X - pts[o].X) * (pts[q].Y - pts[o].Y) - (pts[p].Y - pts[o].Y) * (pts[q].X - pts[o].X);
-            var hull = new bool[pts.Length];
-            foreach (var side in new[] { order, Enumerable.Reverse(order).ToList() })
-            {
-                var chain = new List<int>();
-                foreach (int i in side)
-                {
-                    while (chain.Count >= 2 && cross(chain[chain.Count - 2], chain[chain.Count - 1], i) <= 0)
-                        chain.RemoveAt(chain.Count - 1);
-                    chain.Add(i);
-                }
-                foreach (int i in chain)
-                    hull[i] = true;
-            }
-            return hull;
         }
 
         /// <summary>

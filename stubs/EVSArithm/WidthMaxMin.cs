@@ -144,7 +144,7 @@ namespace EVSArithmCaller
                 if (pos >= 0)
                     border.Add(new PointF((float)(cx + (from + dir * pos) * c), (float)(cy + (from + dir * pos) * s)));
             }
-            var hull = ConvexHull(border);
+            var hull = Fit.ConvexHull(border).ConvertAll(i => border[i]);
             if (hull.Count < 3)
                 return Fail("检测到的边缘点不足");
             double best = double.MaxValue;
@@ -177,27 +177,6 @@ namespace EVSArithmCaller
                 angle = (float)(Math.Atan2(uy, ux) * 180 / Math.PI + (alongU ? 0 : 90));
             }
             return Ok();
-        }
-
-        /// <summary>Convex hull (monotone chain), counter-clockwise in y-up terms, no repeated point.</summary>
-        private static List<PointF> ConvexHull(List<PointF> points)
-        {
-            points.Sort((p, q) => p.X != q.X ? p.X.CompareTo(q.X) : p.Y.CompareTo(q.Y));
-            var hull = new List<PointF>();
-            Func<PointF, PointF, PointF, double> cross = (o, p, q) => (p.X - o.X) * (double)(q.Y - o.Y) - (p.Y - o.Y) * (double)(q.X - o.X);
-            for (int pass = 0; pass < 2; pass++)
-            {
-                int start = hull.Count;
-                foreach (var p in points)
-                {
-                    while (hull.Count >= start + 2 && cross(hull[hull.Count - 2], hull[hull.Count - 1], p) <= 0)
-                        hull.RemoveAt(hull.Count - 1);
-                    hull.Add(p);
-                }
-                hull.RemoveAt(hull.Count - 1);
-                points.Reverse();
-            }
-            return hull;
         }
     }
 }
