@@ -46,7 +46,7 @@ namespace SysaLix.Tests
             return tool;
         }
 
-        private static T Field<T>(object owner, string name) =>
+        internal static T Field<T>(object owner, string name) =>
             (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 
         private static void Call(object owner, string name, params object[] args) =>

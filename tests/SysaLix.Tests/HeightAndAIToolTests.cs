@@ -7,6 +7,7 @@ using SysaLix.EVSCore.Camera;
 using SysaLix.EVSCore.GraspRoi;
 using SysaLix.EVSCore.Shape;
 using Xunit;
+using static SysaLix.Tests.GraspToolTests;
 
 namespace SysaLix.Tests
 {
@@ -71,7 +72,6 @@ namespace SysaLix.Tests
             return tool;
         }
 
-        private static double Output(IAlgorithmTool tool, string code) => Convert.ToDouble(tool.OutputProperties[code].Value);
 
         [Fact]
         public void DatumPlaneToolsFitTheTiltedPlaneThroughTheirRegions()

@@ -77,11 +77,6 @@ namespace SysaLix.Tests
             Assert.Contains("unexpected symbol", result.Message);
         }
 
-        private static T Field<T>(object form, string name)
-        {
-            return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-        }
-
         /// <summary>What a mouse click on the node's check box does: the grid's rows are the nodes
         /// of the first two levels as the form shows them.</summary>
         private static void ClickCheckBox(TreeList tree, TreeListNode node)
@@ -100,7 +95,7 @@ namespace SysaLix.Tests
                 form.Show();
                 Application.DoEvents();
 
-                var tree = Field<TreeList>(form, "treeList");
+                var tree = FrmEditAlgorithmToolTests.Field<TreeList>(form, "treeList");
                 FileOutputSettingItemDto Row(TreeListNode node) => (FileOutputSettingItemDto)tree.GetDataRecordByNode(node);
                 var toolNodes = tree.Nodes.Cast<TreeListNode>().ToDictionary(x => Row(x).Id);
                 Assert.Equal(new[] { _line1, _line2, _math }.Select(x => "T" + x.Id), toolNodes.Keys);
@@ -115,7 +110,7 @@ namespace SysaLix.Tests
                 // The whole calculation tool: its answers and its NG node (titled by the tool, as NG is
                 // written as text by default), never the tool node itself.
                 ClickCheckBox(tree, toolNodes["T" + _math.Id]);
-                Field<Button>(form, "btnOK").PerformClick();
+                FrmEditAlgorithmToolTests.Field<Button>(form, "btnOK").PerformClick();
             }
 
             var setting = ProjectManager.CurrentProject.LoadSetting<FileOutputSetting>(ProjectSettingType.FileOutputSetting, true);
