@@ -30,6 +30,26 @@ namespace SysaLix.Tests
             return tool;
         }
 
+        /// <summary>
+        /// The tool of that code as 添加工具 adds it (the factory, with the regions the tool starts
+        /// with), its own regions redrawn in order onto the given ones (a grasp region as itself, a
+        /// plain region in any plain shape the ROI manager draws), and its image set.
+        /// </summary>
+        internal static IAlgorithmTool Add(string code, Bitmap image, params IRoiData[] rois)
+        {
+            IAlgorithmTool tool = PreprocessorTests.Factory.GetAlgorithm(code);
+            List<CanvasToolInfo> own = ((ICanvasToolRequired)tool).CanvasTools;
+            for (int i = 0; i < rois.Length; i++)
+            {
+                Assert.True(i < own.Count, $"{code} starts with {own.Count} regions, not {rois.Length}");
+                Type drawn = rois[i].GetType(), held = own[i].RoiData.GetType();
+                Assert.True(drawn == held || !drawn.Name.StartsWith("Grasp") && !held.Name.StartsWith("Grasp"), $"{code} region {i} is a {held.Name}, not a {drawn.Name}");
+                own[i].RoiData = rois[i];
+            }
+            tool.SetImage(image);
+            return tool;
+        }
+
         /// <summary>Runs the tool, which must succeed.</summary>
         internal static IAlgorithmTool Run(IAlgorithmTool tool)
         {
