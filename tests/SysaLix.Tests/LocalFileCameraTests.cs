@@ -70,6 +70,29 @@ namespace SysaLix.Tests
             Assert.False(camera.Init().Success);
         }
 
+        [Fact]
+        public void GivesAGrayPngAsAn8BitGrayImage()
+        {
+            // Mono loads a gray PNG as 32 bpp, as it loads this one.
+            using (var gray = new Bitmap(40, 30, PixelFormat.Format32bppArgb))
+            {
+                using (var graphics = Graphics.FromImage(gray))
+                {
+                    graphics.Clear(Color.Gray);
+                }
+                gray.Save(Path.Combine(_dir, "a.png"), ImageFormat.Png);
+            }
+            var camera = new LocalFileCamera { Id = "Local0", BaseDir = _dir };
+            Assert.True(camera.Init().Success);
+
+            camera.SoftTrigger();
+            using (var bitmap = camera.FetchImage(500).Data)
+            {
+                Assert.Equal(PixelFormat.Format8bppIndexed, bitmap.PixelFormat);
+                Assert.Equal(Color.Gray.ToArgb(), bitmap.GetPixel(20, 15).ToArgb());
+            }
+        }
+
         private static Color Capture(ICamera camera)
         {
             lock (camera)

@@ -4,15 +4,14 @@ using SysaLix.EVSCore.Common;
 using SysaLix.EVSLib.Project;
 using System;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.Windows.Forms;
 
 namespace SysaLix.EasyVisionSystem
 {
     /// <summary>
     /// Registers an image file as a reference image of a flow; the tool editor opens it from its
-    /// register button and lists the flow's reference images again on OK. Images that are neither
-    /// 8- nor 24-bit are kept as 24-bit, the formats a reference image is saved in.
+    /// register button and lists the flow's reference images again on OK. Images are kept as 8-bit
+    /// gray or 24-bit colour, the formats a reference image is saved in.
     /// </summary>
     public class FrmReferenceImageRegister : RibbonForm
     {
@@ -43,17 +42,11 @@ namespace SysaLix.EasyVisionSystem
             using (var dialog = new OpenFileDialog { Filter = "图片文件(*.bmp;*.jpeg;*.jpg;*.png)|*.bmp;*.jpeg;*.jpg;*.png" })
             {
                 if (dialog.ShowDialog(this) != DialogResult.OK) return;
-                var image = ImageUtility.LoadBitmapFromFile(dialog.FileName);
+                var image = ImageUtility.Load8Or24BitmapFromFile(dialog.FileName);
                 if (image == null)
                 {
                     XtraMessageBox.Show("加载本地图像出错 " + dialog.FileName + "，可能不支持此文件格式", "提示", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     return;
-                }
-                if (!image.Is8Or24Bitmap())
-                {
-                    var image24 = image.Clone(new Rectangle(Point.Empty, image.Size), PixelFormat.Format24bppRgb);
-                    image.Dispose();
-                    image = image24;
                 }
                 _image?.Dispose();
                 picImage.Image = _image = image;

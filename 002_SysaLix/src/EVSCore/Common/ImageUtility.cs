@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 
 namespace SysaLix.EVSCore.Common
 {
@@ -214,6 +215,27 @@ namespace SysaLix.EVSCore.Common
             catch (ArgumentException)
             {
                 return null;
+            }
+        }
+
+        /// <summary>
+        /// The image of the file as a camera gives it, 8-bit gray or 24-bit colour: an image of
+        /// another format (Mono loads a gray PNG as 32 bpp) becomes 8-bit when all its pixels are
+        /// gray, else 24-bit; null as LoadBitmapFromFile.
+        /// </summary>
+        public static Bitmap Load8Or24BitmapFromFile(string fileName)
+        {
+            Bitmap bitmap = LoadBitmapFromFile(fileName);
+            if (bitmap == null || bitmap.Is8Or24Bitmap()) return bitmap;
+            using (bitmap)
+            {
+                Rectangle all = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
+                int[] pixels = ReadArgb(bitmap, all);
+                bool gray = pixels.All(x => (x & 0xFF) == ((x >> 8) & 0xFF) && (x & 0xFF) == ((x >> 16) & 0xFF));
+                var result = new Bitmap(bitmap.Width, bitmap.Height, gray ? PixelFormat.Format8bppIndexed : PixelFormat.Format24bppRgb);
+                result.SetGray8Palette();
+                WriteArgb(result, all, pixels);
+                return result;
             }
         }
 

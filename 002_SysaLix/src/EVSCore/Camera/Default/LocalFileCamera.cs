@@ -220,7 +220,7 @@ namespace SysaLix.EVSCore.Camera.Default
         {
             try
             {
-                return ImageUtility.LoadBitmapFromFile(file);
+                return ImageUtility.Load8Or24BitmapFromFile(file);
             }
             catch (IOException)
             {
