@@ -111,6 +111,19 @@ namespace SysaLix.Tests
             Assert.True(Output(tool, "Reliability") > 0.8);
         }
 
+        [Fact]
+        public void CuttingTheTemplateLeavesTheReferenceImageAsItWas()
+        {
+            var (angle, rois, _) = Templates["SmallAngleShadingPattern"];
+            Bitmap reference = Draw(Parts((50, 50, 0))), drawn = Draw(Parts((50, 50, 0)));
+            IAlgorithmTool tool = Tool("SmallAngleShadingPattern", reference, Draw(Parts((80, 74, angle))), rois);
+            tool.InputProperties["LoadTemplate"].Value = true;
+
+            Assert.True(tool.Run(true).Success);
+
+            Assert.Equal(0, Enumerable.Range(0, Size * Size).Count(i => reference.GetPixel(i % Size, i / Size) != drawn.GetPixel(i % Size, i / Size)));
+        }
+
         [Theory]
         [InlineData("CountByAllAngleShadingPattern")]
         [InlineData("CountBySmallAngleShadingPattern")]

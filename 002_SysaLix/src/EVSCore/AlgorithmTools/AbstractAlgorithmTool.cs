@@ -285,6 +285,9 @@ namespace SysaLix.EVSCore.AlgorithmTools
             Color pick = info.PickUpPointRGB;
             var gray = new Bitmap(image.Width, image.Height, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
             gray.SetGray8Palette();
+            // The whole bitmap is locked: libgdiplus writes a locked sub-rectangle of an 8-bit
+            // bitmap into its top-left corner.
+            var data = gray.LockBits(new Rectangle(0, 0, image.Width, image.Height), System.Drawing.Imaging.ImageLockMode.WriteOnly, gray.PixelFormat);
             using (var colour = new Bitmap(image))
             {
                 for (int y = 0; y < image.Height; y++)
@@ -297,11 +300,10 @@ namespace SysaLix.EVSCore.AlgorithmTools
                         row[x] = (byte)(info.ProcessType == 1 ? (diff <= info.Sensitivity * 255 ? 255 : 0)
                             : info.ProcessType == 2 ? 255 - diff : (299 * c.R + 587 * c.G + 114 * c.B + 500) / 1000);
                     }
-                    var data = gray.LockBits(new Rectangle(0, y, image.Width, 1), System.Drawing.Imaging.ImageLockMode.WriteOnly, gray.PixelFormat);
-                    System.Runtime.InteropServices.Marshal.Copy(row, 0, data.Scan0, row.Length);
-                    gray.UnlockBits(data);
+                    System.Runtime.InteropServices.Marshal.Copy(row, 0, data.Scan0 + y * data.Stride, row.Length);
                 }
             }
+            gray.UnlockBits(data);
             image.Dispose();
             image = gray;
             return new OperationResult { Success = true };

@@ -286,23 +286,27 @@ namespace SysaLix.EVSCore.Common
             return result;
         }
 
-        /// <summary>Copies a block of pixels between two bitmaps of the same pixel format.</summary>
+        /// <summary>
+        /// Copies a block of pixels between two bitmaps of the same pixel format. The whole bitmaps
+        /// are locked: libgdiplus writes a locked sub-rectangle of an 8-bit bitmap into its top-left
+        /// corner.
+        /// </summary>
         private static void CopyPixels(Bitmap source, Rectangle sourceArea, Bitmap target, Rectangle targetArea)
         {
             PixelFormat format = source.PixelFormat;
-            int rowBytes = (sourceArea.Width * Image.GetPixelFormatSize(format) + 7) / 8;
-            BitmapData sourceData = source.LockBits(sourceArea, ImageLockMode.ReadOnly, format);
+            int pixelBits = Image.GetPixelFormatSize(format), rowBytes = (sourceArea.Width * pixelBits + 7) / 8;
+            BitmapData sourceData = source.LockBits(new Rectangle(0, 0, source.Width, source.Height), ImageLockMode.ReadOnly, format);
             try
             {
-                BitmapData targetData = target.LockBits(targetArea, ImageLockMode.WriteOnly, format);
+                BitmapData targetData = target.LockBits(new Rectangle(0, 0, target.Width, target.Height), ImageLockMode.ReadWrite, format);
                 try
                 {
                     unsafe
                     {
                         for (int y = 0; y < sourceArea.Height; y++)
                         {
-                            Buffer.MemoryCopy((byte*)sourceData.Scan0 + (long)y * sourceData.Stride,
-                                (byte*)targetData.Scan0 + (long)y * targetData.Stride, rowBytes, rowBytes);
+                            Buffer.MemoryCopy((byte*)sourceData.Scan0 + (long)(sourceArea.Y + y) * sourceData.Stride + sourceArea.X * pixelBits / 8,
+                                (byte*)targetData.Scan0 + (long)(targetArea.Y + y) * targetData.Stride + targetArea.X * pixelBits / 8, rowBytes, rowBytes);
                         }
                     }
                 }
@@ -322,7 +326,7 @@ namespace SysaLix.EVSCore.Common
         {
             int[] pixels = new int[area.Width * area.Height];
             bool indexed = bitmap.PixelFormat == PixelFormat.Format8bppIndexed;
-            BitmapData data = bitmap.LockBits(area, ImageLockMode.ReadOnly, indexed ? PixelFormat.Format8bppIndexed : PixelFormat.Format32bppArgb);
+            BitmapData data = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, indexed ? PixelFormat.Format8bppIndexed : PixelFormat.Format32bppArgb);
             try
             {
                 Color[] palette = indexed ? bitmap.Palette.Entries : null;
@@ -330,7 +334,7 @@ namespace SysaLix.EVSCore.Common
                 {
                     for (int y = 0; y < area.Height; y++)
                     {
-                        byte* row = (byte*)data.Scan0 + (long)y * data.Stride;
+                        byte* row = (byte*)data.Scan0 + (long)(area.Y + y) * data.Stride + area.X * (indexed ? 1 : 4);
                         for (int x = 0; x < area.Width; x++)
                         {
                             pixels[y * area.Width + x] = indexed
@@ -351,14 +355,14 @@ namespace SysaLix.EVSCore.Common
         private static void WriteArgb(Bitmap bitmap, Rectangle area, int[] pixels)
         {
             bool indexed = bitmap.PixelFormat == PixelFormat.Format8bppIndexed;
-            BitmapData data = bitmap.LockBits(area, ImageLockMode.WriteOnly, indexed ? PixelFormat.Format8bppIndexed : PixelFormat.Format32bppArgb);
+            BitmapData data = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadWrite, indexed ? PixelFormat.Format8bppIndexed : PixelFormat.Format32bppArgb);
             try
             {
                 unsafe
                 {
                     for (int y = 0; y < area.Height; y++)
                     {
-                        byte* row = (byte*)data.Scan0 + (long)y * data.Stride;
+                        byte* row = (byte*)data.Scan0 + (long)(area.Y + y) * data.Stride + area.X * (indexed ? 1 : 4);
                         for (int x = 0; x < area.Width; x++)
                         {
                             int argb = pixels[y * area.Width + x];
