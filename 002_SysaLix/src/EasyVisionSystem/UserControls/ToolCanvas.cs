@@ -122,7 +122,7 @@ namespace SysaLix.EasyVisionSystem.UserControls
             var source = SourceBitmap;
             if (source == null)
                 return new OperationResult<IImage> { Success = false, Message = "没有可检测的图像，请先加载图像或设置基准图像" };
-            return new OperationResult<IImage> { Success = true, Data = new BaseImage("", _algorithmTool.CcdIndex, 0, 0L, new Bitmap(source)) };
+            return new OperationResult<IImage> { Success = true, Data = new BaseImage("", _algorithmTool.CcdIndex, 0, 0L, source.CloneBitmap()) };
         }
 
         /// <summary>The source image as the ROI manager traces it.</summary>
