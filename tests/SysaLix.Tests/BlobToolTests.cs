@@ -161,6 +161,22 @@ namespace SysaLix.Tests
         }
 
         [Fact]
+        public void ColorSpecificAreaWithRedPickedGivesTheRedAreaOnly()
+        {
+            Bitmap image = Painted(Color.Red, new Rectangle(4, 4, 10, 8));
+            using (Graphics g = Graphics.FromImage(image))
+            {
+                g.FillRectangle(Brushes.Lime, 20, 4, 10, 6);
+                g.FillRectangle(Brushes.Orange, 4, 20, 12, 10);
+            }
+            IAlgorithmTool tool = Add("ColorSpecificArea", image, Whole);
+            // As 拾取点颜色 sets it: colour binarisation around the red clicked on.
+            tool.ColorPickUpInfo = new ColorPickUpInfo { ProcessType = 1, PickUpPointRGB = Color.Red, Sensitivity = 0.2f };
+
+            Assert.Equal(80, Output(GraspToolTests.Run(tool), "Area"));
+        }
+
+        [Fact]
         public void BlackWhiteSpecificAreaGivesTheAreaOfADarkSquareAfterTheAutomaticThreshold()
         {
             IAlgorithmTool tool = Run("BlackWhiteSpecificArea", Holes(Box(12, 14, 18, 19)), new Dictionary<string, object> { ["DetectType"] = 1 }, Whole);

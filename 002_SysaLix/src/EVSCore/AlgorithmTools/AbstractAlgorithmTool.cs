@@ -194,8 +194,8 @@ namespace SysaLix.EVSCore.AlgorithmTools
 
         /// <summary>
         /// Runs the tool once: takes the image of the source tool and the mask of the mask tool
-        /// when they are set, applies the preprocessors, then DoRun. Never throws: an exception
-        /// becomes a failed result.
+        /// when they are set, applies the colour extraction and the preprocessors, then DoRun.
+        /// Never throws: an exception becomes a failed result.
         /// </summary>
         public OperationResult Run(bool editMode = false)
         {
@@ -219,6 +219,9 @@ namespace SysaLix.EVSCore.AlgorithmTools
                     DetectionMaskImage = MaskImageAlgorithmTool.Image;
                 }
 
+                Bitmap image = Image;
+                ProcessColorPickUp(ref image, "");
+                Image = image;
                 result = Preprocess();
                 TimeElapsedBeforeRun = stopwatch.Elapsed.TotalMilliseconds;
                 if (result.Success)
