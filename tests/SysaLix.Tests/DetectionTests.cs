@@ -247,7 +247,8 @@ namespace SysaLix.Tests
             EventNotificationCenter.UnSubscribe(subscription);
 
             Assert.InRange(watch.ElapsedMilliseconds, 0, 5000);
-            Assert.Equal(0, detected);
+            // The failed capture is replaced by the gray error image, which is detected.
+            Assert.Equal(1, detected);
             Assert.False(MainDetectMgr.IsStarted);
         }
     }

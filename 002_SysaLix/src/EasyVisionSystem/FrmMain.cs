@@ -10,6 +10,7 @@ using SysaLix.EVSLib.Project;
 using SysaLix.EVSLib.Settings;
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -27,10 +28,12 @@ namespace SysaLix.EasyVisionSystem
         private readonly SortedDictionary<int, bool> _ccdResults = new SortedDictionary<int, bool>();
         private Statistics _statistics = new Statistics();
         private bool _camerasInitialized;
+        private readonly TextBox txtMessages = new TextBox { Dock = DockStyle.Bottom, Height = 60, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical, ForeColor = Color.Red };
 
         public FrmMain()
         {
             InitializeComponent();
+            Controls.Add(txtMessages);
             btnAddTool.Click += BtnAddTool_Click;
             btnEditTool.Click += (sender, e) => EditTool(treeFlows.SelectedNode?.Tag as IAlgorithmTool);
             treeFlows.NodeMouseDoubleClick += (sender, e) => EditTool(e.Node.Tag as IAlgorithmTool);
@@ -132,6 +135,12 @@ namespace SysaLix.EasyVisionSystem
                 MainDetectMgr.Trigger(ccdIndex);
             }
             e.Handled = true;
+        }
+
+        /// <summary>Adds an error or warning of the message centre (MainWindowMessageProvider) to the window's message lines.</summary>
+        public void ShowMessage(string text)
+        {
+            txtMessages.AppendText(text + Environment.NewLine);
         }
 
         private void RenderResult()

@@ -245,11 +245,16 @@ namespace SysaLix.EVSCore.Common
         }
 
         /// <summary>
-        /// An 8-bit gray bitmap of the given size with the text in its middle, standing for an image
-        /// that could not be had.
+        /// An 8-bit gray bitmap of the given size (640×480 for an empty size, as of a camera that
+        /// never started) with the text in its middle, standing for an image that could not be had.
         /// </summary>
         public static Bitmap CreateErrorGrayBitmap(int width, int height, string text)
         {
+            if (width <= 0 || height <= 0)
+            {
+                width = 640;
+                height = 480;
+            }
             using (var canvas = new Bitmap(width, height, PixelFormat.Format24bppRgb))
             {
                 using (Graphics graphics = Graphics.FromImage(canvas))
