@@ -22,6 +22,10 @@ namespace SysaLix.Tests
         public void EdgePositionFindsAGrayStepFromBelow() =>
             Assert.InRange(Run("EdgePosition", "Image_Position_Y", Scene(Box(0, 120, 200, 200)), Rect(100, 100, 60, 80)), 119, 120);
 
+        [Fact]
+        public void EdgePositionInATurnedRegionGivesTheEdgeInTheImage() =>
+            Assert.InRange(Run("EdgePosition", "Image_Position_X", Scene(Box(120, 0, 200, 200)), Rect(100, 100, 60, 80, 90)), 119, 120);
+
         /// <summary>Bright right of the line through (100, 100) at 60° to the horizontal.</summary>
         private static Bitmap Slanted => Scene((x, y) => x - 100 > (y - 100) / Math.Tan(Math.PI / 3));
 

@@ -166,12 +166,6 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle
                     };
                 }
 
-                // The image position adds the ROI bounding rectangle's top-left corner to the
-                // sub-image coordinates. This ignores the ROI rotation, so it matches the rendered
-                // point only when the angle is 0.
-                OutputProperties["Image_Position_X"].Value = edgePoint[0].X + roiData.Rectangle.Left;
-                OutputProperties["Image_Position_Y"].Value = edgePoint[0].Y + roiData.Rectangle.Top;
-
                 OutputProperties["ROI_Position_X"].Value = edgePoint[0].X;
                 OutputProperties["ROI_Position_Y"].Value = edgePoint[0].Y;
 
@@ -197,6 +191,9 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle
                         Radius = 3
                     };
                     this._outputRoiDatas.Add(renderPoint);
+                    // The image position is the rendered point, turned with the ROI.
+                    OutputProperties["Image_Position_X"].Value = renderPoint.CenterX;
+                    OutputProperties["Image_Position_Y"].Value = renderPoint.CenterY;
 
                     temp[i] = new PointF(renderPoint.CenterX,renderPoint.CenterY);
                 }
