@@ -73,6 +73,21 @@ namespace SysaLix.Tests
             }
         }
 
+        /// <summary>The code turned a quarter clockwise with the image, its centre now at (124, 95), read in the region turned alike.</summary>
+        [Fact]
+        public void QRCodeAndSuperQRCodeInATurnedRegionGiveThePositionInTheImage()
+        {
+            var qr = Code(BarcodeFormat.QR_CODE, "SysaLix QR 01", 90, 90);
+            qr.RotateFlip(RotateFlipType.Rotate90FlipNone);
+
+            foreach (var code in new[] { "QRCode", "SuperQRCode" })
+            {
+                var tool = GraspToolTests.Run(GraspToolTests.Create(code, qr, MeasurementToolTests.Rect(100, 100, 200, 200, 90)));
+                Assert.InRange(GraspToolTests.Output(tool, "CenterX"), 121, 127);
+                Assert.InRange(GraspToolTests.Output(tool, "CenterY"), 92, 98);
+            }
+        }
+
         [Fact]
         public void DPMCodeReadsADataMatrix()
         {

@@ -2,6 +2,7 @@ using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Common;
 using SysaLix.EVSCore.Common.Property;
 using SysaLix.EVSCore.Shape;
+using SysaLix.Geometry;
 using SysaLix.PluginCore.Json;
 using System;
 using System.Collections.Generic;
@@ -216,11 +217,10 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Identification
                             bottom /= Scale;
                             top /= Scale;
                             //获得区域
-                            var renderX = (float)(detectRoi.BoundingBox.Left + right);
-                            // The offset is the ROI bounding box's top-left corner. For a rotated
-                            // ROI, points from the rotated sub-image are placed without being
-                            // turned back.
-                            var renderY = (float)(detectRoi.BoundingBox.Top + bottom);
+                            var renderX = (float)(right - searchImg.Width / 2);
+                            // The box is placed about the sub-image centre, and its centre is
+                            // turned back by the ROI angle about the ROI centre below.
+                            var renderY = (float)(bottom - searchImg.Height / 2);
                             var renderWidth = (float)(left - right);
                             // Boxes are at least 10 px wide and 10 px high, so that a tiny or
                             // single-point result still shows a visible mark. The centre is taken
@@ -230,6 +230,9 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Identification
                             renderHeight = renderHeight < 10 ? 10 : renderHeight;
                             var centerX = renderX + renderWidth / 2;
                             var centerY = renderY + renderHeight / 2;
+                            VectorUtility.RotateVector(ref centerX, ref centerY, detectRoi.Angle);
+                            centerX += detectRoi.CenterX;
+                            centerY += detectRoi.CenterY;
                             _outputRoiDatas.Add(new RenderRectangle(centerX, centerY, renderWidth, renderHeight));
                             firstCenter.Add(new PointF(centerX, centerY));
                         }

@@ -2,6 +2,7 @@ using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Common;
 using SysaLix.EVSCore.Common.Property;
 using SysaLix.EVSCore.Shape;
+using SysaLix.Geometry;
 using SysaLix.PluginCore.Json;
 using System;
 using System.Collections.Generic;
@@ -148,10 +149,10 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Identification
                         double maxX = code.Verts[1].X;
                         double minY = code.Verts[0].Y;
                         double maxY = code.Verts[2].Y;
-                        // The box is offset by the ROI bounding box's top-left corner. A rotated
-                        // ROI is not turned back.
-                        var renderX = (float)(detectRoi.BoundingBox.Left + minX);
-                        var renderY = (float)(detectRoi.BoundingBox.Top + minY);
+                        // The box is placed about the sub-image centre, and its centre is turned
+                        // back by the ROI angle about the ROI centre below.
+                        var renderX = (float)(minX - searchImg.Width / 2);
+                        var renderY = (float)(minY - searchImg.Height / 2);
                         var renderWidth = (float)(maxX - minX);
                         // Boxes are at least 10 px in each direction, so that degenerate vertex
                         // sets still draw a mark. The centre comes from the widened box.
@@ -160,6 +161,9 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Identification
                         renderHeight = renderHeight < 10 ? 10 : renderHeight;
                         var centerX = renderX + renderWidth / 2;
                         var centerY = renderY + renderHeight / 2;
+                        VectorUtility.RotateVector(ref centerX, ref centerY, detectRoi.Angle);
+                        centerX += detectRoi.CenterX;
+                        centerY += detectRoi.CenterY;
                         _outputRoiDatas.Add(new RenderRectangle(centerX, centerY, renderWidth, renderHeight));
                         firstCenter.Add(new PointF(centerX, centerY));
                         
