@@ -174,5 +174,17 @@ namespace SysaLix.Tests
             Assert.Equal(new PointF(27, 12), flaw.Location);
             Assert.Equal(0, Convert.ToInt32(plain.OutputProperties["Count"].Value));
         }
+
+        [Fact]
+        public void AIBasedFlawDetectionLeavesOutAFlawUnderAFractionalMinimumSize()
+        {
+            // The 4×4 spot is 16 px², under 16.4 mm² at 1 mm per pixel.
+            IAlgorithmTool spot = Tool("AIBasedFlawDetection", null, Rect(new PointF(20, 20), 40, 40));
+            spot.SetImage(PreprocessorTests.Gray((x, y) => x >= 25 && x < 29 && y >= 10 && y < 14 ? 0 : 200));
+            spot.InputProperties["MinSize"].Value = 16.4;
+
+            Assert.True(spot.Run(true).Success);
+            Assert.Equal(0, Convert.ToInt32(spot.OutputProperties["Count"].Value));
+        }
     }
 }

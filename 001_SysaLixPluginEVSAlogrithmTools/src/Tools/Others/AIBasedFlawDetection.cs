@@ -49,9 +49,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Others {
             // mm at 0.05 mm per pixel gives 10 px, and an area is divided by the square of the
             // scale.
             double minLength = InputProperties["MinLength"].Value.ParseFloat(0) / LengthPerPixel;
-            // The area limit is read as an integer, so a fractional value such as 0.5 mm² is cut
-            // to 0 or rejected by ParseInt.
-            double minSize = InputProperties["MinSize"].Value.ParseInt(0) / (LengthPerPixel * LengthPerPixel);
+            double minSize = InputProperties["MinSize"].Value.ParseFloat(0) / (LengthPerPixel * LengthPerPixel);
             // The scale maps model-input coordinates back to ROI pixels. For example, a 1280 px
             // wide ROI with a 640 px model input gives a factor of 2.
             float dataFocus = (float)bmp.Width / aiDetector.ImageWidth;
