@@ -26,8 +26,9 @@ namespace EVSArithmCaller
         /// <summary>
         /// The width of a band on each scan line that lines gives (its profile, and the image point
         /// of a position in it): the distance between the first edge from each end towards the
-        /// other, both of polarity scanType as met from that end. pts[0,1] = the pair of the
-        /// minimum width, pts[2,3] = that of the maximum.
+        /// other, both of polarity scanType as met from that end (with 0, either, the far one of
+        /// the polarity the first has, so one edge is never both ends of a band). pts[0,1] = the
+        /// pair of the minimum width, pts[2,3] = that of the maximum.
         /// </summary>
         private static bool ScanWidths(Bitmap img, Func<Gray8, IEnumerable<(float[] profile, Func<float, PointF> point)>> lines,
             int scanType, int contrast, int denoise, bool stabilize, int stabilizeWidth, int subPixelDegree,
@@ -44,7 +45,8 @@ namespace EVSArithmCaller
                 var reversed = (float[])line.profile.Clone();
                 Array.Reverse(reversed);
                 float first = Caliper.FindEdge(line.profile, scanType, contrast, denoise, stabilize, stabilizeWidth, subPixelDegree);
-                float last = reversed.Length - 1 - Caliper.FindEdge(reversed, scanType, contrast, denoise, stabilize, stabilizeWidth, subPixelDegree);
+                int farType = scanType != 0 ? scanType : Caliper.FindEdge(line.profile, 1, contrast, denoise, stabilize, stabilizeWidth, subPixelDegree) == first ? 1 : -1;
+                float last = reversed.Length - 1 - Caliper.FindEdge(reversed, farType, contrast, denoise, stabilize, stabilizeWidth, subPixelDegree);
                 if (first < 0 || last >= reversed.Length || last <= first)
                     continue;
                 PointF p0 = line.point(first), p1 = line.point(last);

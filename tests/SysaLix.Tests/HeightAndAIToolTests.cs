@@ -159,6 +159,16 @@ namespace SysaLix.Tests
         }
 
         [Fact]
+        public void CircleStripMinMaxWidthFindsNoBandOnAFullDisc()
+        {
+            // The ring region sees one edge only, the border of a bright disc of radius 12.
+            IAlgorithmTool disc = Tool("CircleStripMinMaxWidth", null, new GraspCircleRoi { Location = new PointF(20, 20), InnerRadius = 2, OuterRadius = 18 });
+            disc.SetImage(PreprocessorTests.Gray((x, y) => (x - 20) * (x - 20) + (y - 20) * (y - 20) <= 144 ? 220 : 30));
+
+            Assert.Equal("没有检测到两个边缘", disc.Run().Message);
+        }
+
+        [Fact]
         public void AIBasedFlawDetectionReportsTheDarkSpotAndNothingOnAPlainImage()
         {
             IAlgorithmTool spot = Tool("AIBasedFlawDetection", null, Rect(new PointF(20, 20), 40, 40));
