@@ -44,13 +44,13 @@ namespace SysaLix.Tests
                     runningWhenCancelled = overlay.isRunning;
                 };
 
-                overlay.ShowOverlay(new Point(10, 20), 434, 632);
+                overlay.ShowOverlay(new Point(10, 20), 500, 400);
                 Application.DoEvents();
 
                 Assert.True(overlay.Visible);
                 Assert.True(overlay.isRunning);
                 Assert.Equal(new Point(10, 20), overlay.Location);
-                Assert.Equal(new Size(434, 632), overlay.Size);
+                Assert.Equal(new Size(500, 400), overlay.Size);
 
                 var cancel = FindButton(overlay, "取消");
                 Assert.NotNull(cancel);
@@ -74,12 +74,12 @@ namespace SysaLix.Tests
         {
             using (var overlay = new FrmCanvasOverlay())
             {
-                overlay.ShowOverlay(new Point(10, 20), 434, 632);
+                overlay.ShowOverlay(new Point(10, 20), 500, 400);
                 overlay.ShowOverlay(new Point(300, 300), 200, 200);
                 Application.DoEvents();
 
                 Assert.Equal(new Point(10, 20), overlay.Location);
-                Assert.Equal(new Size(434, 632), overlay.Size);
+                Assert.Equal(new Size(500, 400), overlay.Size);
 
                 overlay.HideOverlay();
                 Assert.False(overlay.Visible);

@@ -124,18 +124,18 @@ namespace SysaLix.Tests
             using (var popup = new FrmPopupPreprocessor())
             {
                 var canvas = UiExtentions.FindControl<CanvasBase>(form, true);
-                var source = canvas.Image;
                 popup.Preprocessors = tool.Preprocessors.Processors;
                 popup.Show();
                 Application.DoEvents();
-                // The first card of the list is picked and added, as its add button does.
+                // The card 灰度反相 (255 − gray) is picked and added, as its add button does.
                 Field<SimpleButton>(popup, "btnAddYCL").PerformClick();
-                UiExtentions.FindControl<ListView>(Field<Control>(popup, "gridPreProcessor"), true).Items[0].Selected = true;
+                UiExtentions.FindControl<ListView>(Field<Control>(popup, "gridPreProcessor"), true).Items.Cast<ListViewItem>().Single(x => x.Text == "灰度反相").Selected = true;
                 Field<SimpleButton>(popup, "btnAddYClMenu").PerformClick();
                 Assert.Single(popup.Preprocessors);
 
                 Field<SimpleButton>(popup, "btnPreview").PerformClick();
-                Assert.NotSame(source, canvas.Image);
+                // The reference image's dark 30 left of x = 22 is shown inverted.
+                Assert.Equal(255 - 30, ((Bitmap)canvas.Image).GetPixel(5, 5).R);
             }
         }
 

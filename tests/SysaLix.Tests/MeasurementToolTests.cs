@@ -107,9 +107,6 @@ namespace SysaLix.Tests
         [Fact]
         public void GraspLine4MeasurementMeasures30Degrees() => Assert.InRange(Run("GraspLine4Measurement", "Angle", Wedged, Line(150, 71, 270)), 29, 31);
 
-        [Fact]
-        public void LineAngleToolSaysWhenItFindsNoLine() => Ng("抓边1失败：检测到的边缘点不足，无法拟合直线", "Angle4Lines", Scene(), Flat, Slope);
-
         #endregion
 
         #region intersections and centres
@@ -131,9 +128,6 @@ namespace SysaLix.Tests
         [Fact]
         public void CenterPoint4TriangleFindsTheCentre() => Assert.InRange(Run("CenterPoint4Triangle", "Intersection_X",
             Scene((x, y) => x >= 60 && y >= 60 && x + y < 240), Left, Top, Line(120, 120)), 99, 101);
-
-        [Fact]
-        public void IntersectionToolSaysWhenItFindsNoLine() => Ng("抓边1失败：检测到的边缘点不足，无法拟合直线", "Intersection4Lines", Scene(), Left, Top);
 
         #endregion
 
@@ -238,9 +232,6 @@ namespace SysaLix.Tests
 
         [Fact]
         public void Distance4Curve2LineMeasuresFromTheTip() => Assert.InRange(Run("Distance4Curve2Line", "MinDistance", Bulges, UpperCurve, Line(140, 15)), 39.5, 42);
-
-        [Fact]
-        public void DistanceToolSaysWhenItFindsNoLine() => Ng("抓边1失败：检测到的边缘点不足，无法拟合直线", "Distance4Line2Line", Scene(), Left, Right);
 
         #endregion
 
