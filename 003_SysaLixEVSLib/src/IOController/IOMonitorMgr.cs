@@ -1160,7 +1160,7 @@ namespace SysaLix.EVSLib.IOController
                     ioPort = buzzerPorts.FirstOrDefault(x => x.Name.Contains("绿") || x.Name.ToLower().Contains("green"));
                     break;
                 case ThreeColorEnum.Buzzer:
-                    ioPort = buzzerPorts.FirstOrDefault(x => x.Name.Contains("蜂鸣") || x.Name.ToLower().Contains("buzzer"));
+                    ioPort = buzzerPorts.FirstOrDefault(x => x.Name.Contains("蜂鸣") || x.Name.ToLower().Contains("鸣"));
                     break;
             }
 
@@ -1218,7 +1218,7 @@ namespace SysaLix.EVSLib.IOController
             }
 
             // buzzer
-            var bzPort = buttzerPorts.FirstOrDefault(x => x.Name.Contains("蜂鸣") || x.Name.ToLower().Contains("buzzer"));
+            var bzPort = buttzerPorts.FirstOrDefault(x => x.Name.Contains("蜂鸣") || x.Name.ToLower().Contains("鸣"));
             if (bzPort == null)
             {
                 LoggerHelper.Error($"三色灯{IOPortEventType.Buzzer}-蜂鸣IO输出端口未配置，操作失败");
