@@ -159,6 +159,16 @@ namespace SysaLix.Tests
         }
 
         [Fact]
+        public void CircleStripMinMaxWidthFindsNoBandOnAFullDisc()
+        {
+            // The ring region sees one edge only, the border of a bright disc of radius 12.
+            IAlgorithmTool disc = Tool("CircleStripMinMaxWidth", null, new GraspCircleRoi { Location = new PointF(20, 20), InnerRadius = 2, OuterRadius = 18 });
+            disc.SetImage(PreprocessorTests.Gray((x, y) => (x - 20) * (x - 20) + (y - 20) * (y - 20) <= 144 ? 220 : 30));
+
+            Assert.Equal("没有检测到两个边缘", disc.Run().Message);
+        }
+
+        [Fact]
         public void AIBasedFlawDetectionReportsTheDarkSpotAndNothingOnAPlainImage()
         {
             IAlgorithmTool spot = Tool("AIBasedFlawDetection", null, Rect(new PointF(20, 20), 40, 40));
@@ -173,6 +183,18 @@ namespace SysaLix.Tests
             var flaw = ((ICanvasToolRequired)spot).OutputRoiData.OfType<RenderRectangle>().Single();
             Assert.Equal(new PointF(27, 12), flaw.Location);
             Assert.Equal(0, Convert.ToInt32(plain.OutputProperties["Count"].Value));
+        }
+
+        [Fact]
+        public void AIBasedFlawDetectionLeavesOutAFlawUnderAFractionalMinimumSize()
+        {
+            // The 4×4 spot is 16 px², under 16.4 mm² at 1 mm per pixel.
+            IAlgorithmTool spot = Tool("AIBasedFlawDetection", null, Rect(new PointF(20, 20), 40, 40));
+            spot.SetImage(PreprocessorTests.Gray((x, y) => x >= 25 && x < 29 && y >= 10 && y < 14 ? 0 : 200));
+            spot.InputProperties["MinSize"].Value = 16.4;
+
+            Assert.True(spot.Run(true).Success);
+            Assert.Equal(0, Convert.ToInt32(spot.OutputProperties["Count"].Value));
         }
     }
 }
