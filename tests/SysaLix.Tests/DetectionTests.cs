@@ -42,6 +42,8 @@ namespace SysaLix.Tests
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "SysaLixTests", Guid.NewGuid().ToString("N"));
         private readonly string _cameraDir;
         private readonly ProjectConfig _project;
+        private readonly ImageProcessFlowConfig _flow;
+        private readonly IReferenceImage _reference;
 
         public DetectionTests()
         {
@@ -58,16 +60,13 @@ namespace SysaLix.Tests
             var good = PreprocessorTests.Gray((x, y) => x < 22 ? 30 : 220);
             good.Save(Path.Combine(_cameraDir, "1.bmp"), ImageFormat.Bmp);
             PreprocessorTests.Gray((x, y) => 120).Save(Path.Combine(_cameraDir, "2.bmp"), ImageFormat.Bmp);
-            var flow = _project.GetImageProcessFlow(0);
-            flow.Camera = new LocalFileCamera { Id = Guid.NewGuid().ToString(), BaseDir = _cameraDir, Model = new PeripheralModel() };
-            flow.CameraConfigs.Add(new CameraConfig());
-            var reference = flow.CreateReferenceImage();
-            reference.BitmapImage = good;
-            flow.AddReferenceImage(reference);
-            var tool = flow.CreateAlgorithmTool(factory.AlgorithmToolInfos.First(x => x.Code == "GraspLine"));
-            tool.DetectionReferenceImageCode = reference.Code;
-            ((ICanvasToolRequired)tool).CanvasTools = new List<CanvasToolInfo> { new CanvasToolInfo(new GraspLineRoi { Location = new System.Drawing.PointF(20, 20), Width = 30, Height = 30 }, Guid.NewGuid().ToString()) };
-            flow.AddOrUpdateAlgorithmTool(tool);
+            _flow = _project.GetImageProcessFlow(0);
+            _flow.Camera = new LocalFileCamera { Id = Guid.NewGuid().ToString(), BaseDir = _cameraDir, Model = new PeripheralModel() };
+            _flow.CameraConfigs.Add(new CameraConfig());
+            _reference = _flow.CreateReferenceImage();
+            _reference.BitmapImage = good;
+            _flow.AddReferenceImage(_reference);
+            _flow.AddOrUpdateAlgorithmTool(GraspToolTests.Create(NewTool("GraspLine"), null, new GraspLineRoi { Location = new System.Drawing.PointF(20, 20), Width = 30, Height = 30 }));
             MainDetectMgr.CustomizedImageFolder = Path.Combine(_dir, "images");
         }
 
@@ -77,20 +76,28 @@ namespace SysaLix.Tests
             MainDetectMgr.CustomizedImageFolder = string.Empty;
         }
 
-        /// <summary>
-        /// Starts detection and triggers the CCD once a part; gives each part's NG and its tool's
-        /// Angle as they stand when the part is reported.
-        /// </summary>
-        private static List<(bool IsNg, object Angle)> Detect(int parts)
+        /// <summary>A tool of that code made by the flow, as 添加工具 makes it, on the flow's reference image.</summary>
+        private IAlgorithmTool NewTool(string code)
         {
-            var results = new BlockingCollection<(bool, object)>();
+            IAlgorithmTool tool = _flow.CreateAlgorithmTool(PreprocessorTests.Factory.AlgorithmToolInfos.First(x => x.Code == code));
+            tool.DetectionReferenceImageCode = _reference.Code;
+            return tool;
+        }
+
+        /// <summary>
+        /// Starts detection and triggers the CCD once a part; gives each part's NG and its tools
+        /// (the flow's tools as that part ran them), as they stand when the part is reported.
+        /// </summary>
+        internal static List<(bool IsNg, List<IAlgorithmTool> Tools)> Detect(int parts)
+        {
+            var results = new BlockingCollection<(bool, List<IAlgorithmTool>)>();
             var subscription = EventNotificationCenter.Subcribe<ObjectDetectionEventNotificationData>(e =>
-                results.Add((MainDetectMgr.GetProjectDetection(e.Sequence).IsNG, MainDetectMgr.GetImageProcessFlowDetection(e.Sequence, 0).AlgorithmTools[0].OutputProperties["Angle"].Value)));
+                results.Add((MainDetectMgr.GetProjectDetection(e.Sequence).IsNG, MainDetectMgr.GetImageProcessFlowDetection(e.Sequence, 0).AlgorithmTools)));
             try
             {
                 UiInteractionMgr.InitCameras();
                 Assert.True(MainDetectMgr.Start());
-                var list = new List<(bool, object)>();
+                var list = new List<(bool, List<IAlgorithmTool>)>();
                 for (int i = 0; i < parts; i++)
                 {
                     Assert.True(MainDetectMgr.Trigger(0));
@@ -153,7 +160,7 @@ namespace SysaLix.Tests
             EventNotificationCenter.UnSubscribe(subscription);
 
             Assert.False(parts[0].IsNg);
-            Assert.InRange(Math.Abs(Convert.ToDouble(parts[0].Angle)), 89, 91);
+            Assert.InRange(Math.Abs(GraspToolTests.Output(parts[0].Tools[0], "Angle")), 89, 91);
             Assert.True(parts[1].IsNg);
             Assert.Equal(2, statistics.Total);
             Assert.Equal(1, statistics.NgCount);
@@ -162,6 +169,22 @@ namespace SysaLix.Tests
             WaitFor(() => Directory.Exists(Path.Combine(images, "NGImages")) && Directory.GetFiles(Path.Combine(images, "RawImages")).Length == 2, "images not saved");
             Assert.NotEmpty(Directory.GetFiles(Path.Combine(images, "OKImages")));
             Assert.NotEmpty(Directory.GetFiles(Path.Combine(images, "NGImages")));
+        }
+
+        [Fact]
+        public void AStainToolLimitedToNoStainPassesACleanPartAndFailsAStainedOne()
+        {
+            // The second part: the first with a dark spot on its bright side.
+            PreprocessorTests.Gray((x, y) => x < 22 || MeasurementToolTests.Box(28, 12, 33, 17)(x, y) ? 30 : 220).Save(Path.Combine(_cameraDir, "2.bmp"), ImageFormat.Bmp);
+            IAlgorithmTool stain = GraspToolTests.Add(NewTool("TotalStainArea"), null, MeasurementToolTests.Rect(31, 20, 14, 36));
+            stain.InputProperties["MinSize"].Value = 5;
+            stain.OutputProperties["Count"].HighLimit = 0;
+            _flow.AddOrUpdateAlgorithmTool(stain);
+
+            var parts = Detect(2);
+
+            Assert.False(parts[0].IsNg);
+            Assert.True(parts[1].IsNg);
         }
 
         [Fact]

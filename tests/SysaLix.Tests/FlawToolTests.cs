@@ -27,6 +27,13 @@ namespace SysaLix.Tests
 
         private static object Count(IAlgorithmTool tool) => tool.OutputProperties["Count"].Value;
 
+        /// <summary>Whether the tool judges its part OK with the limit 瑕疵数 上限 0 set on its Count.</summary>
+        private static bool OkWithALimit(IAlgorithmTool tool)
+        {
+            tool.OutputProperties["Count"].HighLimit = 0;
+            return !tool.IsNg;
+        }
+
         /// <summary>The tool with its regions in these roles, image and inputs, run; it must succeed.</summary>
         private static IAlgorithmTool RunWithModes(string code, Bitmap image, Dictionary<string, object> inputs, params (IRoiData Roi, CanvasToolMode Mode)[] regions)
         {
@@ -61,7 +68,7 @@ namespace SysaLix.Tests
             Assert.Equal(1, Convert.ToInt32(Count(tool)));
             Assert.InRange(Output(tool, "Size"), 16, 36);
             Near(new PointF(22, 14), Found(tool).Single());
-            Assert.Null(Count(Run("TotalStainArea", PreprocessorTests.Gray(Plain), inputs, Whole)));
+            Assert.True(OkWithALimit(Run("TotalStainArea", PreprocessorTests.Gray(Plain), inputs, Whole)));
         }
 
         [Fact]
@@ -72,7 +79,7 @@ namespace SysaLix.Tests
 
             Assert.Equal(1, Convert.ToInt32(Count(tool)));
             Near(new PointF(12, 26), Found(tool).Single());
-            Assert.Null(Count(Run("EachStain", PreprocessorTests.Gray(Plain), inputs, Whole)));
+            Assert.True(OkWithALimit(Run("EachStain", PreprocessorTests.Gray(Plain), inputs, Whole)));
         }
 
         [Fact]
@@ -83,7 +90,7 @@ namespace SysaLix.Tests
 
             Assert.Equal(1, Convert.ToInt32(Count(tool)));
             Near(new PointF(27, 10), Found(tool).Last());
-            Assert.Null(Count(Run("ContrastWithBackground", PreprocessorTests.Gray(Plain), inputs, Whole, Whole)));
+            Assert.True(OkWithALimit(Run("ContrastWithBackground", PreprocessorTests.Gray(Plain), inputs, Whole, Whole)));
         }
 
         [Fact]
@@ -97,7 +104,7 @@ namespace SysaLix.Tests
 
             Assert.Equal(1, Convert.ToInt32(Count(tool)));
             Near(new PointF(52, 22), Found(tool).Single());
-            Assert.Null(Count(Run("DetectFlawWithRepeatPattern", PreprocessorTests.Gray(pattern, 100), inputs, region, region)));
+            Assert.True(OkWithALimit(Run("DetectFlawWithRepeatPattern", PreprocessorTests.Gray(pattern, 100), inputs, region, region)));
         }
 
         [Fact]
@@ -108,7 +115,7 @@ namespace SysaLix.Tests
 
             Assert.Equal(1, Convert.ToInt32(Count(tool)));
             Near(new PointF(20, 20), Found(tool).Single());
-            Assert.Null(Count(Run("FindScratch", PreprocessorTests.Gray(Plain), inputs, Rect(20, 20, 40, 40))));
+            Assert.True(OkWithALimit(Run("FindScratch", PreprocessorTests.Gray(Plain), inputs, Rect(20, 20, 40, 40))));
         }
 
         #endregion
@@ -126,7 +133,7 @@ namespace SysaLix.Tests
 
             Assert.Equal(1, Convert.ToInt32(Count(tool)));
             Near(new PointF(20, 19.5f), Found(tool).Single());
-            Assert.Null(Count(RunWithModes("FlawOnCurve", PreprocessorTests.Gray(edge), none, region)));
+            Assert.True(OkWithALimit(RunWithModes("FlawOnCurve", PreprocessorTests.Gray(edge), none, region)));
         }
 
         [Fact]
@@ -140,7 +147,7 @@ namespace SysaLix.Tests
 
             Assert.Equal(1, Convert.ToInt32(Count(tool)));
             Near(new PointF(20, 19.5f), Found(tool).Single());
-            Assert.Null(Count(RunWithModes("FlawOnLine", PreprocessorTests.Gray(edge), none, regions)));
+            Assert.True(OkWithALimit(RunWithModes("FlawOnLine", PreprocessorTests.Gray(edge), none, regions)));
         }
 
         [Fact]
@@ -156,7 +163,7 @@ namespace SysaLix.Tests
 
             Assert.Equal(1, Convert.ToInt32(Count(tool)));
             Near(new PointF(34, 20), Found(tool).Single());
-            Assert.Null(Count(RunWithModes("FlawOnPath", PreprocessorTests.Gray(disc), inputs, regions)));
+            Assert.True(OkWithALimit(RunWithModes("FlawOnPath", PreprocessorTests.Gray(disc), inputs, regions)));
         }
 
         [Fact]
@@ -173,8 +180,8 @@ namespace SysaLix.Tests
             Assert.Equal(1, Convert.ToInt32(Count(tool)));
             Near(new PointF(46, 30), Found(tool).First());
             Near(new PointF(30, 30), Found(tool).Last(), 1);
-            Assert.Null(Count(RunWithModes("FlawOnRing", dent, new Dictionary<string, object> { ["FlawPositionType"] = 1 }, ring)));
-            Assert.Null(Count(RunWithModes("FlawOnRing", PreprocessorTests.Gray(disc, 60), inside, ring)));
+            Assert.True(OkWithALimit(RunWithModes("FlawOnRing", dent, new Dictionary<string, object> { ["FlawPositionType"] = 1 }, ring)));
+            Assert.True(OkWithALimit(RunWithModes("FlawOnRing", PreprocessorTests.Gray(disc, 60), inside, ring)));
         }
 
         #endregion
@@ -196,7 +203,7 @@ namespace SysaLix.Tests
 
             tool.SetImage(PreprocessorTests.Gray(reference));
             Assert.True(tool.Run(true).Success);
-            Assert.Null(Count(tool));
+            Assert.True(OkWithALimit(tool));
         }
 
         [Fact]

@@ -22,9 +22,11 @@ namespace SysaLix.Tests
         private static int Disc(int x, int y) => (x - 20) * (x - 20) + (y - 20) * (y - 20) <= 144 ? 220 : 30;
 
         /// <summary>The tool of that code from the factory, with its regions (in order) and image set.</summary>
-        internal static IAlgorithmTool Create(string code, Bitmap image, params IRoiData[] rois)
+        internal static IAlgorithmTool Create(string code, Bitmap image, params IRoiData[] rois) => Create(PreprocessorTests.Factory.GetAlgorithm(code), image, rois);
+
+        /// <summary>The tool with its regions (in order) and image set.</summary>
+        internal static IAlgorithmTool Create(IAlgorithmTool tool, Bitmap image, params IRoiData[] rois)
         {
-            IAlgorithmTool tool = PreprocessorTests.Factory.GetAlgorithm(code);
             ((ICanvasToolRequired)tool).CanvasTools = rois.Select(roi => new CanvasToolInfo(roi, Guid.NewGuid().ToString())).ToList();
             tool.SetImage(image);
             return tool;
@@ -35,9 +37,12 @@ namespace SysaLix.Tests
         /// with), its own regions redrawn in order onto the given ones (a grasp region as itself, a
         /// plain region in any plain shape the ROI manager draws), and its image set.
         /// </summary>
-        internal static IAlgorithmTool Add(string code, Bitmap image, params IRoiData[] rois)
+        internal static IAlgorithmTool Add(string code, Bitmap image, params IRoiData[] rois) => Add(PreprocessorTests.Factory.GetAlgorithm(code), image, rois);
+
+        /// <summary>The tool as Add(code, …) gives it, made elsewhere (by a flow, as 添加工具 makes it).</summary>
+        internal static IAlgorithmTool Add(IAlgorithmTool tool, Bitmap image, params IRoiData[] rois)
         {
-            IAlgorithmTool tool = PreprocessorTests.Factory.GetAlgorithm(code);
+            string code = tool.GetType().Name;
             List<CanvasToolInfo> own = ((ICanvasToolRequired)tool).CanvasTools;
             for (int i = 0; i < rois.Length; i++)
             {

@@ -33,9 +33,9 @@ namespace SysaLix.EVSCore.Common.Property
         public object CompensationValue { get; set; }
 
         /// <summary>
-        /// NG when a limit is set and the value lies outside [LowerLimit, HighLimit], or when a limit
-        /// is set and the value is no number (the measurement is missing). A limit that is not a
-        /// number (an empty text) counts as not set.
+        /// NG when a limit is set and the value lies outside [LowerLimit, HighLimit]. A value that is
+        /// no number (a tool that found nothing leaves it unwritten) is not judged; a failed run is NG
+        /// through the tool's result. A limit that is not a number (an empty text) counts as not set.
         /// </summary>
         public bool IsNg()
         {
@@ -47,7 +47,7 @@ namespace SysaLix.EVSCore.Common.Property
             }
             if (!SystemExtension.TryToDouble(Value, out double value) || double.IsNaN(value))
             {
-                return true;
+                return false;
             }
             return (hasHigh && value > high) || (hasLow && value < low);
         }
