@@ -1313,6 +1313,7 @@ namespace SysaLix.EVSLib
                     // Every tool in a wave runs on the thread pool. This call returns only when
                     // all of them have finished.
                     item.Run();
+                    EVSDataMgr.SetAlgorithmToolResult(item);
                 }));
             }
 

@@ -112,7 +112,7 @@ namespace SysaLix.Tests
             }
         }
 
-        private static void WaitFor(Func<bool> condition, string message)
+        internal static void WaitFor(Func<bool> condition, string message)
         {
             var watch = Stopwatch.StartNew();
             while (!condition() && watch.ElapsedMilliseconds < 30000)

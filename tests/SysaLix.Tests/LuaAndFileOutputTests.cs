@@ -7,9 +7,7 @@ using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Nodes;
 using SysaLix.EasyVisionSystem;
 using SysaLix.EVSCore.AlgorithmTools;
-using SysaLix.EVSCore.Notification.Data;
 using SysaLix.EVSCore.Project;
-using SysaLix.EVSLib.Output;
 using SysaLix.EVSLib.OutputSetting;
 using SysaLix.EVSLib.Project;
 using SysaLix.EVSLib.Settings;
@@ -119,31 +117,50 @@ namespace SysaLix.Tests
         }
 
         [Fact]
-        public void DetectionEventMakesFileOutputWriteTheCheckedVariables()
+        public void DetectionWritesEachPartsCheckedValuesToTheResultFile()
         {
-            ProjectManager.CurrentProject.SaveSetting(ProjectSettingType.FileOutputSetting, new FileOutputSetting
+            string folder = AppSetting.Instance.BaseDir4FileOutput;
+            AppSetting.Instance.BaseDir4FileOutput = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "SysaLixTests", Guid.NewGuid().ToString("N"))).FullName;
+            // The detection tests' project: a part with an edge for its 抓边 tool, then one without.
+            using (new DetectionTests())
             {
-                DecimalPlaceNumber = 2,
-                SettingItems =
+                string id = ProjectManager.CurrentProject.GetImageProcessFlow(0).AlgorithmTools.Keys.Single();
+                ProjectManager.CurrentProject.SaveSetting(ProjectSettingType.FileOutputSetting, new FileOutputSetting
                 {
-                    new FileOutputSettingItem { ExecuteOutput = true, PropertyName = "Sequence", Title = "Sequence", Sequence = 1 },
-                    new FileOutputSettingItem { ExecuteOutput = true, PropertyName = $"T{_math.Id}.ANS2", Title = "和", Sequence = 3 },
-                    new FileOutputSettingItem { ExecuteOutput = true, PropertyName = $"T{_line1.Id}.Angle", Title = "角度1", Sequence = 2 },
-                    new FileOutputSettingItem { ExecuteOutput = false, PropertyName = $"T{_line2.Id}.Angle", Title = "角度2", Sequence = 4 },
-                },
-            });
-            _math.Script = $"OutputFloat(\"T{_math.Id}.ANS2\", InputVariable(\"T{_line1.Id}.Angle\") + InputVariable(\"T{_line2.Id}.Angle\"))";
-            Assert.True(_math.Run().Success);
-            string file = Path.Combine(Path.GetTempPath(), "SysaLixTests", Guid.NewGuid().ToString("N") + ".csv");
+                    DecimalPlaceNumber = 0,
+                    SettingItems =
+                    {
+                        new FileOutputSettingItem { ExecuteOutput = true, PropertyName = $"T{id}.PointNumber", Title = "抓边点数", Sequence = 2 },
+                        new FileOutputSettingItem { ExecuteOutput = true, PropertyName = $"T{id}.Angle", Title = "与水平线夹角", Sequence = 1 },
+                        new FileOutputSettingItem { ExecuteOutput = true, PropertyName = $"T{id}.NG", Title = "T" + id, Sequence = 3 },
+                    },
+                });
+                try
+                {
+                    DetectionTests.Detect(2);
+                    string[] lines = null;
+                    DetectionTests.WaitFor(() => (lines = ReadLines(Directory.GetFiles(AppSetting.Instance.BaseDir4FileOutput, "*.csv").SingleOrDefault())).Length == 3, "two parts not written");
 
-            // The output that OutputManager subscribes to the detection events, given the event of part 7.
-            using (var output = new FileOutput())
-            {
-                output.SetFilename(file);
-                output.OnObjectDetectionEventHandler(new ObjectDetectionEventNotificationData { EventType = ObjectDetectionEventNotificationType.ObjectDetected, Sequence = 7 });
+                    Assert.Equal(new[] { $"与水平线夹角,抓边点数,T{id}", "90,20,OK", ",,NG" }, lines);
+                }
+                finally
+                {
+                    AppSetting.Instance.BaseDir4FileOutput = folder;
+                }
             }
+        }
 
-            Assert.Equal(new[] { "Sequence,角度1,和", "7,30.50,42.75" }, File.ReadAllLines(file));
+        /// <summary>The file's lines, read while the file output keeps it open; none when there is no file.</summary>
+        private static string[] ReadLines(string file)
+        {
+            if (file == null)
+            {
+                return new string[0];
+            }
+            using (var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            {
+                return reader.ReadToEnd().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            }
         }
     }
 }

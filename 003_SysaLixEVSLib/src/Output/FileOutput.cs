@@ -60,7 +60,7 @@ namespace SysaLix.EVSLib.Output
             var header = string.Join(",", items.Select(x => Escape(x.Title)));
             var line = string.Join(",", items.Select(x => Escape(x.PropertyName == SequenceItem
                 ? sequenceKey
-                : FormatValue(EVSDataMgr.GetLuaNode(x.PropertyName, sequenceKey)?.Value, setting.DecimalPlaceNumber))));
+                : FormatValue(EVSDataMgr.GetLuaNode(x.PropertyName, sequenceKey)?.Value, setting.DecimalPlaceNumber, x.PropertyName.EndsWith(".NG")))));
 
             try
             {
@@ -122,12 +122,15 @@ namespace SysaLix.EVSLib.Output
             _writer.Flush();
         }
 
-        private static string FormatValue(object value, int decimalPlaces)
+        /// <summary>The value as the file holds it; an NG node's as OK/NG when EVSDataMgr.TextValue4NgValueInFileOutput is set.</summary>
+        private static string FormatValue(object value, int decimalPlaces, bool isNgNode)
         {
             switch (value)
             {
                 case null:
                     return string.Empty;
+                case bool ng when isNgNode && EVSDataMgr.TextValue4NgValueInFileOutput:
+                    return ng ? "NG" : "OK";
                 case float f:
                     return f.ToString("F" + decimalPlaces, CultureInfo.InvariantCulture);
                 case double d:

@@ -36,7 +36,7 @@ namespace SysaLix.EVSCore.ScriptLua
         public static string LastError { get; private set; }
 
         /// <summary>
-        /// True to write NG results to the output file as text rather than as true/false.
+        /// True to write NG results to the output file as the text OK/NG rather than as True/False.
         /// </summary>
         public static bool TextValue4NgValueInFileOutput { get; set; }
 
@@ -201,18 +201,33 @@ namespace SysaLix.EVSCore.ScriptLua
             string sequenceKey = algorithmTool.Sequence.ToString();
             foreach (var tool in tools)
             {
-                string toolNodeId = ToolNodeId(tool);
-                if (tool.OutputProperties != null)
+                SetAlgorithmToolValues(tool, sequenceKey, !ReferenceEquals(tool, algorithmTool));
+            }
+        }
+
+        /// <summary>
+        /// After a tool has run in detection: adds it to the project's tree and puts its results (its
+        /// outputs and its NG result) into the values of its part, where the file and PLC outputs read them.
+        /// </summary>
+        public static void SetAlgorithmToolResult(IAlgorithmTool algorithmTool)
+        {
+            InitAlgorithmToolGlobalLuaVariable(new[] { algorithmTool });
+            SetAlgorithmToolValues(algorithmTool, algorithmTool.Sequence.ToString(), true);
+        }
+
+        private static void SetAlgorithmToolValues(IAlgorithmTool tool, string sequenceKey, bool withNg)
+        {
+            string toolNodeId = ToolNodeId(tool);
+            if (tool.OutputProperties != null)
+            {
+                foreach (var output in tool.OutputProperties.Values.Where(x => x?.Property != null && x.Value != null))
                 {
-                    foreach (var output in tool.OutputProperties.Values.Where(x => x?.Property != null && x.Value != null))
-                    {
-                        SetAlgorithmLuaNode($"{toolNodeId}.{output.Property.Code}", output.Value, sequenceKey);
-                    }
+                    SetAlgorithmLuaNode($"{toolNodeId}.{output.Property.Code}", output.Value, sequenceKey);
                 }
-                if (!ReferenceEquals(tool, algorithmTool))
-                {
-                    SetAlgorithmLuaNode($"{toolNodeId}.{NgNodeSuffix}", tool.IsNg, sequenceKey);
-                }
+            }
+            if (withNg)
+            {
+                SetAlgorithmLuaNode($"{toolNodeId}.{NgNodeSuffix}", tool.IsNg, sequenceKey);
             }
         }
 
