@@ -220,7 +220,8 @@ namespace SysaLix.EVSCore.ScriptLua
             string toolNodeId = ToolNodeId(tool);
             if (tool.OutputProperties != null)
             {
-                foreach (var output in tool.OutputProperties.Values.Where(x => x?.Property != null && x.Value != null))
+                // A null (nothing found, or not written by the script) replaces the part's old value.
+                foreach (var output in tool.OutputProperties.Values.Where(x => x?.Property != null))
                 {
                     SetAlgorithmLuaNode($"{toolNodeId}.{output.Property.Code}", output.Value, sequenceKey);
                 }
