@@ -145,8 +145,9 @@ namespace SysaLix.EVSLib
 
         /// <summary>
         /// Starts detection on the current project: the image-save queue and the outputs (once per
-        /// process), the render worker, the IO monitor, the cameras, the serial and network outputs,
-        /// the barcode scanner, then one detection thread a CCD. The cameras must have been set up
+        /// process), the AI model when a flow holds an AI tool, the render worker, the IO monitor,
+        /// the cameras, the serial and network outputs, the barcode scanner, then one detection
+        /// thread a CCD. The cameras must have been set up
         /// (UiInteractionMgr.InitCameras) before.
         /// </summary>
         public static bool Start()
@@ -169,6 +170,10 @@ namespace SysaLix.EVSLib
             // A new run counts on from now, not from the sequences of the run before.
             _sequenceOrigin = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
             DetectionRuntimeUtility.Instance.Clear();
+            if (ProjectManager.CurrentProject.ImageProcessFlowMap.Values.Any(x => x.AlgorithmTools.Values.Any(t => t is IAiBasedAlgorithmTool)))
+            {
+                LoadAIModel(false);
+            }
             DetectRenderUiWorker.Instance.Start();
             if (!IOMonitorMgr.Start())
             {
