@@ -42,7 +42,7 @@ namespace SysaLix.Tests
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "SysaLixTests", Guid.NewGuid().ToString("N"));
         private readonly string _cameraDir;
         private readonly ProjectConfig _project;
-        private readonly ImageProcessFlowConfig _flow;
+        private ImageProcessFlowConfig _flow;
         private readonly IReferenceImage _reference;
 
         public DetectionTests()
@@ -82,6 +82,18 @@ namespace SysaLix.Tests
             IAlgorithmTool tool = _flow.CreateAlgorithmTool(PreprocessorTests.Factory.AlgorithmToolInfos.First(x => x.Code == code));
             tool.DetectionReferenceImageCode = _reference.Code;
             return tool;
+        }
+
+        /// <summary>Makes the camera's second part the first with a dark spot on its bright side.</summary>
+        private void StainTheSecondPart() =>
+            PreprocessorTests.Gray((x, y) => x < 22 || MeasurementToolTests.Box(28, 12, 33, 17)(x, y) ? 30 : 220).Save(Path.Combine(_cameraDir, "2.bmp"), ImageFormat.Bmp);
+
+        /// <summary>The program started again: the project loaded anew from its files.</summary>
+        private void Restart()
+        {
+            ProjectManager.CurrentProject = null;
+            ProjectManager.Load(null);
+            _flow = ProjectManager.CurrentProject.GetImageProcessFlow(0);
         }
 
         /// <summary>
@@ -174,8 +186,7 @@ namespace SysaLix.Tests
         [Fact]
         public void AStainToolLimitedToNoStainPassesACleanPartAndFailsAStainedOne()
         {
-            // The second part: the first with a dark spot on its bright side.
-            PreprocessorTests.Gray((x, y) => x < 22 || MeasurementToolTests.Box(28, 12, 33, 17)(x, y) ? 30 : 220).Save(Path.Combine(_cameraDir, "2.bmp"), ImageFormat.Bmp);
+            StainTheSecondPart();
             IAlgorithmTool stain = GraspToolTests.Add(NewTool("TotalStainArea"), null, MeasurementToolTests.Rect(31, 20, 14, 36));
             stain.InputProperties["MinSize"].Value = 5;
             stain.OutputProperties["Count"].HighLimit = 0;
@@ -185,6 +196,21 @@ namespace SysaLix.Tests
 
             Assert.False(parts[0].IsNg);
             Assert.True(parts[1].IsNg);
+        }
+
+        [Fact]
+        public void DetailComparisonJudgesThreePartsInARowAfterARestart()
+        {
+            // The third part is the first again.
+            StainTheSecondPart();
+            IAlgorithmTool comparison = GraspToolTests.Add(NewTool("DetailComparison"), null, MeasurementToolTests.Rect(31, 20, 14, 36));
+            comparison.OutputProperties["Count"].HighLimit = 0;
+            _flow.AddOrUpdateAlgorithmTool(comparison);
+            Restart();
+
+            var parts = Detect(3);
+
+            Assert.Equal(new[] { false, true, false }, parts.Select(x => x.IsNg));
         }
 
         [Fact]

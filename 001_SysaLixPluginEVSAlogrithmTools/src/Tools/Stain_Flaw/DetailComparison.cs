@@ -193,9 +193,9 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                 }
 
 
-                // Outside edit mode the template is never loaded here, so a run that has not yet
-                // had an edit-mode pass hands a null reference image to CompareDetail.
-                if (editMode)
+                // Outside edit mode the template is loaded only when the tool has none yet (after a
+                // restart).
+                if (editMode || _preprocessedReferenceImage == null)
                 {
                     bool reload = ((Dictionary<string, PropertyValue>)InputProperties)["LoadTemplate"].Value.ParseBool();
 
@@ -344,10 +344,16 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
 
         public override object Clone()
         {
+            // The template is loaded here when there is none yet, so that the clones detection
+            // makes for each part share it rather than load one each.
+            if (_preprocessedReferenceImage == null)
+            {
+                LoadTemplate();
+            }
             var clone = (DetailComparison)base.Clone();
 
             // The clone shares the same bitmap instance. Disposing it through one copy in
-            // DisposeImage or LoadTemplate also affects the other.
+            // LoadTemplate also affects the other.
             clone._preprocessedReferenceImage = _preprocessedReferenceImage;
 
             return clone;
@@ -403,16 +409,6 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
 
 
             return new OperationResult { Success = true };
-        }
-
-
-        public override void DisposeImage()
-        {
-            // The field is not set to null here, so a later run without a reload would reuse a
-            // disposed bitmap.
-            _preprocessedReferenceImage?.Dispose();
-
-            base.DisposeImage();
         }
 
     }
