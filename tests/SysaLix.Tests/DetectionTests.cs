@@ -214,6 +214,24 @@ namespace SysaLix.Tests
         }
 
         [Fact]
+        public void ATemplateCorrectionToolAndTheToolItMovesJudgePartsAfterARestart()
+        {
+            IAlgorithmTool line = _flow.AlgorithmTools.Values.Single();
+            IAlgorithmTool correction = GraspToolTests.Create(NewTool("PositionCorrectionByTemplateMatch"), null, MeasurementToolTests.Rect(20, 20, 16, 30), MeasurementToolTests.Rect(20, 20, 40, 40));
+            _flow.AddOrUpdateAlgorithmTool(correction);
+            line.PositionCorrectionAlgorithmToolId = correction.Id;
+            _flow.AddOrUpdateAlgorithmTool(line);
+            Restart();
+
+            var parts = Detect(3);
+
+            Assert.Equal(new[] { false, true, false }, parts.Select(x => x.IsNg));
+            // One template, registered once for the whole run, not once a part.
+            var templateIds = parts.Select(x => x.Tools.Single(t => t.Id == correction.Id)).Select(t => t.GetType().GetProperty("TemplateID").GetValue(t));
+            Assert.Single(templateIds.Distinct());
+        }
+
+        [Fact]
         public void SendsThePartResultsToTheNetworkPeer()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);

@@ -201,18 +201,14 @@ namespace SysaLix.Tests
         }
 
         [Fact]
-        public void MissingTemplateOrReferenceImageGivesItsMessage()
+        public void MissingReferenceImageGivesItsMessage()
         {
             Bitmap part = Draw(Parts((50, 50, 0)));
             IRoiData[] rois = { Rect(50, 50, 36, 36), Rect(70, 70, Size, Size) };
 
-            // The all-angle template is registered only when LoadTemplate is set.
-            var notLoaded = Tool("AllAngleShadingPattern", part, part, rois).Run(true);
             var noReference = Tool("SmallAngleShadingPattern", null, part, rois).Run(true);
             var noCorrectionReference = Tool("PositionCorrectionBySmallAngleTemplateMatch", null, part, rois).Run(true);
 
-            Assert.False(notLoaded.Success);
-            Assert.Equal("模板未注册，请先加载模板", notLoaded.Message);
             Assert.False(noReference.Success);
             Assert.Equal("缺少基准图像", noReference.Message);
             Assert.False(noCorrectionReference.Success);

@@ -24,7 +24,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Count
         /// 模板Id
         /// </summary>
         [JsonIgnore]
-        public int TemplateID { get; private set; }
+        public int TemplateID { get; private set; } = -1;
 
         /// <summary>
         /// 获取输入参数
@@ -195,6 +195,12 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Count
         {
             // TemplateID is JSON-ignored and has a private setter, so it is copied here so that a
             // clone keeps using the same loaded template.
+            // A template not registered yet (after a restart) is registered here, once, so that the
+            // clones detection makes for each part share it.
+            if (TemplateID < 0)
+            {
+                LoadTemplate();
+            }
             var result = (CountByAllAngleShadingPattern)base.Clone();
             result.TemplateID = TemplateID;
             return result;

@@ -123,7 +123,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.PositionCorrection
         public override bool SupportMaskRoi { get; } = true;
 
         [JsonIgnore]
-        public int TemplateID { get; private set; }
+        public int TemplateID { get; private set; } = -1;
 
         public override InputProperty[] GetInputProperties()
         {
@@ -260,6 +260,12 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.PositionCorrection
         /// </summary>
         public override object Clone()
         {
+            // A template not registered yet (after a restart) is registered here, once, so that the
+            // clones detection makes for each part share it.
+            if (TemplateID < 0)
+            {
+                LoadTemplate();
+            }
             var ret = (PositionCorrectionByAllAngleTemplateMatch)base.Clone();
             ret.TemplateID = TemplateID;
             return ret;

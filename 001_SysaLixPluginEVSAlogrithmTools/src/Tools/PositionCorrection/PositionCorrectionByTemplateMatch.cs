@@ -34,7 +34,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.PositionCorrection
         /// 模板匹配工具ID
         /// </summary>
         [JsonIgnore]
-        public int TemplateID { get; private set; }
+        public int TemplateID { get; private set; } = -1;
 
         /// <summary>
         /// 算法小工具可用的画布小工具的名称
@@ -295,6 +295,12 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.PositionCorrection
         {
             // TemplateID is not serialized (JsonIgnore) and has a private setter, so it is copied
             // by hand to let the clone reuse the loaded template.
+            // A template not registered yet (after a restart) is registered here, once, so that the
+            // clones detection makes for each part share it.
+            if (TemplateID < 0)
+            {
+                LoadTemplate();
+            }
             var prop = (PositionCorrectionByTemplateMatch)base.Clone();
             prop.TemplateID = TemplateID;
             return prop;

@@ -104,7 +104,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle
         {
             get;
             private set;
-        }
+        } = -1;
 
         /// <summary>
         /// 获取输入参数列表
@@ -202,6 +202,12 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle
         /// </summary>
         public override object Clone()
         {
+            // A template not registered yet (after a restart) is registered here, once, so that the
+            // clones detection makes for each part share it.
+            if (TemplateID < 0)
+            {
+                LoadTemplate();
+            }
             var copy = base.Clone() as AllAngleShadingPattern;
             copy.TemplateID = this.TemplateID;
             return copy;

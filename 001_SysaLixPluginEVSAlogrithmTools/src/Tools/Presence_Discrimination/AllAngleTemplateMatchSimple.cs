@@ -93,7 +93,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Presence_Discrimination
         public override System.Collections.Generic.List<CanvasToolInfo> CanvasTools { get; set; }
 
         [JsonIgnore]
-        public int TemplateID { get; private set; }
+        public int TemplateID { get; private set; } = -1;
 
         public override InputProperty[] GetInputProperties()
         {
@@ -204,6 +204,12 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Presence_Discrimination
 
         public override object Clone()
         {
+            // A template not registered yet (after a restart) is registered here, once, so that the
+            // clones detection makes for each part share it.
+            if (TemplateID < 0)
+            {
+                LoadTemplate();
+            }
             var obj = (AllAngleTemplateMatchSimple)base.Clone();
             // The template id is copied so that the clone keeps using the template already loaded
             // and does not rebuild it.
