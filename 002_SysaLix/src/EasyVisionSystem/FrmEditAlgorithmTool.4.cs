@@ -73,7 +73,7 @@ namespace SysaLix.EasyVisionSystem
             {
                 // Clearing LoadTemplate on save keeps the template from being reloaded over what
                 // was just edited.
-                AlgorithmTool.InputProperties["LoadTemplate"].Value = false;
+                if (AlgorithmTool.InputProperties.TryGetValue("LoadTemplate", out var loadTemplate)) loadTemplate.Value = false;
             }
             // The canvas snapshot is preferred as the thumbnail; the tool's own 85 by 70 icon is
             // the fallback when no canvas bitmap can be taken.
