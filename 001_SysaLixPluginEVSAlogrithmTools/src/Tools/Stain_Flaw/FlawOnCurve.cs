@@ -251,7 +251,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
         {
             get;
             set;
-        }
+        } = new List<CanvasToolInfo> { new CanvasToolInfo(new GraspLineRoi(), Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspLine, RoiMode = CanvasToolMode.AutoRoi } };
 
         protected override OperationResult DoRun(bool editMode = false)
         {
