@@ -63,6 +63,43 @@ namespace SysaLix.Tests
             Call(canvas, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, (int)b.X, (int)b.Y, 0));
         }
 
+        /// <summary>The tool's line-grasp region drawn on the canvas across the edge, from (6, 6) to (36, 34).</summary>
+        private static CanvasBase DrawGraspLine(FrmEditAlgorithmTool form, IAlgorithmTool tool)
+        {
+            var canvas = UiExtentions.FindControl<CanvasBase>(form, true);
+            var roiId = ((ICanvasToolRequired)tool).CanvasTools[0].Id;
+            // The ROI manager (gallery item 1) starts the drawing as a change of the region's shape does.
+            Call(form, "ShowPopupForms", 1);
+            EventNotificationCenter.Publish(new RoiToolDrawBeginEventNotificationData
+            {
+                AlgorithmTool = tool,
+                NewToolInfo = new CanvasToolInfo(new GraspLineRoi(), roiId) { CanvasToolType = CanvasToolType.GraspLine },
+            });
+            Drag(canvas, new PointF(6, 6), new PointF(36, 34));
+            return canvas;
+        }
+
+        /// <summary>Does <paramref name="open"/>, which shows a modal window, and hands that window to <paramref name="answer"/>, which closes it.</summary>
+        internal static void Answer(Action open, Action<Form> answer)
+        {
+            var timer = new Timer { Interval = 200 };
+            // open waits for the modal window: a timer finds it meanwhile.
+            timer.Tick += (s, e) =>
+            {
+                var modal = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Modal);
+                if (modal == null) return;
+                timer.Stop();
+                answer(modal);
+            };
+            timer.Start();
+            open();
+            timer.Dispose();
+        }
+
+        /// <summary>The editor of that input or output condition (its Tag).</summary>
+        internal static BaseEdit Editor(Control owner, string tag) =>
+            owner.Controls.Cast<Control>().Select(x => x is BaseEdit edit && Equals(edit.Tag, tag) ? edit : Editor(x, tag)).FirstOrDefault(x => x != null);
+
         private static FrmEditAlgorithmTool Show(IAlgorithmTool tool)
         {
             var form = new FrmEditAlgorithmTool(tool);
@@ -87,16 +124,7 @@ namespace SysaLix.Tests
             var tool = NewGraspLineTool(true);
             using (var form = Show(tool))
             {
-                var canvas = UiExtentions.FindControl<CanvasBase>(form, true);
-                var roiId = ((ICanvasToolRequired)tool).CanvasTools[0].Id;
-                // The ROI manager (gallery item 1) starts the drawing as a change of the region's shape does.
-                Call(form, "ShowPopupForms", 1);
-                EventNotificationCenter.Publish(new RoiToolDrawBeginEventNotificationData
-                {
-                    AlgorithmTool = tool,
-                    NewToolInfo = new CanvasToolInfo(new GraspLineRoi(), roiId) { CanvasToolType = CanvasToolType.GraspLine },
-                });
-                Drag(canvas, new PointF(6, 6), new PointF(36, 34));
+                var canvas = DrawGraspLine(form, tool);
 
                 var roi = Assert.Single(((ICanvasToolRequired)tool).CanvasTools).RoiData;
                 Assert.IsType<GraspLineRoi>(roi);
@@ -158,25 +186,33 @@ namespace SysaLix.Tests
         }
 
         [Fact]
+        public void ARunThatFindsNothingAfterOneThatMeasuredIsNg()
+        {
+            var tool = NewGraspLineTool(true);
+            using (var form = Show(tool))
+            {
+                var run = Field<SimpleButton>(form, "btnRunDetect");
+                DrawGraspLine(form, tool);
+                run.PerformClick();
+                Assert.Equal("OK", Field<LabelControl>(form, "lResult").Text);
+                // 浓淡差 above the edge's: the next run finds no edge.
+                Editor(form, "ContrastThreshold_0").EditValue = 255;
+                string shown = null;
+                Answer(run.PerformClick, box => { shown = Field<string>(box, "msgbox_text"); box.Close(); });
+
+                Assert.StartsWith("检测失败", shown);
+                Assert.Equal("NG", Field<LabelControl>(form, "lResult").Text);
+            }
+        }
+
+        [Fact]
         public void ARunWithoutAReferenceImageAsksForOne()
         {
             var tool = NewGraspLineTool(false);
             using (var form = Show(tool))
             {
                 string shown = null;
-                var timer = new Timer { Interval = 200 };
-                // The message box is modal: a timer reads and closes it.
-                timer.Tick += (s, e) =>
-                {
-                    var box = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x != form && x.Text == "提示");
-                    if (box == null) return;
-                    shown = Field<string>(box, "msgbox_text");
-                    timer.Stop();
-                    box.Close();
-                };
-                timer.Start();
-                Field<SimpleButton>(form, "btnRunDetect").PerformClick();
-                timer.Dispose();
+                Answer(Field<SimpleButton>(form, "btnRunDetect").PerformClick, box => { shown = Field<string>(box, "msgbox_text"); box.Close(); });
 
                 Assert.Equal("请选择基准图像!", shown);
                 Assert.Equal(string.Empty, Field<LabelControl>(form, "lResult").Text ?? string.Empty);

@@ -44,11 +44,11 @@ namespace SysaLix.EasyVisionSystem
                 // canvas is not showing the reference-image run.
                 if (AlgorithmTool is ICanvasToolRequired toolRequired && (AlgorithmTool.PositionCorrectionAlgorithmTool != null || AlgorithmTool is AbstractPositionCorrectionAlgorithmTool))
                 {
-                    bool isPromp = false;
-                    // Reference-run ROIs are matched to _roiList by index, so both lists must hold
-                    // the same count and order; a shorter reference list throws here.
-                    var roisInRefrenceImageRunMode = toolRequired.CanvasTools.Where(x => x.RoiMode == CanvasToolMode.ReferenceImageRun).Select(x => x.RoiData).ToList();
-                    for (int i = 0; i < _roiList.Count; i++)
+                    // The regions now are matched by index to _roiList, their copies taken at
+                    // opening; a region added or removed counts as a change.
+                    var roisInRefrenceImageRunMode = toolRequired.CanvasTools.Where(x => x.RoiMode == CanvasToolMode.RoiData).Select(x => x.RoiData).ToList();
+                    bool isPromp = roisInRefrenceImageRunMode.Count != _roiList.Count;
+                    for (int i = 0; !isPromp && i < _roiList.Count; i++)
                     {
                         // A move of more than one pixel on either axis, or a turn of more than 0.1
                         // in angle, counts as a change; smaller drift from rounding is ignored.
@@ -226,7 +226,9 @@ namespace SysaLix.EasyVisionSystem
         {
             // A change of standard value rescales both limits by their current percentages, so the
             // percentages stay fixed and the limits move.
-            if (sender is BaseEdit standControl && standControl.Tag != null)
+            // A run that finds nothing, or the clear button, leaves the box empty: the standard
+            // value is then kept.
+            if (sender is BaseEdit standControl && standControl.Tag != null && standControl.EditValue != null)
             {
                 object value = standControl.EditValue;
                 string tag = standControl.Tag.ToString();
@@ -248,8 +250,6 @@ namespace SysaLix.EasyVisionSystem
                     switch (propertyValueType)
                     {
                         case PropertyValueType.Int:
-                            // A cleared standard value reaches this parse as null and throws; each
-                            // type branch needs a value to be present.
                             int parsedValue = int.Parse(value.ToString());
                             algorithmProperty.StandValue = parsedValue;
                             if (highLimitControl != null && highLimitPercentControl != null)

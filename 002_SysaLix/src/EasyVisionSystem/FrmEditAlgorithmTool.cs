@@ -288,10 +288,11 @@ namespace SysaLix.EasyVisionSystem
 
             this._canvasOverlay?.Dispose();
 
-            // The tool's working images are disposed together with the dialog. The tool object
-            // must not be used to render them after the form closes.
-            AlgorithmTool.Image?.Dispose();
+            // The tool's working images are disposed together with the dialog and cleared, so
+            // that the tool reads as not run when it is opened again.
+            AlgorithmTool.DisposeImage();
             AlgorithmTool.PreprocessedImage?.Dispose();
+            AlgorithmTool.PreprocessedImage = null;
             // Pairs with a VisibilityChanged subscription on each input property. Without it the
             // properties keep this form reachable.
             foreach (var prop in AlgorithmTool.InputProperties)
