@@ -25,7 +25,7 @@ namespace SysaLix.Tests
     public class FrmEditAlgorithmToolTests
     {
         /// <summary>A GraspLine tool in the first flow; its reference image is dark left of x = 22.</summary>
-        private static IAlgorithmTool NewGraspLineTool(bool withReferenceImage, string code = "GraspLine")
+        internal static IAlgorithmTool NewGraspLineTool(bool withReferenceImage, string code = "GraspLine")
         {
             var factory = PreprocessorTests.Factory;
             ProjectManager.CurrentProject = null;

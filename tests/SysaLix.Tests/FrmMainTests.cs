@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using DevExpress.XtraEditors;
 using SysaLix.EasyVisionSystem;
 using SysaLix.EVSLib.Settings;
 using Xunit;
@@ -35,6 +36,28 @@ namespace SysaLix.Tests
                 var flowNode = Assert.Single(tree.Nodes.Cast<TreeNode>());
                 Assert.Same(flow, flowNode.Tag);
                 Assert.Same(tool, Assert.Single(flowNode.Nodes.Cast<TreeNode>()).Tag);
+            }
+        }
+
+        [Fact]
+        public void CancelInTheToolEditorLeavesTheStoredToolAsItWas()
+        {
+            var tool = FrmEditAlgorithmToolTests.NewGraspLineTool(false);
+            using (var form = new FrmMain())
+            {
+                form.Show();
+                Application.DoEvents();
+                var tree = FrmEditAlgorithmToolTests.Field<TreeView>(form, "treeFlows");
+                tree.SelectedNode = tree.Nodes[0].Nodes[0];
+                // 编辑工具: 浓淡差 30 → 77, then 取消.
+                FrmEditAlgorithmToolTests.Answer(FrmEditAlgorithmToolTests.Field<SimpleButton>(form, "btnEditTool").PerformClick, editor =>
+                {
+                    FrmEditAlgorithmToolTests.Editor(editor, "ContrastThreshold_0").EditValue = 77;
+                    FrmEditAlgorithmToolTests.Field<SimpleButton>(editor, "btnCancel").PerformClick();
+                });
+
+                var stored = ProjectManager.CurrentProject.GetImageProcessFlow(0).GetAlgorithmTool(tool.Id);
+                Assert.Equal(30, Convert.ToInt32(stored.InputProperties["ContrastThreshold_0"].Value));
             }
         }
     }

@@ -152,18 +152,22 @@ namespace SysaLix.EasyVisionSystem
         }
 
         /// <summary>
-        /// Opens the tool in the editor; OK stores it in its flow. Editing is refused while detecting.
+        /// Opens a copy of the tool in the editor; OK stores the copy in its flow, Cancel leaves the
+        /// flow's tool as it was. Editing is refused while detecting.
         /// </summary>
         private void EditTool(IAlgorithmTool tool)
         {
             if (tool == null || !UiInteractionMgr.IsEditMode) return;
             var flow = ProjectManager.CurrentProject.GetImageProcessFlow(tool.CcdIndex);
+            var copy = (IAlgorithmTool)((ICloneable)tool).Clone();
+            copy.Init(flow.AlgorithmTools.Values);
+            copy.DetectionReferenceImage = tool.DetectionReferenceImage;
             using (var register = new FrmReferenceImageRegister(flow))
-            using (var frm = new FrmEditAlgorithmTool(tool, register))
+            using (var frm = new FrmEditAlgorithmTool(copy, register))
             {
                 if (frm.ShowDialog(this) != DialogResult.OK) return;
             }
-            flow.AddOrUpdateAlgorithmTool(tool);
+            flow.AddOrUpdateAlgorithmTool(copy);
             RenderProject();
         }
 
