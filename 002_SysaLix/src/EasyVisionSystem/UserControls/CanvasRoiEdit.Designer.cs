@@ -84,6 +84,9 @@ namespace SysaLix.EasyVisionSystem.UserControls
         {
             switch (roiData)
             {
+                case GraspLineRoi _:
+                case GraspPointRoi _:
+                case GraspRectRoi _:
                 case SetRectRoi rectRoi:
                     return new InputProperty[]
                     {
