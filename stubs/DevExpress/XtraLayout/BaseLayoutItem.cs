@@ -135,13 +135,16 @@ namespace DevExpress.XtraLayout
             return height;
         }
 
+        /// <summary>The narrowest the item is laid out: its MinSize width.</summary>
+        internal virtual int MinWidth => _minSize.Width;
+
         internal int ConstrainWidth(int width)
         {
             if (_maxSize.Width > 0)
             {
                 width = Math.Min(width, _maxSize.Width);
             }
-            return Math.Max(0, width);
+            return Math.Max(MinWidth, width);
         }
 
         /// <summary>The bounds less the item's spacing and padding.</summary>

@@ -95,10 +95,19 @@ namespace DevExpress.XtraLayout
                 return;
             }
             _arranging = true;
+            var minWidth = AutoScrollMinSize.Width;
             try
             {
                 _frames.Clear();
-                var width = ClientSize.Width;
+                // Under Mono the vertical scroll bar covers the right of the client area instead of
+                // narrowing it: items taller than the client keep clear of it.
+                var clientWidth = ClientSize.Width;
+                if (clientWidth == Width && _root.MeasureHeight(this, clientWidth) > ClientSize.Height)
+                {
+                    clientWidth -= SystemInformation.VerticalScrollBarWidth;
+                }
+                // Narrower than its items' minimum widths, the control scrolls sideways.
+                var width = Math.Max(clientWidth, _root.MinWidth);
                 var height = _root.MeasureHeight(this, width);
                 var origin = AutoScrollPosition;
                 _root.Arrange(this, new Rectangle(origin.X, origin.Y, width, height));
@@ -106,11 +115,16 @@ namespace DevExpress.XtraLayout
                 {
                     item.Hide(this);
                 }
-                AutoScrollMinSize = new Size(0, height);
+                AutoScrollMinSize = new Size(_root.MinWidth, height);
             }
             finally
             {
                 _arranging = false;
+            }
+            // A layout control inside another one makes room there for its new minimum width.
+            if (AutoScrollMinSize.Width != minWidth && Parent is LayoutControl outer)
+            {
+                outer.ArrangeItems();
             }
             Invalidate();
         }

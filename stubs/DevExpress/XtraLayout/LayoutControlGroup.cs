@@ -307,6 +307,10 @@ namespace DevExpress.XtraLayout
             }
         }
 
+        /// <summary>Its widest row of items at their minimum widths, within its padding.</summary>
+        internal override int MinWidth =>
+            Math.Max(base.MinWidth, Padding.Left + Padding.Right + GetRows().Select(row => row.Sum(i => i.MinWidth)).DefaultIfEmpty(0).Max());
+
         private int InnerWidth(int width)
         {
             return Math.Max(0, width - Padding.Left - Padding.Right);
@@ -340,7 +344,7 @@ namespace DevExpress.XtraLayout
 
         /// <summary>
         /// Shares a row's width among its items in proportion to their designed widths, no item
-        /// wider than its MaxSize.
+        /// wider than its MaxSize nor narrower than its MinWidth (the row then runs wider).
         /// </summary>
         private static int[] GetWidths(List<BaseLayoutItem> row, int width)
         {
@@ -365,7 +369,7 @@ namespace DevExpress.XtraLayout
                     }
                     widths[i] = (int)(share * weights[i] / total);
                     var limited = row[i].ConstrainWidth(widths[i]);
-                    if (limited < widths[i])
+                    if (limited != widths[i])
                     {
                         widths[i] = limited;
                         capped[i] = true;

@@ -59,6 +59,26 @@ namespace DevExpress.XtraLayout
             set { _textToControlDistance = value; OnItemChanged(); }
         }
 
+        /// <summary>
+        /// The MinSize width beside a shown caption; a nested layout control needs its items'
+        /// minimum and room for its vertical scroll bar.
+        /// </summary>
+        internal override int MinWidth
+        {
+            get
+            {
+                var extras = Spacing.Left + Spacing.Right + Padding.Left + Padding.Right;
+                var width = TextVisible && Text.Length > 0 && Owner != null
+                    ? extras + GetCaptionWidth(GetCaption(Owner)) + _textToControlDistance + base.MinWidth
+                    : base.MinWidth;
+                if (_control is LayoutControl nested && nested.Root != null)
+                {
+                    width = Math.Max(width, extras + nested.Root.MinWidth + SystemInformation.VerticalScrollBarWidth);
+                }
+                return width;
+            }
+        }
+
         internal override void Attach(LayoutControl owner)
         {
             if (_control != null && _control.Parent != owner)
