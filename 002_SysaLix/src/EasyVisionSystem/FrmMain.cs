@@ -17,7 +17,7 @@ namespace SysaLix.EasyVisionSystem
 {
     /// <summary>
     /// The main window: the current project with its CCD flows and their tools, and the tool
-    /// commands that open the screens.
+    /// commands that open the screens; those that change the project ask for the password first.
     /// </summary>
     public partial class FrmMain : RibbonForm
     {
@@ -143,7 +143,7 @@ namespace SysaLix.EasyVisionSystem
         private void BtnAddTool_Click(object sender, EventArgs e)
         {
             var flow = SelectedFlow;
-            if (flow == null) return;
+            if (flow == null || !UiInteractionMgr.HasPermission()) return;
             using (var frm = new FrmSelectAlgorithmTool())
             {
                 if (frm.ShowDialog(this) != DialogResult.OK) return;
@@ -153,11 +153,12 @@ namespace SysaLix.EasyVisionSystem
 
         /// <summary>
         /// Opens a copy of the tool in the editor; OK stores the copy in its flow, Cancel leaves the
-        /// flow's tool as it was. Editing is refused while detecting.
+        /// flow's tool as it was. Editing is refused while detecting, and without the password when
+        /// one is due.
         /// </summary>
         private void EditTool(IAlgorithmTool tool)
         {
-            if (tool == null || !UiInteractionMgr.IsEditMode) return;
+            if (tool == null || !UiInteractionMgr.IsEditMode || !UiInteractionMgr.HasPermission()) return;
             var flow = ProjectManager.CurrentProject.GetImageProcessFlow(tool.CcdIndex);
             var copy = (IAlgorithmTool)((ICloneable)tool).Clone();
             copy.Init(flow.AlgorithmTools.Values);
@@ -183,7 +184,7 @@ namespace SysaLix.EasyVisionSystem
 
         private void BtnDeleteTool_Click(object sender, EventArgs e)
         {
-            if (!(treeFlows.SelectedNode?.Tag is IAlgorithmTool tool)) return;
+            if (!(treeFlows.SelectedNode?.Tag is IAlgorithmTool tool) || !UiInteractionMgr.HasPermission()) return;
             if (XtraMessageBox.Show($"删除工具 {tool.Name}?", Text, MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != DialogResult.OK) return;
             ProjectManager.CurrentProject.GetImageProcessFlow(tool.CcdIndex)?.RemoveAlgorithmTool(tool.Id);
             RenderProject();
@@ -194,7 +195,7 @@ namespace SysaLix.EasyVisionSystem
         /// </summary>
         private void BtnFileOutput_Click(object sender, EventArgs e)
         {
-            if (ProjectManager.CurrentProject == null) return;
+            if (ProjectManager.CurrentProject == null || !UiInteractionMgr.HasPermission()) return;
             using (var frm = new FrmFileOutputSetting())
             {
                 frm.ShowDialog(this);
