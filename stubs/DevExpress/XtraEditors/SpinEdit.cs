@@ -35,6 +35,13 @@ namespace DevExpress.XtraEditors
                 {
                     SetValueFromUser(null);
                 }
+                // NumericUpDown takes the first text change after a refresh that left its text as it
+                // was for its own (ChangingText), so one digit typed over the selected number would
+                // be lost: the typed number is taken here.
+                else if (decimal.TryParse(spin.Text, out var typed) && typed != spin.Value && !spin.ReadOnly)
+                {
+                    spin.Value = Math.Max(spin.Minimum, Math.Min(spin.Maximum, typed));
+                }
             };
             EditValue = 0m;
         }
