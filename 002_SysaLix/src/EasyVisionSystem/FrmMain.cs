@@ -18,7 +18,7 @@ namespace SysaLix.EasyVisionSystem
 {
     /// <summary>
     /// The main window: the current project with its CCD flows and their tools, and the tool
-    /// commands that open the screens.
+    /// commands that open the screens; those that change the project ask for the password first.
     /// </summary>
     public partial class FrmMain : RibbonForm
     {
@@ -152,7 +152,7 @@ namespace SysaLix.EasyVisionSystem
         private void BtnAddTool_Click(object sender, EventArgs e)
         {
             var flow = SelectedFlow;
-            if (flow == null) return;
+            if (flow == null || !UiInteractionMgr.HasPermission()) return;
             using (var frm = new FrmSelectAlgorithmTool())
             {
                 if (frm.ShowDialog(this) != DialogResult.OK) return;
@@ -161,18 +161,23 @@ namespace SysaLix.EasyVisionSystem
         }
 
         /// <summary>
-        /// Opens the tool in the editor; OK stores it in its flow. Editing is refused while detecting.
+        /// Opens a copy of the tool in the editor; OK stores the copy in its flow, Cancel leaves the
+        /// flow's tool as it was. Editing is refused while detecting, and without the password when
+        /// one is due.
         /// </summary>
         private void EditTool(IAlgorithmTool tool)
         {
-            if (tool == null || !UiInteractionMgr.IsEditMode) return;
+            if (tool == null || !UiInteractionMgr.IsEditMode || !UiInteractionMgr.HasPermission()) return;
             var flow = ProjectManager.CurrentProject.GetImageProcessFlow(tool.CcdIndex);
+            var copy = (IAlgorithmTool)((ICloneable)tool).Clone();
+            copy.Init(flow.AlgorithmTools.Values);
+            copy.DetectionReferenceImage = tool.DetectionReferenceImage;
             using (var register = new FrmReferenceImageRegister(flow))
-            using (var frm = new FrmEditAlgorithmTool(tool, register))
+            using (var frm = new FrmEditAlgorithmTool(copy, register))
             {
                 if (frm.ShowDialog(this) != DialogResult.OK) return;
             }
-            flow.AddOrUpdateAlgorithmTool(tool);
+            flow.AddOrUpdateAlgorithmTool(copy);
             RenderProject();
         }
 
@@ -188,7 +193,7 @@ namespace SysaLix.EasyVisionSystem
 
         private void BtnDeleteTool_Click(object sender, EventArgs e)
         {
-            if (!(treeFlows.SelectedNode?.Tag is IAlgorithmTool tool)) return;
+            if (!(treeFlows.SelectedNode?.Tag is IAlgorithmTool tool) || !UiInteractionMgr.HasPermission()) return;
             if (XtraMessageBox.Show($"删除工具 {tool.Name}?", Text, MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != DialogResult.OK) return;
             ProjectManager.CurrentProject.GetImageProcessFlow(tool.CcdIndex)?.RemoveAlgorithmTool(tool.Id);
             RenderProject();
@@ -199,7 +204,7 @@ namespace SysaLix.EasyVisionSystem
         /// </summary>
         private void BtnFileOutput_Click(object sender, EventArgs e)
         {
-            if (ProjectManager.CurrentProject == null) return;
+            if (ProjectManager.CurrentProject == null || !UiInteractionMgr.HasPermission()) return;
             using (var frm = new FrmFileOutputSetting())
             {
                 frm.ShowDialog(this);
