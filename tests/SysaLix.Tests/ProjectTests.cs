@@ -86,6 +86,8 @@ namespace SysaLix.Tests
             var loadedTool = loaded.GetImageProcessFlow(0).GetAlgorithmTool(tool.Id);
             Assert.Equal("GraspLine", loadedTool.GetType().Name);
             Assert.True(loadedTool.InputProperties["ReverseNgResult"].Value.ParseBool());
+            // Exactly the regions it stored, none of those its class starts with beside them.
+            Assert.Equal(((ICanvasToolRequired)tool).CanvasTools.Select(x => x.Id), ((ICanvasToolRequired)loadedTool).CanvasTools.Select(x => x.Id));
             var loadedGamma = Assert.Single(loadedTool.Preprocessors.Processors);
             Assert.Equal(2f, Convert.ToSingle(loadedGamma.InputProperties["Gamma"].Value));
             // Every alias of the project setting names one file.
