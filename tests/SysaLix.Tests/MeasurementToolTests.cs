@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using SysaLix.EVSCore.AlgorithmTools;
@@ -313,6 +314,50 @@ namespace SysaLix.Tests
 
         [Fact]
         public void WidthToolSaysWhenItFindsNoEdge() => Ng("未找到边缘点", "EdgeWidth", Scene(), Rect(100, 100, 120, 60));
+
+        #endregion
+
+        #region as 添加工具 adds them
+
+        /// <summary>Per tool: a fitting image and the shapes its own regions are dragged onto, in their order.</summary>
+        private static readonly Dictionary<string, Func<(Bitmap Image, IRoiData[] Rois)>> Drawn = new Dictionary<string, Func<(Bitmap, IRoiData[])>>
+        {
+            ["GraspLine4Measurement"] = () => (Wedged, new IRoiData[] { Slope }),
+            ["Angle4Lines"] = () => (Wedged, new IRoiData[] { Flat, Slope }),
+            ["CenterLine4LinesByEdges"] = () => (Wedged, new IRoiData[] { Flat, Slope }),
+            ["LineByCross2Cross"] = () => (Wedged, new IRoiData[] { Point(130, 83, 90), Point(170, 60, 90) }),
+            ["Intersection4Lines"] = () => (Square, new IRoiData[] { Left, Top }),
+            ["Distance4Line2Line"] = () => (Square, new IRoiData[] { Left, Right }),
+            ["Distance4Line2LineCenter"] = () => (Square, new IRoiData[] { Left, Right }),
+            ["CenterPoint4Cross2Cross"] = () => (Square, new IRoiData[] { Point(60, 100), Point(140, 100) }),
+            ["Distance4Cross2Cross"] = () => (Square, new IRoiData[] { Point(60, 100), Point(140, 100) }),
+            ["Distance4Cross2Line"] = () => (Square, new IRoiData[] { Point(60, 100), Right }),
+            ["Pedal4Cross2Line"] = () => (Square, new IRoiData[] { Point(100, 60, 90), Right }),
+            ["Distance4Circle2Circle"] = () => (Discs, new IRoiData[] { Circle(60, 60, 25), Circle(60, 140, 25) }),
+            ["CalcDistanceA"] = () => (Discs, new IRoiData[] { Line(150, 100), Circle(60, 60, 25), Circle(60, 140, 25) }),
+            ["Distance4CurveTips"] = () => (Bulges, new IRoiData[] { UpperCurve, new GraspLineRoi { Location = new PointF(95, 140), Width = 50, Height = 60 } }),
+            ["Distance4Curve2Line"] = () => (Bulges, new IRoiData[] { UpperCurve, Line(140, 15) }),
+            ["GraspCircle4Measurement"] = () => (Ring, new IRoiData[] { Circle(100, 100, 50) }),
+            ["CircleStripMinMaxWidth"] = () => (Ring, new IRoiData[] { Circle(100, 100, 40) }),
+            ["CircularConcentricity"] = () => (Ring, new IRoiData[] { Circle(100, 100, 30), Circle(100, 100, 50) }),
+            ["Distance4ConcentricCircles"] = () => (Ring, new IRoiData[] { Circle(100, 100, 30), Circle(100, 100, 50) }),
+            ["RingRadius"] = () => (Ring, new IRoiData[] { Circle(100, 100, 30), Circle(100, 100, 50) }),
+            ["CircularDegree"] = () => (Scene(Disc(100, 100, 40)), new IRoiData[] { Rect(100, 100, 120, 120) }),
+            ["PinDetection"] = () => (Scene(Box(40, 90, 50, 110), Box(90, 90, 100, 110), Box(140, 90, 150, 110)), new IRoiData[] { Rect(100, 100, 160, 60) }),
+            ["EdgeInterval"] = () => (Bars, new IRoiData[] { Rect(100, 110, 40, 180) }),
+        };
+
+        public static IEnumerable<object[]> DrawnCodes => Drawn.Keys.Select(code => new object[] { code });
+
+        /// <summary>A tool as 添加工具 adds it runs once its own regions are dragged onto the part.</summary>
+        [Theory]
+        [MemberData(nameof(DrawnCodes))]
+        public void AddedToolRunsOnItsOwnRegions(string code)
+        {
+            var (image, rois) = Drawn[code]();
+
+            GraspToolTests.Run(Add(code, image, rois));
+        }
 
         #endregion
     }

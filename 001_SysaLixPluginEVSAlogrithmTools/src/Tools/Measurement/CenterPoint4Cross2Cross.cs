@@ -53,7 +53,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
             return OutputList;
         }
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo>
+        {
+            new CanvasToolInfo(new GraspPointRoi { DisplayName = "点1" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspPoint },
+            new CanvasToolInfo(new GraspPointRoi { DisplayName = "点2" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspPoint },
+        };
 
         protected override OperationResult DoRun(bool editMode = false)
         {

@@ -7,6 +7,7 @@ using SysaLix.EVSCore.Shape;
 using SysaLix.Geometry;
 using SysaLix.PluginCore.Json;
 using Newtonsoft.Json;
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
@@ -134,7 +135,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
         /// <summary>
         /// ToolRois
         /// </summary>
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo> { new CanvasToolInfo(new GraspCircleRoi(), Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspCircle } };
 
         /// <summary>
         /// 算法逻辑，在这里编写算法流程，实现算法细节

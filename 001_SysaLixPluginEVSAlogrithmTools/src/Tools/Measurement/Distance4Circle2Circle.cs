@@ -123,7 +123,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
         public override OutputProperty[] GetOutputProperties()
             => OutputList;
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo>
+        {
+            new CanvasToolInfo(new GraspCircleRoi { DisplayName = "圆1" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspCircle },
+            new CanvasToolInfo(new GraspCircleRoi { DisplayName = "圆2" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspCircle },
+        };
 
         /// <summary>
         /// 响应编辑工具

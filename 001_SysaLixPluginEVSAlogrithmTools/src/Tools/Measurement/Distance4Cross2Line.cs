@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using SysaLix.Geometry;
 using SysaLix.PluginCore.Json;
@@ -58,7 +59,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
         /// <summary>
         /// 设置绘制工具集合
         /// </summary>
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo>
+        {
+            new CanvasToolInfo(new GraspPointRoi { DisplayName = "点" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspPoint },
+            new CanvasToolInfo(new GraspLineRoi { DisplayName = "直线" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspLine },
+        };
 
         /// <summary>
         /// 执行算法

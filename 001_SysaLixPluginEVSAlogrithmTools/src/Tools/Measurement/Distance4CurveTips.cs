@@ -165,7 +165,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
             return OutputList;
         }
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo>
+        {
+            new CanvasToolInfo(new GraspLineRoi { DisplayName = "弧线1" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspLine },
+            new CanvasToolInfo(new GraspLineRoi { DisplayName = "弧线2" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspLine },
+        };
         #endregion
 
         #region Methods

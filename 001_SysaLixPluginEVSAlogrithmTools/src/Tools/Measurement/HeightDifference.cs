@@ -137,7 +137,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
             return OutputList;
         }
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo>
+        {
+            new CanvasToolInfo(new SetRectRoi { DisplayName = "基准区域" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.SetRect },
+            new CanvasToolInfo(new SetRectRoi { DisplayName = "测量区域" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.SetRect },
+        };
 
         public override bool CanChangeRoi => true;
 

@@ -92,7 +92,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
             return OutputList;
         }
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo>
+        {
+            new CanvasToolInfo(new GraspPointRoi { DisplayName = "点" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspPoint },
+            new CanvasToolInfo(new GraspLineRoi { DisplayName = "直线" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspLine },
+        };
 
         /// <summary>
         /// Finds a point and a line, then reports the perpendicular distance from the point to the

@@ -112,7 +112,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
 
         public override bool SupportMaskRoi { get; } = false;
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo>
+        {
+            new CanvasToolInfo(new GraspCircleRoi { DisplayName = "内圆" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspCircle },
+            new CanvasToolInfo(new GraspCircleRoi { DisplayName = "外圆" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspCircle },
+        };
 
         /// <summary>
         /// Measures ring thickness from the edge points of two fitted circles. For each inner edge

@@ -90,7 +90,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
             return OutputList;
         }
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = Enumerable.Range(1, 3)
+            .Select(i => new CanvasToolInfo(new SetRectRoi { DisplayName = "区域" + i }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.SetRect }).ToList();
 
         public override bool CanChangeRoi => true;
 

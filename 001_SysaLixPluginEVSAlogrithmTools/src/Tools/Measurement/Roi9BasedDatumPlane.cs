@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
@@ -138,7 +139,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
 
         #endregion
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = Enumerable.Range(1, 9)
+            .Select(i => new CanvasToolInfo(new SetRectRoi { DisplayName = "区域" + i }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.SetRect }).ToList();
 
         /// <summary>
         /// Region layout is fixed at nine; DoRun indexes CanvasTools 0 to 8 without checking the
