@@ -120,13 +120,12 @@ namespace SysaLix.Tests
         {
             // Dark left of x = 22, bright right of it; the burr juts 4 px into the dark side.
             Func<int, int, int> edge = (x, y) => x < 22 ? 30 : 220;
-            var region = (Roi: (IRoiData)new GraspLineRoi { Location = new PointF(20, 20), Width = 30, Height = 30 }, Mode: CanvasToolMode.AutoRoi);
-            var none = new Dictionary<string, object>();
-            IAlgorithmTool tool = RunWithModes("FlawOnCurve", PreprocessorTests.Gray((x, y) => Box(18, 18, 22, 22)(x, y) ? 220 : edge(x, y)), none, region);
+            var line = new GraspLineRoi { Location = new PointF(20, 20), Width = 30, Height = 30 };
+            IAlgorithmTool tool = GraspToolTests.Run(Add("FlawOnCurve", PreprocessorTests.Gray((x, y) => Box(18, 18, 22, 22)(x, y) ? 220 : edge(x, y)), line, Rect(20, 20, 40, 40)));
 
             Assert.Equal(1, Convert.ToInt32(Count(tool)));
             Near(new PointF(20, 19.5f), Found(tool).Single());
-            Assert.Null(Count(RunWithModes("FlawOnCurve", PreprocessorTests.Gray(edge), none, region)));
+            Assert.Null(Count(GraspToolTests.Run(Add("FlawOnCurve", PreprocessorTests.Gray(edge), line, Rect(20, 20, 40, 40)))));
         }
 
         [Fact]

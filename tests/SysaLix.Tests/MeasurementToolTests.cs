@@ -329,6 +329,8 @@ namespace SysaLix.Tests
             ["Intersection4Lines"] = () => (Square, new IRoiData[] { Left, Top }),
             ["Distance4Line2Line"] = () => (Square, new IRoiData[] { Left, Right }),
             ["Distance4Line2LineCenter"] = () => (Square, new IRoiData[] { Left, Right }),
+            ["Distance4QuadrangleCenters"] = () => (Scene(Box(20, 60, 80, 140), Box(120, 60, 180, 140)), new IRoiData[] { Line(20, 100), Line(50, 60, 90),
+                Line(80, 100), Line(50, 140, 90), Line(120, 100), Line(150, 60, 90), Line(180, 100), Line(150, 140, 90) }),
             ["CenterPoint4Cross2Cross"] = () => (Square, new IRoiData[] { Point(60, 100), Point(140, 100) }),
             ["Distance4Cross2Cross"] = () => (Square, new IRoiData[] { Point(60, 100), Point(140, 100) }),
             ["Distance4Cross2Line"] = () => (Square, new IRoiData[] { Point(60, 100), Right }),

@@ -84,7 +84,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
         public override List<CanvasToolInfo> CanvasTools
         {
             get; set;
-        }
+        } = Enumerable.Range(1, 8)
+            .Select(i => new CanvasToolInfo(new GraspLineRoi { DisplayName = "线" + i }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspLine }).ToList();
         /// <summary>
         /// Returns failure at the first edge whose grasp fails, so any outputs and overlays already
         /// added in this run stay as they are and the distance outputs are not set.

@@ -5,6 +5,7 @@ using SysaLix.EVSCore.Common.Property;
 using SysaLix.EVSCore.GraspRoi;
 using SysaLix.EVSCore.Shape;
 using SysaLix.PluginCore.Json;
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
@@ -112,7 +113,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement3d
 
         #endregion
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo>
+        {
+            new CanvasToolInfo(new SetRectRoi { DisplayName = "区域1" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.SetRect },
+            new CanvasToolInfo(new SetRectRoi { DisplayName = "R角区域" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.SetRect },
+        };
 
         public override bool CanChangeRoi { get { return true; } }
         public override bool SupportMaskRoi { get { return false; } }

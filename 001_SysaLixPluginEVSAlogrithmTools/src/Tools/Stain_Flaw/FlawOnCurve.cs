@@ -251,7 +251,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
         {
             get;
             set;
-        }
+        } = new List<CanvasToolInfo>
+        {
+            new CanvasToolInfo(new GraspLineRoi { DisplayName = "线" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspLine },
+            new CanvasToolInfo(new SetRectRoi { DisplayName = "搜索区域" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.Rectangle, RoiMode = CanvasToolMode.AutoRoi },
+        };
 
         protected override OperationResult DoRun(bool editMode = false)
         {
