@@ -9,6 +9,7 @@ using SysaLix.EasyCanvas;
 using SysaLix.EasyVisionSystem;
 using SysaLix.EasyVisionSystem.AppCode;
 using SysaLix.EasyVisionSystem.Notification;
+using SysaLix.EasyVisionSystem.UserControls;
 using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.GraspRoi;
 using SysaLix.EVSCore.Notification;
@@ -78,6 +79,18 @@ namespace SysaLix.Tests
             using (Show(tool))
             {
                 Assert.IsType<SetRectRoi>(((ICanvasToolRequired)tool).CanvasTools.Single().RoiData);
+            }
+        }
+
+        [Fact]
+        public void ASearchRegionShowsOnTheCanvas()
+        {
+            var tool = NewGraspLineTool(false, "FlawOnCurve");
+            using (var form = Show(tool))
+            {
+                var search = ((ICanvasToolRequired)tool).CanvasTools.Single(x => x.RoiMode == CanvasToolMode.Search);
+
+                Assert.Contains(UiExtentions.FindControl<CanvasBase>(form, true).GetLayer(RoiCanvasConst.RoiSearchLayerName).Objects, x => Equals(x.Tag, search.Id));
             }
         }
 

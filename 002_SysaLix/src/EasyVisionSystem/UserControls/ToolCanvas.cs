@@ -183,7 +183,7 @@ namespace SysaLix.EasyVisionSystem.UserControls
             }
             if (!(_algorithmTool is ICanvasToolRequired toolRequired))
                 return;
-            foreach (var canvasToolInfo in toolRequired.CanvasTools.Where(x => x.RoiMode != CanvasToolMode.Auto && x.RoiMode != CanvasToolMode.ReferenceImageRun))
+            foreach (var canvasToolInfo in toolRequired.CanvasTools.Where(x => x.RoiMode != CanvasToolMode.ReferenceImageRun))
             {
                 var roiObject = canvasToolInfo.RoiData.CreateDetectRoiObject(canvasToolInfo.CanvasToolType, canvasToolInfo.Id, !canvasToolInfo.CanMove);
                 if (roiObject == null)
