@@ -237,9 +237,8 @@ namespace SysaLix.Tests
             Func<int, int, bool> square = Box(6, 6, 34, 34), notch = Box(17, 6, 23, 13);
             var path = new SetPolygonRoi { Points = new[] { new PointF(14, 14), new PointF(25, 14), new PointF(25, 25), new PointF(14, 25) } };
 
-            IAlgorithmTool tool = Create("ConcaveOnConvexPath", Scene((x, y) => square(x, y) && !notch(x, y)), path, Rect(38, 38, 2, 2));
+            IAlgorithmTool tool = Add("ConcaveOnConvexPath", Scene((x, y) => square(x, y) && !notch(x, y)), path, Rect(38, 38, 2, 2));
             tool.InputProperties["ExpandOrShrinkLength"].Value = 16;
-            ((ICanvasToolRequired)tool).CanvasTools[1].RoiMode = CanvasToolMode.Mask;
 
             // In edit mode, as the editor runs it: only then does the tool make its comparison outline.
             var result = tool.Run(true);

@@ -333,6 +333,7 @@ namespace SysaLix.Tests
                 Line(80, 100), Line(50, 140, 90), Line(120, 100), Line(150, 60, 90), Line(180, 100), Line(150, 140, 90) }),
             ["CenterPoint4Cross2Cross"] = () => (Square, new IRoiData[] { Point(60, 100), Point(140, 100) }),
             ["Distance4Cross2Cross"] = () => (Square, new IRoiData[] { Point(60, 100), Point(140, 100) }),
+            ["Distance4QuadrangleCenter2Line"] = () => (Scene(Box(60, 60, 140, 140), Box(180, 0, 200, 200)), new IRoiData[] { Left, Top, Right, Bottom, Line(180, 100) }),
             ["Distance4Cross2Line"] = () => (Square, new IRoiData[] { Point(60, 100), Right }),
             ["Pedal4Cross2Line"] = () => (Square, new IRoiData[] { Point(100, 60, 90), Right }),
             ["Distance4Circle2Circle"] = () => (Discs, new IRoiData[] { Circle(60, 60, 25), Circle(60, 140, 25) }),
@@ -347,6 +348,7 @@ namespace SysaLix.Tests
             ["CircularDegree"] = () => (Scene(Disc(100, 100, 40)), new IRoiData[] { Rect(100, 100, 120, 120) }),
             ["PinDetection"] = () => (Scene(Box(40, 90, 50, 110), Box(90, 90, 100, 110), Box(140, 90, 150, 110)), new IRoiData[] { Rect(100, 100, 160, 60) }),
             ["EdgeInterval"] = () => (Bars, new IRoiData[] { Rect(100, 110, 40, 180) }),
+            ["EdgeInterval4Circle"] = () => (Scene(Spokes()), new IRoiData[] { Sector(30, 70) }),
         };
 
         public static IEnumerable<object[]> DrawnCodes => Drawn.Keys.Select(code => new object[] { code });

@@ -127,16 +127,22 @@ namespace SysaLix.Tests
             Assert.Equal(3, Convert.ToInt32(tool.OutputProperties["Count"].Value));
         }
 
-        /// <summary>The count-folder tools as 添加工具 adds them run once their own regions (template, then search) are dragged onto the part.</summary>
+        /// <summary>The template and count-folder tools as 添加工具 adds them run once their own regions (template, then search) are dragged onto the part.</summary>
         [Theory]
+        [InlineData("SmallAngleShadingPattern", 2)]
+        [InlineData("AllAngleTemplateMatchSimple", 2)]
         [InlineData("CountBySmallAngleShadingPattern", 2)]
         [InlineData("PositionCorrectionBySmallAngleTemplateMatch", 2)]
         [InlineData("CountByEdge", 1)]
-        public void AddedCountFolderToolRunsOnItsOwnRegions(string code, int regions)
+        public void AddedTemplateOrCountToolRunsOnItsOwnRegions(string code, int regions)
         {
             Bitmap part = Draw(Parts((50, 50, 0)));
             IAlgorithmTool tool = GraspToolTests.Add(code, part, new IRoiData[] { Rect(50, 50, 36, 36), Rect(70, 70, Size, Size) }.Take(regions).ToArray());
             tool.DetectionReferenceImage = new ReferenceImage { BitmapImage = part };
+            if (tool.InputProperties.ContainsKey("LoadTemplate"))
+            {
+                tool.InputProperties["LoadTemplate"].Value = true;
+            }
 
             var result = tool.Run(true);
 

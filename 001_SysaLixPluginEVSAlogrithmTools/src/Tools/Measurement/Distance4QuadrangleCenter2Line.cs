@@ -56,7 +56,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
             return OutputList;
         }
 
-        public override System.Collections.Generic.List<CanvasToolInfo> CanvasTools { get; set; }
+        public override System.Collections.Generic.List<CanvasToolInfo> CanvasTools { get; set; } = Enumerable.Range(1, 5)
+            .Select(i => new CanvasToolInfo(new GraspLineRoi { DisplayName = i < 5 ? "线" + i : "直线" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspLine }).ToList();
 
         protected override OperationResult DoRun(bool editMode = false)
         {

@@ -116,7 +116,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
         public override InputProperty[] GetInputProperties() => InputList;
         public override OutputProperty[] GetOutputProperties() => OutputList;
 
-        public override System.Collections.Generic.List<CanvasToolInfo> CanvasTools { get; set; }
+        public override System.Collections.Generic.List<CanvasToolInfo> CanvasTools { get; set; } = new System.Collections.Generic.List<CanvasToolInfo> { new CanvasToolInfo(new SetSectorRoi(), Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.Sector } };
 
         protected override OperationResult DoRun(bool editMode = false)
         {

@@ -5,6 +5,7 @@ using SysaLix.EVSCore.Common.Property;
 using SysaLix.EVSCore.GraspRoi;
 using SysaLix.EVSCore.Shape;
 using SysaLix.PluginCore.Json;
+using System;
 using System.Drawing;
 using System.Linq;
 
@@ -83,7 +84,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle
 
         [Newtonsoft.Json.JsonIgnore] public Bitmap TemplateBitmap { get; private set; }
 
-        public override System.Collections.Generic.List<CanvasToolInfo> CanvasTools { get; set; }
+        public override System.Collections.Generic.List<CanvasToolInfo> CanvasTools { get; set; } = new System.Collections.Generic.List<CanvasToolInfo>
+        {
+            new CanvasToolInfo(new SetRectRoi { DisplayName = "模板" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.SetRect },
+            new CanvasToolInfo(new SetRectRoi { DisplayName = "搜索区域" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.SetRect },
+        };
 
         public override InputProperty[] GetInputProperties()
         {

@@ -6,6 +6,7 @@ using SysaLix.EVSCore.Common.Property;
 using SysaLix.EVSCore.GraspRoi;
 using SysaLix.EVSCore.Shape;
 using SysaLix.PluginCore.Json;
+using System;
 using System.Drawing;
 using System.Linq;
 using System.Text;
@@ -144,7 +145,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
         }
 
         public override System.Collections.Generic.List<CanvasToolInfo> CanvasTools
-        { get; set; }
+        { get; set; } = new System.Collections.Generic.List<CanvasToolInfo>
+        {
+            new CanvasToolInfo(new SetPolygonRoi { DisplayName = "路径" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.Polygon },
+            new CanvasToolInfo(new SetRectRoi { DisplayName = "搜索区域" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.Rectangle, RoiMode = CanvasToolMode.RestrictedAreasOrAreas },
+        };
 
         protected override OperationResult DoRun(bool editMode = false)
         {
