@@ -4,6 +4,7 @@ using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Common;
 using SysaLix.EVSCore.Common.Enums;
 using SysaLix.EVSCore.Common.Property;
+using SysaLix.EVSCore.GraspRoi;
 using SysaLix.EVSCore.Shape;
 using SysaLix.PluginCore.Json;
 using System;
@@ -54,7 +55,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools
             /// DoRun indexes this list directly: entry 0 is the workpiece region and entry 1 the
             /// background. Fewer than two entries throw, and nothing in this method catches it.
             /// </summary>
-            public override List<CanvasToolInfo> CanvasTools { get; set; }
+            public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo>
+            {
+                new CanvasToolInfo(new SetRectRoi { DisplayName = "工件区域" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.SetRect },
+                new CanvasToolInfo(new SetRectRoi { DisplayName = "背景区域" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.SetRect },
+            };
 
             public override bool CanChangeRoi { get; }
 

@@ -4,6 +4,7 @@ using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Common;
 using SysaLix.EVSCore.Common.Enums;
 using SysaLix.EVSCore.Common.Property;
+using SysaLix.EVSCore.GraspRoi;
 using SysaLix.EVSCore.Shape;
 using SysaLix.PluginCore.Json;
 using System;
@@ -49,7 +50,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools
             /// Entry 0 is read as the workpiece region and entry 1 as the background. A list
             /// shorter than two throws in DoRun.
             /// </summary>
-            public override List<CanvasToolInfo> CanvasTools { get; set; }
+            public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo>
+            {
+                new CanvasToolInfo(new SetRectRoi { DisplayName = "工件区域" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.SetRect },
+                new CanvasToolInfo(new SetRectRoi { DisplayName = "背景区域" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.SetRect },
+            };
 
             public override bool CanChangeRoi { get; }
 

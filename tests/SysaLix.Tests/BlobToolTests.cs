@@ -131,7 +131,7 @@ namespace SysaLix.Tests
         [Fact]
         public void ShadingSimpleComparesTheWorkpieceWithTheBackground()
         {
-            IAlgorithmTool tool = Run("ShadingSimple", Scene(Box(10, 10, 30, 30)), null, Rect(20, 20, 10, 10), Rect(5, 35, 6, 6));
+            IAlgorithmTool tool = GraspToolTests.Run(Add("ShadingSimple", Scene(Box(10, 10, 30, 30)), Rect(20, 20, 10, 10), Rect(5, 35, 6, 6)));
 
             Assert.Equal(Bright, Output(tool, "WorkpieceGray"));
             Assert.Equal(Dark, Output(tool, "BackgroundGray"));
@@ -143,7 +143,7 @@ namespace SysaLix.Tests
         {
             Bitmap image = PreprocessorTests.Gray((x, y) => y >= 30 ? 50 : x < 20 ? 100 : 200);
 
-            IAlgorithmTool tool = Run("EnhancedShadingSimple", image, null, Rect(20, 15, 20, 20), Rect(20, 35, 20, 6));
+            IAlgorithmTool tool = GraspToolTests.Run(Add("EnhancedShadingSimple", image, Rect(20, 15, 20, 20), Rect(20, 35, 20, 6)));
 
             Assert.Equal(150, Output(tool, "WorkpieceAverageGray"));
             Assert.Equal(100, Output(tool, "WorkpieceForegroundGray"));

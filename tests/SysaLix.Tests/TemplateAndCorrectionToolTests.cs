@@ -130,7 +130,9 @@ namespace SysaLix.Tests
         /// <summary>The template and count-folder tools as 添加工具 adds them run once their own regions (template, then search) are dragged onto the part.</summary>
         [Theory]
         [InlineData("SmallAngleShadingPattern", 2)]
+        [InlineData("AllAngleShadingPattern", 2)]
         [InlineData("AllAngleTemplateMatchSimple", 2)]
+        [InlineData("PositionCorrectionByAllAngleTemplateMatch", 2)]
         [InlineData("CountBySmallAngleShadingPattern", 2)]
         [InlineData("PositionCorrectionBySmallAngleTemplateMatch", 2)]
         [InlineData("CountByEdge", 1)]

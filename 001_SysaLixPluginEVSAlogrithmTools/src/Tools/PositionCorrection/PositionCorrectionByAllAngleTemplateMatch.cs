@@ -7,6 +7,7 @@ using EVSArithmCaller;
 using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Common;
 using SysaLix.EVSCore.Common.Property;
+using SysaLix.EVSCore.GraspRoi;
 using SysaLix.EVSCore.Shape;
 using SysaLix.PluginCore.Json;
 using Newtonsoft.Json;
@@ -117,7 +118,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.PositionCorrection
             }.Union(array.SelectMany(array2 => array2)).ToArray();
         }
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; } = GetRoiToolInfos();
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo>
+        {
+            new CanvasToolInfo(new SetRectRoi { DisplayName = "模板" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.SetRect },
+            new CanvasToolInfo(new SetRectRoi { DisplayName = "搜索区域" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.SetRect },
+        };
 
         public override bool CanChangeRoi { get; } = true;
         public override bool SupportMaskRoi { get; } = true;

@@ -193,7 +193,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle
             return new OperationResult() { Success = true, Code = "0", Message = "SUCCESS" };
         }
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; } = GetRoiToolInfos();
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo>
+        {
+            new CanvasToolInfo(new SetRectRoi { DisplayName = "模板" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.SetRect },
+            new CanvasToolInfo(new SetRectRoi { DisplayName = "搜索区域" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.SetRect },
+        };
 
 
         /// <summary>
