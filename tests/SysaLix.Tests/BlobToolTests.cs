@@ -131,7 +131,7 @@ namespace SysaLix.Tests
         [Fact]
         public void ShadingSimpleComparesTheWorkpieceWithTheBackground()
         {
-            IAlgorithmTool tool = Run("ShadingSimple", Scene(Box(10, 10, 30, 30)), null, Rect(20, 20, 10, 10), Rect(5, 35, 6, 6));
+            IAlgorithmTool tool = GraspToolTests.Run(Add("ShadingSimple", Scene(Box(10, 10, 30, 30)), Rect(20, 20, 10, 10), Rect(5, 35, 6, 6)));
 
             Assert.Equal(Bright, Output(tool, "WorkpieceGray"));
             Assert.Equal(Dark, Output(tool, "BackgroundGray"));
@@ -143,7 +143,7 @@ namespace SysaLix.Tests
         {
             Bitmap image = PreprocessorTests.Gray((x, y) => y >= 30 ? 50 : x < 20 ? 100 : 200);
 
-            IAlgorithmTool tool = Run("EnhancedShadingSimple", image, null, Rect(20, 15, 20, 20), Rect(20, 35, 20, 6));
+            IAlgorithmTool tool = GraspToolTests.Run(Add("EnhancedShadingSimple", image, Rect(20, 15, 20, 20), Rect(20, 35, 20, 6)));
 
             Assert.Equal(150, Output(tool, "WorkpieceAverageGray"));
             Assert.Equal(100, Output(tool, "WorkpieceForegroundGray"));
@@ -253,9 +253,8 @@ namespace SysaLix.Tests
             Func<int, int, bool> square = Box(6, 6, 34, 34), notch = Box(17, 6, 23, 13);
             var path = new SetPolygonRoi { Points = new[] { new PointF(14, 14), new PointF(25, 14), new PointF(25, 25), new PointF(14, 25) } };
 
-            IAlgorithmTool tool = Create("ConcaveOnConvexPath", Scene((x, y) => square(x, y) && !notch(x, y)), path, Rect(38, 38, 2, 2));
+            IAlgorithmTool tool = Add("ConcaveOnConvexPath", Scene((x, y) => square(x, y) && !notch(x, y)), path, Rect(38, 38, 2, 2));
             tool.InputProperties["ExpandOrShrinkLength"].Value = 16;
-            ((ICanvasToolRequired)tool).CanvasTools[1].RoiMode = CanvasToolMode.Mask;
 
             // In edit mode, as the editor runs it: only then does the tool make its comparison outline.
             var result = tool.Run(true);
