@@ -43,9 +43,11 @@ namespace SysaLix.Tests
         internal static SetRectRoi Whole => Rect(20, 20, 36, 36);
 
         /// <summary>The tool with its regions, image and these inputs, run; it must succeed.</summary>
-        internal static IAlgorithmTool Run(string code, Bitmap image, Dictionary<string, object> inputs, params IRoiData[] rois)
+        internal static IAlgorithmTool Run(string code, Bitmap image, Dictionary<string, object> inputs, params IRoiData[] rois) => Run(Create(code, image, rois), inputs);
+
+        /// <summary>The tool with these inputs, run; it must succeed.</summary>
+        internal static IAlgorithmTool Run(IAlgorithmTool tool, Dictionary<string, object> inputs)
         {
-            IAlgorithmTool tool = Create(code, image, rois);
             foreach (var input in inputs ?? new Dictionary<string, object>())
             {
                 tool.InputProperties[input.Key].Value = input.Value;
@@ -265,7 +267,7 @@ namespace SysaLix.Tests
         [Fact]
         public void CreatingMaskIsWhiteInsideItsRegionAndBlackOutside()
         {
-            IAlgorithmTool tool = Run("CreatingMask", Scene(Disc(5, 5, 3)), null, Rect(20, 20, 10, 10));
+            IAlgorithmTool tool = GraspToolTests.Run(Add("CreatingMask", Scene(Disc(5, 5, 3)), Rect(20, 20, 10, 10)));
 
             byte[,] mask = PreprocessorTests.Read(tool.Image);
             Assert.Equal(new byte[] { 255, 255, 0, 0 }, new[] { mask[16, 16], mask[24, 24], mask[5, 5], mask[32, 20] });

@@ -134,13 +134,13 @@ namespace SysaLix.Tests
         {
             // Dark left of x = 22, bright right of it; the burr juts 4 px into the dark side.
             Func<int, int, int> edge = (x, y) => x < 22 ? 30 : 220;
-            var regions = new[] { ((IRoiData)new GraspLineRoi { Location = new PointF(20, 20), Width = 30, Height = 30 }, CanvasToolMode.Roi), ((IRoiData)Rect(20, 20, 40, 40), CanvasToolMode.SearchRoi) };
+            var line = new GraspLineRoi { Location = new PointF(20, 20), Width = 30, Height = 30 };
             var none = new Dictionary<string, object>();
-            IAlgorithmTool tool = RunWithModes("FlawOnLine", PreprocessorTests.Gray((x, y) => Box(18, 18, 22, 22)(x, y) ? 220 : edge(x, y)), none, regions);
+            IAlgorithmTool tool = Run(Add("FlawOnLine", PreprocessorTests.Gray((x, y) => Box(18, 18, 22, 22)(x, y) ? 220 : edge(x, y)), line, Rect(20, 20, 40, 40)), none);
 
             Assert.Equal(1, Convert.ToInt32(Count(tool)));
             Near(new PointF(20, 19.5f), Found(tool).Single());
-            Assert.Null(Count(RunWithModes("FlawOnLine", PreprocessorTests.Gray(edge), none, regions)));
+            Assert.Null(Count(Run(Add("FlawOnLine", PreprocessorTests.Gray(edge), line, Rect(20, 20, 40, 40)), none)));
         }
 
         [Fact]
@@ -151,12 +151,11 @@ namespace SysaLix.Tests
             Func<int, int, int> disc = (x, y) => Disc(20, 20, 12)(x, y) ? 220 : 30;
             var path = new SetPolygonRoi { Points = Enumerable.Range(0, 36).Select(i => new PointF(20 + 8 * (float)Math.Cos(i * Math.PI / 18), 20 + 8 * (float)Math.Sin(i * Math.PI / 18))).ToArray() };
             var inputs = new Dictionary<string, object> { ["RedetectBorder"] = true };
-            var regions = new[] { ((IRoiData)path, CanvasToolMode.Roi), ((IRoiData)Rect(20, 20, 40, 40), CanvasToolMode.Search) };
-            IAlgorithmTool tool = RunWithModes("FlawOnPath", PreprocessorTests.Gray((x, y) => Box(30, 18, 36, 22)(x, y) ? 220 : disc(x, y)), inputs, regions);
+            IAlgorithmTool tool = Run(Add("FlawOnPath", PreprocessorTests.Gray((x, y) => Box(30, 18, 36, 22)(x, y) ? 220 : disc(x, y)), path, Rect(20, 20, 40, 40)), inputs);
 
             Assert.Equal(1, Convert.ToInt32(Count(tool)));
             Near(new PointF(34, 20), Found(tool).Single());
-            Assert.Null(Count(RunWithModes("FlawOnPath", PreprocessorTests.Gray(disc), inputs, regions)));
+            Assert.Null(Count(Run(Add("FlawOnPath", PreprocessorTests.Gray(disc), path, Rect(20, 20, 40, 40)), inputs)));
         }
 
         [Fact]
@@ -166,15 +165,15 @@ namespace SysaLix.Tests
             // its right, found inside the circle (圆内, 0) and not outside it (圆外, 1).
             Func<int, int, int> disc = (x, y) => 30 + (int)(190 * Math.Max(0, Math.Min(1, 18.5 - Math.Sqrt((x - 30) * (x - 30) + (y - 30) * (y - 30)))));
             Bitmap dent = PreprocessorTests.Gray((x, y) => Box(44, 28, 60, 33)(x, y) ? 30 : disc(x, y), 60);
-            var ring = (Roi: (IRoiData)new GraspCircleRoi { Location = new PointF(30, 30), InnerRadius = 8, OuterRadius = 26 }, Mode: CanvasToolMode.AutoRoi);
+            var ring = new GraspCircleRoi { Location = new PointF(30, 30), InnerRadius = 8, OuterRadius = 26 };
             var inside = new Dictionary<string, object>();
-            IAlgorithmTool tool = RunWithModes("FlawOnRing", dent, inside, ring);
+            IAlgorithmTool tool = Run(Add("FlawOnRing", dent, ring), inside);
 
             Assert.Equal(1, Convert.ToInt32(Count(tool)));
             Near(new PointF(46, 30), Found(tool).First());
             Near(new PointF(30, 30), Found(tool).Last(), 1);
-            Assert.Null(Count(RunWithModes("FlawOnRing", dent, new Dictionary<string, object> { ["FlawPositionType"] = 1 }, ring)));
-            Assert.Null(Count(RunWithModes("FlawOnRing", PreprocessorTests.Gray(disc, 60), inside, ring)));
+            Assert.Null(Count(Run(Add("FlawOnRing", dent, ring), new Dictionary<string, object> { ["FlawPositionType"] = 1 })));
+            Assert.Null(Count(Run(Add("FlawOnRing", PreprocessorTests.Gray(disc, 60), ring), inside)));
         }
 
         #endregion

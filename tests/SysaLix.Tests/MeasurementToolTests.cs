@@ -55,13 +55,17 @@ namespace SysaLix.Tests
         internal static SetSectorRoi Sector(float rIn, float rOut) =>
             new SetSectorRoi { Location = new PointF(100, 100), InnerRadius = rIn, OuterRadius = rOut };
 
-        internal static double Run(string code, string output, Bitmap image, params IRoiData[] rois) =>
-            Output(GraspToolTests.Run(Create(code, image, rois)), output);
+        internal static double Run(string code, string output, Bitmap image, params IRoiData[] rois) => Run(Create(code, image, rois), output);
+
+        /// <summary>Runs the tool, which must succeed, and gives that output.</summary>
+        internal static double Run(IAlgorithmTool tool, string output) => Output(GraspToolTests.Run(tool), output);
+
+        internal static void Ng(string message, string code, Bitmap image, params IRoiData[] rois) => Ng(message, Create(code, image, rois));
 
         /// <summary>Runs a tool that must fail with its own message for a harmless mistake.</summary>
-        internal static void Ng(string message, string code, Bitmap image, params IRoiData[] rois)
+        internal static void Ng(string message, IAlgorithmTool tool)
         {
-            var result = Create(code, image, rois).Run();
+            var result = tool.Run();
 
             Assert.False(result.Success);
             Assert.Equal(message, result.Message);
@@ -97,8 +101,8 @@ namespace SysaLix.Tests
             Assert.InRange(Run("CenterLine4LinesByEdges", "AngleBetweenEdges", Wedged, Flat, Slope), 29, 31);
 
         [Fact]
-        public void CenterLine4LinesByCrossesMeasures30Degrees() => Assert.InRange(Run("CenterLine4LinesByCrosses", "AngleBetweenEdges", Wedged,
-            Point(40, 100, 90), Point(80, 100, 90), Point(130, 83, 90), Point(170, 60, 90)), 29, 31);
+        public void CenterLine4LinesByCrossesMeasures30Degrees() => Assert.InRange(Run(Add("CenterLine4LinesByCrosses", Wedged,
+            Point(40, 100, 90), Point(80, 100, 90), Point(130, 83, 90), Point(170, 60, 90)), "AngleBetweenEdges"), 29, 31);
 
         [Fact]
         public void LineByCross2CrossMeasures30Degrees() =>
@@ -119,7 +123,7 @@ namespace SysaLix.Tests
 
         [Fact]
         public void CenterPoint4QuadrangleFindsTheCentre() =>
-            Assert.InRange(Run("CenterPoint4Quadrangle", "Intersection_X", Square, Left, Top, Right, Bottom), 99, 100);
+            Assert.InRange(Run(Add("CenterPoint4Quadrangle", Square, Left, Top, Right, Bottom), "Intersection_X"), 99, 100);
 
         [Fact]
         public void CenterPoint4Cross2CrossFindsTheMiddle() =>
@@ -129,8 +133,8 @@ namespace SysaLix.Tests
         public void Pedal4Cross2LineFindsTheFoot() => Assert.InRange(Run("Pedal4Cross2Line", "Pedal_X", Square, Point(100, 60, 90), Right), 139, 140);
 
         [Fact]
-        public void CenterPoint4TriangleFindsTheCentre() => Assert.InRange(Run("CenterPoint4Triangle", "Intersection_X",
-            Scene((x, y) => x >= 60 && y >= 60 && x + y < 240), Left, Top, Line(120, 120)), 99, 101);
+        public void CenterPoint4TriangleFindsTheCentre() => Assert.InRange(Run(Add("CenterPoint4Triangle",
+            Scene((x, y) => x >= 60 && y >= 60 && x + y < 240), Left, Top, Line(120, 120)), "Intersection_X"), 99, 101);
 
         [Fact]
         public void IntersectionToolSaysWhenItFindsNoLine() => Ng("抓边1失败：检测到的边缘点不足，无法拟合直线", "Intersection4Lines", Scene(), Left, Top);
@@ -147,12 +151,12 @@ namespace SysaLix.Tests
 
         [Fact]
         public void Distance4CrossCenter2LineMeasures80() =>
-            Assert.InRange(Run("Distance4CrossCenter2Line", "Distance", Square, Point(60, 80), Point(60, 120), Right), 79, 81);
+            Assert.InRange(Run(Add("Distance4CrossCenter2Line", Square, Point(60, 80), Point(60, 120), Right), "Distance"), 79, 81);
 
         [Fact]
         public void Distance4CrossCenter2LineWithTheSmartGraspSetsItsOwnThreshold()
         {
-            IAlgorithmTool tool = Create("Distance4CrossCenter2Line", Square, Point(60, 80), Point(60, 120), Right);
+            IAlgorithmTool tool = Add("Distance4CrossCenter2Line", Square, Point(60, 80), Point(60, 120), Right);
             tool.InputProperties["SmartGraspLine_2"].Value = true;
             tool.InputProperties["ContrastThreshold_2"].Value = 255;
 
@@ -160,7 +164,7 @@ namespace SysaLix.Tests
         }
 
         [Fact]
-        public void Distance4Cross2Line2Measures80() => Assert.InRange(Run("Distance4Cross2Line2", "Distance", Square, Left, Top, Bottom), 79, 81);
+        public void Distance4Cross2Line2Measures80() => Assert.InRange(Run(Add("Distance4Cross2Line2", Square, Left, Top, Bottom), "Distance"), 79, 81);
 
         [Fact]
         public void Distance4Line2LineMeasures80() => Assert.InRange(Run("Distance4Line2Line", "Distance", Square, Left, Right), 79, 81);
@@ -169,10 +173,10 @@ namespace SysaLix.Tests
         public void Distance4Line2LineCenterMeasures80() => Assert.InRange(Run("Distance4Line2LineCenter", "Distance", Square, Left, Right), 79, 81);
 
         [Fact]
-        public void Distance4Line2LineHorizonMeasures80() => Assert.InRange(Run("Distance4Line2LineHorizon", "Distance", Square, Left, Right), 79, 81);
+        public void Distance4Line2LineHorizonMeasures80() => Assert.InRange(Run(Add("Distance4Line2LineHorizon", Square, Left, Right), "Distance"), 79, 81);
 
         [Fact]
-        public void Distance4Line2LineVerticalMeasures80() => Assert.InRange(Run("Distance4Line2LineVertical", "Distance", Square, Top, Bottom), 79, 81);
+        public void Distance4Line2LineVerticalMeasures80() => Assert.InRange(Run(Add("Distance4Line2LineVertical", Square, Top, Bottom), "Distance"), 79, 81);
 
         /// <summary>The regions of n pairs of lines, each pair the given two.</summary>
         private static IRoiData[] Pairs(int n, IRoiData first, IRoiData second) => Enumerable.Repeat(new[] { first, second }, n).SelectMany(pair => pair).ToArray();
@@ -191,8 +195,8 @@ namespace SysaLix.Tests
             Scene(Box(60, 60, 140, 140), Box(180, 0, 200, 200)), Left, Top, Right, Bottom, Line(180, 100)), 79, 81);
 
         [Fact]
-        public void Distance4QuadrangleCenter2CircleMeasures99() => Assert.InRange(Run("Distance4QuadrangleCenter2Circle", "Distance",
-            Scene(Box(60, 60, 140, 140), Disc(170, 170, 20)), Left, Top, Right, Bottom, Circle(170, 170, 20)), 98, 100);
+        public void Distance4QuadrangleCenter2CircleMeasures99() => Assert.InRange(Run(Add("Distance4QuadrangleCenter2Circle",
+            Scene(Box(60, 60, 140, 140), Disc(170, 170, 20)), Left, Top, Right, Bottom, Circle(170, 170, 20)), "Distance"), 98, 100);
 
         [Fact]
         public void Distance4QuadrangleCentersMeasures100() => Assert.InRange(Run("Distance4QuadrangleCenters", "Distance",
@@ -207,14 +211,14 @@ namespace SysaLix.Tests
             Assert.InRange(Run("Distance4Circle2Circle", "Distance", Discs, Circle(60, 60, 25), Circle(60, 140, 25)), 79, 81);
 
         [Fact]
-        public void Distance4Circle2LineMeasures89() => Assert.InRange(Run("Distance4Circle2Line", "Distance", Discs, Circle(60, 60, 25), Line(150, 100)), 89, 90);
+        public void Distance4Circle2LineMeasures89() => Assert.InRange(Run(Add("Distance4Circle2Line", Discs, Circle(60, 60, 25), Line(150, 100)), "Distance"), 89, 90);
 
         [Fact]
         public void Distance4CircleCenters2LineMeasures89() =>
-            Assert.InRange(Run("Distance4CircleCenters2Line", "Distance", Discs, Circle(60, 60, 25), Circle(60, 140, 25), Line(150, 100)), 89, 90);
+            Assert.InRange(Run(Add("Distance4CircleCenters2Line", Discs, Circle(60, 60, 25), Circle(60, 140, 25), Line(150, 100)), "Distance"), 89, 90);
 
         [Fact]
-        public void Distance4Cross2CircleMeasures89() => Assert.InRange(Run("Distance4Cross2Circle", "Distance", Discs, Point(150, 60), Circle(60, 60, 25)), 89, 90);
+        public void Distance4Cross2CircleMeasures89() => Assert.InRange(Run(Add("Distance4Cross2Circle", Discs, Point(150, 60), Circle(60, 60, 25)), "Distance"), 89, 90);
 
         [Fact]
         public void CalcDistanceAMeasuresBetweenTheFeet() =>
@@ -230,7 +234,7 @@ namespace SysaLix.Tests
 
         [Fact]
         public void Distance4Circle2CurveTipMeasuresToTheTip() =>
-            Assert.InRange(Run("Distance4Circle2CurveTip", "Distance", Bulges, Circle(160, 60, 20), UpperCurve), 60, 62.5);
+            Assert.InRange(Run(Add("Distance4Circle2CurveTip", Bulges, Circle(160, 60, 20), UpperCurve), "Distance"), 60, 62.5);
 
         [Fact]
         public void Distance4CurveTipsMeasuresBetweenTheTips() => Assert.InRange(Run("Distance4CurveTips", "DistanceH", Bulges,
@@ -254,7 +258,7 @@ namespace SysaLix.Tests
 
         [Fact]
         public void GraspCircleBy3CrossesMeasuresRadius50() =>
-            Assert.InRange(Run("GraspCircleBy3Crosses", "Radius", Ring, Point(50, 100), Point(100, 50, 90), Point(150, 100)), 49.5, 51);
+            Assert.InRange(Run(Add("GraspCircleBy3Crosses", Ring, Point(50, 100), Point(100, 50, 90), Point(150, 100)), "Radius"), 49.5, 51);
 
         [Fact]
         public void CircularConcentricityOfARingIsNought() =>
@@ -276,15 +280,15 @@ namespace SysaLix.Tests
         #region widths
 
         [Fact]
-        public void EdgeWidthMeasures40() => Assert.InRange(Run("EdgeWidth", "Width", Scene(Box(0, 80, 200, 120)), Rect(100, 100, 120, 60)), 39.5, 40.5);
+        public void EdgeWidthMeasures40() => Assert.InRange(Run(Add("EdgeWidth", Scene(Box(0, 80, 200, 120)), Rect(100, 100, 120, 60)), "Width"), 39.5, 40.5);
 
         [Fact]
-        public void EdgeWidthWithAngleMeasures40AcrossABandAt30Degrees() => Assert.InRange(Run("EdgeWidthWithAngle", "Width",
-            Scene((x, y) => Math.Abs((x - 100) * Math.Cos(Math.PI / 6) + (y - 100) * Math.Sin(Math.PI / 6)) < 20), Rect(100, 100, 80, 30, 30)), 39, 41);
+        public void EdgeWidthWithAngleMeasures40AcrossABandAt30Degrees() => Assert.InRange(Run(Add("EdgeWidthWithAngle",
+            Scene((x, y) => Math.Abs((x - 100) * Math.Cos(Math.PI / 6) + (y - 100) * Math.Sin(Math.PI / 6)) < 20), Rect(100, 100, 80, 30, 30)), "Width"), 39, 41);
 
         [Fact]
-        public void EdgeWidth4CircleMeasures20() => Assert.InRange(Run("EdgeWidth4Circle", "Width",
-            Scene((x, y) => Disc(100, 100, 60)(x, y) && !Disc(100, 100, 40)(x, y)), Sector(30, 70)), 19, 21);
+        public void EdgeWidth4CircleMeasures20() => Assert.InRange(Run(Add("EdgeWidth4Circle",
+            Scene((x, y) => Disc(100, 100, 60)(x, y) && !Disc(100, 100, 40)(x, y)), Sector(30, 70)), "Width"), 19, 21);
 
         /// <summary>Bars 20, 30 and 20 high whose centres are 55 and 60 apart.</summary>
         private static Bitmap Bars => Scene(Box(0, 40, 200, 60), Box(0, 100, 200, 130), Box(0, 160, 200, 180));
@@ -293,27 +297,69 @@ namespace SysaLix.Tests
         public void EdgeIntervalMeasuresTheBars() => Assert.InRange(Run("EdgeInterval", "MaxWidth", Bars, Rect(100, 110, 40, 180)), 29.5, 30.5);
 
         [Fact]
-        public void EdgePitchMeasuresBetweenTheBars() => Assert.InRange(Run("EdgePitch", "MinWidth", Bars, Rect(100, 110, 40, 180)), 54.5, 55.5);
+        public void EdgePitchMeasuresBetweenTheBars() => Assert.InRange(Run(Add("EdgePitch", Bars, Rect(100, 110, 40, 180)), "MinWidth"), 54.5, 55.5);
 
         [Fact]
         public void EdgeInterval4CircleMeasuresTheSpokes() => Assert.InRange(Run("EdgeInterval4Circle", "MaxWidth", Scene(Spokes()), Sector(30, 70)),
             20 * Math.PI / 180 * 50 - 1, 20 * Math.PI / 180 * 50 + 1);
 
         [Fact]
-        public void EdgePitch4CircleMeasuresBetweenTheSpokes() => Assert.InRange(Run("EdgePitch4Circle", "AvgAngle", Scene(Spokes()), Sector(30, 70)), 89, 91);
+        public void EdgePitch4CircleMeasuresBetweenTheSpokes() => Assert.InRange(Run(Add("EdgePitch4Circle", Scene(Spokes()), Sector(30, 70)), "AvgAngle"), 89, 91);
 
         [Fact]
         public void EdgePeekGoesFromTheOutermostToTheInnermostPeaks()
         {
-            IAlgorithmTool tool = GraspToolTests.Run(Create("EdgePeek", Scene(Box(40, 60, 160, 140), Box(90, 50, 110, 60)), Rect(100, 100, 140, 140)));
+            IAlgorithmTool tool = GraspToolTests.Run(Add("EdgePeek", Scene(Box(40, 60, 160, 140), Box(90, 50, 110, 60)), Rect(100, 100, 140, 140)));
 
             Assert.InRange(Output(tool, "MaxWidth"), 89.5, 90.5);
             Assert.InRange(Output(tool, "MinWidth"), 79.5, 80.5);
         }
 
         [Fact]
-        public void WidthToolSaysWhenItFindsNoEdge() => Ng("未找到边缘点", "EdgeWidth", Scene(), Rect(100, 100, 120, 60));
+        public void WidthToolSaysWhenItFindsNoEdge() => Ng("未找到边缘点", Add("EdgeWidth", Scene(), Rect(100, 100, 120, 60)));
 
         #endregion
+
+        /// <summary>
+        /// These distance, centre, width and image tools, each added as 添加工具 adds it and its own
+        /// regions redrawn onto the shapes, run: one that starts without the regions its run reads fails.
+        /// </summary>
+        [Fact]
+        public void AddedDistanceCentreAndWidthToolsRunOnTheirOwnRegions()
+        {
+            SetRectRoi across = Rect(100, 100, 40, 120);
+            var tools = new[]
+            {
+                Add("Distance4CircleCenters2Line", Discs, Circle(60, 60, 25), Circle(60, 140, 25), Line(150, 100)),
+                Add("Distance4Circle2Line", Discs, Circle(60, 60, 25), Line(150, 100)),
+                Add("Distance4Cross2Circle", Discs, Point(150, 60), Circle(60, 60, 25)),
+                Add("Distance4Circle2CurveTip", Bulges, Circle(160, 60, 20), UpperCurve),
+                Add("Distance4Line2LineHorizon", Square, Left, Right),
+                Add("Distance4Line2LineVertical", Square, Top, Bottom),
+                Add("Distance4Cross2Line2", Square, Left, Top, Bottom),
+                Add("Distance4CrossCenter2Line", Square, Point(60, 80), Point(60, 120), Right),
+                Add("Distance4QuadrangleCenter2Circle", Scene(Box(60, 60, 140, 140), Disc(170, 170, 20)), Left, Top, Right, Bottom, Circle(170, 170, 20)),
+                Add("CenterPoint4Quadrangle", Square, Left, Top, Right, Bottom),
+                Add("CenterPoint4Triangle", Scene((x, y) => x >= 60 && y >= 60 && x + y < 240), Left, Top, Line(120, 120)),
+                Add("CenterLine4LinesByCrosses", Wedged, Point(40, 100, 90), Point(80, 100, 90), Point(130, 83, 90), Point(170, 60, 90)),
+                Add("GraspCircleBy3Crosses", Ring, Point(50, 100), Point(100, 50, 90), Point(150, 100)),
+                Add("TrendEdgeWidth4Convex", Discs, Circle(60, 60, 25)),
+                Add("EdgeWidth4Circle", Ring, Sector(20, 60)),
+                Add("EdgePitch4Circle", Scene(Spokes()), Sector(30, 70)),
+                Add("EdgePitch", Bars, Rect(100, 110, 40, 180)),
+                Add("EdgeWidth", Square, across),
+                Add("EdgeWidthWithAngle", Square, Rect(100, 100, 120, 40)),
+                Add("EdgePeek", Square, across),
+                Add("TrendEdgeWidth", Square, across),
+                Add("CreatingMask", Square, across),
+                Add("PreprocessorTool", Square),
+            };
+
+            foreach (IAlgorithmTool tool in tools)
+            {
+                var result = tool.Run();
+                Assert.True(result.Success, tool.Code + ": " + result.Message);
+            }
+        }
     }
 }

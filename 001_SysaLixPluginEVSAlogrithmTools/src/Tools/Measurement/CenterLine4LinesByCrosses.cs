@@ -70,7 +70,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
             return OutputList;
         }
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = Enumerable.Range(1, 4).Select(i => new CanvasToolInfo(new GraspPointRoi { DisplayName = "点" + i }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspPoint }).ToList();
 
         /// <summary>
         /// Fails on the first point that cannot be grasped, before any output or overlay is

@@ -1,3 +1,4 @@
+using System;
 using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Common;
 using SysaLix.EVSCore.Common.Property;
@@ -74,7 +75,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
         /// <summary>
         /// ToolRois
         /// </summary>
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = Enumerable.Range(1, 3).Select(i => new CanvasToolInfo(new GraspLineRoi { DisplayName = "线" + i }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspLine }).ToList();
 
         /// <summary>
         /// 算法逻辑，在这里编写算法流程，实现算法细节

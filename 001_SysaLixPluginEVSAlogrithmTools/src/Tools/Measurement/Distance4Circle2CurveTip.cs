@@ -132,7 +132,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
         public override OutputProperty[] GetOutputProperties()
             => OutputList;
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo>
+        {
+            new CanvasToolInfo(new GraspCircleRoi { DisplayName = "圆" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspCircle },
+            new CanvasToolInfo(new GraspLineRoi { DisplayName = "弧线" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspLine },
+        };
 
         /// <summary>
         /// 响应编辑工具

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using SysaLix.EVSCore.AlgorithmTools;
@@ -130,7 +131,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
             return OutputList;
         }
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo>
+        {
+            new CanvasToolInfo(new GraspCircleRoi { DisplayName = "圆" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspCircle },
+            new CanvasToolInfo(new GraspLineRoi { DisplayName = "线" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspLine },
+        };
 
         /// <summary>
         /// Fits the circle, then the line, then measures from the circle centre to the line. Any

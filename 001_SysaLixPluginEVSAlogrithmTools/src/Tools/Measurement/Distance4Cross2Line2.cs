@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
@@ -73,7 +74,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
         /// <summary>
         /// 设置绘制工具集合
         /// </summary>
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = Enumerable.Range(1, 3).Select(i => new CanvasToolInfo(new GraspLineRoi { DisplayName = "线" + i }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspLine }).ToList();
 
         /// <summary>
         /// 执行算法

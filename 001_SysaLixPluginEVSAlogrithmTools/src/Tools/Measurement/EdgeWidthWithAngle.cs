@@ -7,6 +7,7 @@ using System.Linq;
 using EVSArithmCaller;
 using SysaLix.EVSCore.Common;
 using SysaLix.EVSCore.Common.Property;
+using SysaLix.EVSCore.GraspRoi;
 using SysaLix.EVSCore.Shape;
 using SysaLix.Geometry;
 
@@ -165,7 +166,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
             return OutputList;
         }
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo> { new CanvasToolInfo(new SetRectRoi(), Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.RotatedRect } };
 
         protected override OperationResult DoRun(bool editMode = false)
         {

@@ -96,7 +96,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
             return OutputList;
         }
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = Enumerable.Range(1, 3).Select(i => new CanvasToolInfo(new GraspPointRoi { DisplayName = "点" + i }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspPoint }).ToList();
 
         #region 算法内容
         /// <summary>

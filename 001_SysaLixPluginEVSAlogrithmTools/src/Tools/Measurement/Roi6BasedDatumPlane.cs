@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
@@ -141,7 +142,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
         #endregion
 
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = Enumerable.Range(1, 6).Select(i => new CanvasToolInfo(new SetRectRoi { DisplayName = "区域" + i }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.Rectangle }).ToList();
 
         /// <summary>
         /// The six regions are fixed; DoRun expects exactly six canvas tools in order.

@@ -64,7 +64,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
             return OutputList;
         }
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo> { new CanvasToolInfo(new GraspCircleRoi(), Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspCircle } };
 
         /// <summary>
         /// Fits the smallest enclosing box to the border found in an annular region, outputs its

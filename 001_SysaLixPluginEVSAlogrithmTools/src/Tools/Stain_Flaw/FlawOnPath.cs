@@ -100,7 +100,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
 		{
 			return OutputList;
 		}
-		public override List<CanvasToolInfo> CanvasTools { get; set; }
+		public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo>
+		{
+			new CanvasToolInfo(new SetPolygonRoi { DisplayName = "路径" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.Polygon },
+			new CanvasToolInfo(new SetRectRoi { DisplayName = "搜索区域" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.Rectangle, RoiMode = CanvasToolMode.Search },
+		};
 
 		protected override OperationResult DoRun(bool editMode = false)
 		{

@@ -239,7 +239,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
         /// <returns></returns>
         public override OutputProperty[] GetOutputProperties() => OutputList;
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo> { new CanvasToolInfo(new GraspCircleRoi(), Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspCircle, RoiMode = CanvasToolMode.AutoRoi } };
 
         protected override OperationResult DoRun(bool editMode = false)
         {
