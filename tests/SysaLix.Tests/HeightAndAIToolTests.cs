@@ -138,10 +138,10 @@ namespace SysaLix.Tests
             IAlgorithmTool ring = Tool("CircleStripMinMaxWidth", null, new GraspCircleRoi { Location = new PointF(20, 20), InnerRadius = 2, OuterRadius = 18 });
             ring.SetImage(PreprocessorTests.Gray((x, y) => (x - 18) * (x - 18) + (y - 20) * (y - 20) > 36 && (x - 20) * (x - 20) + (y - 20) * (y - 20) <= 225 ? 220 : 30));
             // A dark band about y = 20, 2·(4 + x/8) rows high, on a bright ground.
-            IAlgorithmTool trend = Tool("TrendEdgeWidth", null, Rect(new PointF(20, 20), 30, 36));
+            IAlgorithmTool trend = Add("TrendEdgeWidth", null, Rect(new PointF(20, 20), 30, 36));
             trend.SetImage(PreprocessorTests.Gray((x, y) => Math.Abs(y - 19.5) < 4 + x / 8.0 ? 30 : 220));
             // A bright 20×10 rectangle.
-            IAlgorithmTool convex = Tool("TrendEdgeWidth4Convex", null, new GraspCircleRoi { Location = new PointF(20, 20), OuterRadius = 16 });
+            IAlgorithmTool convex = Add("TrendEdgeWidth4Convex", null, new GraspCircleRoi { Location = new PointF(20, 20), OuterRadius = 16 });
             convex.SetImage(PreprocessorTests.Gray((x, y) => x >= 10 && x < 30 && y >= 15 && y < 25 ? 220 : 30));
 
             Run(ring);
