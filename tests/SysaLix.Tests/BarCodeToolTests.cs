@@ -28,13 +28,11 @@ namespace SysaLix.Tests
 
         private static IAlgorithmTool Run(string code, Bitmap image, Dictionary<string, object> inputs = null)
         {
-            IAlgorithmTool tool = PreprocessorTests.Factory.GetAlgorithm(code);
-            ((ICanvasToolRequired)tool).CanvasTools = new List<CanvasToolInfo> { new CanvasToolInfo(new SetRectRoi { Location = new PointF(100, 100), Width = 200, Height = 200 }, Guid.NewGuid().ToString()) };
+            IAlgorithmTool tool = GraspToolTests.Add(code, image, new SetRectRoi { Location = new PointF(100, 100), Width = 200, Height = 200 });
             foreach (var input in inputs ?? new Dictionary<string, object>())
             {
                 tool.InputProperties[input.Key].Value = input.Value;
             }
-            tool.SetImage(image);
 
             var result = tool.Run();
 

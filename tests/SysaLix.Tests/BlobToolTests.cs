@@ -76,8 +76,8 @@ namespace SysaLix.Tests
         [Fact]
         public void Distance4ClustersMeasuresBetweenTheDiscCentres()
         {
-            IAlgorithmTool tool = Run("Distance4Clusters", Scene(Disc(10, 10, 4), Disc(28, 30, 4)), null,
-                Rect(10, 10, 16, 16), Rect(28, 30, 16, 16));
+            IAlgorithmTool tool = GraspToolTests.Run(Add("Distance4Clusters", Scene(Disc(10, 10, 4), Disc(28, 30, 4)),
+                Rect(10, 10, 16, 16), Rect(28, 30, 16, 16)));
 
             Assert.Equal(Math.Sqrt(18 * 18 + 20 * 20), Output(tool, "Distance"), 1);
         }
@@ -284,8 +284,8 @@ namespace SysaLix.Tests
         [Fact]
         public void SectorSpreadUnrollsADiscsEdgeIntoARow()
         {
-            IAlgorithmTool tool = Run("SectorSpread", Scene(Disc(20, 20, 12)), null,
-                new GraspCircleRoi { Location = new PointF(20, 20), InnerRadius = 4, OuterRadius = 18 });
+            IAlgorithmTool tool = GraspToolTests.Run(Add("SectorSpread", Scene(Disc(20, 20, 12)),
+                new GraspCircleRoi { Location = new PointF(20, 20), InnerRadius = 4, OuterRadius = 18 }));
 
             byte[,] strip = PreprocessorTests.Read(tool.Image);
             Assert.Equal(new[] { 113, 15 }, new[] { strip.GetLength(0), strip.GetLength(1) });

@@ -59,7 +59,7 @@ namespace SysaLix.Tests
             return tool;
         }
 
-        private static IAlgorithmTool Run(string code, IRoiData roi, Func<int, int, int> image) => Run(Create(code, PreprocessorTests.Gray(image), roi));
+        private static IAlgorithmTool Run(string code, IRoiData roi, Func<int, int, int> image) => Run(Add(code, PreprocessorTests.Gray(image), roi));
 
         internal static double Output(IAlgorithmTool tool, string code) => Convert.ToDouble(tool.OutputProperties[code].Value);
 

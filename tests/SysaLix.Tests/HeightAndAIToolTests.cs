@@ -161,10 +161,8 @@ namespace SysaLix.Tests
         [Fact]
         public void AIBasedFlawDetectionReportsTheDarkSpotAndNothingOnAPlainImage()
         {
-            IAlgorithmTool spot = Tool("AIBasedFlawDetection", null, Rect(new PointF(20, 20), 40, 40));
-            spot.SetImage(PreprocessorTests.Gray((x, y) => x >= 25 && x < 29 && y >= 10 && y < 14 ? 0 : 200));
-            IAlgorithmTool plain = Tool("AIBasedFlawDetection", null, Rect(new PointF(20, 20), 40, 40));
-            plain.SetImage(PreprocessorTests.Gray((x, y) => 200));
+            IAlgorithmTool spot = Add("AIBasedFlawDetection", PreprocessorTests.Gray((x, y) => x >= 25 && x < 29 && y >= 10 && y < 14 ? 0 : 200), Rect(new PointF(20, 20), 40, 40));
+            IAlgorithmTool plain = Add("AIBasedFlawDetection", PreprocessorTests.Gray((x, y) => 200), Rect(new PointF(20, 20), 40, 40));
 
             Assert.True(spot.Run(true).Success);
             Assert.True(plain.Run(true).Success);

@@ -246,5 +246,28 @@ namespace SysaLix.Tests
                 SysaLix.EVSCore.ScriptLua.EVSDataMgr.RemoveLuaNode("T" + id);
             }
         }
+
+        /// <summary>
+        /// A correction tool as 添加工具 adds it, its own regions dragged onto those of its row in
+        /// Corrections, registers its template and finds the moved part: a class that starts
+        /// without the regions its run reads fails.
+        /// </summary>
+        [Theory]
+        [InlineData("PositionCorrectionByTemplateMatch")]
+        [InlineData("PositionCorrectionByDoubleSmallAngleTemplateMatch")]
+        [InlineData("PositionCorrectionByBaryCenter")]
+        [InlineData("PositionCorrectionByCircle")]
+        [InlineData("PositionCorrectionByEdge")]
+        [InlineData("PositionCorrectionByEdgeAndAngle")]
+        public void CorrectionToolAsAddedRunsOnItsOwnRegions(string code)
+        {
+            var (shape, angle, from, to, rois) = Corrections[code];
+            IAlgorithmTool tool = GraspToolTests.Add(code, Draw(shape, angle, from, to), rois);
+            tool.DetectionReferenceImage = new ReferenceImage { BitmapImage = Draw(shape) };
+
+            var result = tool.Run(true);
+
+            Assert.True(result.Success, result.Message);
+        }
     }
 }

@@ -5,6 +5,7 @@ using SysaLix.EVSCore.GraspRoi;
 using SysaLix.EVSCore.Shape;
 using SysaLix.Geometry;
 using SysaLix.PluginCore.Json;
+using System;
 using System.Collections.Generic;
 
 using System.Drawing;
@@ -127,7 +128,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.CoordinateSystem
         /// <summary>
         /// 获取画布工具
         /// </summary>
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo>
+        {
+            new CanvasToolInfo(new GraspLineRoi { DisplayName = "边缘搜索线 1" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspLine },
+            new CanvasToolInfo(new GraspLineRoi { DisplayName = "边缘搜索线 2" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspLine },
+        };
 
         /// <summary>
         /// 执行坐标系构建

@@ -25,7 +25,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Others {
             new OutputProperty() { Code = "CenterY", Name="圆心坐标 Y", Description="圆心坐标 Y",  ValueType=PropertyValueType.Decimal },
         };
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo> { new CanvasToolInfo(new GraspCircleRoi(), Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspCircle } };
 
         public override InputProperty[] GetInputProperties() => InputList;
 

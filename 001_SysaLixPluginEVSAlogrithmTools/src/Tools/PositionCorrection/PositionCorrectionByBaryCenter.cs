@@ -107,7 +107,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.PositionCorrection
         [JsonIgnore]
         public EVSArithmCaller.PositionCorrection.ArithmType TemplateAlgorithmType { get; private set; }
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo>
+        {
+            new CanvasToolInfo(new SetRectRoi { DisplayName = "测量区域" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.Rectangle },
+            new CanvasToolInfo(new SetRectRoi { DisplayName = "补正区域" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.Rectangle },
+        };
         public override bool SupportMaskRoi => false;
 
         public override InputProperty[] GetInputProperties()

@@ -75,7 +75,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.PositionCorrection
         [JsonIgnore]
         public EVSArithmCaller.PositionCorrection.ArithmType TemplateAlgorithmType { get; private set; }
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo> { new CanvasToolInfo(new GraspCircleRoi(), Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspCircle } };
 
         public override InputProperty[] GetInputProperties()
         {

@@ -116,7 +116,13 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.PositionCorrection
 			}
 		};
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo>
+        {
+            new CanvasToolInfo(new SetRectRoi { DisplayName = "搜索区域1" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.Rectangle },
+            new CanvasToolInfo(new SetRectRoi { DisplayName = "模板范围1" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.Rectangle },
+            new CanvasToolInfo(new SetRectRoi { DisplayName = "搜索区域2" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.Rectangle },
+            new CanvasToolInfo(new SetRectRoi { DisplayName = "模板范围2" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.Rectangle },
+        };
 		public override bool CanChangeRoi { get; }
         public override bool SupportMaskRoi { get; }
 

@@ -70,7 +70,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.PositionCorrection
             }).ToArray();
         }
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo> { new CanvasToolInfo(new GraspLineRoi(), Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspLine } };
 
         public override InputProperty[] GetInputProperties()
         {

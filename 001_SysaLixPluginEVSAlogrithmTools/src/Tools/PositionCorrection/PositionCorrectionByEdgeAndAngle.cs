@@ -405,7 +405,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.PositionCorrection
             return result;
         }
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo>
+        {
+            new CanvasToolInfo(new GraspLineRoi { DisplayName = "边缘搜索线 1" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspLine },
+            new CanvasToolInfo(new GraspLineRoi { DisplayName = "边缘搜索线 2" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspLine },
+        };
 
         public override InputProperty[] GetInputProperties()
         {

@@ -39,7 +39,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.PositionCorrection
         /// <summary>
         /// 算法小工具可用的画布小工具的名称
         /// </summary>
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo>
+        {
+            new CanvasToolInfo(new SysaLix.EVSCore.GraspRoi.SetRectRoi { DisplayName = "模板范围" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.Rectangle },
+            new CanvasToolInfo(new SysaLix.EVSCore.GraspRoi.SetRectRoi { DisplayName = "搜索区域" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.Rectangle },
+        };
 
         /// <summary>
         /// 工具能否改变Roi

@@ -1,9 +1,11 @@
 using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Common;
 using SysaLix.EVSCore.Common.Property;
+using SysaLix.EVSCore.GraspRoi;
 using SysaLix.EVSCore.Shape;
 using SysaLix.Geometry;
 using SysaLix.PluginCore.Json;
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 
@@ -124,7 +126,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle {
             ValueType = PropertyValueType.Decimal,
             IsJudgeCondition = true,
           }};
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo>
+        {
+            new CanvasToolInfo(new SetRectRoi { DisplayName = "块状物1" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.Rectangle },
+            new CanvasToolInfo(new SetRectRoi { DisplayName = "块状物2" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.Rectangle },
+        };
         public override bool SupportMaskRoi { get; }
         public override InputProperty[] GetInputProperties() => InputList;
 

@@ -108,7 +108,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle
             return OutputList;
         }
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo> { new CanvasToolInfo(new SetSectorRoi(), Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.Sector } };
 
         protected override OperationResult DoRun(bool editMode = false)
         {

@@ -50,7 +50,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle
             return OutputList;
         }
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo> { new CanvasToolInfo(new GraspLineRoi(), Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspLine } };
 
         protected override OperationResult DoRun(bool editMode = false)
         {

@@ -99,7 +99,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle
         /// <summary>
         /// 画布工具信息
         /// </summary>
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo> { new CanvasToolInfo(new GraspCircleRoi(), Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspCircle } };
 
         /// <summary>
         /// 执行操作

@@ -107,7 +107,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle
 
         #endregion
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo> { new CanvasToolInfo(new GraspPointRoi(), Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.GraspPoint } };
 
         /// <summary>
         /// Grasps edge points inside the first ROI. It reports the median, average, farthest and

@@ -3,6 +3,7 @@ using SysaLix.EVSCore.Common;
 using SysaLix.EVSCore.Common.Property;
 using SysaLix.EVSCore.GraspRoi;
 using SysaLix.PluginCore.Json;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -110,7 +111,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle
             return OutputList;
         } 
         #endregion
-        public override List<CanvasToolInfo> CanvasTools { get; set; }
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo> { new CanvasToolInfo(new SetCrossRoi(), Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.Point } };
 
         /// <summary>
         /// Expects CanvasTools[0] to hold a SetCrossRoi; any other ROI type gives null here and the
