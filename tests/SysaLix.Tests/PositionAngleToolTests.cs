@@ -89,7 +89,8 @@ namespace SysaLix.Tests
                 ("GraspCircle", Scene(Disc(100, 100, 40)), new IRoiData[] { Circle(100, 100, 40) }),
                 ("GraspPoint", Scene(Box(100, 0, 200, 200)), new IRoiData[] { Point(100, 100) }),
                 ("Distance4Clusters", Scene(Disc(60, 60, 10), Disc(140, 140, 10)), new IRoiData[] { Rect(60, 60, 40, 40), Rect(140, 140, 40, 40) }),
-                ("TransformedPoint", Scene(), new IRoiData[] { new SetCrossRoi { Location = new PointF(30, 40) } }),
+                // Its point is not a shape the ROI manager draws: it is run where it starts.
+                ("TransformedPoint", Scene(), new IRoiData[0]),
                 ("CoordinateSystemWith2Lines", Scene(Box(60, 60, 140, 140)), new IRoiData[] { Line(100, 60, 90), Line(60, 100) }),
             };
 
