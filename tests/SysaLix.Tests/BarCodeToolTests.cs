@@ -80,7 +80,7 @@ namespace SysaLix.Tests
 
             foreach (var code in new[] { "QRCode", "SuperQRCode" })
             {
-                var tool = GraspToolTests.Run(GraspToolTests.Create(code, qr, MeasurementToolTests.Rect(100, 100, 200, 200, 90)));
+                var tool = GraspToolTests.Run(GraspToolTests.Add(code, qr, MeasurementToolTests.Rect(100, 100, 200, 200, 90)));
                 Assert.InRange(GraspToolTests.Output(tool, "CenterX"), 121, 127);
                 Assert.InRange(GraspToolTests.Output(tool, "CenterY"), 92, 98);
             }

@@ -43,7 +43,7 @@ namespace SysaLix.Tests
         internal static SetRectRoi Whole => Rect(20, 20, 36, 36);
 
         /// <summary>The tool with its regions, image and these inputs, run; it must succeed.</summary>
-        internal static IAlgorithmTool Run(string code, Bitmap image, Dictionary<string, object> inputs, params IRoiData[] rois) => Run(Create(code, image, rois), inputs);
+        internal static IAlgorithmTool Run(string code, Bitmap image, Dictionary<string, object> inputs, params IRoiData[] rois) => Run(Add(code, image, rois), inputs);
 
         /// <summary>The tool with these inputs, run; it must succeed.</summary>
         internal static IAlgorithmTool Run(IAlgorithmTool tool, Dictionary<string, object> inputs)

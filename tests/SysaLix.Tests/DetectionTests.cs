@@ -66,7 +66,7 @@ namespace SysaLix.Tests
             _reference = _flow.CreateReferenceImage();
             _reference.BitmapImage = good;
             _flow.AddReferenceImage(_reference);
-            _flow.AddOrUpdateAlgorithmTool(GraspToolTests.Create(NewTool("GraspLine"), null, new GraspLineRoi { Location = new System.Drawing.PointF(20, 20), Width = 30, Height = 30 }));
+            _flow.AddOrUpdateAlgorithmTool(GraspToolTests.Add(NewTool("GraspLine"), null, new GraspLineRoi { Location = new System.Drawing.PointF(20, 20), Width = 30, Height = 30 }));
             MainDetectMgr.CustomizedImageFolder = Path.Combine(_dir, "images");
         }
 
@@ -217,7 +217,7 @@ namespace SysaLix.Tests
         public void ATemplateCorrectionToolAndTheToolItMovesJudgePartsAfterARestart()
         {
             IAlgorithmTool line = _flow.AlgorithmTools.Values.Single();
-            IAlgorithmTool correction = GraspToolTests.Create(NewTool("PositionCorrectionByTemplateMatch"), null, MeasurementToolTests.Rect(20, 20, 16, 30), MeasurementToolTests.Rect(20, 20, 40, 40));
+            IAlgorithmTool correction = GraspToolTests.Add(NewTool("PositionCorrectionByTemplateMatch"), null, MeasurementToolTests.Rect(20, 20, 16, 30), MeasurementToolTests.Rect(20, 20, 40, 40));
             _flow.AddOrUpdateAlgorithmTool(correction);
             line.PositionCorrectionAlgorithmToolId = correction.Id;
             _flow.AddOrUpdateAlgorithmTool(line);

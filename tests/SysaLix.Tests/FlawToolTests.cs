@@ -35,20 +35,6 @@ namespace SysaLix.Tests
         }
 
         /// <summary>The tool with its regions in these roles, image and inputs, run; it must succeed.</summary>
-        private static IAlgorithmTool RunWithModes(string code, Bitmap image, Dictionary<string, object> inputs, params (IRoiData Roi, CanvasToolMode Mode)[] regions)
-        {
-            IAlgorithmTool tool = Create(code, image, regions.Select(r => r.Roi).ToArray());
-            for (int i = 0; i < regions.Length; i++)
-            {
-                ((ICanvasToolRequired)tool).CanvasTools[i].RoiMode = regions[i].Mode;
-            }
-            foreach (var input in inputs)
-            {
-                tool.InputProperties[input.Key].Value = input.Value;
-            }
-            return GraspToolTests.Run(tool);
-        }
-
         private static void Near(PointF expected, PointF actual, float tolerance = 3)
         {
             Assert.True(Math.Abs(expected.X - actual.X) <= tolerance && Math.Abs(expected.Y - actual.Y) <= tolerance,
@@ -191,7 +177,7 @@ namespace SysaLix.Tests
         {
             // Four dark 6×6 squares; the current image lacks the one at the bottom right.
             Func<int, int, int> reference = (x, y) => x % 18 >= 8 && x % 18 < 14 && y % 18 >= 8 && y % 18 < 14 ? 40 : 150;
-            IAlgorithmTool tool = Create("DetailComparison", PreprocessorTests.Gray((x, y) => x >= 26 && y >= 26 ? 150 : reference(x, y)), Whole);
+            IAlgorithmTool tool = Add("DetailComparison", PreprocessorTests.Gray((x, y) => x >= 26 && y >= 26 ? 150 : reference(x, y)), Whole);
             tool.DetectionReferenceImage = new ReferenceImage { BitmapImage = PreprocessorTests.Gray(reference) };
 
             Assert.True(tool.Run(true).Success);
@@ -207,7 +193,7 @@ namespace SysaLix.Tests
         [Fact]
         public void DetailComparisonWithoutReferenceImageSaysSo()
         {
-            var result = Create("DetailComparison", PreprocessorTests.Gray(Plain), Whole).Run(true);
+            var result = Add("DetailComparison", PreprocessorTests.Gray(Plain), Whole).Run(true);
 
             Assert.False(result.Success);
             Assert.Equal("缺少基准图像", result.Message);

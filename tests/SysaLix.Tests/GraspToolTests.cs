@@ -21,17 +21,6 @@ namespace SysaLix.Tests
         /// <summary>A bright disc of radius 12 around (20, 20) on a dark background.</summary>
         private static int Disc(int x, int y) => (x - 20) * (x - 20) + (y - 20) * (y - 20) <= 144 ? 220 : 30;
 
-        /// <summary>The tool of that code from the factory, with its regions (in order) and image set.</summary>
-        internal static IAlgorithmTool Create(string code, Bitmap image, params IRoiData[] rois) => Create(PreprocessorTests.Factory.GetAlgorithm(code), image, rois);
-
-        /// <summary>The tool with its regions (in order) and image set.</summary>
-        internal static IAlgorithmTool Create(IAlgorithmTool tool, Bitmap image, params IRoiData[] rois)
-        {
-            ((ICanvasToolRequired)tool).CanvasTools = rois.Select(roi => new CanvasToolInfo(roi, Guid.NewGuid().ToString())).ToList();
-            tool.SetImage(image);
-            return tool;
-        }
-
         /// <summary>
         /// The tool of that code as 添加工具 adds it (the factory, with the regions the tool starts
         /// with), its own regions redrawn in order onto the given ones (a grasp region as itself, a

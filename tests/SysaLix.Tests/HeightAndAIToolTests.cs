@@ -37,8 +37,7 @@ namespace SysaLix.Tests
 
         private static IAlgorithmTool Tool(string code, Func<int, int, int> heights, params IRoiData[] rois)
         {
-            IAlgorithmTool tool = PreprocessorTests.Factory.GetAlgorithm(code);
-            ((ICanvasToolRequired)tool).CanvasTools = rois.Select(x => new CanvasToolInfo(x, Guid.NewGuid().ToString())).ToList();
+            IAlgorithmTool tool = GraspToolTests.Add(code, null, rois);
             tool.Id = code;
             if (heights != null)
             {

@@ -56,12 +56,12 @@ namespace SysaLix.Tests
         internal static SetSectorRoi Sector(float rIn, float rOut) =>
             new SetSectorRoi { Location = new PointF(100, 100), InnerRadius = rIn, OuterRadius = rOut };
 
-        internal static double Run(string code, string output, Bitmap image, params IRoiData[] rois) => Run(Create(code, image, rois), output);
+        internal static double Run(string code, string output, Bitmap image, params IRoiData[] rois) => Run(Add(code, image, rois), output);
 
         /// <summary>Runs the tool, which must succeed, and gives that output.</summary>
         internal static double Run(IAlgorithmTool tool, string output) => Output(GraspToolTests.Run(tool), output);
 
-        internal static void Ng(string message, string code, Bitmap image, params IRoiData[] rois) => Ng(message, Create(code, image, rois));
+        internal static void Ng(string message, string code, Bitmap image, params IRoiData[] rois) => Ng(message, Add(code, image, rois));
 
         /// <summary>Runs a tool that must fail with its own message for a harmless mistake.</summary>
         internal static void Ng(string message, IAlgorithmTool tool)

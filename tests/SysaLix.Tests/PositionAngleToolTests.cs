@@ -48,7 +48,7 @@ namespace SysaLix.Tests
 
         [Fact]
         public void TipFindsTheTipOfABulge() =>
-            Assert.InRange(Run("Tip", "Tip_Max_X", Scene(Bulge(80, 100, 20)), new GraspLineRoi { Location = new PointF(90, 100), Width = 40, Height = 60 }), 98, 100);
+            Assert.InRange(Run("Tip", "Tip_Max_X", Scene(Bulge(80, 100, 20)), Rect(90, 100, 40, 60)), 98, 100);
 
         [Fact]
         public void TransformedPointIsThePointWithoutCorrection()

@@ -64,10 +64,8 @@ namespace SysaLix.Tests
 
         private static IAlgorithmTool Tool(string code, Bitmap reference, Bitmap image, params IRoiData[] rois)
         {
-            IAlgorithmTool tool = PreprocessorTests.Factory.GetAlgorithm(code);
-            ((ICanvasToolRequired)tool).CanvasTools = rois.Select(r => new CanvasToolInfo(r, Guid.NewGuid().ToString())).ToList();
+            IAlgorithmTool tool = GraspToolTests.Add(code, image, rois);
             tool.DetectionReferenceImage = reference == null ? null : new ReferenceImage { BitmapImage = reference };
-            tool.SetImage(image);
             return tool;
         }
 

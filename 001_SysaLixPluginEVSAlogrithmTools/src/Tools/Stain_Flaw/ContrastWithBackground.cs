@@ -1,6 +1,7 @@
 using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Common;
 using SysaLix.EVSCore.Common.Property;
+using SysaLix.EVSCore.GraspRoi;
 using SysaLix.EVSCore.Shape;
 using SysaLix.PluginCore.Json;
 using System.Collections.Generic;
@@ -71,7 +72,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
             return OutputList;
         }
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; } = GetRoiToolInfos();
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo>
+        {
+            new CanvasToolInfo(new SetRectRoi { DisplayName = "检测区域" }, System.Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.Rectangle },
+            new CanvasToolInfo(new SetRectRoi { DisplayName = "搜索区域" }, System.Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.Rectangle },
+        };
         public override bool CanChangeRoi { get; } = true;
         public override bool SupportMaskRoi { get; } = true;
         public override bool SupportMaskImage { get; } = true;

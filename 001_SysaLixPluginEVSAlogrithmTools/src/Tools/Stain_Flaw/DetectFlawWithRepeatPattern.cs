@@ -2,6 +2,7 @@ using EVSArithmCaller;
 using SysaLix.EVSCore.AlgorithmTools;
 using SysaLix.EVSCore.Common;
 using SysaLix.EVSCore.Common.Property;
+using SysaLix.EVSCore.GraspRoi;
 using SysaLix.EVSCore.Shape;
 using SysaLix.PluginCore.Json;
 using System;
@@ -33,7 +34,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
 
         #region 属性
 
-        public override List<CanvasToolInfo> CanvasTools { get; set; } = GetRoiToolInfos();
+        public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo>
+        {
+            new CanvasToolInfo(new SetRectRoi { DisplayName = "检测区域" }, System.Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.Rectangle },
+            new CanvasToolInfo(new SetRectRoi { DisplayName = "搜索区域" }, System.Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.Rectangle },
+        };
 
         public override bool CanChangeRoi { get; } = true;
 
