@@ -37,7 +37,7 @@ namespace SysaLix.Tests
 
         private static IAlgorithmTool Tool(string code, Func<int, int, int> heights, params IRoiData[] rois)
         {
-            IAlgorithmTool tool = Add(code, null, rois);
+            IAlgorithmTool tool = GraspToolTests.Add(code, null, rois);
             tool.Id = code;
             if (heights != null)
             {

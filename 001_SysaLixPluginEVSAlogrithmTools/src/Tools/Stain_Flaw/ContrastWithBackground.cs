@@ -75,8 +75,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
 
         public override List<CanvasToolInfo> CanvasTools { get; set; } = new List<CanvasToolInfo>
         {
-            new CanvasToolInfo(new SetRectRoi { DisplayName = "检测区域" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.SetRect },
-            new CanvasToolInfo(new SetRectRoi { DisplayName = "搜索区域" }, Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.SetRect },
+            new CanvasToolInfo(new SetRectRoi { DisplayName = "检测区域" }, System.Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.Rectangle },
+            new CanvasToolInfo(new SetRectRoi { DisplayName = "搜索区域" }, System.Guid.NewGuid().ToString()) { CanvasToolType = CanvasToolType.Rectangle },
         };
         public override bool CanChangeRoi { get; } = true;
         public override bool SupportMaskRoi { get; } = true;
