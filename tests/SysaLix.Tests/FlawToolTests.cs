@@ -34,7 +34,6 @@ namespace SysaLix.Tests
             return !tool.IsNg;
         }
 
-        /// <summary>The tool with its regions in these roles, image and inputs, run; it must succeed.</summary>
         private static void Near(PointF expected, PointF actual, float tolerance = 3)
         {
             Assert.True(Math.Abs(expected.X - actual.X) <= tolerance && Math.Abs(expected.Y - actual.Y) <= tolerance,

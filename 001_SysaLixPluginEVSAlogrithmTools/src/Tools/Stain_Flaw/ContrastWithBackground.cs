@@ -4,7 +4,6 @@ using SysaLix.EVSCore.Common.Property;
 using SysaLix.EVSCore.GraspRoi;
 using SysaLix.EVSCore.Shape;
 using SysaLix.PluginCore.Json;
-using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
