@@ -96,8 +96,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools
                     {
                         return new OperationResult { Success = false, Message = EVSArithm.LastError };
                     }
-                    // With no areas, none of the outputs are written and the run still succeeds,
-                    // so outputs keep whatever values they already had.
+                    // With no areas, every output is set to zero and the run still succeeds,
+                    // so no value from an earlier run is kept.
                     if (areasInfo.Length != 0)
                     {
                         // Sorting largest first puts the biggest area at index 0 and the smallest
@@ -120,6 +120,13 @@ namespace SysaLix.Plugin.EVSAlogrithmTools
                         // the centre. For example, x=10, w=5 gives a centre x of 10 + 5/2 = 12 in
                         // integer arithmetic.
                         _outputRoiDatas.AddRange(areasInfo.Select((EVSArithm.AreaInfo a) => new RenderRectangle(a.x + a.w / 2, a.y + a.h / 2, a.w, a.h, 0f)));
+                    }
+                    else
+                    {
+                        foreach (var output in OutputList)
+                        {
+                            ((Dictionary<string, OutputPropertyValue>)OutputProperties)[output.Code].Value = 0;
+                        }
                     }
                     return new OperationResult
                     {

@@ -160,6 +160,11 @@ namespace SysaLix.Tests
                 new Dictionary<string, object> { ["Threshold"] = 50 }, Whole);
 
             Assert.Equal(80, Output(tool, "Area"));
+            // With nothing in the colour, the area is 0 and a part is NG under 面积 下限 1.
+            tool.SetImage(Painted(Color.Red, Rectangle.Empty));
+            GraspToolTests.Run(tool);
+            tool.OutputProperties["Area"].LowerLimit = 1;
+            Assert.True(tool.IsNg);
         }
 
         [Fact]
