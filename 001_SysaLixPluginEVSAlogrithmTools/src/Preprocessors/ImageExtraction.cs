@@ -102,7 +102,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Preprocessors
 
                 // The image is processed in place. Data is the same bitmap, and on failure the
                 // message comes from the library's LastError.
-                bool result = PictureProcessArithm.findDetail(image, maxDetailWidth, xDetection, yDetection, false, lightDetection, darkDetection);
+                bool result = PictureProcessArithm.findDetail(image, maxDetailWidth, xDetection, yDetection, paddingOnBoard, lightDetection, darkDetection);
                 return new OperationResult<Bitmap> { Success = result, Message = result ? "" : PictureProcessArithm.LastError, Data = image };
             }
             catch (Exception ex)
