@@ -25,7 +25,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Preprocessors
                                                                    Code = "Direction",
                                                                    Name = "方向",
                                                                    Description = "水平方向处理还是垂直方向处理，或者同时处理",
-                                                                   ValueType = PropertyValueType.EnumTpye,
+                                                                   ValueType = PropertyValueType.Enum,
                                                                    EnumItems = new []
                                                                                {
                                                                                    new EnumItem {Name = "水平方向", Value = 0},
