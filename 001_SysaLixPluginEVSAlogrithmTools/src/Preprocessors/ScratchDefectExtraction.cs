@@ -42,7 +42,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Preprocessors
                 // run slower.
                 int gap = InputProperties["ThreadGap"].Value.ParseInt(0);
                 // Scale shrinks the image before processing, within 0.1 to 1, where 1 means no
-                // shrinking. The declared default of 0 is outside that range.
+                // shrinking, which is also the declared default.
                 float Scale = InputProperties["Scale"].Value.ParseFloat(0f);
    
                 bool OK = PictureProcessArithm.findThreadObjects(image,gray,gap,Scale);
@@ -86,7 +86,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Preprocessors
                 Name = "加速比例",
                 Description = "对图像缩小后做处理，以加快速度，范围[0.1-1]",
                 ValueType = PropertyValueType.Float,
-                DefaultValue = 0,
+                DefaultValue = 1,
                 MinValue = 0.1,
                 MaxValue = 1,
             }
