@@ -211,15 +211,24 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Count
                 };
             }
             var templateInfo = CanvasTools[0].RoiData;            // 获取区域信息
-            // The old template is disposed before extraction. If getSub fails, the disposed object
-            // stays referenced, yet the method still reports success.
+            // The old template is disposed before extraction. If getSub fails, no template is kept
+            // and the method reports failure.
             TemplateBitmap?.Dispose();
+            TemplateBitmap = null;
             Bitmap tempBitmap = null;
             if (EVSArithm.Instance.getSub(DetectionReferenceImage.BitmapImage,
                 (int)templateInfo.CenterX, (int)templateInfo.CenterY, (int)templateInfo.Width, (int)templateInfo.Height,
                 templateInfo.Angle, out tempBitmap))
             {
                 TemplateBitmap = tempBitmap;
+            }
+            else
+            {
+                return new OperationResult()
+                {
+                    Success = false,
+                    Message = "模板区域获取失败",
+                };
             }
             if (TemplateBitmap != null)
             {
@@ -236,6 +245,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Count
                 var preResult = Preprocessors.Run(TemplateBitmap, DetectionReferenceImage.BitmapImage, reg);
                 if (!preResult.Success)
                 {
+                    TemplateBitmap.Dispose();
+                    TemplateBitmap = null;
                     return new OperationResult()
                     {
                         Success = false,
