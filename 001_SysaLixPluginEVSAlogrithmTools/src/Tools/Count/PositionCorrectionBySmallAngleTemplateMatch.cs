@@ -211,9 +211,10 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Count
             }
             var templateInfo = CanvasTools[0].RoiData;          // 模板区域信息
             var searchInfo = CanvasTools[1].RoiData;            // 搜索区域信息
-            // The old template is disposed before extraction. If getSub fails, the disposed object
-            // stays referenced and preprocessing is skipped.
+            // The old template is disposed and cleared before extraction. If getSub fails, no
+            // template remains and preprocessing is skipped.
             TemplateBitmap?.Dispose();
+            TemplateBitmap = null;
             Bitmap tempBitmap = null;
             // 获取模板图像
             if (EVSArithm.Instance.getSub(DetectionReferenceImage.BitmapImage,
@@ -236,6 +237,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Count
                 var preResult = Preprocessors.Run(TemplateBitmap, DetectionReferenceImage.BitmapImage, reg);
                 if (!preResult.Success)
                 {
+                    TemplateBitmap.Dispose();
+                    TemplateBitmap = null;
                     return new OperationResult()
                     {
                         Success = false,
@@ -286,7 +289,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Count
             }
             return new OperationResult()
             {
-                Success = true
+                Success = TemplateBitmap != null
             };
         }
 
