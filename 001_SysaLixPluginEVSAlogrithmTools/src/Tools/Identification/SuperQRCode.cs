@@ -142,13 +142,13 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Identification
                        // A delimiter follows each code. TrimEnd removes the last one, along with
                        // any matching trailing characters from the last code's text.
                        csv += $"{code.Content}{Separater}";
-                        // The box assumes vertex 0 is top-left, vertex 1 lies on the right and
-                        // vertex 2 lies at the bottom. The points are in sub-image pixels and no
+                        // The box spans the extremes of all vertices, whatever the code's
+                        // orientation. The points are in sub-image pixels and no
                         // scale correction is applied.
-                        double minX = code.Verts[0].X;
-                        double maxX = code.Verts[1].X;
-                        double minY = code.Verts[0].Y;
-                        double maxY = code.Verts[2].Y;
+                        double minX = code.Verts.Min(v => (double)v.X);
+                        double maxX = code.Verts.Max(v => (double)v.X);
+                        double minY = code.Verts.Min(v => (double)v.Y);
+                        double maxY = code.Verts.Max(v => (double)v.Y);
                         // The box is placed about the sub-image centre, and its centre is turned
                         // back by the ROI angle about the ROI centre below.
                         var renderX = (float)(minX - searchImg.Width / 2);
