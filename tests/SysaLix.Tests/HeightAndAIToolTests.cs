@@ -149,8 +149,8 @@ namespace SysaLix.Tests
 
             Assert.InRange(Output(ring, "MinWidth"), 6, 8);
             Assert.InRange(Output(ring, "MaxWidth"), 10, 12);
-            // In the ROI's image (origin 2, 2), the narrowest place starts at x = 9.5.
-            Assert.InRange(Output(ring, "Min_Width_Point_1_X"), 9, 10);
+            // In the image, the narrowest place starts at x = 11.5.
+            Assert.InRange(Output(ring, "Min_Width_Point_1_X"), 11, 12);
             Assert.InRange(Output(trend, "MinWidth"), 9.5, 10.5);
             Assert.InRange(Output(trend, "MaxWidth"), 15.5, 16.5);
             Assert.InRange(Output(convex, "MinWidth"), 9, 11);

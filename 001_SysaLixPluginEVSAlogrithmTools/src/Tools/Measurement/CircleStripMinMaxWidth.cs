@@ -215,9 +215,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
                     };
                 }
 
-                // Only an empty result is rejected. The code below reads indices 0 to 3, so it
-                // relies on at least four points.
-                if (rPts.Length == 0)
+                // The code below reads indices 0 to 3, so fewer than four points are rejected.
+                if (rPts.Length < 4)
                 {
                     return new OperationResult
                     {
@@ -230,14 +229,6 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
                 // and 3 the ends of the maximum width.
                 OutputProperties["MinWidth"].Value = minWidth;
                 OutputProperties["MaxWidth"].Value = maxWidth;
-                OutputProperties["Min_Width_Point_1_X"].Value = rPts[0].X;
-                OutputProperties["Min_Width_Point_1_Y"].Value = rPts[0].Y;
-                OutputProperties["Min_Width_Point_2_X"].Value = rPts[1].X;
-                OutputProperties["Min_Width_Point_2_Y"].Value = rPts[1].Y;
-                OutputProperties["Max_Width_Point_1_X"].Value = rPts[2].X;
-                OutputProperties["Max_Width_Point_1_Y"].Value = rPts[2].Y;
-                OutputProperties["Max_Width_Point_2_X"].Value = rPts[3].X;
-                OutputProperties["Max_Width_Point_2_Y"].Value = rPts[3].Y;
 
                 // 绘制ROI边缘点
                 PointF[] conv = new PointF[rPts.Length];
@@ -263,9 +254,18 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
                     };
                     _outputRoiDatas.Add(renderPt);
                     // Stores the converted point so the width lines below are drawn in image
-                    // coordinates. The published outputs stay in sub-image coordinates.
+                    // coordinates. The published outputs use these image coordinates too.
                     conv[i] = new PointF(renderPt.CenterX, renderPt.CenterY);
                 }
+
+                OutputProperties["Min_Width_Point_1_X"].Value = conv[0].X;
+                OutputProperties["Min_Width_Point_1_Y"].Value = conv[0].Y;
+                OutputProperties["Min_Width_Point_2_X"].Value = conv[1].X;
+                OutputProperties["Min_Width_Point_2_Y"].Value = conv[1].Y;
+                OutputProperties["Max_Width_Point_1_X"].Value = conv[2].X;
+                OutputProperties["Max_Width_Point_1_Y"].Value = conv[2].Y;
+                OutputProperties["Max_Width_Point_2_X"].Value = conv[3].X;
+                OutputProperties["Max_Width_Point_2_Y"].Value = conv[3].Y;
 
                 // 绘制线必须先转换坐标
                 _outputRoiDatas.Add(new RenderLine(conv[0], conv[1]));
