@@ -227,7 +227,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
             {
                 // pedal is overwritten on every call, so it must be copied into pedal_1 or pedal_2
                 // inside the same iteration before the next point replaces it.
-                var distance = (float)DistanceUtility.GetDistanceAndPedal4Point2Line(point, rect2Point[0], rect2Point[1], ref pedal);
+                var distance = (float)DistanceUtility.GetDistanceAndPedal4Point2Line(point, rect2Point[0], rect2Point[1], out pedal);
 
                 // Strict less-than keeps the first point on a tie. For distances 3, 1, 1 the
                 // minimum is the second point.
