@@ -178,8 +178,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
                     };
                 }
 
-                // Without at least one point there is nothing to format or draw, so the run fails.
-                if ( outputPoints.Length == 0 )
+                // Without at least one point and one gap there is nothing to format or draw, so the run fails.
+                if ( outputPoints.Length == 0 || outputWidths.Length == 0 )
                 {
                     return new OperationResult
                     {
