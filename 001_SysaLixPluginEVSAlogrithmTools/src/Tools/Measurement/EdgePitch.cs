@@ -222,7 +222,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
                         Message = EVSArithm.LastError
                     };
                 }
-                if (pointFs.Length == 0)
+                if (pointFs.Length == 0 || widthList.Length == 0)
                 {
                     return new OperationResult
                     {
