@@ -203,7 +203,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
 
                 // An empty result ends the run before Min, Average and Max, which would throw on
                 // an empty array.
-                if (locations.Length == 0)
+                if (locations.Length == 0 || angles.Length == 0)
                 {
                     return new OperationResult()
                     {
