@@ -183,9 +183,9 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
                     };
                 }
 
-                // Only an empty result is rejected; a single edge point would still make the
-                // locations[1] read below throw.
-                if (locations.Length == 0)
+                // Fewer than two edge points cannot give both edge positions, so the result is
+                // rejected.
+                if (locations.Length < 2)
                 {
                     return new OperationResult()
                     {
