@@ -193,8 +193,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
                     };
                 }
 
-                // An empty point set counts as failure even when the native call reports success.
-                if (pts.Length == 0)
+                // Fewer than two points count as failure even when the native call reports success.
+                if (pts.Length < 2)
                 {
                     return new OperationResult
                     {
@@ -205,8 +205,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
 
                 OutputProperties["Width"].Value = width;
 
-                // Only the first two points feed the outputs; a result with exactly one point
-                // would throw here.
+                // Only the first two points feed the outputs; the check above guarantees both
+                // exist.
                 OutputProperties["Point_1_X"].Value = pts[0].X;
                 OutputProperties["Point_1_Y"].Value = pts[0].Y;
                 OutputProperties["Point_2_X"].Value = pts[1].X;
