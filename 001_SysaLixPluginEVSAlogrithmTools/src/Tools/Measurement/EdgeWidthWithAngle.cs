@@ -205,8 +205,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
                     };
                 }
 
-                // A successful call with no points is still reported as a failure.
-                if (pts.Length == 0)
+                // A successful call with fewer than two points is still reported as a failure.
+                if (pts.Length < 2)
                 {
                     return new OperationResult
                     {
