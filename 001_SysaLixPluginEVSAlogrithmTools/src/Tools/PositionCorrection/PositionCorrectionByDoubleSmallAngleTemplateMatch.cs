@@ -262,6 +262,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.PositionCorrection
 			var result = DoLoadTemplate(searchRegionData1, templateRegionData1, ref templateBitmap1, ref _referencePoint1);
 			if (!result.Success)
 			{
+				templateBitmap1?.Dispose();
+				TemplateBitmap1 = null;
 				return result;
 			}
 			OutputProperties["Template1ReferencePointX"].Value = _referencePoint1.X;
@@ -275,6 +277,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.PositionCorrection
 			var result1 = DoLoadTemplate(searchRegionData2, templateRegionData2, ref templateBitmap2, ref _referencePoint2);
 			if (!result1.Success)
 			{
+				templateBitmap2?.Dispose();
+				TemplateBitmap2 = null;
 				return result1;
 			}
 			OutputProperties["Template2ReferencePointX"].Value = _referencePoint2.X;
