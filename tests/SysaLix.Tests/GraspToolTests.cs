@@ -66,6 +66,7 @@ namespace SysaLix.Tests
             Assert.InRange(Output(tool, "Point_2_X"), 20.5, 22.5);
             Assert.InRange(Math.Abs(Output(tool, "Angle")), 89, 91);
             Assert.Equal(20, Convert.ToInt32(tool.OutputProperties["PointNumber"].Value));
+            Assert.InRange(Convert.ToDouble(tool.OutputProperties["MaxDistance"].Value ?? double.NaN), 0, 1);
         }
 
         [Fact]

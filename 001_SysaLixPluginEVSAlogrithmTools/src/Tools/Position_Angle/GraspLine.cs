@@ -7,6 +7,7 @@ using SysaLix.EVSCore.Common;
 using SysaLix.EVSCore.Common.Property;
 using SysaLix.EVSCore.GraspRoi;
 using SysaLix.EVSCore.Shape;
+using SysaLix.Geometry;
 using SysaLix.PluginCore.Json;
 
 namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle
@@ -167,6 +168,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle
                 ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Point_2_X"].Value = line[1].X;
                 ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Point_2_Y"].Value = line[1].Y;
                 ((Dictionary<string, OutputPropertyValue>)OutputProperties)["PointNumber"].Value = allContours.Length;
+                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["MaxDistance"].Value = allContours.Select(p => DistanceUtility.GetDistance4Point2Line(p, line[0], line[1])).DefaultIfEmpty(0).Max();
 
                 _outputRoiDatas.Add(new RenderLine(line[0], line[1])
                 {
