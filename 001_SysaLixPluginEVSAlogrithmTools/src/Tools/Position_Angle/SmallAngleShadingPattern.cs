@@ -202,8 +202,12 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle
             // pile up bitmaps.
             TemplateBitmap?.Dispose();
             TemplateBitmap = DetectionReferenceImage.BitmapImage.GetSubBitmap(Rectangle.Round(roiData.Rectangle));
-            // A null crop still returns Success, leaving TemplateBitmap null so the next run tries
+            // A null crop returns a failure, leaving TemplateBitmap null so the next run tries
             // to load again.
+            if (TemplateBitmap == null)
+            {
+                return new OperationResult { Success = false, Message = ("模板区域获取失败") };
+            }
             if (TemplateBitmap != null)
             {
                 // 判断是否设置了模板预处理算法工具，如果是,用当前工程的检测参考图像进行处理
@@ -223,6 +227,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle
                 var preproRes = Preprocessors.Run(TemplateBitmap, DetectionReferenceImage.BitmapImage, detectionRegion);
                 if (!preproRes.Success)
                 {
+                    TemplateBitmap.Dispose();
+                    TemplateBitmap = null;
                     return new OperationResult { Success = false, Message = ("模板区域预处理出错") };
                 }
 
