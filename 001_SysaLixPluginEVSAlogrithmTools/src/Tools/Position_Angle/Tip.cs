@@ -81,7 +81,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle
             int x1s = (int)(rect.Width / 2);
             int x1e = (int)(rect.Height / 2);
             float angle = 0;
-            // Length stays the ROI height in both directions.
+            // Length is the ROI height for X and the ROI width for Y.
             int length = (int)rect.Height;
             int dirCheck = InputProperties["ScanDirection"].Value.ParseInt();
 
@@ -90,6 +90,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle
                 x1s = (int)(rect.Height / 2);
                 x1e = (int)(rect.Width / 2);
                 angle = 90f;
+                length = (int)rect.Width;
             }
 
             float width = 0;
