@@ -126,7 +126,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Presence_Discrimination
                     //调用黑白获取区域接口
 
                     isSuccess = EVSArithmCaller.EVSArithm.Instance.getAreaRoundness(Image, ref AreaOut, InputProperties["MinSize"].Value.ParseInt(),
-                        InputProperties["MaxSize"].Value.ParseInt(), iMinDistance, iSmooth, true, InputProperties["DetectType"].Value.ParseInt()==1, roi, nguis);
+                        InputProperties["MaxSize"].Value.ParseInt(), iMinDistance, iSmooth, IncludeBoundaryArea, InputProperties["DetectType"].Value.ParseInt()==1, roi, nguis);
                     if (!isSuccess)
                     {
                         return new OperationResult { Success = false, Message = EVSArithmCaller.EVSArithm.LastError };
