@@ -61,14 +61,14 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Presence_Discrimination
                     Code = "BiggestAreaWidth",
                     Name = "最大面积宽度",
                     Description="最大面积宽度",
-                    ValueType = PropertyValueType.PhysicalAreaUnit,
+                    ValueType = PropertyValueType.PhysicalLengthUnit,
                     IsJudgeCondition = true
                 },
                 new PhysicalLengthUnitOutputProperty{
                     Code = "BiggestAreaHeight",
                     Name = "最大面积高度",
                     Description="最大面积高度",
-                    ValueType = PropertyValueType.PhysicalAreaUnit,
+                    ValueType = PropertyValueType.PhysicalLengthUnit,
                     IsJudgeCondition = true
                 },
                 new PhysicalAreaUnitOutputProperty{
@@ -82,14 +82,14 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Presence_Discrimination
                     Code = "SmallestAreaWidth",
                     Name = "最小面积宽度",
                     Description="最小面积宽度",
-                    ValueType = PropertyValueType.PhysicalAreaUnit,
+                    ValueType = PropertyValueType.PhysicalLengthUnit,
                     IsJudgeCondition = true
                 },
                 new PhysicalLengthUnitOutputProperty{
                     Code = "SmallestAreaHeight",
                     Name = "最小面积高度",
                     Description="最小面积高度",
-                    ValueType = PropertyValueType.PhysicalAreaUnit,
+                    ValueType = PropertyValueType.PhysicalLengthUnit,
                     IsJudgeCondition = true
                 },
             };
