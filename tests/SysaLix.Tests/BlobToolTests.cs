@@ -263,6 +263,9 @@ namespace SysaLix.Tests
             IAlgorithmTool tool = Add("ConcaveOnConvexPath", Scene((x, y) => square(x, y) && !notch(x, y)), path, Rect(38, 38, 2, 2));
             tool.InputProperties["ExpandOrShrinkLength"].Value = 16;
 
+            // Detection runs it outside edit mode before any edit.
+            var detected = tool.Run();
+            Assert.True(detected.Success, detected.Message);
             // In edit mode, as the editor runs it: only then does the tool make its comparison outline.
             var result = tool.Run(true);
 

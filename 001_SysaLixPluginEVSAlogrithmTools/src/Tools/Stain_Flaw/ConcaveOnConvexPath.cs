@@ -167,7 +167,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
             var vertexes = (CanvasTools[i].AutoRoiData as SetPolygonRoi).Points;
 
             //检测外框或内框
-            if (InputProperties["RedetectBorder"].Value.ParseBool(false) || PathVertexes.Length < 1)
+            if (InputProperties["RedetectBorder"].Value.ParseBool(false) || PathVertexes == null || PathVertexes.Length < 1)
             {
                 vertexes = EVSArithm.Instance.subdevidePoly(vertexes, 3);
 
@@ -203,7 +203,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                 _outputRoiDatas.Add(new RenderLine(PathVertexes[PathVertexes.Length - 1], PathVertexes[0]));
             }
 
-            if (PathVertexes2.Length != 0 & editMode)
+            if (PathVertexes2 != null && PathVertexes2.Length != 0 && editMode)
             {
                 //变形检测用的外框
                 for (int j = 0; j < PathVertexes2.Length - 1; j++)
