@@ -117,6 +117,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
             bool chkDark = (((Dictionary<string, PropertyValue>)InputProperties)["BrightDarkFlag"].Value.ParseInt(0) & 0b_10) == 0b_10; //检测亮的区域或者检测暗的区域
             if (!EVSArithm.Instance.Gray2BackContrast(subBitmap, backValue, chkBright, chkDark, ref dstBitmap) || dstBitmap == null)
             {
+                subBitmap.Dispose();
+                dstBitmap?.Dispose();
                 return new OperationResult()
                 {
                     Success = false,
@@ -136,6 +138,9 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                 // up with dstBitmap pixels.
                 if (!EVSArithm.Instance.getSub(base.DetectionMaskImage, (int)rect.X, (int)rect.Y, (int)rect.Width, (int)rect.Height, ref maskImage))
                 {
+                    subBitmap.Dispose();
+                    dstBitmap.Dispose();
+                    maskImage?.Dispose();
                     return new OperationResult<Bitmap>()
                     {
                         Success = false,
@@ -167,10 +172,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                 ((Dictionary<string, PropertyValue>)InputProperties)["MinDistance"].Value.ParseInt(0),
                 out results, !includeBoundaryArea, detectionPointsList, exclusionArea.ToArray(), 9999, maskImage, 0);
             // The bitmaps are disposed before ret is checked, so they are released on both the
-            // failure path and the success path. On the earlier failure returns they are not
-            // disposed.
+            // failure path and the success path. The earlier failure returns dispose them as
+            // well.
             subBitmap.Dispose();
             dstBitmap.Dispose();
+            maskImage?.Dispose();
             if (!ret)
             {
                 return new OperationResult()
