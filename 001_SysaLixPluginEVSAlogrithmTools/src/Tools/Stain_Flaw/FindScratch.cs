@@ -233,8 +233,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                         Message = EVSArithmCaller.EVSArithm.LastError
                     };
                 }
-                // When no scratch is found the outputs are not written here, so Count, Size and
-                // the Biggest/Smallest values keep whatever they held before this run.
+                // When no scratch is found Count, Size and the Biggest/Smallest values are set
+                // to 0 so that nothing from an earlier run is kept.
                 if (scratches.Length > 0)
                 {
                     // Sorting by Size descending makes index 0 the largest defect and the last
@@ -263,6 +263,17 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                         // method clears that list first.
                         this._outputRoiDatas.Add(r);
                     }
+                }
+                else
+                {
+                    OutputProperties["Count"].Value = 0;
+                    OutputProperties["Size"].Value = 0;
+                    OutputProperties["BiggestAreaSize"].Value = 0;
+                    OutputProperties["BiggestAreaWidth"].Value = 0;
+                    OutputProperties["BiggestAreaHeight"].Value = 0;
+                    OutputProperties["SmallestAreaSize"].Value = 0;
+                    OutputProperties["SmallestAreaWidth"].Value = 0;
+                    OutputProperties["SmallestAreaHeight"].Value = 0;
                 }
                 return new OperationResult()
                 {
