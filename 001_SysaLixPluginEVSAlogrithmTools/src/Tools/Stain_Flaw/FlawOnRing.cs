@@ -252,9 +252,9 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
             var maskRoiList = CanvasTools.GetNgRoiPoints();
             try
             {
-                // The first canvas tool is expected to carry the circle ROI whose center, radii
+                // The AutoRoi canvas tool is expected to carry the circle ROI whose center, radii
                 // and angle range drive the scan.
-                var circle = CanvasTools[0].AutoRoiData as GraspCircleRoi;
+                var circle = ring as GraspCircleRoi;
                 //创建算法统一使用的变量
                 var checkCenter = new PointF();
                 var checkRadius = 0f;
