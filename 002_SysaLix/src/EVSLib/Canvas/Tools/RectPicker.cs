@@ -51,7 +51,13 @@ public class RectPicker : ToolBase, IPaint
                 _rectShape.Visible = false;
                 // The rectangle is built from the preview shape, so it ends at the last mouse-move
                 // position, not at the second click point.
-                var rect = new RectangleF(_rectShape.Location, new SizeF(_rectShape.Width, _rectShape.Height));
+                var left = _rectShape.Location.X;
+                var top = _rectShape.Location.Y;
+                var rect = RectangleF.FromLTRB(
+                    Math.Min(left, left + _rectShape.Width),
+                    Math.Min(top, top + _rectShape.Height),
+                    Math.Max(left, left + _rectShape.Width),
+                    Math.Max(top, top + _rectShape.Height));
                 if (ToRealRect)
                 {
                     // Converts from view coordinates to image coordinates; with ToRealRect false
