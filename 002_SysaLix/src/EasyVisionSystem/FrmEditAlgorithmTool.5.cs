@@ -195,10 +195,15 @@ namespace SysaLix.EasyVisionSystem
                 // Unlike the other lists, no type check is made here, so any tool found under the
                 // key can be used as the mask source.
                 IAlgorithmTool tool = GetAlgorithmTool(key, CCDIndex);
-                this.cmbMaskImages.Text = imgItem.Value.ToString();
+                if (tool != null)
+                {
+                    this.cmbMaskImages.Text = imgItem.Value.ToString();
 
-                AlgorithmTool.MaskImageAlgorithmToolId = tool.Id;
-                AlgorithmTool.MaskImageAlgorithmTool = tool;
+                    AlgorithmTool.MaskImageAlgorithmToolId = tool.Id;
+                    AlgorithmTool.MaskImageAlgorithmTool = tool;
+                }
+                else
+                    cmbMaskImages.Text = string.Empty;
             }
             cmbMaskImages.ClosePopup();
         }
