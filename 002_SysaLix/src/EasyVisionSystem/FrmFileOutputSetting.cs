@@ -79,15 +79,15 @@ namespace SysaLix.EasyVisionSystem
                     Sequence = item?.Sequence ?? 0,
                     IsPropertyNode = nodeData.IsOutputProperty
                 };
-                // Only tool nodes get the tool's name appended. The title is stripped of its
+                // Only tool nodes get the tool's name appended. The Id is stripped of its
                 // leading character and its last two characters to get the flow number, and that
-                // number is made zero-based. A title whose middle is not numeric throws here, so a
-                // persisted custom title on such a node can break loading.
+                // number is made zero-based. The title is not parsed, so a persisted custom title
+                // on such a node does not affect loading.
                 if (itemData.Id.StartsWith("T"))
                 {
                     if (itemData.Id.Length == 4 || itemData.Id.Length == 5)
                     {
-                        var tooName = itemData.Title.Substring(1, itemData.Title.Length - 1);
+                        var tooName = itemData.Id.Substring(1, itemData.Id.Length - 1);
                         var index = Convert.ToInt32(tooName.Substring(0, tooName.Length - 2)) - 1;
                         // A flow number of zero or less drops the node from the tree entirely, not
                         // just its suffix, and the same holds for an unknown tool below.
