@@ -493,17 +493,24 @@ namespace SysaLix.EasyVisionSystem.UserControls
             if (CheckIsOnDraw())
                 return;
 
-            // The panel is hidden first. HideModal also sends the pending detect-region refresh
-            // before the restore is published.
-            HideModal();
             //恢复修改内容
             if (AlgorithmTool is ICanvasToolRequired canvasAlgorithmTool)
             {
+                if (AlgorithmTool is IDynamicCanvasToolInfo dynamicCanvasTool)
+                {
+                    foreach (var added in canvasAlgorithmTool.CanvasTools.Where(x => x.RoiMode == CanvasToolMode.RectangleForDetect && !_canvasTools.Any(y => y.Id == x.Id)).ToList())
+                        dynamicCanvasTool.RemoveCanvasToolInfo(added);
+                    foreach (var removed in _canvasTools.Where(x => x.RoiMode == CanvasToolMode.RectangleForDetect && !canvasAlgorithmTool.CanvasTools.Any(y => y.Id == x.Id)).ToList())
+                        dynamicCanvasTool.AddCanvasToolInfo(removed);
+                }
                 // The list instance is kept and only its contents are replaced, so holders of
                 // CanvasTools see the restored regions.
                 canvasAlgorithmTool.CanvasTools.Clear();
                 canvasAlgorithmTool.CanvasTools.AddRange(_canvasTools);
             }
+            // The panel is hidden after the restore. HideModal also sends the pending
+            // detect-region refresh.
+            HideModal();
             // Published with no CanvasToolInfo, so subscribers refresh all regions rather than
             // one.
             EventNotificationCenter.Publish(new RoiDataPropertiesChangeEventNotificationData { });
