@@ -73,9 +73,9 @@ namespace SysaLix.EVSLib.ConcurrentCollection
             // Captured on the constructing thread: a pool built on a Windows Forms UI thread
             // raises its notifications on that thread.
             _context = AsyncOperationManager.SynchronizationContext;
-            // -1 maps to Int32.MaxValue, so the collection is always bounded; other values below 1
+            // -1 makes the collection unbounded, so no refill loop runs; other values below 1
             // make BlockingCollection throw ArgumentOutOfRangeException.
-            _objectCollection = new BlockingCollection<T>(collection, boundedCapacity == -1?Int32.MaxValue:boundedCapacity);//Bounded,Limit,Capacity
+            _objectCollection = boundedCapacity == -1 ? new BlockingCollection<T>(collection) : new BlockingCollection<T>(collection, boundedCapacity);//Bounded,Limit,Capacity
             _monitorTokenSource = new CancellationTokenSource();
             _isEnablePoolTask = isEnablePoolTask;
 
