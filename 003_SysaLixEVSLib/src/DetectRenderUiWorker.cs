@@ -156,7 +156,8 @@ namespace SysaLix.EVSLib
             var interval = _uiRefreshInterval <= 0 ? 100 : _uiRefreshInterval;
             Thread.CurrentThread.Priority = ThreadPriority.AboveNormal;
             LoggerHelper.Info($"UI刷新命令消耗任务 开启,ThreadPriority:{Thread.CurrentThread.Priority}");
-            while (!_cancellationToken.IsCancellationRequested)
+            var cancellationToken = _cancellationToken.Token;
+            while (!cancellationToken.IsCancellationRequested)
             {
                 try
                 {
@@ -231,7 +232,8 @@ namespace SysaLix.EVSLib
             var interval = _cameraRefreshInterval <= 0 ? 100 : _cameraRefreshInterval;
             Thread.CurrentThread.Priority = ThreadPriority.AboveNormal;
             LoggerHelper.Debug($"相机源图UI刷新命令消耗任务 开启,ThreadPriority:{Thread.CurrentThread.Priority}");
-            while (!_cancellationToken.IsCancellationRequested)
+            var cancellationToken = _cancellationToken.Token;
+            while (!cancellationToken.IsCancellationRequested)
             {
                 try
                 {
