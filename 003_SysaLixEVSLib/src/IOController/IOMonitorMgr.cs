@@ -451,6 +451,7 @@ namespace SysaLix.EVSLib.IOController
         {
             try
             {
+                var pingTokenSource = _ioPingTokenSource;
                 if (IoPingOutSetting == null) { return; }
 
                 _ioPingOutputSignalQueue?.Dispose();
@@ -472,14 +473,14 @@ namespace SysaLix.EVSLib.IOController
                 var isTurnOnLoop = IoPingMode == IoHeartBeatMode.Loop;
                 LoggerHelper.Info($"IO心跳信号输出线程开始, IO：{IoPingOutSetting.Port},模式:{IoPingMode.ToString()} Running on CPU #{NativeMethod.NtGetCurrentProcessorNumber()}");
 
-                while (!_ioPingTokenSource.IsCancellationRequested)
+                while (!pingTokenSource.IsCancellationRequested)
                 {
-                    if (_ioPingTokenSource.Token.IsCancellationRequested) { return; }
+                    if (pingTokenSource.Token.IsCancellationRequested) { return; }
 
                     var startTime = Environment.TickCount;
                     // In Loop mode the queue is never read. Each pulse is on for Duration, then
                     // off for another Duration, so the period is about 2 × Duration.
-                    if (isTurnOnLoop || _ioPingOutputSignalQueue.Take(out var item, _ioPingTokenSource.Token, IoPingOutSetting.Duration))
+                    if (isTurnOnLoop || _ioPingOutputSignalQueue.Take(out var item, pingTokenSource.Token, IoPingOutSetting.Duration))
                     {
                         var result = SignalOutput(IoPingOutSetting);
                         if (isTurnOnLoop)
@@ -583,7 +584,7 @@ namespace SysaLix.EVSLib.IOController
                                 // The default state is all ones, so on first sight a group whose
                                 // ports are all high counts as unchanged and does not fire.
                                 var now = Enumerable.Repeat((byte)1, ioGroup.IoPorts.Count).ToArray();// 全部以高电平开始
-                                var oldIoState = IoGroupTriggerState.GetOrAdd(portKey, now);// last triggered io group states
+                                var oldIoState = IoGroupTriggerState.GetOrAdd(portKey, now.ToArray());// last triggered io group states
                                 var conditionSatisfied = new bool[ioGroup.IoPorts.Count]; // 物理IO状态集合
                                 for (int i = 0; i < ioGroup.IoPorts.Count; i++)
                                 {
