@@ -27,8 +27,8 @@ namespace SysaLix.EVSLib
         public static bool Started { get; private set; }
 
         /// <summary>
-        /// Returns false only when no IP is configured. A failed connect is only logged; the thread
-        /// still starts and Started becomes true.
+        /// Returns false when no IP is configured or the connect fails; in both cases the thread
+        /// does not start and Started stays false.
         /// </summary>
         public static bool Start()
         {
@@ -50,6 +50,9 @@ namespace SysaLix.EVSLib
             catch (Exception e)
             {
                 LoggerHelper.Error("网络连接失败：" + e.Message, e);
+                _tcpClient.Close();
+                _networkStream = null;
+                return false;
             }
 
             _tokenSource = new CancellationTokenSource();
