@@ -152,8 +152,8 @@ namespace SysaLix.EVSLib.Output
                         {
                             // ScaleBitmap may hand back the same instance; disposing it then would
                             // destroy the bitmap about to be saved. When saveBitmap is still
-                            // item.Image this disposes the queued image before item.Dispose.
-                            if (zoomBmp != saveBitmap)
+                            // item.Image it is left for item.Dispose to release.
+                            if (zoomBmp != saveBitmap && saveBitmap != item.Image)
                             {
                                 saveBitmap.Dispose();
 
