@@ -371,7 +371,7 @@ namespace SysaLix.EVSLib.Project
                 var fileName = MaskImageFileName(item);
                 if (File.Exists(fileName))
                 {
-                    var bitmapImage = ImageUtility.LoadBitmapFromFile(fileName);
+                    var bitmapImage = item.Is3DImage ? Image3DHelper.Load3DImage(fileName) : ImageUtility.LoadBitmapFromFile(fileName);
                     if (bitmapImage != null)
                     {
                         item.BitmapImage?.Dispose();
@@ -379,13 +379,14 @@ namespace SysaLix.EVSLib.Project
                     }
                 }
             }
-            // Masks are kept only when their bitmap is 8 or 24 bit. Entries are collected first
+            // Masks are kept only when their bitmap is 8 or 24 bit, or 16bpp grayscale for a 3D
+            // mask. Entries are collected first
             // and removed afterwards so that the dictionary is not changed during enumeration.
             var nameList = new List<string>();
             foreach (var item in MaskImages)
             {
                 var maskImage = item.Value;
-                if (!maskImage.BitmapImage.Is8Or24Bitmap())
+                if (maskImage.Is3DImage ? maskImage.BitmapImage?.PixelFormat != PixelFormat.Format16bppGrayScale : !maskImage.BitmapImage.Is8Or24Bitmap())
                 {
                     nameList.Add(item.Key);
                 }
