@@ -95,7 +95,9 @@ namespace SysaLix.EVSLib
             set
             {
                 _fontSize = value;
+                var oldFont = _font;
                 _font = new Font(_fontFamily, _fontSize);
+                oldFont?.Dispose();
             }
         }
 
