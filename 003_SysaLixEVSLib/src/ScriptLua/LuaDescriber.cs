@@ -51,7 +51,7 @@ namespace SysaLix.EVSLib.ScriptLua
                 lstItems = new List<string>();
                 lstItems.Add("for i = 0,10,1 do\r\n--循环体\r\nend\r\n: 执行'循环体',计数变量i从0增加到10,步长为1(每执行1次i加1,直到i大于10)");
                 lstItems.Add("while(condition)\r\ndo\r\n--循环体\r\nend\r\n: condition为true时执行'循环体'");
-                lstItems.Add("repeat\r\n--循环体\r\nuntil(condition)\r\n: 先执行'循环体',condition为false时退出循环");
+                lstItems.Add("repeat\r\n--循环体\r\nuntil(condition)\r\n: 先执行'循环体',condition为true时退出循环");
                 lstItems.Add("break: 退出当前循环");
 
                 lstItems.Add("if(condition)\r\nthen\r\n--执行体\r\nend\r\n: condition为true时执行'执行体'代码");
@@ -105,7 +105,7 @@ namespace SysaLix.EVSLib.ScriptLua
                 lstItems.Add(" math.tan(V1) : 正切函数");
                 lstItems.Add(" math.tanh(V1) : 双曲线正切函数");
                 lstItems.Add(" math.atan(V1) : 反正切函数");
-                lstItems.Add(" math.atan2(V1, V2) : 根据V1(x),V2(y)计算角度(弧度)");
+                lstItems.Add(" math.atan2(V1, V2) : 根据V1(y),V2(x)计算角度(弧度)");
                 lstItems.Add(" math.floor(V1) : 不大于x的最大整数");
                 lstItems.Add(" math.ceil(V1) : 不小于x的最小整数");
                 lstItems.Add(" math.log10(V1) : 计算以10为基数的对数");
