@@ -290,12 +290,14 @@ namespace SysaLix.EVSLib.Settings
         }
 
         /// <summary>
-        /// The number comes from the count, e.g. three projects give "设定04", which may already be
-        /// in use after a deletion.
+        /// The number starts from the count, e.g. three projects give "设定04", and moves up past
+        /// names already in use.
         /// </summary>
         public static ProjectConfig Create()
         {
-            return new ProjectConfig($"设定{(_projects.Count + 1).ToString("D2")}", "默认描述");
+            int num = _projects.Count + 1;
+            while (IsExist($"设定{num.ToString("D2")}")) num++;
+            return new ProjectConfig($"设定{num.ToString("D2")}", "默认描述");
         }
     }
 
