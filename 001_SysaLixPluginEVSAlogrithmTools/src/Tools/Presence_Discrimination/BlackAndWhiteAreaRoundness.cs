@@ -131,9 +131,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Presence_Discrimination
                     {
                         return new OperationResult { Success = false, Message = EVSArithmCaller.EVSArithm.LastError };
                     }
-                    // When no region survives filtering, no output value is written at all. The
-                    // step still falls through and returns success. So Area, Count and the Biggest
-                    // and Smallest values keep whatever they held before this step ran.
+                    // When no region survives filtering, every numeric output is set to 0
+                    // and the step still returns success.
                     if (AreaOut.Length > 0)
                     {
                         // Sorting by size, largest first, makes index 0 the biggest region and the
@@ -161,6 +160,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Presence_Discrimination
                         // and y + h/2. This is integer division. For x=10 and w=5 the centre lands
                         // on 12, not 12.5.
                         _outputRoiDatas.AddRange(AreaOut.Select((a) => new RenderRectangle(a.x + a.w / 2, a.y + a.h / 2, a.w, a.h)));
+                    }
+                    else
+                    {
+                        foreach (var output in GetOutputProperties().Where(x => x.ValueType != PropertyValueType.String))
+                            OutputProperties[output.Code].Value = 0;
                     }
                 }
 

@@ -295,8 +295,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Presence_Discrimination
                         Message = EVSArithm.LastError
                     };
                 }
-                // With no regions found, no outputs are written and the run still reports success,
-                // so the outputs keep whatever values they already held.
+                // With no regions found, every numeric output is set to 0 and the run still
+                // reports success.
                 if (areasBig.Length > 0)
                 {
                     // A descending sort puts the largest region at index 0 and the smallest last.
@@ -316,6 +316,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Presence_Discrimination
                     // h=4 becomes centre (13, 22), using integer halves.
                     this._outputRoiDatas.AddRange(areasBig.Select(a =>
                         new RenderRectangle(a.x + a.w / 2, a.y + a.h / 2, a.w, a.h)).ToArray());
+                }
+                else
+                {
+                    foreach (var output in GetOutputProperties().Where(x => x.ValueType != PropertyValueType.String))
+                        OutputProperties[output.Code].Value = 0;
                 }
       
                 return new OperationResult

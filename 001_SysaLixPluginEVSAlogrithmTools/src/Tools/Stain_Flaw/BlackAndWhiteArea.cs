@@ -131,9 +131,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                 }
                 else
                 {
+                    foreach (var output in GetOutputProperties().Where(x => x.ValueType != PropertyValueType.String))
+                        OutputProperties[output.Code].Value = 0;
                     // When no area is found, the search region itself is drawn, shrunk by 4 on
                     // each dimension, so the result image still marks where the tool looked. The
-                    // Count, Size and other outputs are not written on this path.
+                    // numeric outputs are set to 0.
                     this._outputRoiDatas.Add(new RenderRectangle(
                         roiData.CenterX, roiData.CenterY, roiData.Width - 4, roiData.Height - 4, 0));
                 }

@@ -276,6 +276,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                                              Color = Color.OrangeRed
                                          });
             }
+            else
+            {
+                foreach (var output in GetOutputProperties().Where(x => x.ValueType != PropertyValueType.String))
+                    OutputProperties[output.Code].Value = 0;
+            }
 
             return new OperationResult { Success = true };
         }

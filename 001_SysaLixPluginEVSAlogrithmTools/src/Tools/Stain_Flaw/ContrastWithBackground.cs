@@ -185,8 +185,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                     Message = EVSArithm.LastError
                 };
             }
-            // When no flaw is found, no output values are written and no ROI is added, and the run
-            // still reports success.
+            // When no flaw is found, the numeric outputs are set to 0 and no ROI is added, and the
+            // run still reports success.
             if (results.Length > 0)
             {
                 // After the descending sort, index 0 is the largest flaw and the last index is the
@@ -209,6 +209,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                 // offset (100, 50), x=10, y=20, w=8, h=6 gives a centre of (114, 73). Each box
                 // takes the search region's angle.
                 _outputRoiDatas.AddRange(results.Select(a => new RenderRectangle(offsetX + a.x + a.w / 2, offsetY + a.y + a.h / 2, a.w, a.h, searchRegion.Angle)));
+            }
+            else
+            {
+                foreach (var output in GetOutputProperties().Where(x => x.ValueType != PropertyValueType.String))
+                    OutputProperties[output.Code].Value = 0;
             }
             return new OperationResult()
             {

@@ -276,10 +276,12 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                         Message = EVSArithm.LastError
                     };
                 }
-                // An empty result is still a success, but Count, Size and the extreme-size outputs
-                // are left untouched here. They keep whatever values they already held.
+                // An empty result is still a success, with Count, Size and the extreme-size outputs
+                // set to 0.
                 if (areaInfos.Length == 0)
                 {
+                    foreach (var output in GetOutputProperties().Where(x => x.ValueType != PropertyValueType.String))
+                        OutputProperties[output.Code].Value = 0;
                     return new SysaLix.EVSCore.Common.OperationResult()
                     {
                         Success = true,

@@ -352,7 +352,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
             }
             copiedBmp.Dispose();
 
-            // When no flaw is found, none of the outputs are assigned in this run.
+            // When no flaw is found, the numeric outputs are set to 0.
             if (flawInfos.Length > 0)
             {
                 // The list is sorted by area, largest first, so the first element gives
@@ -385,6 +385,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                 // order.
                 _outputRoiDatas.AddRange(flawInfos.Select(f => new RenderRectangle(f.x, f.y, f.width, f.height, f.angle)));
 
+            }
+            else
+            {
+                foreach (var output in GetOutputProperties().Where(x => x.ValueType != PropertyValueType.String))
+                    OutputProperties[output.Code].Value = 0;
             }
             // 采集的点也传
             if (editMode)

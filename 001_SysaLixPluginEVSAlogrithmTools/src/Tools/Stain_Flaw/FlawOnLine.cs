@@ -250,8 +250,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                 return new OperationResult { Success = false, Message = LastError };
             }
 
-            // When no flaw is found, none of the outputs are written and no rectangles are added,
-            // yet the run still reports success.
+            // When no flaw is found, the numeric outputs are set to 0 and no rectangles are
+            // added, and the run still reports success.
             if (flawInfo.Length > 0)
             {
                 // Sorting by size descending makes the first element the largest flaw and the last
@@ -286,6 +286,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                 OutputProperties["FlawInfo"].Value = sb.ToString();
                 _outputRoiDatas.AddRange(flawInfo.Select(f =>
                     new RenderRectangle(f.x, f.y, f.width, f.height, f.angle)));
+            }
+            else
+            {
+                foreach (var output in GetOutputProperties().Where(x => x.ValueType != PropertyValueType.String))
+                    OutputProperties[output.Code].Value = 0;
             }
 
             if (editMode)

@@ -241,8 +241,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
 			#endregion
 
 			#region 瑕疵结果输出
-			// With no flaws found, no outputs are assigned, so they keep whatever values they had
-			// before. Max and Min on an empty array would throw.
+			// With no flaws found, the numeric outputs are set to 0. Max and Min on an empty
+			// array would throw.
 			if (edgeFlaws.Length != 0)
 			{
 
@@ -283,6 +283,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
 
 				_outputRoiDatas.AddRange(edgeFlaws.Select(
 					f => new RenderRectangle(f.x,f.y,f.width,f.height,f.angle)));
+			}
+			else
+			{
+				foreach (var output in GetOutputProperties().Where(x => x.ValueType != PropertyValueType.String))
+					OutputProperties[output.Code].Value = 0;
 			}
 			#endregion
 			return new OperationResult() { Success = true };

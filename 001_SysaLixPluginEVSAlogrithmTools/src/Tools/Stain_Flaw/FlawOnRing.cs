@@ -312,8 +312,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                     checkRadius += radiusOffset;
                 }
 
-                // When no flaws are found, none of the outputs below are written and they keep
-                // whatever values they already had. The fitted circle is still drawn.
+                // When no flaws are found, the numeric outputs are set to 0. The fitted circle is
+                // still drawn.
                 if (flawSize.Length != 0)
                 {
                     // Each flawSize entry holds the area in X and the height in Y. Min and max are
@@ -357,6 +357,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                         _outputRoiDatas.Add(new RenderPoint(flawPosition[i])
                             {Radius = flawSize[i].Y / 2, Color = Color.RoyalBlue});
                     }
+                }
+                else
+                {
+                    foreach (var output in GetOutputProperties().Where(x => x.ValueType != PropertyValueType.String))
+                        OutputProperties[output.Code].Value = 0;
                 }
 
                 // The fitted circle is drawn on every successful run, whether or not any flaws

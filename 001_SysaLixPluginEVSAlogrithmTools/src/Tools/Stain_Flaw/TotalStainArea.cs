@@ -190,6 +190,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                         _outputRoiDatas.Add(shap);
                     }
                 }
+                else
+                {
+                    foreach (var output in GetOutputProperties().Where(x => x.ValueType != PropertyValueType.String))
+                        OutputProperties[output.Code].Value = 0;
+                }
 
                 return new OperationResult { Success = true, Code = "0", Message = "SUCCESS" };
             }
