@@ -225,7 +225,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Presence_Discrimination
                 TemplateBitmap = null;
                 Bitmap templateBit = null;
                 // The template is cut from the reference image with the ModelRange rectangle,
-                // CanvasTools[1]; a failed cut leaves TemplateBitmap null and still returns success.
+                // CanvasTools[1]; a failed cut leaves TemplateBitmap null and returns failure.
                 if (EVSArithm.Instance.getSub(DetectionReferenceImage.BitmapImage, (int)roi.CenterX, (int)roi.CenterY, (int)roi.Width, (int)roi.Height, roi.Angle, ref templateBit))
                 {
                     TemplateBitmap = templateBit;
@@ -250,6 +250,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Presence_Discrimination
                     var pre = Preprocessors.Run(TemplateBitmap, image, detectionRegion);
                     if (!pre.Success)
                     {
+                        TemplateBitmap.Dispose();
+                        TemplateBitmap = null;
                         return new OperationResult
                         {
                             Success = false,
@@ -269,7 +271,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Presence_Discrimination
 
                 return new OperationResult
                 {
-                    Success = true
+                    Success = TemplateBitmap != null
                 };
             }
             finally
