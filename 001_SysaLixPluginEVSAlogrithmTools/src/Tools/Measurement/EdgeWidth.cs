@@ -195,12 +195,6 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
                 }
 
                 OutputProperties["Width"].Value = width;
-                // Reported coordinates stay in sub-image space and are not rotated back; only the
-                // drawn markers are mapped to the source image.
-                OutputProperties["Point_1_X"].Value = locations[0].X;
-                OutputProperties["Point_1_Y"].Value = locations[0].Y;
-                OutputProperties["Point_2_X"].Value = locations[1].X;
-                OutputProperties["Point_2_Y"].Value = locations[1].Y;
 
                 var resultPointFs = new PointF[locations.Length];
 
@@ -220,10 +214,15 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
 
                     _outputRoiDatas.Add(renderPoint);
 
-                    // Collected to mirror the circle tool, but this tool draws no lines between
-                    // them.
+                    // Collected for the outputs below, in source-image coordinates.
                     resultPointFs[i] = new PointF(renderPoint.CenterX, renderPoint.CenterY);
                 }
+
+                // The outputs report the first two edge points in source-image coordinates.
+                OutputProperties["Point_1_X"].Value = resultPointFs[0].X;
+                OutputProperties["Point_1_Y"].Value = resultPointFs[0].Y;
+                OutputProperties["Point_2_X"].Value = resultPointFs[1].X;
+                OutputProperties["Point_2_Y"].Value = resultPointFs[1].Y;
 
                 return new OperationResult
                 {

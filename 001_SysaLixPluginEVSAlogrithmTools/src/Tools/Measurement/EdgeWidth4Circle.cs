@@ -205,13 +205,6 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
 
                 OutputProperties["Width"].Value = width;
 
-                // Only the first two points feed the outputs; the check above guarantees both
-                // exist.
-                OutputProperties["Point_1_X"].Value = pts[0].X;
-                OutputProperties["Point_1_Y"].Value = pts[0].Y;
-                OutputProperties["Point_2_X"].Value = pts[1].X;
-                OutputProperties["Point_2_Y"].Value = pts[1].Y;
-
                 var arr = new PointF[pts.Length];
                 for (var i = 0; i < pts.Length; i++)
                 {
@@ -234,6 +227,13 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
                     _outputRoiDatas.Add(point);
                     arr[i] = new PointF(point.CenterX, point.CenterY);
                 }
+
+                // Only the first two points feed the outputs, in source-image coordinates; the
+                // check above guarantees both exist.
+                OutputProperties["Point_1_X"].Value = arr[0].X;
+                OutputProperties["Point_1_Y"].Value = arr[0].Y;
+                OutputProperties["Point_2_X"].Value = arr[1].X;
+                OutputProperties["Point_2_Y"].Value = arr[1].Y;
 
                 return new OperationResult
                 {

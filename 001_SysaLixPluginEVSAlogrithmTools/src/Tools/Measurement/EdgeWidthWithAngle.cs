@@ -217,12 +217,6 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
 
                 OutputProperties["Width"].Value = width;
 
-                // Assumes at least two points; a single point would throw on index 1.
-                OutputProperties["Point_1_X"].Value = pts[0].X;
-                OutputProperties["Point_1_Y"].Value = pts[0].Y;
-                OutputProperties["Point_2_X"].Value = pts[1].X;
-                OutputProperties["Point_2_Y"].Value = pts[1].Y;
-
                 var arr = new PointF[pts.Length];
                 for (var i = 0; i < pts.Length; i++)
                 {
@@ -243,6 +237,12 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
                     _outputRoiDatas.Add(point);
                     arr[i] = new PointF(point.CenterX, point.CenterY);
                 }
+
+                // The first two points, in source-image coordinates, are the outputs.
+                OutputProperties["Point_1_X"].Value = arr[0].X;
+                OutputProperties["Point_1_Y"].Value = arr[0].Y;
+                OutputProperties["Point_2_X"].Value = arr[1].X;
+                OutputProperties["Point_2_Y"].Value = arr[1].Y;
 
                 return new OperationResult
                 {
