@@ -100,6 +100,10 @@ namespace SysaLix.Tests
             IAlgorithmTool tool = Run("CountByCluster", Scene(Disc(8, 8, 4), Disc(30, 10, 4), Disc(20, 30, 4)), null, Whole);
 
             Assert.Equal(3, Output(tool, "Count"));
+            // A part with none is NG under 块状物体个数 下限 1.
+            IAlgorithmTool empty = Run("CountByCluster", Scene(), null, Whole);
+            empty.OutputProperties["Count"].LowerLimit = 1;
+            Assert.True(empty.IsNg);
         }
 
         [Fact]

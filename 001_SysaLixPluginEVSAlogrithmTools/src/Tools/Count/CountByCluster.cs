@@ -128,8 +128,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Count
             }
             else
             {
-                // With no blobs, none of the extra filters run and Count is not assigned in this
-                // branch.
+                // With no blobs, none of the extra filters run and Count is 0.
                 if (areaInfos.Length > 0)
                 {
                     bool hasWidthRange = InputProperties["HasWidthRange"].Value.ParseBool();
@@ -164,6 +163,10 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Count
                     // Each blob is drawn as an unrotated rectangle centred on its bounding box.
                     // For example, x = 10 and w = 20 give a centre of 20.
                     _outputRoiDatas.AddRange(areaInfos.Select(a => new RenderRectangle(a.x + a.w / 2, a.y + a.h / 2, a.w, a.h, 0)));
+                }
+                else
+                {
+                    OutputProperties["Count"].Value = 0;
                 }
             }
             return new OperationResult { Success = true, Code = "0", Message = "SUCCESS" };

@@ -287,6 +287,10 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Count
                 // corner. Integer division rounds down: x 10 and w 5 give a centre x of 12.
                 _outputRoiDatas.AddRange(areas.Select(a => new RenderRectangle(a.x + a.w / 2, a.y + a.h / 2, a.w, a.h)));
             }
+            else
+            {
+                OutputProperties["Count"].Value = 0;
+            }
             return new OperationResult() { Success = true, Code = "0", Message = "SUCCESS" };
         }
     }
