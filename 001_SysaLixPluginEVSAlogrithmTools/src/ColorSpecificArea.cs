@@ -81,16 +81,16 @@ namespace SysaLix.Plugin.EVSAlogrithmTools
                     var roiPoints = area.GetRoiPoints();
                     var ngRoiPoints = CanvasTools.GetNgRoiPoints();
                     // The Threshold input is constrained to 0..255, with a default of 128.
-                    var th = ((Dictionary<string, PropertyValue>)InputProperties)["Threshold"].Value.ParseInt();
-                    var includeEdge = ((Dictionary<string, PropertyValue>)InputProperties)["IncludeBoundaryArea"].Value.ParseBool();
+                    var th = InputProperties["Threshold"].Value.ParseInt();
+                    var includeEdge = InputProperties["IncludeBoundaryArea"].Value.ParseBool();
                     EVSArithm.AreaInfo[] areasInfo = new EVSArithm.AreaInfo[0];
                     // The boundary-area flag is passed negated, so true tells the routine to
                     // exclude areas touching the ROI edge. The result flag must be checked before
                     // areasInfo is used.
                     var flag = EVSArithm.Instance.getAreas(Image, th, true,
-                        ((Dictionary<string, PropertyValue>)InputProperties)["MinSize"].Value.ParseInt(),
-                        ((Dictionary<string, PropertyValue>)InputProperties)["MaxSize"].Value.ParseInt(),
-                        ((Dictionary<string, PropertyValue>)InputProperties)["MinDistance"].Value.ParseInt(),
+                        InputProperties["MinSize"].Value.ParseInt(),
+                        InputProperties["MaxSize"].Value.ParseInt(),
+                        InputProperties["MinDistance"].Value.ParseInt(),
                         out areasInfo, !includeEdge, roiPoints, ngRoiPoints, 9999, DetectionMaskImage);
                     if (!flag)
                     {
@@ -104,17 +104,17 @@ namespace SysaLix.Plugin.EVSAlogrithmTools
                         // at the last index. With one area, both read the same entry, e.g. a
                         // single size-50 area gives Biggest = Smallest = 50.
                         areasInfo = areasInfo.OrderByDescending((EVSArithm.AreaInfo x) => x.size).ToArray();
-                        ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Area"].Value = (from a in areasInfo
+                        OutputProperties["Area"].Value = (from a in areasInfo
                                                                                                      select a.size).Sum();
-                        ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Count"].Value = areasInfo.Length;
-                        ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Size"].Value = (from a in areasInfo
+                        OutputProperties["Count"].Value = areasInfo.Length;
+                        OutputProperties["Size"].Value = (from a in areasInfo
                                                                                                      select a.size).Sum();
-                        ((Dictionary<string, OutputPropertyValue>)OutputProperties)["BiggestAreaSize"].Value = areasInfo[0].size;
-                        ((Dictionary<string, OutputPropertyValue>)OutputProperties)["BiggestAreaWidth"].Value = areasInfo[0].w;
-                        ((Dictionary<string, OutputPropertyValue>)OutputProperties)["BiggestAreaHeight"].Value = areasInfo[0].h;
-                        ((Dictionary<string, OutputPropertyValue>)OutputProperties)["SmallestAreaSize"].Value = areasInfo[areasInfo.Length - 1].size;
-                        ((Dictionary<string, OutputPropertyValue>)OutputProperties)["SmallestAreaWidth"].Value = areasInfo[areasInfo.Length - 1].w;
-                        ((Dictionary<string, OutputPropertyValue>)OutputProperties)["SmallestAreaHeight"].Value = areasInfo[areasInfo.Length - 1].h;
+                        OutputProperties["BiggestAreaSize"].Value = areasInfo[0].size;
+                        OutputProperties["BiggestAreaWidth"].Value = areasInfo[0].w;
+                        OutputProperties["BiggestAreaHeight"].Value = areasInfo[0].h;
+                        OutputProperties["SmallestAreaSize"].Value = areasInfo[areasInfo.Length - 1].size;
+                        OutputProperties["SmallestAreaWidth"].Value = areasInfo[areasInfo.Length - 1].w;
+                        OutputProperties["SmallestAreaHeight"].Value = areasInfo[areasInfo.Length - 1].h;
                         area.GetOutputRoiData();
                         // AreaInfo gives a top-left corner, while RenderRectangle is built from
                         // the centre. For example, x=10, w=5 gives a centre x of 10 + 5/2 = 12 in
@@ -125,7 +125,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools
                     {
                         foreach (var output in OutputList)
                         {
-                            ((Dictionary<string, OutputPropertyValue>)OutputProperties)[output.Code].Value = 0;
+                            OutputProperties[output.Code].Value = 0;
                         }
                     }
                     return new OperationResult

@@ -101,14 +101,14 @@ namespace SysaLix.Plugin.EVSAlogrithmTools
                     return new OperationResult<Bitmap>() { Success = false, Message = "获取背景区域平均灰度值失败：" + EVSArithm.LastError };
                 }
 
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["AverageGrayDifference"].Value = Math.Abs(result[0] - bgAverage);
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["WorkpieceForegroundGrayDifference"].Value = Math.Abs(result[1] - bgAverage);
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["WorkpieceBackgroundGrayDifference"].Value = Math.Abs(result[2] - bgAverage);
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["WorkpieceAverageGray"].Value = result[0];
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["WorkpieceForegroundGray"].Value = result[1];
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["WorkpieceBackgroundGray"].Value = result[2];
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["WorkpieceGrayDifference"].Value = result[2] - result[1];
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["BackgroundGray"].Value = bgAverage;
+                OutputProperties["AverageGrayDifference"].Value = Math.Abs(result[0] - bgAverage);
+                OutputProperties["WorkpieceForegroundGrayDifference"].Value = Math.Abs(result[1] - bgAverage);
+                OutputProperties["WorkpieceBackgroundGrayDifference"].Value = Math.Abs(result[2] - bgAverage);
+                OutputProperties["WorkpieceAverageGray"].Value = result[0];
+                OutputProperties["WorkpieceForegroundGray"].Value = result[1];
+                OutputProperties["WorkpieceBackgroundGray"].Value = result[2];
+                OutputProperties["WorkpieceGrayDifference"].Value = result[2] - result[1];
+                OutputProperties["BackgroundGray"].Value = bgAverage;
                 // Both regions are added to the render output, workpiece first, only after both
                 // measurements have succeeded.
                 var render = workpieceRoi.GetOutputRoiData();

@@ -101,9 +101,9 @@ namespace SysaLix.Plugin.EVSAlogrithmTools
                 // 50 and workpiece 50 with background 200 both give 150.
                 int difference = Math.Abs(workpieceAverage - bgAverage);
 
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["AverageGrayDifference"].Value = difference;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["WorkpieceGray"].Value = workpieceAverage;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["BackgroundGray"].Value = bgAverage;
+                OutputProperties["AverageGrayDifference"].Value = difference;
+                OutputProperties["WorkpieceGray"].Value = workpieceAverage;
+                OutputProperties["BackgroundGray"].Value = bgAverage;
 
                 // The regions are rendered only after both averages succeed, with the workpiece
                 // added before the background.

@@ -68,10 +68,10 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Preprocessors
 
                 //处理逻辑
 
-                int nTh = ((Dictionary<string, PropertyValue>)InputProperties)["Threshold"].Value.ParseInt();
+                int nTh = InputProperties["Threshold"].Value.ParseInt();
                 // ProcessDark true means pixels below the threshold are adjusted. The native call
                 // takes the opposite flag, so the value is negated here.
-                bool processDark = ((Dictionary<string, PropertyValue>)InputProperties)["ProcessDark"].Value.ParseBool();
+                bool processDark = InputProperties["ProcessDark"].Value.ParseBool();
                 bool processLight = !processDark;
                 // Works on the caller's bitmap in place. The same object is returned as Data,
                 // whether the call succeeds or fails.

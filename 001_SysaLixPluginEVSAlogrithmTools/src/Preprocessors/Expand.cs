@@ -83,19 +83,19 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Preprocessors
 
 
                 //处理逻辑
-                bool dt = ((Dictionary<string, PropertyValue>)InputProperties)["DirectionTop"].Value.ParseBool() ? true : false;
+                bool dt = InputProperties["DirectionTop"].Value.ParseBool() ? true : false;
                 // Direction bits are top = 1, bottom = 2, left = 4 and right = 8. For example, top
                 // and left only give 1 + 4 = 5. Each bit must stay distinct so the flags can be
                 // told apart.
-                int db = ((Dictionary<string, PropertyValue>)InputProperties)["DirectionBottom"].Value.ParseBool() ? 2 : 0;
-                int dl = ((Dictionary<string, PropertyValue>)InputProperties)["DirectionLeft"].Value.ParseBool() ? 4 : 0;
-                int dr = ((Dictionary<string, PropertyValue>)InputProperties)["DirectionRight"].Value.ParseBool() ? 8 : 0;
+                int db = InputProperties["DirectionBottom"].Value.ParseBool() ? 2 : 0;
+                int dl = InputProperties["DirectionLeft"].Value.ParseBool() ? 4 : 0;
+                int dr = InputProperties["DirectionRight"].Value.ParseBool() ? 8 : 0;
                 // The mask is 0 when every direction is off. All four on gives 15.
                 int nDirection = (dt ? 1 : 0) + db + dl + dr;
 
                 // Count is limited to 1 to 99 by the input definition. Run itself does not check
                 // the range.
-                int count = ((Dictionary<string, PropertyValue>)InputProperties)["Count"].Value.ParseInt();
+                int count = InputProperties["Count"].Value.ParseInt();
 
                 // Modifies the image in place. On failure the error text comes from
                 // PictureProcessArithm.LastError.

@@ -71,7 +71,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Preprocessors
 
 
                 //处理逻辑
-                int nDirection = ((Dictionary<string, PropertyValue>)InputProperties)["Direction"].Value.ParseInt();
+                int nDirection = InputProperties["Direction"].Value.ParseInt();
                 // Bit 0 selects X edges and bit 1 selects Y edges. A value of 3 sets both. A stray
                 // 0 would set neither, and that is still passed through to the native call.
                 bool extractX = ((nDirection & 1) == 1);

@@ -52,7 +52,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Preprocessors
 
 
                 //处理逻辑
-                int size = ((Dictionary<string, PropertyValue>)InputProperties)["Size"].Value.ParseInt();
+                int size = InputProperties["Size"].Value.ParseInt();
                 // Blurs the caller's bitmap in place. The same object is returned, and LastError
                 // supplies the message on failure.
                 bool isSuccess = PictureProcessArithm.FastBlur(image, size);

@@ -72,10 +72,10 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Preprocessors
 
 
                 //处理逻辑
-                int minSize = ((Dictionary<string, PropertyValue>)InputProperties)["MinSize"].Value.ParseInt();
-                int maxSize = ((Dictionary<string, PropertyValue>)InputProperties)["MaxSize"].Value.ParseInt();
+                int minSize = InputProperties["MinSize"].Value.ParseInt();
+                int maxSize = InputProperties["MaxSize"].Value.ParseInt();
                 // True targets white areas and false targets black areas.
-                bool filterWhite = ((Dictionary<string, PropertyValue>)InputProperties)["WhiteArea"].Value.ParseBool();
+                bool filterWhite = InputProperties["WhiteArea"].Value.ParseBool();
 
                 // Works on the caller's bitmap in place. The range check and failure handling are
                 // left to the native call.

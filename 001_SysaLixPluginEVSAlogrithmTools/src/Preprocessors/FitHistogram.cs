@@ -64,8 +64,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Preprocessors
 
 
                 //处理逻辑
-                float black = ((Dictionary<string, PropertyValue>)InputProperties)["BlackCut"].Value.ParseFloat();
-                float white = ((Dictionary<string, PropertyValue>)InputProperties)["WhiteCut"].Value.ParseFloat();
+                float black = InputProperties["BlackCut"].Value.ParseFloat();
+                float white = InputProperties["WhiteCut"].Value.ParseFloat();
 
                 // Stretches the caller's bitmap in place. Errors are reported through LastError.
                 bool isSuccess = PictureProcessArithm.fitHistogram(image, black, white);

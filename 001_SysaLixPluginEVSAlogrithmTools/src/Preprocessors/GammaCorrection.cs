@@ -55,7 +55,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Preprocessors
 
 
                 //处理逻辑
-                float gamma = ((Dictionary<string, PropertyValue>)InputProperties)["Gamma"].Value.ParseFloat();
+                float gamma = InputProperties["Gamma"].Value.ParseFloat();
                 // Applied to the caller's bitmap in place. The same object is returned as Data.
                 bool isSuccess = PictureProcessArithm.Gamma(image, gamma);
                 return new OperationResult<Bitmap>()

@@ -54,7 +54,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Preprocessors
 
 
                 //处理逻辑
-                float intensity = ((Dictionary<string, PropertyValue>)InputProperties)["Intensity"].Value.ParseFloat();
+                float intensity = InputProperties["Intensity"].Value.ParseFloat();
                 // The third argument is true only when the intensity is 2.0 or more. For example,
                 // 1.5 passes false and 2.0 passes true.
                 bool isSuccess = PictureProcessArithm.GaussianBlur(image, intensity, (intensity >= 2.0f));

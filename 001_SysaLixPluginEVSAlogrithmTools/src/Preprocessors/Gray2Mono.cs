@@ -110,10 +110,10 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Preprocessors
 
 
                 //处理逻辑
-                bool autoCalculate = ((Dictionary<string, PropertyValue>)InputProperties)["ThresholdType"].Value.ParseInt() == (int)ThresholdType.Auto;
-                int start = ((Dictionary<string, PropertyValue>)InputProperties)["StartThreshold"].Value.ParseInt();
-                int end = ((Dictionary<string, PropertyValue>)InputProperties)["EndThreshold"].Value.ParseInt();
-                bool inverse = ((Dictionary<string, PropertyValue>)InputProperties)["Inverse"].Value.ParseBool();
+                bool autoCalculate = InputProperties["ThresholdType"].Value.ParseInt() == (int)ThresholdType.Auto;
+                int start = InputProperties["StartThreshold"].Value.ParseInt();
+                int end = InputProperties["EndThreshold"].Value.ParseInt();
+                bool inverse = InputProperties["Inverse"].Value.ParseBool();
 
                 // Callers must not assume Data is the same object as the input. Which one it is
                 // depends on the mode.

@@ -54,7 +54,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Preprocessors
 
 
                 //处理逻辑
-                int addBrightness = ((Dictionary<string, PropertyValue>)InputProperties)["AddBrightness"].Value.ParseInt();
+                int addBrightness = InputProperties["AddBrightness"].Value.ParseInt();
                 // Changes the image in place. The same bitmap is returned as Data, and LastError
                 // gives the message on failure.
                 bool isSuccess = PictureProcessArithm.AdjustGray(image, addBrightness);

@@ -101,8 +101,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
             PointF topPoint = new PointF();
             PointF bottomPoint = new PointF();
 
-            bool okIfLine1NotExist = ((Dictionary<string, PropertyValue>)InputProperties)["OkIfLine1NotExist"].Value.ParseBool(false);
-            bool okIfLine2NotExist = ((Dictionary<string, PropertyValue>)InputProperties)["OkIfLine2NotExist"].Value.ParseBool(false);
+            bool okIfLine1NotExist = InputProperties["OkIfLine1NotExist"].Value.ParseBool(false);
+            bool okIfLine2NotExist = InputProperties["OkIfLine2NotExist"].Value.ParseBool(false);
             int index = 0;
             PointF[] line1Points = new PointF[2];
             PointF[] line1GraspPoints = new PointF[0];
@@ -160,33 +160,33 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
             // success, but no outputs are written.
             if(result1.Success && result2.Success)
             {
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Line1_MeanSquaredError"].Value = result1.Data.Distance;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Line2_MeanSquaredError"].Value = result2.Data.Distance;
+                OutputProperties["Line1_MeanSquaredError"].Value = result1.Data.Distance;
+                OutputProperties["Line2_MeanSquaredError"].Value = result2.Data.Distance;
 
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Line1_Angle"].Value = Math.Atan2(line1Points[1].Y - line1Points[0].Y, line1Points[1].X - line1Points[0].X) * 180 / Math.PI;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Line2_Angle"].Value = Math.Atan2(line2Points[1].Y - line2Points[0].Y, line2Points[1].X - line2Points[0].X) * 180 / Math.PI;
+                OutputProperties["Line1_Angle"].Value = Math.Atan2(line1Points[1].Y - line1Points[0].Y, line1Points[1].X - line1Points[0].X) * 180 / Math.PI;
+                OutputProperties["Line2_Angle"].Value = Math.Atan2(line2Points[1].Y - line2Points[0].Y, line2Points[1].X - line2Points[0].X) * 180 / Math.PI;
 
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Line1_Point1_X"].Value = line1Points[0].X;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Line1_Point1_X"].Value = line1Points[0].X;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Line1_Point1_Y"].Value = line1Points[0].Y;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Line1_Point2_X"].Value = line1Points[1].X;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Line1_Point2_Y"].Value = line1Points[1].Y;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Line2_Point1_X"].Value = line2Points[0].X;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Line2_Point1_Y"].Value = line2Points[0].Y;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Line2_Point2_X"].Value = line2Points[1].X;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Line2_Point2_Y"].Value = line2Points[1].Y;
+                OutputProperties["Line1_Point1_X"].Value = line1Points[0].X;
+                OutputProperties["Line1_Point1_X"].Value = line1Points[0].X;
+                OutputProperties["Line1_Point1_Y"].Value = line1Points[0].Y;
+                OutputProperties["Line1_Point2_X"].Value = line1Points[1].X;
+                OutputProperties["Line1_Point2_Y"].Value = line1Points[1].Y;
+                OutputProperties["Line2_Point1_X"].Value = line2Points[0].X;
+                OutputProperties["Line2_Point1_Y"].Value = line2Points[0].Y;
+                OutputProperties["Line2_Point2_X"].Value = line2Points[1].X;
+                OutputProperties["Line2_Point2_Y"].Value = line2Points[1].Y;
 
                 // Each centre is the midpoint of the fitted end points. For example, (0,0) and
                 // (10,4) give (5,2).
                 PointF center1 =  new PointF((line1Points[0].X + line1Points[1].X) / 2, (line1Points[0].Y + line1Points[1].Y) / 2);//直线1的中心点
                 PointF center2 = new PointF((line2Points[0].X + line2Points[1].X) / 2, (line2Points[0].Y + line2Points[1].Y) / 2);//直线2的中心点
 
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Center1_X"].Value = center1.X;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Center1_Y"].Value = center1.Y;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Center2_X"].Value = center2.X;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Center2_Y"].Value = center2.Y;
+                OutputProperties["Center1_X"].Value = center1.X;
+                OutputProperties["Center1_Y"].Value = center1.Y;
+                OutputProperties["Center2_X"].Value = center2.X;
+                OutputProperties["Center2_Y"].Value = center2.Y;
 
-                var distanceType = ((Dictionary<string, PropertyValue>)InputProperties)["DistanceType"].Value.ParseInt(0);
+                var distanceType = InputProperties["DistanceType"].Value.ParseInt(0);
                 var distance4Point2Point = (float)DistanceUtility.GetDistance4Point2Point(center1, center2);
                 // The foot point results are always computed, whatever the selected mode, because
                 // the Pedal outputs are written for every mode.
@@ -196,10 +196,10 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
                 // example, 10 and 12 give 11.
                 var distanceAvg = (distanceAndPedal4Point2Line1 + distanceAndPedal4Point2Line2) / 2;
 
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Pedal1_X"].Value = topPoint.X;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Pedal1_Y"].Value = topPoint.Y;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Pedal2_X"].Value = bottomPoint.X;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Pedal2_Y"].Value = bottomPoint.Y;
+                OutputProperties["Pedal1_X"].Value = topPoint.X;
+                OutputProperties["Pedal1_Y"].Value = topPoint.Y;
+                OutputProperties["Pedal2_X"].Value = bottomPoint.X;
+                OutputProperties["Pedal2_Y"].Value = bottomPoint.Y;
 
                 float distance = distance4Point2Point;//默认取两点距离
                 // Values outside 0 to 8 fall through to default, so the distance stays the
@@ -245,7 +245,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
                         break;
                 }
 
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Distance"].Value = distance;
+                OutputProperties["Distance"].Value = distance;
 
                 _outputRoiDatas.Add(new RenderLine(line1Points[0], line1Points[1]) { StrokeWidth = 2 });
 

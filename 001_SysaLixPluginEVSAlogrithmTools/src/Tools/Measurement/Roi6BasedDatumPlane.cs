@@ -161,9 +161,9 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
             if (Image3D == null) return new OperationResult() {Success = false, Message = "缺少3D数据"};
             // Resolutions are stored on the tool before fitting, because the plane is fitted in
             // millimetres and later height lookups depend on this scaling.
-            ResolutionX = ((Dictionary<string, PropertyValue>)InputProperties)["ResolutionX"].Value.ParseFloat();
-            ResolutionY = ((Dictionary<string, PropertyValue>)InputProperties)["ResolutionY"].Value.ParseFloat();
-            ResolutionZ = ((Dictionary<string, PropertyValue>)InputProperties)["ResolutionZ"].Value.ParseFloat();
+            ResolutionX = InputProperties["ResolutionX"].Value.ParseFloat();
+            ResolutionY = InputProperties["ResolutionY"].Value.ParseFloat();
+            ResolutionZ = InputProperties["ResolutionZ"].Value.ParseFloat();
             var list = new List<Rectangle>();
             int count = 6;
             // 获取区域均值
@@ -176,7 +176,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
                     list.Add(Rectangle.Round(setRectRoi.BoundingBox));
             }
         
-            int calculationType = ((Dictionary<string, PropertyValue>)InputProperties)["CalculationType"].Value.ParseInt();
+            int calculationType = InputProperties["CalculationType"].Value.ParseInt();
             // stds and levels are returned but not used here. means holds one raw height value per
             // rectangle in list.
             EVSArithmCaller.EVSArithm.Instance.getApproximateValue(Image3D.Z3DImage, list.ToArray(), out var means, out var stds,out var levels, 0, calculationType);

@@ -162,9 +162,9 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
              
             // Stored on the tool because the later GetHeight call depends on the same scaling that
             // was used for the fit.
-            ResolutionX = ((Dictionary<string, PropertyValue>)InputProperties)["ResolutionX"].Value.ParseFloat();
-            ResolutionY = ((Dictionary<string, PropertyValue>)InputProperties)["ResolutionY"].Value.ParseFloat();
-            ResolutionZ = ((Dictionary<string, PropertyValue>)InputProperties)["ResolutionZ"].Value.ParseFloat();
+            ResolutionX = InputProperties["ResolutionX"].Value.ParseFloat();
+            ResolutionY = InputProperties["ResolutionY"].Value.ParseFloat();
+            ResolutionZ = InputProperties["ResolutionZ"].Value.ParseFloat();
 
             var list = new List<Rectangle>();
             int count = 9;
@@ -177,7 +177,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
                     list.Add(Rectangle.Round(setRectRoi.BoundingBox));
             }
         
-            int calculationType = ((Dictionary<string, PropertyValue>)InputProperties)["CalculationType"].Value.ParseInt();
+            int calculationType = InputProperties["CalculationType"].Value.ParseInt();
             // Only means is used; it is aligned index-for-index with the rectangles passed in.
             EVSArithmCaller.EVSArithm.Instance.getApproximateValue(Image3D.Z3DImage, list.ToArray(), out var means, out var stds,out var levels, 0, calculationType);
             var ls = new List<double>();

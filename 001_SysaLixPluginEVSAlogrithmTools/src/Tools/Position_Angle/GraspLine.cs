@@ -139,7 +139,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle
 
             // The lookup throws if "ReverseNgResult" is absent, so this code must stay in
             // InputList.
-            var reverseNgResult = ((Dictionary<string, PropertyValue>)InputProperties)["ReverseNgResult"].Value.ParseBool();
+            var reverseNgResult = InputProperties["ReverseNgResult"].Value.ParseBool();
 
 
             //抓边
@@ -161,14 +161,14 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle
             // Outputs are written only on success. After a failed run they are not updated here.
             if (grasp.Success)
             {
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["MeanSquaredError"].Value = grasp.Data.Distance;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Angle"].Value = Math.Atan2(line[1].Y - line[0].Y, line[1].X - line[0].X) * 180 / Math.PI;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Point_1_X"].Value = line[0].X;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Point_1_Y"].Value = line[0].Y;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Point_2_X"].Value = line[1].X;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Point_2_Y"].Value = line[1].Y;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["PointNumber"].Value = allContours.Length;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["MaxDistance"].Value = allContours.Select(p => DistanceUtility.GetDistance4Point2Line(p, line[0], line[1])).DefaultIfEmpty(0).Max();
+                OutputProperties["MeanSquaredError"].Value = grasp.Data.Distance;
+                OutputProperties["Angle"].Value = Math.Atan2(line[1].Y - line[0].Y, line[1].X - line[0].X) * 180 / Math.PI;
+                OutputProperties["Point_1_X"].Value = line[0].X;
+                OutputProperties["Point_1_Y"].Value = line[0].Y;
+                OutputProperties["Point_2_X"].Value = line[1].X;
+                OutputProperties["Point_2_Y"].Value = line[1].Y;
+                OutputProperties["PointNumber"].Value = allContours.Length;
+                OutputProperties["MaxDistance"].Value = allContours.Select(p => DistanceUtility.GetDistance4Point2Line(p, line[0], line[1])).DefaultIfEmpty(0).Max();
 
                 _outputRoiDatas.Add(new RenderLine(line[0], line[1])
                 {

@@ -175,19 +175,19 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle
             var maxPoint = maxAndMinPoint[0].Point;
             var minPoint = maxAndMinPoint[1].Point;
 
-            ((Dictionary<string, OutputPropertyValue>)OutputProperties)["MiddlePoint_X"].Value = middlePoint.X;
-            ((Dictionary<string, OutputPropertyValue>)OutputProperties)["MiddlePoint_Y"].Value = middlePoint.Y;
-            ((Dictionary<string, OutputPropertyValue>)OutputProperties)["AveragePoint_X"].Value = averagePoint.X;
-            ((Dictionary<string, OutputPropertyValue>)OutputProperties)["AveragePoint_Y"].Value = averagePoint.Y;
-            ((Dictionary<string, OutputPropertyValue>)OutputProperties)["MaxPoint_X"].Value = maxPoint.X;
-            ((Dictionary<string, OutputPropertyValue>)OutputProperties)["MaxPoint_Y"].Value = maxPoint.Y;
-            ((Dictionary<string, OutputPropertyValue>)OutputProperties)["MinPoint_X"].Value = minPoint.X;
-            ((Dictionary<string, OutputPropertyValue>)OutputProperties)["MinPoint_Y"].Value = minPoint.Y;
+            OutputProperties["MiddlePoint_X"].Value = middlePoint.X;
+            OutputProperties["MiddlePoint_Y"].Value = middlePoint.Y;
+            OutputProperties["AveragePoint_X"].Value = averagePoint.X;
+            OutputProperties["AveragePoint_Y"].Value = averagePoint.Y;
+            OutputProperties["MaxPoint_X"].Value = maxPoint.X;
+            OutputProperties["MaxPoint_Y"].Value = maxPoint.Y;
+            OutputProperties["MinPoint_X"].Value = minPoint.X;
+            OutputProperties["MinPoint_Y"].Value = minPoint.Y;
 
             var targetPoint = middlePoint;
             // PointType_0 selects the reported point: 0 for average, 1 for farthest, 2 for
             // nearest, 3 for median. Any other value keeps the median set above.
-            var pointType = ((Dictionary<string, PropertyValue>)InputProperties)["PointType_0"].Value.ParseInt();
+            var pointType = InputProperties["PointType_0"].Value.ParseInt();
             switch (pointType)
             {
                 case 0:

@@ -302,15 +302,15 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Presence_Discrimination
                     // A descending sort puts the largest region at index 0 and the smallest last.
                     // With sizes {40, 300, 12}, Biggest is 300, Smallest is 12, and Area is 352.
                     areasBig = areasBig.OrderByDescending(x => x.size).ToArray();
-                    ((OutputPropertyValue)this.OutputProperties["Area"]).Value = areasBig.Sum(a => a.size);
-                    ((OutputPropertyValue)this.OutputProperties["Count"]).Value = areasBig.Length;
-                    ((OutputPropertyValue)this.OutputProperties["Size"]).Value = areasBig.Sum(a => a.size);
-                    ((OutputPropertyValue)this.OutputProperties["BiggestAreaSize"]).Value = areasBig[0].size;
-                    ((OutputPropertyValue)this.OutputProperties["BiggestAreaWidth"]).Value = areasBig[0].w;
-                    ((OutputPropertyValue)this.OutputProperties["BiggestAreaHeight"]).Value = areasBig[0].h;
-                    ((OutputPropertyValue)this.OutputProperties["SmallestAreaSize"]).Value = areasBig[areasBig.Length - 1].size;
-                    ((OutputPropertyValue)this.OutputProperties["SmallestAreaWidth"]).Value = areasBig[areasBig.Length - 1].w;
-                    ((OutputPropertyValue)this.OutputProperties["SmallestAreaHeight"]).Value = areasBig[areasBig.Length - 1].h;
+                    this.OutputProperties["Area"].Value = areasBig.Sum(a => a.size);
+                    this.OutputProperties["Count"].Value = areasBig.Length;
+                    this.OutputProperties["Size"].Value = areasBig.Sum(a => a.size);
+                    this.OutputProperties["BiggestAreaSize"].Value = areasBig[0].size;
+                    this.OutputProperties["BiggestAreaWidth"].Value = areasBig[0].w;
+                    this.OutputProperties["BiggestAreaHeight"].Value = areasBig[0].h;
+                    this.OutputProperties["SmallestAreaSize"].Value = areasBig[areasBig.Length - 1].size;
+                    this.OutputProperties["SmallestAreaWidth"].Value = areasBig[areasBig.Length - 1].w;
+                    this.OutputProperties["SmallestAreaHeight"].Value = areasBig[areasBig.Length - 1].h;
                     var roiData = autoRoiData.GetOutputRoiData();
                     // RenderRectangle is given the box centre. A region at x=10, y=20 with w=6,
                     // h=4 becomes centre (13, 22), using integer halves.

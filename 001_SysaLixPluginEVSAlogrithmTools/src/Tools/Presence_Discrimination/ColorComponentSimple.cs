@@ -102,9 +102,9 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Presence_Discrimination
                     Message = "获取图像RGB平均值失败：" + EVSArithm.LastError
                 };
             }
-            ((OutputPropertyValue)this.OutputProperties["R"]).Value = r;
-            ((OutputPropertyValue)this.OutputProperties["G"]).Value = g;
-            ((OutputPropertyValue)this.OutputProperties["B"]).Value = b;
+            this.OutputProperties["R"].Value = r;
+            this.OutputProperties["G"].Value = g;
+            this.OutputProperties["B"].Value = b;
 
             // If no tool is active, autoRoiData is null here.
             var roiData = (autoRoiData).GetOutputRoiData();

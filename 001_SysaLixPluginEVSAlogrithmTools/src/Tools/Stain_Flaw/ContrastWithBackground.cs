@@ -95,8 +95,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
             // Gray2BackContrast is handed this copy by ref, so subBitmap stays as the untouched
             // source.
             Bitmap dstBitmap = new Bitmap(subBitmap);                                   // 创建输入图像ROI区域图像副本
-            int backValueType = ((Dictionary<string, PropertyValue>)InputProperties)["BackValueType"].Value.ParseInt(0);
-            int backValue = ((Dictionary<string, PropertyValue>)InputProperties)["BackValue"].Value.ParseInt(0);
+            int backValueType = InputProperties["BackValueType"].Value.ParseInt(0);
+            int backValue = InputProperties["BackValue"].Value.ParseInt(0);
             // Type 0 replaces BackValue with the mean grey of the search polygon and type 1 with
             // its median, both leaving out the exclusion regions. Type 2 keeps the hand-set
             // BackValue. Any other value also falls through and keeps it.
@@ -113,8 +113,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
             // BrightDarkFlag is a bit mask: bit 0 checks bright flaws and bit 1 checks dark ones.
             // So 1 checks bright only, 2 checks dark only and 3 checks both. A value of 0 turns
             // both checks off.
-            bool chkBright = (((Dictionary<string, PropertyValue>)InputProperties)["BrightDarkFlag"].Value.ParseInt(0) & 0b_1) == 1;
-            bool chkDark = (((Dictionary<string, PropertyValue>)InputProperties)["BrightDarkFlag"].Value.ParseInt(0) & 0b_10) == 0b_10; //检测亮的区域或者检测暗的区域
+            bool chkBright = (InputProperties["BrightDarkFlag"].Value.ParseInt(0) & 0b_1) == 1;
+            bool chkDark = (InputProperties["BrightDarkFlag"].Value.ParseInt(0) & 0b_10) == 0b_10; //检测亮的区域或者检测暗的区域
             if (!EVSArithm.Instance.Gray2BackContrast(subBitmap, backValue, chkBright, chkDark, ref dstBitmap) || dstBitmap == null)
             {
                 subBitmap.Dispose();
@@ -148,8 +148,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                     };
                 }
             }
-            int brightnessDifference = ((Dictionary<string, PropertyValue>)InputProperties)["BrightnessDifference"].Value.ParseInt(0);
-            bool includeBoundaryArea = ((Dictionary<string, PropertyValue>)InputProperties)["IncludeBoundaryArea"].Value.ParseBool(false);
+            int brightnessDifference = InputProperties["BrightnessDifference"].Value.ParseInt(0);
+            bool includeBoundaryArea = InputProperties["IncludeBoundaryArea"].Value.ParseBool(false);
             int offsetX = (int)searchRegion.TopLeft.X;
             int offsetY = (int)searchRegion.TopLeft.Y;
             // getAreas works on dstBitmap, whose origin is the search region's top-left. The
@@ -167,9 +167,9 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
             // ones are then merged when their borders are closer than MinDistance. When
             // IncludeBoundaryArea is false, regions that touch the border are left out.
             bool ret = EVSArithm.Instance.getAreas(dstBitmap, brightnessDifference, true,
-                ((Dictionary<string, PropertyValue>)InputProperties)["MinSize"].Value.ParseInt(0),
-                ((Dictionary<string, PropertyValue>)InputProperties)["MaxSize"].Value.ParseInt(0),
-                ((Dictionary<string, PropertyValue>)InputProperties)["MinDistance"].Value.ParseInt(0),
+                InputProperties["MinSize"].Value.ParseInt(0),
+                InputProperties["MaxSize"].Value.ParseInt(0),
+                InputProperties["MinDistance"].Value.ParseInt(0),
                 out results, !includeBoundaryArea, detectionPointsList, exclusionArea.ToArray(), 9999, maskImage, 0);
             // The bitmaps are disposed before ret is checked, so they are released on both the
             // failure path and the success path. The earlier failure returns dispose them as
@@ -192,14 +192,14 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                 // After the descending sort, index 0 is the largest flaw and the last index is the
                 // smallest. The Biggest* and Smallest* outputs below rely on this order.
                 results = results.OrderByDescending(x => x.size).ToArray(); // 降序
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Count"].Value = results.Length;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Size"].Value = results.Sum(a => a.size);
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["BiggestAreaSize"].Value = results[0].size;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["BiggestAreaWidth"].Value = results[0].w;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["BiggestAreaHeight"].Value = results[0].h;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["SmallestAreaSize"].Value = results[results.Length - 1].size;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["SmallestAreaWidth"].Value = results[results.Length - 1].w;
-                ((Dictionary<string, OutputPropertyValue>)OutputProperties)["SmallestAreaHeight"].Value = results[results.Length - 1].h;
+                OutputProperties["Count"].Value = results.Length;
+                OutputProperties["Size"].Value = results.Sum(a => a.size);
+                OutputProperties["BiggestAreaSize"].Value = results[0].size;
+                OutputProperties["BiggestAreaWidth"].Value = results[0].w;
+                OutputProperties["BiggestAreaHeight"].Value = results[0].h;
+                OutputProperties["SmallestAreaSize"].Value = results[results.Length - 1].size;
+                OutputProperties["SmallestAreaWidth"].Value = results[results.Length - 1].w;
+                OutputProperties["SmallestAreaHeight"].Value = results[results.Length - 1].h;
                 // The search region is drawn first and the flaw rectangles are added after it.
                 var outputRoi = searchRegion.GetOutputRoiData();
                 _outputRoiDatas.Add(outputRoi);

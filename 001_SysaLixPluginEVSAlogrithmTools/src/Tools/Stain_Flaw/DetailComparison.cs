@@ -197,7 +197,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                 // restart).
                 if (editMode || _preprocessedReferenceImage == null)
                 {
-                    bool reload = ((Dictionary<string, PropertyValue>)InputProperties)["LoadTemplate"].Value.ParseBool();
+                    bool reload = InputProperties["LoadTemplate"].Value.ParseBool();
 
                     if (reload)
                     {
@@ -244,21 +244,21 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                     angleShift = angleShift + PositionCorrectionAlgorithmTool.PositionCorrectionInfo.Angle;
                 }
 
-                float minMatchRatio = ((Dictionary<string, PropertyValue>)InputProperties)["MinMatchRatio"].Value.ParseFloat();
+                float minMatchRatio = InputProperties["MinMatchRatio"].Value.ParseFloat();
 
-                int graySensitivity = ((Dictionary<string, PropertyValue>)InputProperties)["GraySensitivity"].Value.ParseInt();
+                int graySensitivity = InputProperties["GraySensitivity"].Value.ParseInt();
 
                 // The window radius is twice the minimum flaw length, for example a length of 3
                 // gives a radius of 6. The same radius is used for the drawn flaw circles.
-                int windowRadius = ((Dictionary<string, PropertyValue>)InputProperties)["MinFlawLength"].Value.ParseInt() * 2;
+                int windowRadius = InputProperties["MinFlawLength"].Value.ParseInt() * 2;
 
-                int tryRadiusHorizon = ((Dictionary<string, PropertyValue>)InputProperties)["TryRadiusHorizon"].Value.ParseInt();
+                int tryRadiusHorizon = InputProperties["TryRadiusHorizon"].Value.ParseInt();
 
-                int tryRadiusVertical = ((Dictionary<string, PropertyValue>)InputProperties)["TryRadiusVertical"].Value.ParseInt();
+                int tryRadiusVertical = InputProperties["TryRadiusVertical"].Value.ParseInt();
 
-                int accelerateDegree = ((Dictionary<string, PropertyValue>)InputProperties)["AccelerateDegree"].Value.ParseInt();
+                int accelerateDegree = InputProperties["AccelerateDegree"].Value.ParseInt();
 
-                bool inverseSensative = ((Dictionary<string, PropertyValue>)InputProperties)["InverseSensative"].Value.ParseBool();
+                bool inverseSensative = InputProperties["InverseSensative"].Value.ParseBool();
 
                 var ROI = new EVSArithm.ROI
                 {
@@ -310,10 +310,10 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                     // BiggestRatio and SmallestRatio can be read from the two ends.
                     detectData = detectData.OrderByDescending(x => x.match).ToArray();
 
-                    ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Count"].Value = detectData.Length;
-                    ((Dictionary<string, OutputPropertyValue>)OutputProperties)["BiggestRatio"].Value = detectData[0].match;
-                    ((Dictionary<string, OutputPropertyValue>)OutputProperties)["SmallestRatio"].Value = detectData[detectData.Length-1].match;
-                    ((Dictionary<string, OutputPropertyValue>)OutputProperties)["Flaws"].Value = string.Join(";", detectData.Select(x => string.Format("{0},{1},{2:F2}", x.x, x.y, x.match)).ToArray());
+                    OutputProperties["Count"].Value = detectData.Length;
+                    OutputProperties["BiggestRatio"].Value = detectData[0].match;
+                    OutputProperties["SmallestRatio"].Value = detectData[detectData.Length-1].match;
+                    OutputProperties["Flaws"].Value = string.Join(";", detectData.Select(x => string.Format("{0},{1},{2:F2}", x.x, x.y, x.match)).ToArray());
                     // Each flaw is drawn as a circle of window radius around its reported centre.
                     _outputRoiDatas.AddRange(detectData.Select(f => new RenderCircle(new PointF(f.x, f.y), windowRadius)));
                 }

@@ -144,11 +144,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
 
                 // The scan type value is 1 for dark to bright, -1 for bright to dark and 0 for no
                 // distinction, passed straight through to detectAreaWithBorder.
-                int scanType = ((Dictionary<string, PropertyValue>)InputProperties)["ScanType"].Value.ParseInt();
+                int scanType = InputProperties["ScanType"].Value.ParseInt();
 
 
-                int threshold = ((Dictionary<string, PropertyValue>)InputProperties)["Threshold"].Value.ParseInt();
-                int denoiseWidth = ((Dictionary<string, PropertyValue>)InputProperties)["DenoiseWidth"].Value.ParseInt();
+                int threshold = InputProperties["Threshold"].Value.ParseInt();
+                int denoiseWidth = InputProperties["DenoiseWidth"].Value.ParseInt();
 
                 // The region's rotation is ignored here. Only its axis-aligned rectangle, rounded
                 // to whole pixels, is searched.
@@ -173,9 +173,9 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                     int areawidth = (int)(xs.Max() - xs.Min());
                     int areaheight = (int)(ys.Max() - ys.Min());
 
-                    ((Dictionary<string, OutputPropertyValue>)OutputProperties)["AreaSize"].Value = area;
-                    ((Dictionary<string, OutputPropertyValue>)OutputProperties)["AreaWidth"].Value = areawidth;
-                    ((Dictionary<string, OutputPropertyValue>)OutputProperties)["AreaHeight"].Value = areaheight;
+                    OutputProperties["AreaSize"].Value = area;
+                    OutputProperties["AreaWidth"].Value = areawidth;
+                    OutputProperties["AreaHeight"].Value = areaheight;
 
                     _outputRoiDatas.AddRange(points.Select(x => new RenderPoint(x) { Radius = 2 }));
 
