@@ -181,11 +181,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.PositionCorrection
                 var templateRoi = CanvasTools[0].RoiData;
                 var maskRoi = CanvasTools[1].RoiData;
 
-                var algoType = (int)InputProperties["TemplateAlogrithmType"].Value.ParseInt(0);
+                var algoType = InputProperties["TemplateAlogrithmType"].Value.ParseInt(0);
                 // The input is stored as an offset, so 0 means no scaling and the effective
                 // divisor is at least 1. Example: AccelerateRatio 2 gives a divisor of 3, so a
                 // 900x600 image is searched at 300x200.
-                var accelerateRatio = (int)InputProperties["AccelerateRatio"].Value.ParseInt(0) + 1; //图像缩放速率
+                var accelerateRatio = InputProperties["AccelerateRatio"].Value.ParseInt(0) + 1; //图像缩放速率
                 //创建算法器
 
                 EVSArithmCaller.PositionCorrection.ArithmType type;
@@ -224,7 +224,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.PositionCorrection
                 }
 
                 //模板搜索
-                var minRatio = (float)InputProperties["MinProfileMatchRatio"].Value.ParseFloat(0.8f);
+                var minRatio = InputProperties["MinProfileMatchRatio"].Value.ParseFloat(0.8f);
                 float[] transformMatrix = new float[0];
                 // The search runs on the image shrunk by accelerateRatio, so the returned matrix
                 // is in scaled coordinates; minRatio is passed by ref and comes back holding the
@@ -331,8 +331,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.PositionCorrection
             var templatePoints = templateRoi.GetRoiPoints(true);  //规划在Roi内的点
             var ngPointsArray = CanvasTools.GetNgRoiPoints(); //规划在Roi外的点
 
-            var algoType = (int)InputProperties["TemplateAlogrithmType"].Value.ParseInt(0);
-            var boundaryConsistency = (int)InputProperties["BoundaryConsistency"].Value.ParseInt(0);
+            var algoType = InputProperties["TemplateAlogrithmType"].Value.ParseInt(0);
+            var boundaryConsistency = InputProperties["BoundaryConsistency"].Value.ParseInt(0);
             // Parsed as float here but as int in DoRun; both give the same divisor for the integer
             // values this input allows.
             var accelerateRatio = InputProperties["AccelerateRatio"].Value.ParseFloat(0) + 1; //图像缩放速率

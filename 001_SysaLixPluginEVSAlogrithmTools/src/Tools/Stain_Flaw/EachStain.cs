@@ -217,9 +217,9 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                 var typeDetectionBright = ((InputProperties["DetectionType"].Value).ParseInt() & 1) == 1;
                 var typeDetectionDark = ((InputProperties["DetectionType"].Value).ParseInt() & 2) == 2;
 
-                var minThickness = (int)(InputProperties["MinThickness"].Value).ParseInt();
-                var maxThickness = (int)(InputProperties["MaxThickness"].Value).ParseInt();
-                var contrast = (int)InputProperties["Contrast"].Value.ParseInt();
+                var minThickness = InputProperties["MinThickness"].Value.ParseInt();
+                var maxThickness = InputProperties["MaxThickness"].Value.ParseInt();
+                var contrast = InputProperties["Contrast"].Value.ParseInt();
                 // The acceleration level is read through GetAccelerateDegree, not straight from
                 // InputProperties, so that either property key is accepted.
                 var accelerateDegree = GetAccelerateDegree();
