@@ -64,14 +64,14 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Preprocessors
                     return new OperationResult<Bitmap> { Success = false, Message = "基准图像子图获取失败" };
                 }
    
-                int aver_subgraph = (int)PictureProcessArithm.getAverage(tempImage);
-                int aver_image = (int)PictureProcessArithm.getAverage(image);
+                int referenceMean = (int)PictureProcessArithm.getAverage(tempImage);
+                int imageMean = (int)PictureProcessArithm.getAverage(image);
 
                 // The offset is the reference mean minus the image mean. With means of 130 and
-                // 100, dg is +30 and the image becomes brighter.
-                int dg = aver_subgraph - aver_image;
+                // 100, grayOffset is +30 and the image becomes brighter.
+                int grayOffset = referenceMean - imageMean;
 
-                bool OK = PictureProcessArithm.AdjustGray(image,dg);
+                bool OK = PictureProcessArithm.AdjustGray(image,grayOffset);
 
                 return new OperationResult<Bitmap>
                 {

@@ -731,10 +731,10 @@ namespace SysaLix.EasyVisionSystem
                 {
                     PreprocessorInfo preprocessor = new PreprocessorInfo(item.Code, item.Name, item.Description);
 
-                    var view = PluginManager.Instance.GetFactory<IAlgorithmControllerFactory>();
+                    var factory = PluginManager.Instance.GetFactory<IAlgorithmControllerFactory>();
                     // The factory creates a new step for the tool Code. This is the step that is
                     // added, not the grid row.
-                    IPreprocessor newPreprocessor = view.GetPreprocessor(preprocessor.Code);
+                    IPreprocessor newPreprocessor = factory.GetPreprocessor(preprocessor.Code);
                     addPreprocessors.Add(newPreprocessor);
                 }
             }

@@ -61,12 +61,12 @@ namespace SysaLix.EVSLib.Output
 
                 // With no level property the string is empty, GetIOPort returns -1, and -1 is what
                 // gets signalled.
-                var myEVSProMathLua = ansProperty?.Value?.ToString() ?? string.Empty;
+                var levelString = ansProperty?.Value?.ToString() ?? string.Empty;
 
-                var pt = ioSetting.GetIOPort(myEVSProMathLua);
+                var port = ioSetting.GetIOPort(levelString);
 
-                LoggerHelper.Debug($"Sequence:{e.Sequence} T{e.AlgorithmTool.Id} {ansProperty?.Property.Code}={myEVSProMathLua}，准备IO输出到通道{pt}");
-                if (IOMonitorMgr.SignalOutput(pt))
+                LoggerHelper.Debug($"Sequence:{e.Sequence} T{e.AlgorithmTool.Id} {ansProperty?.Property.Code}={levelString}，准备IO输出到通道{port}");
+                if (IOMonitorMgr.SignalOutput(port))
                 {
                     LoggerHelper.Debug($"Sequence:{e.Sequence} T{e.AlgorithmTool.Id} IO输出完成");
                 }
@@ -116,21 +116,21 @@ namespace SysaLix.EVSLib.Output
 
                 if (ansProperty?.Value != null)
                 {
-                    var myEVSProMathLua = ansProperty.Value.ToString();
-                    var pt = setting.GetIOPort(myEVSProMathLua);
-                    LoggerHelper.Debug($"{Sequence} T{algorithmTool.Id} 计算工具，输出算法等级:{ansProperty.Property.Code}={myEVSProMathLua},吹气IO:{pt}");
+                    var levelString = ansProperty.Value.ToString();
+                    var port = setting.GetIOPort(levelString);
+                    LoggerHelper.Debug($"{Sequence} T{algorithmTool.Id} 计算工具，输出算法等级:{ansProperty.Property.Code}={levelString},吹气IO:{port}");
                     // A level with no port configured (-1 or 0) blows nothing.
-                    if (pt > 0) io.TriggerBlow((ushort)pt);
+                    if (port > 0) io.TriggerBlow((ushort)port);
 
                 }
             }
             else
             {
                 // Plain tools have no level, so only the first OK or NG level is ever blown.
-                var _left = algorithmTool.IsNg ? "NG1" : "OK1";
-                var pt = setting.GetIOPort(_left);
-                LoggerHelper.Debug($"{Sequence}  T{algorithmTool.Id} 算法工具，输出算法等级:{_left},吹气IO:{pt}");
-                if (pt > 0) io.TriggerBlow((ushort)pt);
+                var levelString = algorithmTool.IsNg ? "NG1" : "OK1";
+                var port = setting.GetIOPort(levelString);
+                LoggerHelper.Debug($"{Sequence}  T{algorithmTool.Id} 算法工具，输出算法等级:{levelString},吹气IO:{port}");
+                if (port > 0) io.TriggerBlow((ushort)port);
 
             }
 

@@ -198,10 +198,10 @@ namespace SysaLix.EVSLib.Output
                             // The raw file name puts "-Raw" before the last dot, e.g. "a/b.jpg"
                             // becomes "a/b-Raw.jpg". A name with no dot gives -1 here and
                             // Substring throws, which the outer catch logs.
-                            var ext = item.FileName.LastIndexOf(".");
-                            var filea = item.FileName.Substring(0, ext);
-                            var filecon = item.FileName.Substring(ext);
-                            var rawName = filea + "-Raw" + filecon;
+                            var dotIndex = item.FileName.LastIndexOf(".");
+                            var nameWithoutExtension = item.FileName.Substring(0, dotIndex);
+                            var extension = item.FileName.Substring(dotIndex);
+                            var rawName = nameWithoutExtension + "-Raw" + extension;
                             await SaveImageAsync(rawBitmap, rawName, item.SaveFormat, item.Quality);
                             rawBitmap.Dispose();
                         }

@@ -12,7 +12,7 @@ namespace SysaLix.EVSLib.ScriptLua
         /// <summary>
         /// Built once with language 0; any other language value would leave the map empty.
         /// </summary>
-        static LuaDescriber s_pcThisChs = new LuaDescriber(0);
+        static LuaDescriber s_chineseInstance = new LuaDescriber(0);
         Dictionary<string, List<string>> MapItemsChs = new Dictionary<string, List<string>>();
 
         private LuaDescriber(int nLan)
@@ -160,7 +160,7 @@ namespace SysaLix.EVSLib.ScriptLua
         {
             get
             {
-                return s_pcThisChs;
+                return s_chineseInstance;
             }
         }
     }

@@ -138,25 +138,25 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
         {
             #region 圆1
 
-            var realCircleIndex = 0;
+            var rCircleIndex = 0;
             var rCenter = new PointF();
             var rRadius = 0f;
             var rPoints = new PointF[0];
             //读取
-            var realCircle4R = GraspCircle(Image, realCircleIndex);
+            var rCircle = GraspCircle(Image, rCircleIndex);
             // A failed grasp ends the run before any output or drawing for this circle is set, and
             // the second circle is never grasped.
-            if (!realCircle4R.Success)
+            if (!rCircle.Success)
             {
                 return new OperationResult
                 {
                     Success = false,
-                    Message = realCircle4R.Message
+                    Message = rCircle.Message
                 };
             }
-            rCenter = realCircle4R.Data.Center;
-            rRadius = realCircle4R.Data.Radius;
-            rPoints = realCircle4R.Data.Points;
+            rCenter = rCircle.Data.Center;
+            rRadius = rCircle.Data.Radius;
+            rPoints = rCircle.Data.Points;
             OutputProperties["Radius"].Value = rRadius;
             OutputProperties["CenterX"].Value = rCenter.X;
             OutputProperties["CenterY"].Value = rCenter.Y;
@@ -176,8 +176,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
             var sCenter = new PointF();
             var sRadius = 0f;
             var sPoints = new PointF[0];
-            var sircleIndex = 1;
-            var sCircle = GraspCircle(Image, sircleIndex);
+            var sCircleIndex = 1;
+            var sCircle = GraspCircle(Image, sCircleIndex);
             // If this fails, circle 1's outputs and drawings are already set but Distance is not
             // written.
             if (!sCircle.Success)

@@ -95,16 +95,16 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
             // 定义两个点的坐标
             PointF point1;
             PointF point2;
-            // lthing1 holds each edge's two-point line in grasp order; lthing2 only collects the
+            // q1EdgeLines holds each edge's two-point line in grasp order; q1EdgePoints only collects the
             // fitted points and is not read afterwards.
-            List<PointF[]> lthing1 = new List<PointF[]>();
-            List<PointF[]> lthing2 = new List<PointF[]>();
+            List<PointF[]> q1EdgeLines = new List<PointF[]>();
+            List<PointF[]> q1EdgePoints = new List<PointF[]>();
             #region 交合点1
-            PointF thing11 = new PointF();
-            PointF thing12 = new PointF();
-            PointF thing13 = new PointF();
-            PointF thing14 = new PointF();
-            PointF thing15 = new PointF();
+            PointF q1Corner1 = new PointF();
+            PointF q1Corner2 = new PointF();
+            PointF q1Corner3 = new PointF();
+            PointF q1Corner4 = new PointF();
+            PointF q1Center = new PointF();
             // The edges must be grasped in order around the quadrangle, because the corners below
             // are taken from neighbouring pairs (0-1, 1-2, 2-3, 3-0). Out-of-order edges would
             // pair opposite sides, which may be parallel or cross far outside the shape.
@@ -130,44 +130,44 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
                 lineResult = graspResult.Data.Line;
                 pointsResult = graspResult.Data.Points;
 
-                lthing1.Add(lineResult);
-                lthing2.Add(pointsResult);
+                q1EdgeLines.Add(lineResult);
+                q1EdgePoints.Add(pointsResult);
             }
-            // Corners are the crossings of neighbouring edges: thing11 = edges 0∩1, thing12 = 1∩2,
-            // thing13 = 2∩3, thing14 = 3∩0. Each result goes through ref into a point that starts
+            // Corners are the crossings of neighbouring edges: q1Corner1 = edges 0∩1, q1Corner2 = 1∩2,
+            // q1Corner3 = 2∩3, q1Corner4 = 3∩0. Each result goes through ref into a point that starts
             // at (0,0), so if no crossing is found the corner may stay at the origin.
-            PointUtility.GetIntersection4Lines(lthing1[0][0], lthing1[0][1], lthing1[1][0], lthing1[1][1], ref thing11);
-            PointUtility.GetIntersection4Lines(lthing1[1][0], lthing1[1][1], lthing1[2][0], lthing1[2][1], ref thing12);
-            PointUtility.GetIntersection4Lines(lthing1[2][0], lthing1[2][1], lthing1[3][0], lthing1[3][1], ref thing13);
-            PointUtility.GetIntersection4Lines(lthing1[3][0], lthing1[3][1], lthing1[0][0], lthing1[0][1], ref thing14);
-            // The centre is where the diagonals thing11–thing13 and thing12–thing14 cross. For a
+            PointUtility.GetIntersection4Lines(q1EdgeLines[0][0], q1EdgeLines[0][1], q1EdgeLines[1][0], q1EdgeLines[1][1], ref q1Corner1);
+            PointUtility.GetIntersection4Lines(q1EdgeLines[1][0], q1EdgeLines[1][1], q1EdgeLines[2][0], q1EdgeLines[2][1], ref q1Corner2);
+            PointUtility.GetIntersection4Lines(q1EdgeLines[2][0], q1EdgeLines[2][1], q1EdgeLines[3][0], q1EdgeLines[3][1], ref q1Corner3);
+            PointUtility.GetIntersection4Lines(q1EdgeLines[3][0], q1EdgeLines[3][1], q1EdgeLines[0][0], q1EdgeLines[0][1], ref q1Corner4);
+            // The centre is where the diagonals q1Corner1–q1Corner3 and q1Corner2–q1Corner4 cross. For a
             // square with corners (0,0), (10,0), (10,10), (0,10) this gives (5,5). For a
             // parallelogram it is the midpoint of both diagonals, but for a general quadrangle it
             // is not the average of the four corners.
-            PointUtility.GetIntersection4Lines(thing11, thing13, thing12, thing14, ref thing15);
-            OutputProperties["Intersection1_X"].Value = thing15.X;
-            OutputProperties["Intersection1_Y"].Value = thing15.Y;
-            point1 = thing15;
-            _outputRoiDatas.Add(new RenderPoint(thing11));
-            _outputRoiDatas.Add(new RenderPoint(thing12));
-            _outputRoiDatas.Add(new RenderPoint(thing13));
-            _outputRoiDatas.Add(new RenderPoint(thing14));
-            _outputRoiDatas.Add(new RenderLine(thing11, thing12) { StrokeWidth = 2 });
-            _outputRoiDatas.Add(new RenderLine(thing12, thing13) { StrokeWidth = 2 });
-            _outputRoiDatas.Add(new RenderLine(thing13, thing14) { StrokeWidth = 2 });
-            _outputRoiDatas.Add(new RenderLine(thing14, thing11) { StrokeWidth = 2 });
-            _outputRoiDatas.Add(new RenderPoint(thing15));
-            _outputRoiDatas.Add(new RenderLine(thing11, thing13) { StrokeWidth = 2 });
-            _outputRoiDatas.Add(new RenderLine(thing12, thing14) { StrokeWidth = 2 });
+            PointUtility.GetIntersection4Lines(q1Corner1, q1Corner3, q1Corner2, q1Corner4, ref q1Center);
+            OutputProperties["Intersection1_X"].Value = q1Center.X;
+            OutputProperties["Intersection1_Y"].Value = q1Center.Y;
+            point1 = q1Center;
+            _outputRoiDatas.Add(new RenderPoint(q1Corner1));
+            _outputRoiDatas.Add(new RenderPoint(q1Corner2));
+            _outputRoiDatas.Add(new RenderPoint(q1Corner3));
+            _outputRoiDatas.Add(new RenderPoint(q1Corner4));
+            _outputRoiDatas.Add(new RenderLine(q1Corner1, q1Corner2) { StrokeWidth = 2 });
+            _outputRoiDatas.Add(new RenderLine(q1Corner2, q1Corner3) { StrokeWidth = 2 });
+            _outputRoiDatas.Add(new RenderLine(q1Corner3, q1Corner4) { StrokeWidth = 2 });
+            _outputRoiDatas.Add(new RenderLine(q1Corner4, q1Corner1) { StrokeWidth = 2 });
+            _outputRoiDatas.Add(new RenderPoint(q1Center));
+            _outputRoiDatas.Add(new RenderLine(q1Corner1, q1Corner3) { StrokeWidth = 2 });
+            _outputRoiDatas.Add(new RenderLine(q1Corner2, q1Corner4) { StrokeWidth = 2 });
             #endregion
             #region 交合点2
-            List<PointF[]> lthingx1 = new List<PointF[]>();
-            List<PointF[]> lthingx2 = new List<PointF[]>();
-            PointF thingx11 = new PointF();
-            PointF thingx12 = new PointF();
-            PointF thingx13 = new PointF();
-            PointF thingx14 = new PointF();
-            PointF thingx15 = new PointF();
+            List<PointF[]> q2EdgeLines = new List<PointF[]>();
+            List<PointF[]> q2EdgePoints = new List<PointF[]>();
+            PointF q2Corner1 = new PointF();
+            PointF q2Corner2 = new PointF();
+            PointF q2Corner3 = new PointF();
+            PointF q2Corner4 = new PointF();
+            PointF q2Center = new PointF();
 
             // Same procedure as for the first quadrangle, using grasp regions 4 to 7.
             for (int i = 0; i < 4; i++)
@@ -188,28 +188,28 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
                 lineResult = graspResult.Data.Line;
                 pointsResult = graspResult.Data.Points;
 
-                lthingx1.Add(lineResult);
-                lthingx2.Add(pointsResult);
+                q2EdgeLines.Add(lineResult);
+                q2EdgePoints.Add(pointsResult);
             }
-            PointUtility.GetIntersection4Lines(lthingx1[0][0], lthingx1[0][1], lthingx1[1][0], lthingx1[1][1], ref thingx11);
-            PointUtility.GetIntersection4Lines(lthingx1[1][0], lthingx1[1][1], lthingx1[2][0], lthingx1[2][1], ref thingx12);
-            PointUtility.GetIntersection4Lines(lthingx1[2][0], lthingx1[2][1], lthingx1[3][0], lthingx1[3][1], ref thingx13);
-            PointUtility.GetIntersection4Lines(lthingx1[3][0], lthingx1[3][1], lthingx1[0][0], lthingx1[0][1], ref thingx14);
-            PointUtility.GetIntersection4Lines(thingx11, thingx13, thingx12, thingx14, ref thingx15);
-            OutputProperties["Intersection2_X"].Value = thingx15.X;
-            OutputProperties["Intersection2_Y"].Value = thingx15.Y;
-            point2= thingx15;
-            _outputRoiDatas.Add(new RenderPoint(thingx11));
-            _outputRoiDatas.Add(new RenderPoint(thingx12));
-            _outputRoiDatas.Add(new RenderPoint(thingx13));
-            _outputRoiDatas.Add(new RenderPoint(thingx14));
-            _outputRoiDatas.Add(new RenderLine(thingx11, thingx12) { StrokeWidth = 2 });
-            _outputRoiDatas.Add(new RenderLine(thingx12, thingx13) { StrokeWidth = 2 });
-            _outputRoiDatas.Add(new RenderLine(thingx13, thingx14) { StrokeWidth = 2 });
-            _outputRoiDatas.Add(new RenderLine(thingx14, thingx11) { StrokeWidth = 2 });
-            _outputRoiDatas.Add(new RenderPoint(thingx15));
-            _outputRoiDatas.Add(new RenderLine(thingx11, thingx13) { StrokeWidth = 2 });
-            _outputRoiDatas.Add(new RenderLine(thingx12, thingx14) { StrokeWidth = 2 });
+            PointUtility.GetIntersection4Lines(q2EdgeLines[0][0], q2EdgeLines[0][1], q2EdgeLines[1][0], q2EdgeLines[1][1], ref q2Corner1);
+            PointUtility.GetIntersection4Lines(q2EdgeLines[1][0], q2EdgeLines[1][1], q2EdgeLines[2][0], q2EdgeLines[2][1], ref q2Corner2);
+            PointUtility.GetIntersection4Lines(q2EdgeLines[2][0], q2EdgeLines[2][1], q2EdgeLines[3][0], q2EdgeLines[3][1], ref q2Corner3);
+            PointUtility.GetIntersection4Lines(q2EdgeLines[3][0], q2EdgeLines[3][1], q2EdgeLines[0][0], q2EdgeLines[0][1], ref q2Corner4);
+            PointUtility.GetIntersection4Lines(q2Corner1, q2Corner3, q2Corner2, q2Corner4, ref q2Center);
+            OutputProperties["Intersection2_X"].Value = q2Center.X;
+            OutputProperties["Intersection2_Y"].Value = q2Center.Y;
+            point2= q2Center;
+            _outputRoiDatas.Add(new RenderPoint(q2Corner1));
+            _outputRoiDatas.Add(new RenderPoint(q2Corner2));
+            _outputRoiDatas.Add(new RenderPoint(q2Corner3));
+            _outputRoiDatas.Add(new RenderPoint(q2Corner4));
+            _outputRoiDatas.Add(new RenderLine(q2Corner1, q2Corner2) { StrokeWidth = 2 });
+            _outputRoiDatas.Add(new RenderLine(q2Corner2, q2Corner3) { StrokeWidth = 2 });
+            _outputRoiDatas.Add(new RenderLine(q2Corner3, q2Corner4) { StrokeWidth = 2 });
+            _outputRoiDatas.Add(new RenderLine(q2Corner4, q2Corner1) { StrokeWidth = 2 });
+            _outputRoiDatas.Add(new RenderPoint(q2Center));
+            _outputRoiDatas.Add(new RenderLine(q2Corner1, q2Corner3) { StrokeWidth = 2 });
+            _outputRoiDatas.Add(new RenderLine(q2Corner2, q2Corner4) { StrokeWidth = 2 });
             #endregion
             // The distances are in the image coordinates of the two centres. With centres (5,5)
             // and (35,45): horizontal 30, vertical 40, straight 50. The horizontal and vertical

@@ -181,13 +181,13 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle
                 // The characteristic points come back relative to the template bitmap's top-left
                 // corner. They are shifted to the template centre, rotated by the match angle and
                 // then moved onto the found centre.
-                foreach (var barchor in EVSArithmCallerUtility.PositionCorrectMatchGetCharactors(index.ToString(), TemplateID))
+                foreach (var featurePoint in EVSArithmCallerUtility.PositionCorrectMatchGetCharactors(index.ToString(), TemplateID))
                 {
-                    float x = barchor.X - algrogmRoiData.Width / 2f;
-                    float y = barchor.Y - algrogmRoiData.Height / 2f;
+                    float x = featurePoint.X - algrogmRoiData.Width / 2f;
+                    float y = featurePoint.Y - algrogmRoiData.Height / 2f;
                     VectorUtility.RotateVector(ref x, ref y, matchInfo.Angle);
-                    var matchAnchorPoints = new RenderPoint() { Location = new PointF(x + centerPoint.CenterX, y + centerPoint.CenterY), Radius = 3 };
-                    OutputRoiData.Add(matchAnchorPoints);//添加模板的特征点
+                    var matchAnchorPoint = new RenderPoint() { Location = new PointF(x + centerPoint.CenterX, y + centerPoint.CenterY), Radius = 3 };
+                    OutputRoiData.Add(matchAnchorPoint);//添加模板的特征点
                 }
             }
             return new OperationResult() { Success = true, Code = "0", Message = "SUCCESS" };

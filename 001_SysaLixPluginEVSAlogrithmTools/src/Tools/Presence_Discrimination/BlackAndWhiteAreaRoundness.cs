@@ -114,7 +114,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Presence_Discrimination
                     //获取自动计算的ROI
                     IRoiData roiData = CanvasTools.FirstOrDefault((x) => x.IsActived)?.AutoRoiData;
                     Point[] roi = roiData.GetRoiPoints();//获取有效区域
-                    Point[][] nguis = base.CanvasTools.GetNgRoiPoints();//获取屏蔽区域
+                    Point[][] ngRoiPoints = base.CanvasTools.GetNgRoiPoints();//获取屏蔽区域
 
                     // The valid range is 0 to 50. Regions whose boundaries are closer than this
                     // value are merged into one, and 0 is the default.
@@ -126,7 +126,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Presence_Discrimination
                     //调用黑白获取区域接口
 
                     isSuccess = EVSArithmCaller.EVSArithm.Instance.getAreaRoundness(Image, ref AreaOut, InputProperties["MinSize"].Value.ParseInt(),
-                        InputProperties["MaxSize"].Value.ParseInt(), iMinDistance, iSmooth, IncludeBoundaryArea, InputProperties["DetectType"].Value.ParseInt()==1, roi, nguis);
+                        InputProperties["MaxSize"].Value.ParseInt(), iMinDistance, iSmooth, IncludeBoundaryArea, InputProperties["DetectType"].Value.ParseInt()==1, roi, ngRoiPoints);
                     if (!isSuccess)
                     {
                         return new OperationResult { Success = false, Message = EVSArithmCaller.EVSArithm.LastError };

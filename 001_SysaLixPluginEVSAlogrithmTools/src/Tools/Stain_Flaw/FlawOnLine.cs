@@ -260,12 +260,12 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                 flawInfo = flawInfo.OrderByDescending(x => x.size).ToArray();
                 var sb = new StringBuilder();
 
-                foreach (var odf in flawInfo)
+                foreach (var flaw in flawInfo)
                 {
                     // Each record has the form x,y,width,height,size, and records are separated by
                     // ";". For example, two flaws give "10,20,5,3,12;40,8,2,2,4".
                     sb.Append(
-                        $"{odf.x}{elSeparator}{odf.y}{elSeparator}{odf.width}{elSeparator}{odf.height}{elSeparator}{odf.size}" +
+                        $"{flaw.x}{elSeparator}{flaw.y}{elSeparator}{flaw.width}{elSeparator}{flaw.height}{elSeparator}{flaw.size}" +
                         $"{grSeparator}");
                 }
 

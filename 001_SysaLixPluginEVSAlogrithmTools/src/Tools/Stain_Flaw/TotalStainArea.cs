@@ -107,8 +107,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                 bool scanY = (InputProperties["ScanDirection"].Value.ParseInt() & 2) == 2;
                 // DetectionType uses the same bit layout. 1 selects bright detail, 2 dark detail,
                 // and 3 enables both flags together.
-                bool detection1 = (InputProperties["DetectionType"].Value.ParseInt() & 1) == 1;
-                bool detection2 = (InputProperties["DetectionType"].Value.ParseInt() & 2) == 2;
+                bool detectBright = (InputProperties["DetectionType"].Value.ParseInt() & 1) == 1;
+                bool detectDark = (InputProperties["DetectionType"].Value.ParseInt() & 2) == 2;
                 // The threshold result is an 8-bit indexed image of the same size as the crop. It
                 // is passed by ref, so the call may replace it, which is why null is checked
                 // afterwards.
@@ -118,7 +118,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                 int minThickness = InputProperties["MinThickness"].Value.ParseInt();
                 int accelerateDegree = GetAccelerateDegree();
                 //阈值处理
-                if (!EVSArithmCaller.EVSArithm.Instance.detectFlawWithContrast(srcSub, ref subImage, maxThickness, contrast, minThickness, detection1, detection2, scanX, scanY, accelerateDegree, mask) || subImage == null)
+                if (!EVSArithmCaller.EVSArithm.Instance.detectFlawWithContrast(srcSub, ref subImage, maxThickness, contrast, minThickness, detectBright, detectDark, scanX, scanY, accelerateDegree, mask) || subImage == null)
                 {
                     // The failure text comes from the shared LastError of the algorithm library,
                     // which holds the message from its most recent failed call.

@@ -50,8 +50,8 @@ public class DistanceMarker : IPaint, IDisposable
             return;
         }
 
-        // aa is the rotation in degrees used only by the X direction.
-        var startPoint = StartPointFunc(); var aa = 0f;
+        // rotationAngle is the rotation in degrees used only by the X direction.
+        var startPoint = StartPointFunc(); var rotationAngle = 0f;
         var endPoint = EndPointFunc();
 
         switch (Direction)
@@ -59,18 +59,18 @@ public class DistanceMarker : IPaint, IDisposable
             case DirectionType.X:
                 
                 // X mode takes the horizontal span at the start point's Y, shifts it by
-                // MarkerOffset, then rotates it by aa about its midpoint.
+                // MarkerOffset, then rotates it by rotationAngle about its midpoint.
                 var start = GdiDrawingHelper.OffsetPoint(startPoint, MarkerOffset);
                 var end = GdiDrawingHelper.OffsetPoint(new PointF(endPoint.X, startPoint.Y), MarkerOffset);
                 var center =  GeometryHelper.GetCenter(start, end);
                 var vectorStart = new PointF(start.X - center.X, start.Y - center.Y);
                 var vectorEnd = new PointF(end.X - center.X, end.Y - center.Y);
-                var rotationVector = GeometryHelper.RotateVector(vectorStart, aa);  
-                var rotationVector1 = GeometryHelper.RotateVector(vectorEnd, aa);
-                var startt = new PointF(rotationVector.X + center.X, rotationVector.Y + center.Y);
-                var endd = new PointF(rotationVector1.X + center.X, rotationVector1.Y + center.Y);
-                LineShape.StartPoint = startt;
-                LineShape.EndPoint = endd;
+                var rotationVector = GeometryHelper.RotateVector(vectorStart, rotationAngle);  
+                var rotationVector1 = GeometryHelper.RotateVector(vectorEnd, rotationAngle);
+                var rotatedStart = new PointF(rotationVector.X + center.X, rotationVector.Y + center.Y);
+                var rotatedEnd = new PointF(rotationVector1.X + center.X, rotationVector1.Y + center.Y);
+                LineShape.StartPoint = rotatedStart;
+                LineShape.EndPoint = rotatedEnd;
                 break;
             case DirectionType.Y:
                 LineShape.StartPoint = GdiDrawingHelper.OffsetPoint(startPoint, MarkerOffset);
