@@ -215,8 +215,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
             // DetectType is treated as a bit mask: bit 1 means light and bit 2 means dark, so the
             // value 3 sets both. An unparsable value falls back to 0, which turns off both kinds
             // of detection.
-            var lighter = (InputProperties["DetectType"].Value.ParseInt(0) & 1) == 1;
-            var darker = (InputProperties["DetectType"].Value.ParseInt(0) & 2) == 2;
+            var lighter = (InputProperties["DetectType"].Value.ParseInt(0) & (int)FlatBorderDetectType.BRIGHT_MASK) == (int)FlatBorderDetectType.BRIGHT_MASK;
+            var darker = (InputProperties["DetectType"].Value.ParseInt(0) & (int)FlatBorderDetectType.DARK_MASK) == (int)FlatBorderDetectType.DARK_MASK;
             var direction = true;
             var reverse = true;
             var minThickness = InputProperties["MinThickness"].Value.ParseInt(0);

@@ -200,10 +200,10 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
 
 			// DetectType and FlawPosition are bit flags: 1 is bright or inner, 2 is dark or outer,
 			// 3 sets both. A value of 0 turns both off.
-			bool isTestBright = (InputProperties["DetectType"].Value.ParseInt() & 0b01) == 0b01;
-			bool isTestDark = (InputProperties["DetectType"].Value.ParseInt() & 0b10) == 0b10;
-			bool isInner = (InputProperties["FlawPosition"].Value.ParseInt() & 0b01) == 0b01;
-			bool isOuter = (InputProperties["FlawPosition"].Value.ParseInt() & 0b10) == 0b10;
+			bool isTestBright = (InputProperties["DetectType"].Value.ParseInt() & (int)FlatBorderDetectType.BRIGHT_MASK) == (int)FlatBorderDetectType.BRIGHT_MASK;
+			bool isTestDark = (InputProperties["DetectType"].Value.ParseInt() & (int)FlatBorderDetectType.DARK_MASK) == (int)FlatBorderDetectType.DARK_MASK;
+			bool isInner = (InputProperties["FlawPosition"].Value.ParseInt() & (int)FlatBorderDetectPosition.Internal) == (int)FlatBorderDetectPosition.Internal;
+			bool isOuter = (InputProperties["FlawPosition"].Value.ParseInt() & (int)FlatBorderDetectPosition.External) == (int)FlatBorderDetectPosition.External;
 
 			string SplitBtFlaw = ",";
 			string SplitFlaws = ";";

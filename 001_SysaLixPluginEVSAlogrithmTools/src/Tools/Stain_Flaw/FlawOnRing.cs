@@ -262,8 +262,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                 var flawContrast = InputProperties["FlawConstrast"].Value.ParseInt(0);
                 // DetectType is a bit set: bit 0 asks for bright flaws and bit 1 for dark ones, so
                 // 0b11 (3) turns both flags on and 0b01 turns on only the bright check.
-                var checkBright = (InputProperties["DetectType"].Value.ParseInt(0) & 0b1) == 1;
-                var checkDarker = (InputProperties["DetectType"].Value.ParseInt(0) & 0b10) == 0b10;
+                var checkBright = (InputProperties["DetectType"].Value.ParseInt(0) & (int)FlatBorderDetectType.BRIGHT_MASK) == (int)FlatBorderDetectType.BRIGHT_MASK;
+                var checkDarker = (InputProperties["DetectType"].Value.ParseInt(0) & (int)FlatBorderDetectType.DARK_MASK) == (int)FlatBorderDetectType.DARK_MASK;
                 // The entered width is scaled by 2.5 and truncated before it goes to the detector,
                 // so the default 20 becomes 50 and 3 becomes 7.
                 var scanWidth = (int) (InputProperties["ScanWidth"].Value.ParseInt(0) * 2.5);
