@@ -111,11 +111,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools
                 OutputProperties["BackgroundGray"].Value = bgAverage;
                 // Both regions are added to the render output, workpiece first, only after both
                 // measurements have succeeded.
-                var render = workpieceRoi.GetOutputRoiData();
-                _outputRoiDatas.Add(render);
-
-                var render2 = backgroundRoi.GetOutputRoiData();
-                _outputRoiDatas.Add(render2);
+                _outputRoiDatas.Add(workpieceRoi.GetOutputRoiData());
+                _outputRoiDatas.Add(backgroundRoi.GetOutputRoiData());
 
                 return new OperationResult
                 {

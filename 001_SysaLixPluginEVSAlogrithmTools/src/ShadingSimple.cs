@@ -107,11 +107,8 @@ namespace SysaLix.Plugin.EVSAlogrithmTools
 
                 // The regions are rendered only after both averages succeed, with the workpiece
                 // added before the background.
-                var render = workpieceRoi.GetOutputRoiData();
-                _outputRoiDatas.Add(render);
-
-                var render2 = backgroundRoi.GetOutputRoiData();
-                _outputRoiDatas.Add(render2);
+                _outputRoiDatas.Add(workpieceRoi.GetOutputRoiData());
+                _outputRoiDatas.Add(backgroundRoi.GetOutputRoiData());
 
                 return new OperationResult
                 {

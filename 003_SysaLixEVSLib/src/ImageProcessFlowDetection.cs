@@ -1361,8 +1361,7 @@ namespace SysaLix.EVSLib
         {
             // The result is in whole milliseconds measured from StartWatch. Run resets the start
             // time, but the other entry points reuse the last start.
-            var calculateDurationMs = (int)(DateTime.Now - _datetimeBegin).TotalMilliseconds;
-            TimeElapsed = calculateDurationMs;
+            TimeElapsed = (int)(DateTime.Now - _datetimeBegin).TotalMilliseconds;
         }
 
         public void Reset()

@@ -26,8 +26,7 @@ namespace SysaLix.EVSLib
         /// </summary>
         public static ROIUIInfo GetDrawRoiInfo(Bitmap drawBitmap)
         {
-            var valid = drawBitmap.IsValidImage();
-            if (!valid)
+            if (!drawBitmap.IsValidImage())
             {
                 return roiuiInfo;
             }

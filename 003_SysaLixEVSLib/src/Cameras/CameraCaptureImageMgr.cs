@@ -908,8 +908,7 @@ namespace SysaLix.EVSLib.Cameras
                         }
                         else if(fetchImageResult.Data.Tag is DateTime)//VimbaX相机带硬件时间戳(仅拍照前3min资精确)、默认转到当日00:00
                         {
-                            var dt = (DateTime)fetchImageResult.Data.Tag;
-                            retCapturedImage.Data.CapturedTime = dt;
+                            retCapturedImage.Data.CapturedTime = (DateTime)fetchImageResult.Data.Tag;
                         }
                         else//海康相机带硬件时间戳(拍照后即精确)
                         {

@@ -67,8 +67,7 @@ namespace SysaLix.EVSLib.Common
       if (type.IsClass == true)
       {
         //反射创建实例
-        T t = (T)Activator.CreateInstance(type);
-        return t;
+        return (T)Activator.CreateInstance(type);
       }
       else
       {

@@ -143,8 +143,7 @@ namespace SysaLix.EVSLib.Message
 
         public void Success(string title, MessageMode mode, ScreenLocationType location)
         {
-            var localtion = GetScreenLocation(location);
-            Success(title, mode, localtion);
+            Success(title, mode, GetScreenLocation(location));
         }
 
         public void Success(string title, MessageMode mode, Point location = default)
@@ -161,8 +160,7 @@ namespace SysaLix.EVSLib.Message
 
         public void Error(string title, MessageMode mode, ScreenLocationType location, Exception error = null)
         {
-            var localtion = GetScreenLocation(location);
-            Error(title, mode, localtion, error);
+            Error(title, mode, GetScreenLocation(location), error);
         }
 
         public void Error(string title, MessageMode mode = MessageMode.Default, Point location = default, Exception error = null)
@@ -180,8 +178,7 @@ namespace SysaLix.EVSLib.Message
 
         public void Info(string title, MessageMode mode, ScreenLocationType location)
         {
-            var localtion = GetScreenLocation(location);
-            Info(title, mode, localtion);
+            Info(title, mode, GetScreenLocation(location));
         }
 
         public void Info(string title, MessageMode mode, Point location = default)
@@ -198,8 +195,7 @@ namespace SysaLix.EVSLib.Message
 
         public void Warn(string title, MessageMode mode, ScreenLocationType location)
         {
-            var localtion = GetScreenLocation(location);
-            Warn(title, mode, localtion);
+            Warn(title, mode, GetScreenLocation(location));
         }
 
         public void Warn(string title, MessageMode mode, Point location = default)

@@ -250,12 +250,11 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
                 }
                 width = width.TrimEnd(delimiter);
                 string pointsStr = "";
-                PointF[] array2 = pointFs;
-                foreach (PointF item2 in array2)
+                foreach (PointF edgePoint in pointFs)
                 {
                     // Points are flattened as x,y,x,y with coordinates truncated toward zero, in
                     // sub-image pixels. The points (10.7,20.2) and (30.1,5.9) give "10,20,30,5".
-                    pointsStr += string.Format("{0}{1}{2}{3}", (int)item2.X, delimiter, (int)item2.Y, delimiter);
+                    pointsStr += string.Format("{0}{1}{2}{3}", (int)edgePoint.X, delimiter, (int)edgePoint.Y, delimiter);
                 }
                 pointsStr = pointsStr.TrimEnd(delimiter);
                 base.OutputProperties["Count"].Value = widthList.Length;

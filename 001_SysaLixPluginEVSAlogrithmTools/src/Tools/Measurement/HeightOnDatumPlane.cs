@@ -124,8 +124,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
             OutputProperties["MaxHeight"].Value = (float)(maxArr[0] * DatumPlaneAlgorithmTool.ResolutionZ - height2);
             OutputProperties["MinHeight"].Value = (float)(minArr[0] * DatumPlaneAlgorithmTool.ResolutionZ - height2);
 
-            var outroi = CanvasTools[0].AutoRoiData.GetOutputRoiData();
-            _outputRoiDatas.Add(outroi);
+            _outputRoiDatas.Add(CanvasTools[0].AutoRoiData.GetOutputRoiData());
 
             return new OperationResult() { Success = true };
         }

@@ -223,8 +223,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.PositionCorrection
                         x.ToString(CultureInfo.InvariantCulture)).Join(',');
                 OutputProperties["MatchRatio"].Value = minProfileMatchRatio;
                 OutputProperties["Angle"].Value = PositionCorrectionInfo.Angle;
-                var output = CanvasTools[0].AutoRoiData.GetOutputRoiData();
-                _outputRoiDatas.Add(output);
+                _outputRoiDatas.Add(CanvasTools[0].AutoRoiData.GetOutputRoiData());
 
 
                 // Template feature points are relative to the ROI top-left, so they are offset

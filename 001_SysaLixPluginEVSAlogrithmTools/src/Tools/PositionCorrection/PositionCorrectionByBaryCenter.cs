@@ -195,8 +195,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.PositionCorrection
                 OutputProperties[nameof(TransformMatrix)].Value =
                     PositionCorrectionInfo.TransformMatrix.Select(x => x.ToString(CultureInfo.InvariantCulture)).Join(',');
 
-                var roi = compensateRegion.GetOutputRoiData();
-                _outputRoiDatas.Add(roi);
+                _outputRoiDatas.Add(compensateRegion.GetOutputRoiData());
                 _outputRoiDatas.Add(new RenderPoint(pos));
                 return new OperationResult { Success = true, Code = "0", Message = "SUCCESS" };
             }

@@ -202,8 +202,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle
             OutputProperties["Tip_Max_X"].Value = maxPoint.X;
             OutputProperties["Tip_Max_Y"].Value = maxPoint.Y;
 
-            var renderProcessRegion = rect.GetOutputRoiData();
-            _outputRoiDatas.Add(renderProcessRegion);
+            _outputRoiDatas.Add(rect.GetOutputRoiData());
             _outputRoiDatas.Add(new RenderPoint(minPoint));
             _outputRoiDatas.Add(new RenderPoint(maxPoint));
 

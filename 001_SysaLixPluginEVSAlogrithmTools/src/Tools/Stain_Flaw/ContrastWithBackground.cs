@@ -201,8 +201,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                 OutputProperties["SmallestAreaWidth"].Value = results[results.Length - 1].w;
                 OutputProperties["SmallestAreaHeight"].Value = results[results.Length - 1].h;
                 // The search region is drawn first and the flaw rectangles are added after it.
-                var outputRoi = searchRegion.GetOutputRoiData();
-                _outputRoiDatas.Add(outputRoi);
+                _outputRoiDatas.Add(searchRegion.GetOutputRoiData());
 
                 // Each box is centred on its flaw: the flaw rectangle is local to the sub-image,
                 // so the search-region offset is added back and half the size is added. Example:

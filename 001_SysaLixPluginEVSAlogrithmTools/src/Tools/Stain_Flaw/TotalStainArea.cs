@@ -186,8 +186,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                         // area's top-left corner. The cx/cy offset is added back to return to
                         // full-image coordinates. For example, x=10, w=5, cx=100 gives a centre X
                         // of 100+10+2=112, because w/2 is integer division.
-                        RenderRectangle shap = new RenderRectangle(cx + areaInfo.x + areaInfo.w / 2, cy + areaInfo.y + areaInfo.h / 2, areaInfo.w, areaInfo.h, 0);
-                        _outputRoiDatas.Add(shap);
+                        _outputRoiDatas.Add(new RenderRectangle(cx + areaInfo.x + areaInfo.w / 2, cy + areaInfo.y + areaInfo.h / 2, areaInfo.w, areaInfo.h, 0));
                     }
                 }
                 else
