@@ -123,10 +123,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools
                     }
                     else
                     {
-                        foreach (var output in OutputList)
-                        {
-                            OutputProperties[output.Code].Value = 0;
-                        }
+                        SetNumericOutputsToZero();
                     }
                     return new OperationResult
                     {

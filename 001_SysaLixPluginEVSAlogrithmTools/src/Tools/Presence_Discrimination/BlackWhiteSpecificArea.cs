@@ -319,8 +319,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Presence_Discrimination
                 }
                 else
                 {
-                    foreach (var output in GetOutputProperties().Where(x => x.ValueType != PropertyValueType.String))
-                        OutputProperties[output.Code].Value = 0;
+                    SetNumericOutputsToZero();
                 }
       
                 return new OperationResult

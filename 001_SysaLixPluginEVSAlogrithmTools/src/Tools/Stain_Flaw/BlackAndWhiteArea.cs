@@ -131,8 +131,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                 }
                 else
                 {
-                    foreach (var output in GetOutputProperties().Where(x => x.ValueType != PropertyValueType.String))
-                        OutputProperties[output.Code].Value = 0;
+                    SetNumericOutputsToZero();
                     // When no area is found, the search region itself is drawn, shrunk by 4 on
                     // each dimension, so the result image still marks where the tool looked. The
                     // numeric outputs are set to 0.

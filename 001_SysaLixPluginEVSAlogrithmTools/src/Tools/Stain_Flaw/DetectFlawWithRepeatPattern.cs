@@ -235,8 +235,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                 }
                 else
                 {
-                    foreach (var output in GetOutputProperties().Where(x => x.ValueType != PropertyValueType.String))
-                        OutputProperties[output.Code].Value = 0;
+                    SetNumericOutputsToZero();
                     // With no areas found, the search ROI is drawn shrunk by 4 in each dimension,
                     // so 100x60 becomes 96x56. The numeric outputs are set to 0.
                     _outputRoiDatas.Add(new RenderRectangle(autoRoi.CenterX, autoRoi.CenterY, autoRoi.Width - 4, autoRoi.Height - 4, 0));

@@ -280,8 +280,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                 // set to 0.
                 if (areaInfos.Length == 0)
                 {
-                    foreach (var output in GetOutputProperties().Where(x => x.ValueType != PropertyValueType.String))
-                        OutputProperties[output.Code].Value = 0;
+                    SetNumericOutputsToZero();
                     return new SysaLix.EVSCore.Common.OperationResult()
                     {
                         Success = true,

@@ -266,14 +266,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                 }
                 else
                 {
-                    OutputProperties["Count"].Value = 0;
-                    OutputProperties["Size"].Value = 0;
-                    OutputProperties["BiggestAreaSize"].Value = 0;
-                    OutputProperties["BiggestAreaWidth"].Value = 0;
-                    OutputProperties["BiggestAreaHeight"].Value = 0;
-                    OutputProperties["SmallestAreaSize"].Value = 0;
-                    OutputProperties["SmallestAreaWidth"].Value = 0;
-                    OutputProperties["SmallestAreaHeight"].Value = 0;
+                    SetNumericOutputsToZero();
                 }
                 return new OperationResult()
                 {

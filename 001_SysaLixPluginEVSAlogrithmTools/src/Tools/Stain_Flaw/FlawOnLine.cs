@@ -289,8 +289,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
             }
             else
             {
-                foreach (var output in GetOutputProperties().Where(x => x.ValueType != PropertyValueType.String))
-                    OutputProperties[output.Code].Value = 0;
+                SetNumericOutputsToZero();
             }
 
             if (editMode)

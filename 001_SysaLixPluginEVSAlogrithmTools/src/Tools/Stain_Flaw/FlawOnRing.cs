@@ -360,8 +360,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                 }
                 else
                 {
-                    foreach (var output in GetOutputProperties().Where(x => x.ValueType != PropertyValueType.String))
-                        OutputProperties[output.Code].Value = 0;
+                    SetNumericOutputsToZero();
                 }
 
                 // The fitted circle is drawn on every successful run, whether or not any flaws

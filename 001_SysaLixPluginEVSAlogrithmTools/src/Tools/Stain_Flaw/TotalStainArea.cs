@@ -191,8 +191,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Stain_Flaw
                 }
                 else
                 {
-                    foreach (var output in GetOutputProperties().Where(x => x.ValueType != PropertyValueType.String))
-                        OutputProperties[output.Code].Value = 0;
+                    SetNumericOutputsToZero();
                 }
 
                 return new OperationResult { Success = true, Code = "0", Message = "SUCCESS" };

@@ -245,6 +245,17 @@ namespace SysaLix.EVSCore.AlgorithmTools
             return result;
         }
 
+        /// <summary>
+        /// Sets every numeric output to 0, for a run that finds nothing; text outputs stay empty.
+        /// </summary>
+        protected void SetNumericOutputsToZero()
+        {
+            foreach (OutputProperty output in GetOutputProperties().Where(x => x.ValueType != PropertyValueType.String))
+            {
+                OutputProperties[output.Code].Value = 0;
+            }
+        }
+
         /// <summary>Called by Run before the image is preprocessed.</summary>
         protected virtual void BeforeRun()
         {
