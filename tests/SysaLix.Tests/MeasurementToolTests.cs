@@ -298,6 +298,24 @@ namespace SysaLix.Tests
         [Fact]
         public void EdgePitch4CircleMeasuresBetweenTheSpokes() => Assert.InRange(Run(Add("EdgePitch4Circle", Scene(Spokes()), Sector(30, 70)), "AvgAngle"), 89, 91);
 
+        /// <summary>
+        /// A sector over the blank upper half, turned onto the drawn lower half by a position
+        /// correction of 180°, measures there what the sector drawn there measures.
+        /// </summary>
+        [Theory]
+        [InlineData("EdgeWidth4Circle", "Point_1_Y")]
+        [InlineData("EdgeInterval4Circle", "MaxWidth")]
+        [InlineData("EdgePitch4Circle", "AvgAngle")]
+        public void CircleEdgeToolsSearchTheirSectorWhereTheCorrectionTurnsIt(string code, string output)
+        {
+            Bitmap lowerHalf = Scene((x, y) => y > 100 && (code == "EdgeWidth4Circle" ? Disc(100, 100, 60)(x, y) && !Disc(100, 100, 40)(x, y) : Spokes()(x, y)));
+            IAlgorithmTool turned = Add(code, lowerHalf, new SetSectorRoi { Location = new PointF(100, 100), InnerRadius = 30, OuterRadius = 70, StartAngle = 180 });
+            ((AbstractAlgorithmCanvasTool)turned).TransformRoi(new PositionCorrectionInfo { TransformMatrix = new float[] { -1, 0, 0, 0, -1, 0, 200, 200, 1 } });
+            double drawn = Run(Add(code, lowerHalf, new SetSectorRoi { Location = new PointF(100, 100), InnerRadius = 30, OuterRadius = 70, EndAngle = 180 }), output);
+
+            Assert.InRange(Run(turned, output), drawn - 1, drawn + 1);
+        }
+
         [Fact]
         public void EdgePeekGoesFromTheOutermostToTheInnermostPeaks()
         {

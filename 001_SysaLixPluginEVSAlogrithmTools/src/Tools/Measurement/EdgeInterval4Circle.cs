@@ -133,13 +133,13 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
             var outerRadius = sectorRoi.InnerRadius > sectorRoi.OuterRadius ? sectorRoi.InnerRadius : sectorRoi.OuterRadius;
 
             // The cast binds before the multiply, so a radius of 10.7 gives a 20-pixel side. The
-            // crop is axis-aligned with angle 0 and centred on the ring centre.
+            // crop is turned by the sector's angle and centred on the ring centre.
             if ( !EVSArithmCaller.EVSArithm.Instance.getSub(Image,
                ( int )sectorRoi.CenterX,
                ( int )sectorRoi.CenterY,
                ( int )outerRadius * 2,
                ( int )outerRadius * 2,
-               0,
+               sectorRoi.Angle,
                out Bitmap subBitmap ) )
             {
                 // The out bitmap may still be set on failure, so it is disposed before returning.

@@ -165,9 +165,9 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
                 // The sub-image is a square of side twice the larger radius centred on the sector
                 // centre, so the whole ring fits. For radii 40 and 100 it is 200 by 200.
                 var max = (int)(roiData.InnerRadius > roiData.OuterRadius ? roiData.InnerRadius : roiData.OuterRadius);
-                // Angle 0 is passed here, so the sub-image stays axis-aligned and the sector
-                // rotation is applied only when mapping points back.
-                if (!Instance.getSub(Image, (int)roiData.CenterX, (int)roiData.CenterY, max * 2, max * 2, 0, ref newBitmap))
+                // The sub-image is turned by the sector's angle, so the sector's own angles hold in
+                // it and the points are turned back by the same angle below.
+                if (!Instance.getSub(Image, (int)roiData.CenterX, (int)roiData.CenterY, max * 2, max * 2, roiData.Angle, ref newBitmap))
                 {
                     return new OperationResult<Bitmap>
                     {

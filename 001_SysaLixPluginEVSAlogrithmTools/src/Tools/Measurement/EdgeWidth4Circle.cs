@@ -170,9 +170,9 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Measurement
                 // The crop side is twice the larger radius plus one, so the whole ring fits around
                 // the centre. Example: radii 40 and 100 give w = 101 and a 202 by 202 crop.
                 int w = (int)(roi.InnerRadius > roi.OuterRadius ? roi.InnerRadius : roi.OuterRadius) + 1;
-                // The crop is taken unrotated (angle 0), so edge points come back in the crop's
-                // own axes.
-                if (!EVSArithm.Instance.getSub(Image, (int)roi.CenterX, (int)roi.CenterY, w * 2, w * 2, 0, out subImg))
+                // The crop is turned by the sector's angle, so edge points come back in the
+                // sector's own axes.
+                if (!EVSArithm.Instance.getSub(Image, (int)roi.CenterX, (int)roi.CenterY, w * 2, w * 2, roi.Angle, out subImg))
                 {
                     return new OperationResult<Bitmap>
                     {
