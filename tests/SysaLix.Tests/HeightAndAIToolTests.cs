@@ -183,15 +183,21 @@ namespace SysaLix.Tests
         }
 
         [Fact]
-        public void AIBasedFlawDetectionLeavesOutAFlawUnderAFractionalMinimumSize()
+        public void AIBasedFlawDetectionFiltersByMinimumSizeAndLength()
         {
             // The 4×4 spot is 16 px², under 16.4 mm² at 1 mm per pixel.
             IAlgorithmTool spot = Tool("AIBasedFlawDetection", null, Rect(new PointF(20, 20), 40, 40));
             spot.SetImage(PreprocessorTests.Gray((x, y) => x >= 25 && x < 29 && y >= 10 && y < 14 ? 0 : 200));
             spot.InputProperties["MinSize"].Value = 16.4;
+            // The 12×2 scratch is longer than 5 mm one way, which is enough.
+            IAlgorithmTool scratch = Tool("AIBasedFlawDetection", null, Rect(new PointF(20, 20), 40, 40));
+            scratch.SetImage(PreprocessorTests.Gray((x, y) => x >= 10 && x < 22 && y >= 10 && y < 12 ? 0 : 200));
+            scratch.InputProperties["MinLength"].Value = 5;
 
             Assert.True(spot.Run(true).Success);
+            Assert.True(scratch.Run(true).Success);
             Assert.Equal(0, Convert.ToInt32(spot.OutputProperties["Count"].Value));
+            Assert.Equal(1, Convert.ToInt32(scratch.OutputProperties["Count"].Value));
         }
     }
 }

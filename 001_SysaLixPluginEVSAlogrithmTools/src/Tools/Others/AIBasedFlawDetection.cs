@@ -68,7 +68,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Others {
                 rect.Width = (int)(rect.Width * dataFocus);
                 rect.Height = (int)(rect.Height * dataFocus);
                 //根据筛选条件过滤
-                int length = rect.Width < rect.Height ? rect.Width : rect.Height;
+                int length = rect.Width > rect.Height ? rect.Width : rect.Height;
                 int size = rect.Width * rect.Height;
                 if (!(length < minLength) && !(size < minSize)) {
                     if (length < minLength1)
