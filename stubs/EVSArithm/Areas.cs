@@ -151,12 +151,6 @@ namespace EVSArithmCaller
             return Barycenter(img, contrast, white, out centre, roi, ng);
         }
 
-        /// <summary>The same as the ref form; the callers that write out take this one.</summary>
-        public bool getBarycenter(Bitmap img, long contrast, bool white, out PointF centre, Point[] roi, Point[][] ng)
-        {
-            return Barycenter(img, (int)contrast, white, out centre, roi, ng);
-        }
-
         private static bool Barycenter(Bitmap img, int contrast, bool white, out PointF centre, Point[] roi, Point[][] ng)
         {
             centre = PointF.Empty;

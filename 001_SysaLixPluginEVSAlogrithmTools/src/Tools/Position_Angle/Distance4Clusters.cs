@@ -147,10 +147,10 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle {
             // value falls back to 0, which means white.
             bool isWhite = InputProperties["DetectionType1"].Value.ParseInt(0) == 0;
             int contrast = InputProperties["Contrast1"].Value.ParseInt(0);
-            PointF p1;
+            PointF p1 = default(PointF);
             // On failure the run stops before any centre, ROI outline or distance is written, so
             // the outputs keep their previous values.
-            if (!EVSArithmCaller.EVSArithm.Instance.getBarycenter(Image, contrast, isWhite, out p1, roiPoints, ngRoiPoints))
+            if (!EVSArithmCaller.EVSArithm.Instance.getBarycenter(Image, contrast, isWhite, ref p1, roiPoints, ngRoiPoints))
                 return new OperationResult() { Success = false, Message = EVSArithmCaller.EVSArithm.LastError };
             OutputProperties["Center1_X"].Value = p1.X;
             OutputProperties["Center1_Y"].Value = p1.Y;
@@ -171,10 +171,10 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Position_Angle {
             Point[][] ngRoiPoints1 = CanvasTools.GetNgRoiPoints();
             bool isWhite1 = InputProperties["DetectionType2"].Value.ParseInt(0) == 0;
             int contrast1 = InputProperties["Contrast2"].Value.ParseInt(0);
-            PointF p2;
+            PointF p2 = default(PointF);
             // If this fails, the first blob's centre and outline have already been set and added,
             // so a failed run can still show partial results.
-            if (!EVSArithmCaller.EVSArithm.Instance.getBarycenter(Image, contrast1, isWhite1, out p2, roiPoints1, ngRoiPoints1))
+            if (!EVSArithmCaller.EVSArithm.Instance.getBarycenter(Image, contrast1, isWhite1, ref p2, roiPoints1, ngRoiPoints1))
                 return new OperationResult() { Success = false, Message = EVSArithmCaller.EVSArithm.LastError };
             OutputProperties["Center2_X"].Value = p2.X;
             OutputProperties["Center2_Y"].Value = p2.Y;
