@@ -51,8 +51,7 @@ namespace SysaLix.Plugin.EVSAlogrithmTools.Tools.Others {
             // A gray palette is set on the result before it replaces the tool's image, so later
             // tools see it as an 8-bit gray image.
             middleBitmap.SetGray8Palette();
-            // The output properties are never written, so they keep whatever values they had
-            // before.
+            // The output properties are never written; Run has cleared them, so they stay empty.
             Image = middleBitmap;
             return new OperationResult { Success = true  };
 
