@@ -53,8 +53,8 @@ namespace SysaLix.Tests
         internal static SetRectRoi Rect(float x, float y, float width, float height, float angle = 0) =>
             new SetRectRoi { Location = new PointF(x, y), Width = width, Height = height, Angle = angle };
 
-        internal static SetSectorRoi Sector(float rIn, float rOut) =>
-            new SetSectorRoi { Location = new PointF(100, 100), InnerRadius = rIn, OuterRadius = rOut };
+        internal static SetSectorRoi Sector(float rIn, float rOut, float start = 0, float end = 360) =>
+            new SetSectorRoi { Location = new PointF(100, 100), InnerRadius = rIn, OuterRadius = rOut, StartAngle = start, EndAngle = end };
 
         internal static double Run(string code, string output, Bitmap image, params IRoiData[] rois) => Run(Add(code, image, rois), output);
 
@@ -309,9 +309,9 @@ namespace SysaLix.Tests
         public void CircleEdgeToolsSearchTheirSectorWhereTheCorrectionTurnsIt(string code, string output)
         {
             Bitmap lowerHalf = Scene((x, y) => y > 100 && (code == "EdgeWidth4Circle" ? Disc(100, 100, 60)(x, y) && !Disc(100, 100, 40)(x, y) : Spokes()(x, y)));
-            IAlgorithmTool turned = Add(code, lowerHalf, new SetSectorRoi { Location = new PointF(100, 100), InnerRadius = 30, OuterRadius = 70, StartAngle = 180 });
+            IAlgorithmTool turned = Add(code, lowerHalf, Sector(30, 70, 180));
             ((AbstractAlgorithmCanvasTool)turned).TransformRoi(new PositionCorrectionInfo { TransformMatrix = new float[] { -1, 0, 0, 0, -1, 0, 200, 200, 1 } });
-            double drawn = Run(Add(code, lowerHalf, new SetSectorRoi { Location = new PointF(100, 100), InnerRadius = 30, OuterRadius = 70, EndAngle = 180 }), output);
+            double drawn = Run(Add(code, lowerHalf, Sector(30, 70, 0, 180)), output);
 
             Assert.InRange(Run(turned, output), drawn - 1, drawn + 1);
         }
